@@ -1,0 +1,272 @@
+using System;
+using UnityEngine;
+
+// Token: 0x020002C0 RID: 704
+public class CutsceneDialog : MonoBehaviour
+{
+	// Token: 0x060016F2 RID: 5874 RVA: 0x00081618 File Offset: 0x0007F818
+	private void Start()
+	{
+		// One dialog box is made per entry in the sequence, including entries the current
+		// character skips, so boxes can never run out while lines advance.
+		this.dialogBoxes = new PlayerDialog[this.dialogSequence.Length];
+		for (int i = 0; i < this.dialogBoxes.Length; i++)
+		{
+			this.dialogBoxes[i] = UnityEngine.Object.Instantiate<PlayerDialog>(this.pfDialogBox);
+			this.dialogBoxes[i].transform.parent = this.panel.transform;
+		}
+	}
+
+	// Token: 0x060016F3 RID: 5875 RVA: 0x0008167C File Offset: 0x0007F87C
+	private void Update()
+	{
+		FPStage.UpdateMenuInput(false);
+	}
+
+	// Token: 0x060016F4 RID: 5876 RVA: 0x00081688 File Offset: 0x0007F888
+	private bool DialogCharacterMatch(int i)
+	{
+		// Carol and the bike form of Carol share flag slot 1. Any other character matches no line,
+		// so nothing would play.
+		return (FPSaveManager.character == FPCharacterID.LILAC && this.dialogSequence[i].characters[0]) || (FPSaveManager.character == FPCharacterID.CAROL && this.dialogSequence[i].characters[1]) || (FPSaveManager.character == FPCharacterID.BIKECAROL && this.dialogSequence[i].characters[1]) || (FPSaveManager.character == FPCharacterID.MILLA && this.dialogSequence[i].characters[2]) || (FPSaveManager.character == FPCharacterID.NEERA && this.dialogSequence[i].characters[3]);
+	}
+
+	// Token: 0x060016F5 RID: 5877 RVA: 0x00081770 File Offset: 0x0007F970
+	private void LateUpdate()
+	{
+		// There is a 30-frame delay before the first line plays; a sequence with no matching line
+		// leaves playing true but shows nothing.
+		if (this.startTimer < 30f)
+		{
+			this.startTimer += FPStage.deltaTime;
+		}
+		else if (this.playOnStart && !this.playing)
+		{
+			this.playing = true;
+			for (int i = 0; i < this.dialogSequence.Length; i++)
+			{
+				if (this.DialogCharacterMatch(i))
+				{
+					this.Dialog(this.currentDialogBox, this.currentScene, this.dialogSequence[i].ID);
+					this.currentLine = i;
+					break;
+				}
+			}
+		}
+		if (this.playing)
+		{
+			// dialogTimer counts frames, so currentAudioLength is stored in frames as well: a 2 s
+			// clip with an offset of 0.5 becomes 150.
+			this.dialogTimer += FPStage.frame;
+			if (FPStage.menuInput.confirm)
+			{
+				// Confirm skips the line: the timer jumps to the line's end, the current box
+				// fast-forwards its voice, and every other box is silenced.
+				this.dialogTimer = this.currentAudioLength;
+				for (int j = 0; j < this.dialogBoxes.Length; j++)
+				{
+					if (j == this.currentDialogBox)
+					{
+						this.dialogBoxes[j].FastForward();
+					}
+					else
+					{
+						this.dialogBoxes[j].StopAudio();
+					}
+				}
+			}
+			if (this.currentLine < this.dialogSequence.Length - 1 && this.dialogTimer >= this.currentAudioLength)
+			{
+				this.currentDialogBox++;
+				// Once the stacked boxes have gone more than one step below -300, the panel
+				// scrolls by one step and the scrollbar appears.
+				if (this.yOffset <= -300f - this.yIncrement)
+				{
+					this.panelYOffset -= this.yIncrement;
+					this.optionOkay.start.y = this.optionOkay.start.y + this.yIncrement;
+					this.optionOkay.transform.localPosition += new Vector3(0f, this.yIncrement, 0f);
+					this.scrollbarGroup.SetActive(true);
+				}
+				while (this.currentLine < this.dialogSequence.Length - 1)
+				{
+					this.currentLine++;
+					if (this.DialogCharacterMatch(this.currentLine))
+					{
+						this.dialogTimer = 0f;
+						this.Dialog(this.currentDialogBox, this.currentScene, this.dialogSequence[this.currentLine].ID);
+						break;
+					}
+					// When the sequence runs out without a match, the scroll from this step is
+					// undone and currentDialogBox steps back, because no box was filled.
+					if (this.currentLine >= this.dialogSequence.Length - 1 && this.yOffset <= -300f - this.yIncrement)
+					{
+						this.panelYOffset += this.yIncrement;
+						this.optionOkay.start.y = this.optionOkay.start.y - this.yIncrement;
+						this.optionOkay.transform.localPosition -= new Vector3(0f, this.yIncrement, 0f);
+						this.currentDialogBox--;
+					}
+				}
+			}
+			else if (this.dialogTimer >= this.currentAudioLength)
+			{
+				this.optionOkay.gameObject.SetActive(true);
+				this.UpdateMenu();
+			}
+		}
+		// Positions ease a fifth of the way toward their targets per frame-scaled step.
+		float num = 5f * FPStage.frame;
+		if (this.dialogBoxes.Length > 0)
+		{
+			for (int k = 0; k < this.dialogBoxes.Length; k++)
+			{
+				if (this.dialogBoxes[k] != null)
+				{
+					float x = 0f;
+					this.dialogBoxes[k].transform.localPosition = new Vector3((this.dialogBoxes[k].transform.localPosition.x * (num - 1f) + x) / num, this.dialogBoxes[k].transform.localPosition.y, 0f);
+				}
+			}
+		}
+		this.panel.transform.localPosition = new Vector3(0f, (this.panel.transform.localPosition.y * (num - 1f) + this.panelYOffset) / num, 0f);
+		// This is the furthest scroll, one step less than the stack height; below zero the
+		// scrollbar is left in place to avoid dividing by zero or a negative range.
+		float num2 = (float)this.currentDialogBox * Mathf.Abs(this.yIncrement) - Mathf.Abs(this.yIncrement);
+		if (num2 > 0f)
+		{
+			this.scrollbar.transform.localPosition = new Vector3(this.scrollbar.transform.localPosition.x, -56f + this.panelYOffset / num2 * -256f, -2f);
+		}
+		// Holding FPAudio.quietTimer at 5 every frame keeps other audio quieted for the whole
+		// cutscene.
+		FPAudio.quietTimer = 5f;
+	}
+
+	// Token: 0x060016F6 RID: 5878 RVA: 0x00081B84 File Offset: 0x0007FD84
+	private void UpdateMenu()
+	{
+		// Down and up scroll by one step, clamped between 0 and the furthest scroll.
+		float num = (float)this.currentDialogBox * Mathf.Abs(this.yIncrement) - Mathf.Abs(this.yIncrement);
+		if (FPStage.menuInput.down)
+		{
+			this.panelYOffset = Mathf.Min(this.panelYOffset + Mathf.Abs(this.yIncrement), num);
+		}
+		else if (FPStage.menuInput.up)
+		{
+			this.panelYOffset = Mathf.Max(this.panelYOffset - Mathf.Abs(this.yIncrement), 0f);
+		}
+		// Confirm is ignored for 30 frames after the menu appears, so the skip press that ended
+		// the last line cannot also close the dialog.
+		if (this.menuTimer < 30f)
+		{
+			this.menuTimer += FPStage.frame;
+		}
+		else if (FPStage.menuInput.confirm)
+		{
+			this.cursor.optionSelected = true;
+			UnityEngine.Object.Destroy(base.gameObject);
+			FPAudio.PlaySfx(2);
+		}
+	}
+
+	// Token: 0x060016F7 RID: 5879 RVA: 0x00081C6C File Offset: 0x0007FE6C
+	private void Dialog(int db, int scene, int line)
+	{
+		// Each new box starts at x 400 and eases to 0, one yIncrement below the box before it.
+		this.dialogBoxes[db].transform.localPosition = new Vector3(400f, this.yOffset, 0f);
+		this.dialogBoxes[db].state = new FPObjectState(this.dialogBoxes[db].State_Manual);
+		this.yOffset += this.yIncrement;
+		// The speaker's name comes from the name prefab's paragraph list, indexed by the line's
+		// character value.
+		string name = this.dialogBoxes[db].pfName.paragraph[(int)this.dialogSystem.cutscenes[scene].dialogLines[line].character];
+		string text = this.dialogSystem.cutscenes[scene].dialogLines[line].text;
+		Sprite portrait = this.dialogSystem.cutscenes[scene].dialogLines[line].portraitSprite;
+		AudioClip audio = this.dialogSystem.cutscenes[scene].dialogLines[line].audio;
+		float lengthOffset = this.dialogSystem.cutscenes[scene].dialogLines[line].lengthOffset;
+		this.dialogBoxes[db].Queue(name, text, portrait, audio, lengthOffset);
+		if (audio != null)
+		{
+			// Seconds are changed to 60 frames per second; a line without audio lasts only its
+			// length offset.
+			this.currentAudioLength = (audio.length + lengthOffset) * 60f;
+			return;
+		}
+		this.currentAudioLength = lengthOffset * 60f;
+	}
+
+	// Token: 0x04000CEB RID: 3307
+	[Header("Settings")]
+	public PlayerDialog pfDialogBox;
+
+	// Token: 0x04000CEC RID: 3308
+	public GameObject panel;
+
+	// Token: 0x04000CED RID: 3309
+	public float yOffset;
+
+	// Token: 0x04000CEE RID: 3310
+	public bool playOnStart;
+
+	// Token: 0x04000CEF RID: 3311
+	[Header("Dialog System")]
+	public FPDialog dialogSystem;
+
+	// Token: 0x04000CF0 RID: 3312
+	public DialogCall[] dialogSequence;
+
+	// Token: 0x04000CF1 RID: 3313
+	public int currentScene;
+
+	// Token: 0x04000CF2 RID: 3314
+	[Header("Scrollbar")]
+	public GameObject scrollbarGroup;
+
+	// Token: 0x04000CF3 RID: 3315
+	public GameObject scrollbar;
+
+	// Token: 0x04000CF4 RID: 3316
+	[Header("Menu")]
+	public MenuCursor cursor;
+
+	// Token: 0x04000CF5 RID: 3317
+	public MenuOption optionOkay;
+
+	// Token: 0x04000CF6 RID: 3318
+	private PlayerDialog[] dialogBoxes;
+
+	// Token: 0x04000CF7 RID: 3319
+	private bool playing;
+
+	// Token: 0x04000CF8 RID: 3320
+	private int currentLine;
+
+	// Token: 0x04000CF9 RID: 3321
+	private int currentDialogBox;
+
+	// Token: 0x04000CFA RID: 3322
+	private const int D_LILAC = 0;
+
+	// Token: 0x04000CFB RID: 3323
+	private const int D_CAROL = 1;
+
+	// Token: 0x04000CFC RID: 3324
+	private const int D_MILLA = 2;
+
+	// Token: 0x04000CFD RID: 3325
+	private const int D_NEERA = 3;
+
+	// Token: 0x04000CFE RID: 3326
+	private float startTimer;
+
+	// Token: 0x04000CFF RID: 3327
+	private float dialogTimer;
+
+	// Token: 0x04000D00 RID: 3328
+	private float menuTimer;
+
+	// Token: 0x04000D01 RID: 3329
+	private float currentAudioLength;
+
+	// Token: 0x04000D02 RID: 3330
+	private float panelYOffset;
+
+	// Token: 0x04000D03 RID: 3331
+	public float yIncrement = 100f;
+}

@@ -1,0 +1,599 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// Token: 0x020002F1 RID: 753
+public class PlayerDialog : MonoBehaviour
+{
+	// Token: 0x060018FF RID: 6399 RVA: 0x00094168 File Offset: 0x00092368
+	private void Start()
+	{
+		// GetComponentsInChildren includes this object itself; it is removed so pausing only
+		// toggles real children and never deactivates the box, which would stop Update.
+		this.childObjects = base.GetComponentsInChildren<Transform>();
+		for (int i = 0; i < this.childObjects.Length; i++)
+		{
+			if (this.childObjects[i] == base.gameObject.transform)
+			{
+				if (i < this.childObjects.Length - 1)
+				{
+					Array.Copy(this.childObjects, i + 1, this.childObjects, i, this.childObjects.Length - (i + 1));
+				}
+				Array.Resize<Transform>(ref this.childObjects, this.childObjects.Length - 1);
+				break;
+			}
+		}
+		this.dictPausedChildrenActiveFlags = new Dictionary<Transform, bool>(this.childObjects.Length);
+		// One AudioSource is made per channel as a child; they are created after the child list is
+		// gathered, so pausing never toggles them.
+		for (int j = 0; j < this.audioChannel.Length; j++)
+		{
+			GameObject gameObject = new GameObject(base.gameObject.name + " AudioSource" + j.ToString());
+			gameObject.transform.parent = base.gameObject.transform;
+			this.audioChannel[j] = gameObject.AddComponent<AudioSource>();
+			this.audioChannel[j].clip = null;
+			this.audioChannel[j].playOnAwake = false;
+		}
+		this.state = new FPObjectState(this.State_Default);
+	}
+
+	// Token: 0x06001900 RID: 6400 RVA: 0x00094290 File Offset: 0x00092490
+	private void Update()
+	{
+		if (!this.fastForward)
+		{
+			// While fast-forward is active the volume stays at the 0.1 set by SetAudioSpeed and
+			// does not follow the voice setting.
+			for (int i = 0; i < this.audioChannel.Length; i++)
+			{
+				this.audioChannel[i].volume = FPSaveManager.volumeVoices;
+			}
+		}
+		// State handlers are frozen while the stage is paused.
+		if (this.state != null && FPStage.state != FPStageState.STATE_PAUSED)
+		{
+			this.state();
+		}
+		if (!this.hidden && FPStage.state == FPStageState.STATE_PAUSED)
+		{
+			this.hidden = true;
+			SpriteRenderer component = base.GetComponent<SpriteRenderer>();
+			if (component != null)
+			{
+				component.enabled = false;
+			}
+			// Each child's own active flag is saved so that children that were already hidden stay
+			// hidden on resume.
+			for (int j = 0; j < this.childObjects.Length; j++)
+			{
+				this.dictPausedChildrenActiveFlags[this.childObjects[j]] = this.childObjects[j].gameObject.activeSelf;
+				this.childObjects[j].gameObject.SetActive(false);
+			}
+			for (int k = 0; k < this.audioChannel.Length; k++)
+			{
+				if (this.audioChannel[k] != null)
+				{
+					if (this.audioChannel[k].isPlaying)
+					{
+						// Playing channels are paused, and idle ones drop their clip, so on resume
+						// only the paused voices are played again.
+						this.audioChannel[k].Pause();
+					}
+					else
+					{
+						this.audioChannel[k].clip = null;
+					}
+				}
+			}
+		}
+		if (this.hidden && FPStage.state != FPStageState.STATE_PAUSED)
+		{
+			this.hidden = false;
+			SpriteRenderer component2 = base.GetComponent<SpriteRenderer>();
+			if (component2 != null)
+			{
+				component2.enabled = true;
+			}
+			for (int l = 0; l < this.childObjects.Length; l++)
+			{
+				if (this.dictPausedChildrenActiveFlags.ContainsKey(this.childObjects[l]))
+				{
+					this.childObjects[l].gameObject.SetActive(this.dictPausedChildrenActiveFlags[this.childObjects[l]]);
+				}
+				else
+				{
+					// Children with no saved flag are turned on.
+					this.childObjects[l].gameObject.SetActive(true);
+				}
+				this.dictPausedChildrenActiveFlags.Remove(this.childObjects[l]);
+			}
+			for (int m = 0; m < this.audioChannel.Length; m++)
+			{
+				if (this.audioChannel[m] != null && this.audioChannel[m].clip != null)
+				{
+					// On resume a channel's clip is reloaded and played again. Play on a paused
+					// source resumes it.
+					this.audioChannel[m].clip.LoadAudioData();
+					this.audioChannel[m].Play();
+				}
+			}
+		}
+		// Polling every channel keeps listActiveAudioChannels in step with what is really playing.
+		// It is skipped while hidden because paused sources report not playing.
+		if (!this.hidden)
+		{
+			for (int n = 0; n < this.audioChannel.Length; n++)
+			{
+				this.IsAudioChannelFree(n);
+			}
+		}
+		if (this.targetObject != null)
+		{
+			// The bubble tail follows the target's screen x plus 16, clamped to 40 to 580 and
+			// divided by the camera zoom.
+			float num = this.targetObject.position.x - FPCamera.stageCamera.left + 16f;
+			this.talkBubbleTail.transform.localPosition = new Vector3(Mathf.Max(40f, Mathf.Min(num, 580f)) / FPCamera.stageCamera.GetZoom(), this.talkBubbleTail.transform.localPosition.y, this.talkBubbleTail.transform.localPosition.z);
+		}
+	}
+
+	// Token: 0x06001901 RID: 6401 RVA: 0x000945C0 File Offset: 0x000927C0
+	public void State_Default()
+	{
+		// The default state parks the box below the screen at zero scale until a queued line
+		// arrives.
+		base.transform.position = new Vector3(0f, -FPCamera.stageCamera.ySize - 160f, 0f);
+		base.transform.localScale = new Vector3(0f, 0f, 0f);
+		if (this.queue[0].active)
+		{
+			this.Open(this.queue[0].name, this.queue[0].text, this.queue[0].portrait, this.queue[0].audio, this.queue[0].lengthOffset);
+			this.UpdateQueue();
+		}
+	}
+
+	// Token: 0x06001902 RID: 6402 RVA: 0x00094698 File Offset: 0x00092898
+	public void State_Manual()
+	{
+		// Manual mode is used by the cutscene: the box is shown in place at full scale and never
+		// slides or closes itself.
+		base.transform.localScale = new Vector3(1f, 1f, 1f);
+		if (this.queue[0].active)
+		{
+			this.Open(this.queue[0].name, this.queue[0].text, this.queue[0].portrait, this.queue[0].audio, this.queue[0].lengthOffset);
+			this.UpdateQueue();
+		}
+	}
+
+	// Token: 0x06001903 RID: 6403 RVA: 0x0009477C File Offset: 0x0009297C
+	public void State_Open()
+	{
+		base.transform.localScale = new Vector3(1f, 1f, 1f);
+		float num = 5f * FPStage.frameScale;
+		float num2 = -FPCamera.stageCamera.ySize;
+		base.transform.position = new Vector3(0f, (base.transform.position.y * (num - 1f) + num2) / num, 0f);
+		this.genericTimer += FPStage.deltaTime;
+		// currentAudioLength is in seconds here while genericTimer advances by deltaTime, hence
+		// the factor of 60.
+		if (this.genericTimer > this.currentAudioLength * 60f)
+		{
+			this.genericTimer = 0f;
+			if (this.queue[0].active)
+			{
+				this.Open(this.queue[0].name, this.queue[0].text, this.queue[0].portrait, this.queue[0].audio, this.queue[0].lengthOffset);
+				this.UpdateQueue();
+			}
+			else
+			{
+				this.targetObject = null;
+				this.state = new FPObjectState(this.State_Close);
+			}
+		}
+		// The player is marked as talking every frame while open, and State_Close clears it.
+		if (FPStage.currentStage.GetPlayerInstance_FPPlayer() != null)
+		{
+			FPStage.currentStage.GetPlayerInstance_FPPlayer().isTalking = true;
+		}
+		FPAudio.quietTimer = 5f;
+	}
+
+	// Token: 0x06001904 RID: 6404 RVA: 0x00094924 File Offset: 0x00092B24
+	private void State_Close()
+	{
+		float num = 5f * FPStage.frameScale;
+		float num2 = -FPCamera.stageCamera.ySize - 160f;
+		base.transform.position = new Vector3(0f, (base.transform.position.y * (num - 1f) + num2) / num, 0f);
+		this.genericTimer += FPStage.deltaTime;
+		if (this.genericTimer > 30f)
+		{
+			this.genericTimer = 0f;
+			this.state = new FPObjectState(this.State_Default);
+		}
+		if (FPStage.currentStage.GetPlayerInstance_FPPlayer() != null)
+		{
+			FPStage.currentStage.GetPlayerInstance_FPPlayer().isTalking = false;
+		}
+	}
+
+	// Token: 0x06001905 RID: 6405 RVA: 0x000949F4 File Offset: 0x00092BF4
+	public void Open(string name = "", string text = "", Sprite p = null, AudioClip a = null, float lengthOffset = 0f)
+	{
+		// Open keeps the manual state; any other state switches to open so the box slides in.
+		if (this.state != new FPObjectState(this.State_Open) && this.state != new FPObjectState(this.State_Manual))
+		{
+			this.state = new FPObjectState(this.State_Open);
+		}
+		if (this.portrait != null)
+		{
+			if (p != null)
+			{
+				this.portrait.sprite = p;
+				// The layout only changes when the matching background sprite is set; otherwise
+				// the text offset and wrap stay as they were.
+				if (this.backgroundPortrait != null)
+				{
+					this.background.sprite = this.backgroundPortrait;
+					this.pfText.transform.localPosition = this.textOffsetPortrait;
+					this.pfText.GetComponent<SuperTextMesh>().autoWrap = this.textWidthPortrait;
+					this.talkBubbleTail.SetActive(false);
+				}
+			}
+			else
+			{
+				this.portrait.sprite = null;
+				if (this.backgroundPlain != null)
+				{
+					this.background.sprite = this.backgroundPlain;
+					this.pfText.transform.localPosition = this.textOffsetPlain;
+					this.pfText.GetComponent<SuperTextMesh>().autoWrap = this.textWidthPlain;
+					this.talkBubbleTail.SetActive(true);
+				}
+			}
+		}
+		if (FPSaveManager.textAnimation == 0)
+		{
+			this.pfText.GetComponent<SuperTextMesh>().disableAnimatedText = true;
+		}
+		else
+		{
+			this.pfText.GetComponent<SuperTextMesh>().disableAnimatedText = false;
+		}
+		this.pfName.GetComponent<TextMesh>().text = name;
+		this.pfText.GetComponent<SuperTextMesh>().text = text;
+		if (a != null)
+		{
+			this.currentAudioLength = a.length + lengthOffset;
+			if (this.allowVoiceOverlap)
+			{
+				// With overlap on, the channel just used is moved to the end of the list, so the
+				// oldest voice is the first taken when all channels are busy.
+				int num;
+				AudioSource freeAudioChannel = this.GetFreeAudioChannel(out num);
+				freeAudioChannel.clip = a;
+				freeAudioChannel.Play();
+				this.listActiveAudioChannels.Remove(num);
+				this.listActiveAudioChannels.Add(num);
+			}
+			else
+			{
+				// With overlap off every line uses channel 0 and cuts off the previous voice.
+				this.audioChannel[0].clip = a;
+				this.audioChannel[0].Play();
+			}
+		}
+		else
+		{
+			this.currentAudioLength = lengthOffset;
+		}
+		this.genericTimer = 0f;
+	}
+
+	// Token: 0x06001906 RID: 6406 RVA: 0x00094C2C File Offset: 0x00092E2C
+	public void Close()
+	{
+		for (int i = 0; i < this.audioChannel.Length; i++)
+		{
+			this.audioChannel[i].Stop();
+			this.audioChannel[i].clip = null;
+		}
+		this.genericTimer = 0f;
+		if (this.state != new FPObjectState(this.State_Manual))
+		{
+			this.state = new FPObjectState(this.State_Close);
+		}
+		int num = this.queue.Length;
+		// The queue is replaced with fresh entries of the same length, dropping any lines still
+		// waiting.
+		this.queue = new DialogQueue[num];
+		for (int j = 0; j < this.queue.Length; j++)
+		{
+			this.queue[j] = new DialogQueue();
+		}
+	}
+
+	// Token: 0x06001907 RID: 6407 RVA: 0x00094CD8 File Offset: 0x00092ED8
+	public void FastForward()
+	{
+		for (int i = 0; i < this.audioChannel.Length; i++)
+		{
+			if (this.audioChannel[i].clip != null)
+			{
+				// Without overlap, skipping jumps the clip to the line's length in seconds, so
+				// only the part past the length offset plays. Otherwise the voice is stopped.
+				if (!this.allowVoiceOverlap && this.currentAudioLength < this.audioChannel[i].clip.length)
+				{
+					this.audioChannel[i].time = this.currentAudioLength;
+				}
+				else
+				{
+					this.audioChannel[i].Stop();
+				}
+			}
+		}
+	}
+
+	// Token: 0x06001908 RID: 6408 RVA: 0x00094D58 File Offset: 0x00092F58
+	public void StopAudio()
+	{
+		for (int i = 0; i < this.audioChannel.Length; i++)
+		{
+			this.audioChannel[i].Stop();
+		}
+	}
+
+	// Token: 0x06001909 RID: 6409 RVA: 0x00094D84 File Offset: 0x00092F84
+	public void Queue(string name = "", string text = "", Sprite p = null, AudioClip a = null, float lengthOffset = 0f)
+	{
+		// The line goes into the first empty slot; if every slot is full it is dropped without
+		// notice.
+		for (int i = 0; i < this.queue.Length; i++)
+		{
+			if (!this.queue[i].active)
+			{
+				this.queue[i].active = true;
+				this.queue[i].name = name;
+				this.queue[i].text = text;
+				this.queue[i].portrait = p;
+				this.queue[i].audio = a;
+				this.queue[i].lengthOffset = lengthOffset;
+				break;
+			}
+		}
+	}
+
+	// Token: 0x0600190A RID: 6410 RVA: 0x00094E30 File Offset: 0x00093030
+	public void UpdateQueue()
+	{
+		// This shifts the queue down by one. The last slot is then cleared field by field; until
+		// then it and the slot before it hold the same object, because Array.Copy copies
+		// references.
+		Array.Copy(this.queue, 1, this.queue, 0, this.queue.Length - 1);
+		this.queue[this.queue.Length - 1].active = false;
+		this.queue[this.queue.Length - 1].name = string.Empty;
+		this.queue[this.queue.Length - 1].text = string.Empty;
+		this.queue[this.queue.Length - 1].portrait = null;
+		this.queue[this.queue.Length - 1].audio = null;
+		this.queue[this.queue.Length - 1].lengthOffset = 0f;
+	}
+
+	// Token: 0x0600190B RID: 6411 RVA: 0x00094F1C File Offset: 0x0009311C
+	public AudioSource GetAudioChannel()
+	{
+		return this.GetAudioChannel(0);
+	}
+
+	// Token: 0x0600190C RID: 6412 RVA: 0x00094F28 File Offset: 0x00093128
+	public AudioSource GetAudioChannel(int index)
+	{
+		if (0 > index || index >= this.audioChannel.Length)
+		{
+			return null;
+		}
+		return this.audioChannel[index];
+	}
+
+	// Token: 0x0600190D RID: 6413 RVA: 0x00094F48 File Offset: 0x00093148
+	public AudioSource GetFreeAudioChannel()
+	{
+		if (!this.allowVoiceOverlap)
+		{
+			return this.audioChannel[0];
+		}
+		// When every channel is listed as busy, the oldest one in the list is reused.
+		if (this.listActiveAudioChannels.Count >= this.audioChannel.Length)
+		{
+			return this.audioChannel[this.listActiveAudioChannels[0]];
+		}
+		int num = 0;
+		while (num < this.audioChannel.Length && !this.IsAudioChannelFree(num))
+		{
+			num++;
+		}
+		if (num < this.audioChannel.Length)
+		{
+			return this.audioChannel[num];
+		}
+		// If no channel is free, channel 0 is returned.
+		return this.audioChannel[0];
+	}
+
+	// Token: 0x0600190E RID: 6414 RVA: 0x00094FE0 File Offset: 0x000931E0
+	public AudioSource GetFreeAudioChannel(out int freeAudioChannelIndex)
+	{
+		freeAudioChannelIndex = 0;
+		if (!this.allowVoiceOverlap)
+		{
+			return this.audioChannel[0];
+		}
+		if (this.listActiveAudioChannels.Count >= this.audioChannel.Length)
+		{
+			freeAudioChannelIndex = this.listActiveAudioChannels[0];
+			return this.audioChannel[this.listActiveAudioChannels[0]];
+		}
+		int num = 0;
+		while (num < this.audioChannel.Length && !this.IsAudioChannelFree(num))
+		{
+			num++;
+		}
+		if (num < this.audioChannel.Length)
+		{
+			freeAudioChannelIndex = num;
+			return this.audioChannel[num];
+		}
+		return this.audioChannel[0];
+	}
+
+	// Token: 0x0600190F RID: 6415 RVA: 0x00095088 File Offset: 0x00093288
+	public int GetFreeAudioChannelIndex()
+	{
+		if (!this.allowVoiceOverlap)
+		{
+			return 0;
+		}
+		if (this.listActiveAudioChannels.Count >= this.audioChannel.Length)
+		{
+			return this.listActiveAudioChannels[0];
+		}
+		int num = 0;
+		while (num < this.audioChannel.Length && !this.IsAudioChannelFree(num))
+		{
+			num++;
+		}
+		if (num < this.audioChannel.Length)
+		{
+			return num;
+		}
+		return 0;
+	}
+
+	// Token: 0x06001910 RID: 6416 RVA: 0x0009510C File Offset: 0x0009330C
+	protected bool IsAudioChannelFree(int index)
+	{
+		if (0 > index || index >= this.audioChannel.Length)
+		{
+			return false;
+		}
+		// While hidden, paused sources report not playing, so the list is read rather than
+		// updated, to keep paused channels counted as busy.
+		if (!this.hidden)
+		{
+			if (this.audioChannel[index].isPlaying)
+			{
+				if (!this.listActiveAudioChannels.Contains(index))
+				{
+					this.listActiveAudioChannels.Add(index);
+				}
+				return false;
+			}
+			this.listActiveAudioChannels.Remove(index);
+			return true;
+		}
+		else
+		{
+			if (this.listActiveAudioChannels.Contains(index))
+			{
+				return false;
+			}
+			return true;
+		}
+	}
+
+	// Token: 0x06001911 RID: 6417 RVA: 0x00095198 File Offset: 0x00093398
+	public void SetAudioSpeed(float s)
+	{
+		for (int i = 0; i < this.audioChannel.Length; i++)
+		{
+			this.audioChannel[i].pitch = s;
+		}
+		// Speeds above 1 turn on fast-forward at volume 0.1; a speed of 1 or less lets Update
+		// restore the voice volume.
+		if (s > 1f)
+		{
+			this.fastForward = true;
+			for (int j = 0; j < this.audioChannel.Length; j++)
+			{
+				this.audioChannel[j].volume = 0.1f;
+			}
+		}
+		else
+		{
+			this.fastForward = false;
+		}
+	}
+
+	// Token: 0x04000E01 RID: 3585
+	public FPObjectState state;
+
+	// Token: 0x04000E02 RID: 3586
+	[Header("Prefabs")]
+	public MenuText pfName;
+
+	// Token: 0x04000E03 RID: 3587
+	public MenuText pfText;
+
+	// Token: 0x04000E04 RID: 3588
+	public SpriteRenderer portrait;
+
+	// Token: 0x04000E05 RID: 3589
+	public SpriteRenderer background;
+
+	// Token: 0x04000E06 RID: 3590
+	public GameObject talkBubbleTail;
+
+	// Token: 0x04000E07 RID: 3591
+	[Header("Dialog Box")]
+	public Sprite backgroundPlain;
+
+	// Token: 0x04000E08 RID: 3592
+	public Sprite backgroundPortrait;
+
+	// Token: 0x04000E09 RID: 3593
+	public Vector2 textOffsetPlain;
+
+	// Token: 0x04000E0A RID: 3594
+	public Vector2 textOffsetPortrait;
+
+	// Token: 0x04000E0B RID: 3595
+	public int textWidthPlain;
+
+	// Token: 0x04000E0C RID: 3596
+	public int textWidthPortrait;
+
+	// Token: 0x04000E0D RID: 3597
+	[HideInInspector]
+	public float genericTimer;
+
+	// Token: 0x04000E0E RID: 3598
+	[HideInInspector]
+	public float currentAudioLength;
+
+	// Token: 0x04000E0F RID: 3599
+	[HideInInspector]
+	public FPBaseObject targetObject;
+
+	// Token: 0x04000E10 RID: 3600
+	public DialogQueue[] queue;
+
+	// Token: 0x04000E11 RID: 3601
+	private Transform[] childObjects;
+
+	// Token: 0x04000E12 RID: 3602
+	private Dictionary<Transform, bool> dictPausedChildrenActiveFlags;
+
+	// Token: 0x04000E13 RID: 3603
+	private bool hidden;
+
+	// Token: 0x04000E14 RID: 3604
+	private bool fastForward;
+
+	// Token: 0x04000E15 RID: 3605
+	[Header("Settings")]
+	public bool allowVoiceOverlap = true;
+
+	// Token: 0x04000E16 RID: 3606
+	private List<int> listActiveAudioChannels = new List<int>(PlayerDialog.I32_Total_AudioChannels);
+
+	// Token: 0x04000E17 RID: 3607
+	private AudioSource[] audioChannel = new AudioSource[PlayerDialog.I32_Total_AudioChannels];
+
+	// Token: 0x04000E18 RID: 3608
+	private static int I32_Total_AudioChannels = 16;
+}
