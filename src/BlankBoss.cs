@@ -135,7 +135,7 @@ public class BlankBoss : FPBaseEnemy
 		
 		if (state != null) state();
 		
-		if (direction == FPFacing.LEFT)
+		if (direction == FPDirection.FACING_LEFT)
 		{
 			scale = new Vector3(1, 1, 1);
 		}

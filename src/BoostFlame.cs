@@ -89,7 +89,7 @@ public class BoostFlame : FPBaseObject
 			// Wraps the pulse phase into 0 to 10. x scale grows from 0.5 to 1.5 and y shrinks from
 			// 0.6 to 0.35. The pulse repeats every 5 units.
 			this.spriteScale %= 10f;
-			if (this.parentObject.direction == FPObjectDirection.LEFT)
+			if (this.parentObject.direction == FPDirection.FACING_LEFT)
 			{
 				// The negative x scale mirrors the sprite for a left-facing owner. The offset
 				// flips to the other side of the owner.
@@ -154,7 +154,7 @@ public class BoostFlame : FPBaseObject
 			}
 			this.spriteScale += 2f * FPStage.deltaTime;
 			this.spriteScale %= 10f;
-			if (this.parentBoss.direction == FPObjectDirection.LEFT)
+			if (this.parentBoss.direction == FPDirection.FACING_LEFT)
 			{
 				lhs.x = -0.5f - this.spriteScale * 0.1f;
 				this.relativeX = this.xOffset * -1f;
@@ -204,7 +204,7 @@ public class BoostFlame : FPBaseObject
 		{
 			this.spriteScale += 2f * FPStage.deltaTime;
 			this.spriteScale %= 10f;
-			if (this.parentEmitter.direction == FPObjectDirection.LEFT)
+			if (this.parentEmitter.direction == FPDirection.FACING_LEFT)
 			{
 				lhs.x = -0.5f - this.spriteScale * 0.1f;
 				this.relativeX = this.xOffset * -1f;

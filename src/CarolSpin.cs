@@ -84,7 +84,7 @@ public class CarolSpin : FPBaseObject
 			}
 			// The spin direction follows facing. Spin and facing freeze while the parent is in
 			// hitstun.
-			if (this.parentObject.direction == FPObjectDirection.LEFT && this.parentObject.hitStun <= 0f)
+			if (this.parentObject.direction == FPDirection.FACING_LEFT && this.parentObject.hitStun <= 0f)
 			{
 				this.scale.x = -1f;
 				this.angle += FPStage.deltaTime * this.rotationSpeed;
@@ -130,7 +130,7 @@ public class CarolSpin : FPBaseObject
 		}
 		else if (this.parentBoss != null)
 		{
-			if (this.parentBoss.direction == FPObjectDirection.LEFT && this.parentBoss.hitStun <= 0f)
+			if (this.parentBoss.direction == FPDirection.FACING_LEFT && this.parentBoss.hitStun <= 0f)
 			{
 				this.scale.x = -1f;
 				this.angle += FPStage.deltaTime * this.rotationSpeed;
@@ -173,7 +173,7 @@ public class CarolSpin : FPBaseObject
 		}
 		else if (this.parent != null)
 		{
-			if (this.parent.direction == FPObjectDirection.LEFT)
+			if (this.parent.direction == FPDirection.FACING_LEFT)
 			{
 				this.scale.x = -1f;
 				this.angle += FPStage.deltaTime * this.rotationSpeed;
@@ -216,7 +216,7 @@ public class CarolSpin : FPBaseObject
 		}
 		else if (this.parentGeneric != null)
 		{
-			if (this.parentGeneric.direction == FPObjectDirection.LEFT)
+			if (this.parentGeneric.direction == FPDirection.FACING_LEFT)
 			{
 				this.scale.x = -1f;
 				this.angle += FPStage.deltaTime * this.rotationSpeed;

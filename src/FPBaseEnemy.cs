@@ -538,7 +538,7 @@ public class FPBaseEnemy : FPBaseObject
 						this.SetDeath(cdi.attackKnockback.x, cdi.attackKnockback.y);
 						// Spin direction follows facing. Its size is 1.5 × horizontal knockback,
 						// at least 8.
-						if (this.direction == FPObjectDirection.RIGHT) { this.deathSpinSpeed = Mathf.Max(Mathf.Abs(cdi.attackKnockback.x * 1.5f), 8f); }
+						if (this.direction == FPDirection.FACING_RIGHT) { this.deathSpinSpeed = Mathf.Max(Mathf.Abs(cdi.attackKnockback.x * 1.5f), 8f); }
 						else { this.deathSpinSpeed = -Mathf.Max(Mathf.Abs(cdi.attackKnockback.x * 1.5f), 8f); }
 						result = KILLED;
 					}
@@ -695,7 +695,7 @@ public class FPBaseEnemy : FPBaseObject
 						Vector2 vDiff = new Vector2(this.position.x - b.position.x, this.position.y - b.position.y);
 						float vAngle = Mathf.Atan2(vDiff.y, vDiff.x);
 						SetDeath(Mathf.Cos(vAngle)*12f, Mathf.Sin(vAngle)*12f + 4f);
-						if( direction == FPObjectDirection.RIGHT ) { deathSpinSpeed = 8f; }
+						if( direction == FPDirection.FACING_RIGHT ) { deathSpinSpeed = 8f; }
 						else { deathSpinSpeed = -8f; }
 						FPStage.ForEachBreak();
 						return KILLED;
@@ -767,7 +767,7 @@ public class FPBaseEnemy : FPBaseObject
 						if( health <= 0f && !cannotBeKilled )
 						{
 							SetDeath(jd.attackKnockback.x, 4.5f + jd.attackKnockback.y);
-							if( direction == FPObjectDirection.RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(jd.attackKnockback.x * 1.5f),8); }
+							if( direction == FPDirection.FACING_RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(jd.attackKnockback.x * 1.5f),8); }
 							else { deathSpinSpeed = -Mathf.Max(Mathf.Abs(jd.attackKnockback.x * 1.5f),8);}
 							FPStage.ForEachBreak();
 							return KILLED;
@@ -883,7 +883,7 @@ public class FPBaseEnemy : FPBaseObject
 							// For Carol, the hit-feedback call is skipped on the killing hit.
 							if( p.characterID == FPCharacterID.CAROL ) { testExtraRadius = false; }
 							SetDeath(p.attackKnockback.x, 4.5f + p.attackKnockback.y);
-							if( direction == FPObjectDirection.RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(p.attackKnockback.x * 1.5f),8); }
+							if( direction == FPDirection.FACING_RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(p.attackKnockback.x * 1.5f),8); }
 							else { deathSpinSpeed = -Mathf.Max(Mathf.Abs(p.attackKnockback.x * 1.5f),8); }
 							if(testExtraRadius) { p.ReceiveHitEnemyFeedback(this); }
 							FPStage.ForEachBreak();
@@ -955,7 +955,7 @@ public class FPBaseEnemy : FPBaseObject
 						if( health <= 0f && !cannotBeKilled )
 						{
 							SetDeath(p.attackKnockback.x, 4.5f + p.attackKnockback.y);
-							if( direction == FPObjectDirection.RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(p.attackKnockback.x * 1.5f),8); }
+							if( direction == FPDirection.FACING_RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(p.attackKnockback.x * 1.5f),8); }
 							else { deathSpinSpeed = -Mathf.Max(Mathf.Abs(p.attackKnockback.x * 1.5f),8); }
 							FPStage.ForEachBreak();
 							return KILLED;
@@ -1028,7 +1028,7 @@ public class FPBaseEnemy : FPBaseObject
 						{
 							SetDeath(b.attackKnockback.x, 4.5f + b.attackKnockback.y);
 							FPStage.CreateStageObject(HitSpark.classID, (b.position.x + hitBoxCenter.x*2) * 0.33333333f + UnityEngine.Random.Range(-20f,20f),(b.position.y + hitBoxCenter.y*2) * 0.33333333f + UnityEngine.Random.Range(-20f,20f));
-							if( direction == FPObjectDirection.RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(b.attackKnockback.x * 1.5f),8); }
+							if( direction == FPDirection.FACING_RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(b.attackKnockback.x * 1.5f),8); }
 							else { deathSpinSpeed = -Mathf.Max(Mathf.Abs(b.attackKnockback.x * 1.5f),8); }
 							FPStage.ForEachBreak();
 							return KILLED;
@@ -1187,7 +1187,7 @@ public class FPBaseEnemy : FPBaseObject
 						if( health <= 0f && !cannotBeKilled )
 						{
 							SetDeath(c.attackKnockback.x, 4.5f + c.attackKnockback.y);
-							if( direction == FPObjectDirection.RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(c.attackKnockback.x * 1.5f),8); }
+							if( direction == FPDirection.FACING_RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(c.attackKnockback.x * 1.5f),8); }
 							else { deathSpinSpeed = -Mathf.Max(Mathf.Abs(c.attackKnockback.x * 1.5f),8); }
 							FPStage.ForEachBreak();
 							return KILLED;
@@ -1334,7 +1334,7 @@ public class FPBaseEnemy : FPBaseObject
 						if( health <= 0f && !cannotBeKilled )
 						{
 							SetDeath(m.attackKnockback.x, 4.5f + m.attackKnockback.y);
-							if( direction == FPObjectDirection.RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(m.attackKnockback.x * 1.5f),8); }
+							if( direction == FPDirection.FACING_RIGHT ) { deathSpinSpeed = Mathf.Max(Mathf.Abs(m.attackKnockback.x * 1.5f),8); }
 							else { deathSpinSpeed = -Mathf.Max(Mathf.Abs(m.attackKnockback.x * 1.5f),8); }
 							FPStage.ForEachBreak();
 							return KILLED;
@@ -2106,7 +2106,7 @@ public class FPBaseEnemy : FPBaseObject
 				{
 					// Unlike custom instances, this adds 4.5 to the upward launch speed.
 					this.SetDeath(attackKnockback.x, 4.5f + attackKnockback.y);
-					if (this.direction == FPObjectDirection.RIGHT) { this.deathSpinSpeed = Mathf.Max(Mathf.Abs(attackKnockback.x * 1.5f), 8f); }
+					if (this.direction == FPDirection.FACING_RIGHT) { this.deathSpinSpeed = Mathf.Max(Mathf.Abs(attackKnockback.x * 1.5f), 8f); }
 					else { this.deathSpinSpeed = -Mathf.Max(Mathf.Abs(attackKnockback.x * 1.5f), 8f); }
 					return KILLED;
 				}

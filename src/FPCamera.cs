@@ -491,9 +491,10 @@ public class FPCamera : MonoBehaviour {
 	
 	public void UpdateCamera()
     {
+		float newx = 0, newy = 0;
 		// Center on target
 		if(target != null){
-			float newx = target.position.x;
+			newx = target.position.x;
 			// The camera only follows once the target leaves the slack window. For example, xpos
 			// 100, slack 24 and target 130 gives xpos 106. The sign of slack is ignored.
 			if(newx > xpos+Mathf.Abs(xSlackActual)){
@@ -503,7 +504,7 @@ public class FPCamera : MonoBehaviour {
 			}
 			
 			// Move camera up and down.
-			float newy = target.position.y;
+			newy = target.position.y;
 			if(newy > ypos+Mathf.Abs(ySlackActual)){
 				ypos = newy-Mathf.Abs(ySlackActual);
 			}else if(newy < ypos-Mathf.Abs(ySlackActual)){
@@ -828,7 +829,6 @@ public class FPCamera : MonoBehaviour {
 
         }
 
-		float newx = 0, newy = 0;
         newx=(right+left)/2;
         // xCenter is taken off here and added back when the layer camera is placed, so layer
         // positions refer to the view's corner. y does the reverse because y is negative downward.

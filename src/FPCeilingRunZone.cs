@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Lets an airborne player moving upward latch onto the ceiling above and keep running along it, in
@@ -103,7 +102,7 @@ public class FPCeilingRunZone : FPBaseObject
 
                     // Upward speed becomes ground speed: with prevVelocity.y of 6, LEFT gives
                     // groundVel -6 and any other direction gives 6.
-                    if (cornerDirection == FPDirection.LEFT)
+                    if (cornerDirection == FPDirection.FACING_LEFT)
                     {
                         pl.groundVel = -pl.prevVelocity.y;
                     }

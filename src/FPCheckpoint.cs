@@ -1,7 +1,6 @@
 using UnityEngine;
 using Rewired;
 using UnityEngine.SceneManagement;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Records the player's position and collectibles when a player enters its range, and updates

@@ -3,6 +3,10 @@ using UnityEngine;
 
 public static class FPCommon
 {
+    // Three spellings of the degree/radian factors are in use.
+    public const float toRad = Mathf.Deg2Rad;
+    public const float deg2Rad = Mathf.Deg2Rad;
+    public const float rad2Deg = Mathf.Rad2Deg;
 
     /// <summary>
     /// Given an angle (in radians) compute the Sin of it. If it's close to 0 or 1, round it.

@@ -139,7 +139,8 @@ public enum FPPowerup
 	SHADOW_GUARD,
 	RAINBOW_CHARM,
 	BIPOLAR_LIFE,
-	SPEED_ARMOR
+	SPEED_ARMOR,
+	MUSIC
 }
 
 /// <summary>
@@ -686,7 +687,8 @@ public enum StageLayerIDs
 	/// as an int.
 	/// </summary>
 	LIGHTING = 			268435456 + 536870912,	// Light sources render above their planes.
-	LAYER_3D = 			1	// part of scene 3D
+	LAYER_3D = 			1,	// part of scene 3D
+	UI = 				32	// bit 5, Unity's built-in UI layer
 }
 
 public enum PlaneLayerIDs

@@ -194,7 +194,7 @@ public class FPExitZone : MonoBehaviour {
 					
 					targetPlayer.SetPlayerAnimation("ChatBack");
 				} else {
-					if (walkDirection == FPDirection.LEFT) {
+					if (walkDirection == FPDirection.FACING_LEFT) {
 						targetPlayer.input.left = true;
 						targetPlayer.input.right = false;
 					} else {

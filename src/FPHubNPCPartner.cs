@@ -73,7 +73,7 @@ public class FPHubNPCPartner : FPBaseObject
 				velocity.y = 5.0f;
 				velocity.x = jumpSpeed;
 				
-				if (direction == FPObjectDirection.LEFT)
+				if (direction == FPDirection.FACING_LEFT)
 					velocity.x *= -1.0f;
 				
 				parent.idleTime = 180.0f;

@@ -205,7 +205,7 @@ public class FPParticleEmitter : FPBaseObject {
 
 				// The trail moves 9 units per time unit along the angle, reversed when facing
 				// left, added to the emitter's own velocity.
-				if(direction == FPObjectDirection.RIGHT){
+				if(direction == FPDirection.FACING_RIGHT){
 					boostFlameTrail.velocity.x = velocity.x + Mathf.Cos((Mathf.Deg2Rad * angle)) * 9;
 					boostFlameTrail.velocity.y = velocity.y + Mathf.Sin((Mathf.Deg2Rad * angle)) * 9;
 				}else{

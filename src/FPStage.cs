@@ -91,6 +91,7 @@ public class FPStage : MonoBehaviour {
     public static float frame = 1f;
     public static float prevGameSpeed = 1f;
     public static float frameScale = 1f;
+    public const float radians = Mathf.Deg2Rad;
     public bool globalTimeEnabled = true;
     public static bool timeEnabled = false;
 
@@ -203,7 +204,7 @@ public class FPStage : MonoBehaviour {
                     if (!disablePausingResult && (menuInput.pause || Input.GetKeyDown(KeyCode.Escape)))
                     {
                         SetStageRunning(false);
-                        FPAudio.PlayMenuSfx(MenuSfx.Forward);
+                        FPAudio.PlayMenuSfx(FPAudio.SFX_PAUSE);
                         FPAudio.PauseSfx();
                         FPAudio.PauseMusic();
                         FPAudio.PauseJingle();
@@ -1430,7 +1431,7 @@ public class FPStage : MonoBehaviour {
     /// counted from the scene. Later calls append scene instances after the clones until poolSize
     /// reaches totalObjectCount. Returns the type's index, which callers use as their classID.
     /// </summary>
-    public static int RegisterObjectType (FPBaseObject objectRef, System.Type objType, int tempBufferSize)
+    public static int RegisterObjectType (FPBaseObject objectRef, System.Type objType, int tempBufferSize = 0)
     {
         // Reset objRegisterTimer so objects have time to register themselves
         if (objRegisterTimer > 1)
@@ -2170,7 +2171,7 @@ public class FPStage : MonoBehaviour {
     /// one player this is the same thing. ForEachBreak is needed because the return leaves the
     /// ForEach loop early.
     /// </summary>
-    public static FPPlayer FindNearestPlayer (FPBaseObject parent, float range)
+    public static FPPlayer FindNearestPlayer (FPBaseObject parent, float range = Mathf.Infinity)
     {
         // Goal:
         // Do not use this method if more than one player is always active at a time
@@ -2236,7 +2237,7 @@ public class FPStage : MonoBehaviour {
         return null; // no FP Player type registered
     }
 
-    public static FPPlayer FindNearestPlayer (GameObject parent, float range)
+    public static FPPlayer FindNearestPlayer (GameObject parent, float range = Mathf.Infinity)
     {
         // Goal:
         // Do not use this method if more than one player is always active at a time

@@ -194,7 +194,7 @@ public class LineCutter : FPBaseEnemy {
 		}
 
 		//Flip the x-scale to match the direction the object faces.
-		if (direction == FPAxisDirection.LEFT) {
+		if (direction == FPDirection.FACING_LEFT) {
 			scale.x = -1;
 		} else {
 			scale.x = 1;
@@ -208,13 +208,13 @@ public class LineCutter : FPBaseEnemy {
 		 * Handle hits that are blocked or ignored, getting hit, or our object getting frozen.
 		 */
 		switch (DamageCheck()) {
-			case FPDamageResult.OBJECT_IS_INVINCIBLE:
+			case DAMAGED:
 				flashTime = 2;
 				break;
-			case FPDamageResult.OBJECT_BLOCKS_HIT:
+			case BLOCKED:
 				FPAudio.PlaySfx(sfxBlock);
 				break;
-			case FPDamageResult.OBJECT_GOT_HIT:
+			case KILLED:
 				//Switch the blade to show it being grey (in case it wasn't already)
 				spriteRenderer.sprite = bladeSprites[0];
 
@@ -246,7 +246,7 @@ public class LineCutter : FPBaseEnemy {
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				invincibility = 20;
 				break;
-			case FPDamageResult.OBJECT_GOT_FROZEN:
+			case FROZEN:
 				// Health is forced to 1 so that the next hit on the ice block counts as a kill
 				// through DamageCheck.
 				health = 1;
@@ -677,12 +677,12 @@ public class LineCutter : FPBaseEnemy {
 		 * Handle getting hit again or our object getting frozen.
 		 */
 		switch (DamageCheck()) {
-			case FPDamageResult.OBJECT_GOT_HIT:
+			case KILLED:
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				frozen = false;
 				break;
-			case FPDamageResult.OBJECT_GOT_FROZEN:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				break;

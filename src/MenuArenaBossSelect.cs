@@ -299,7 +299,7 @@ public class MenuArenaBossSelect : MonoBehaviour
 					bossSelection -= 3;
 				}
 			}
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down && totalSlots > 3) {
 			if (bossSelection < totalSlots-3) {
 				bossSelection += 3;
@@ -308,19 +308,19 @@ public class MenuArenaBossSelect : MonoBehaviour
 				// For example, selection 5 becomes (6 % 3) = 0.
 				bossSelection = (bossSelection + 1) % 3;
 			}
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.right) {
 			bossSelection ++;
 			if (bossSelection >= totalSlots) {
 				bossSelection -= totalSlots;
 			}
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.left) {
 			bossSelection --;
 			if (bossSelection < 0) {
 				bossSelection += totalSlots;
 			}
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.confirm && bossForeshadowed[bossSelection] == false && CheckAdditionalBossRequirements(slotID[bossSelection])) {
 			state = State_Options;
 			menuSelection = 0;
@@ -328,7 +328,7 @@ public class MenuArenaBossSelect : MonoBehaviour
 			// back when leaving State_Options.
 			listTargetX -= 16;
 			infoTargetX -= 16;
-			FPAudio.PlayMenuSfx(MenuSfxType.MENU);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		} else if (FPStage.menuInput.cancel) {
 			menuPosition = new Vector2(0,-360);
 			genericTimer = 0;
@@ -356,24 +356,24 @@ public class MenuArenaBossSelect : MonoBehaviour
 			menuSelection--;
 			if (menuSelection < 0)
 				menuSelection += buttonCount;
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection >= buttonCount)
 				menuSelection -= buttonCount;
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.left || FPStage.menuInput.cancel) {
 			state = State_Boss;
 			listTargetX += 16;
 			infoTargetX += 16;
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (menuSelection == 0 && FPStage.menuInput.confirm) {
 			genericTimer = 0;
 			state = State_Transition;
-			FPAudio.PlayMenuSfx(MenuSfxType.MENU);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			FPAudio.FadeMusic(0.03f);
 		} else if (menuSelection == 1 && FPStage.menuInput.confirm) {
-			FPAudio.PlayMenuSfx(MenuSfxType.MENU);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			menuPosition = new Vector2(0,-360);
 			genericTimer = 0;
 			state = State_Exit;
@@ -400,7 +400,7 @@ public class MenuArenaBossSelect : MonoBehaviour
 			st.SetTransitionColor(0,0,0);
 			st.BeginTransition();
 			
-			FPAudio.PlayMenuSfx(MenuSfxType.OPTION);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			FPSaveManager.currentArenaChallenge = internalSpawnID[bossSelection];
 			
 			// Disabling stops Update, so the transition is started only once.

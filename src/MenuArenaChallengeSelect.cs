@@ -256,13 +256,13 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 			if (challengeSelection < 0) {
 				challengeSelection += totalSlots;
 			}
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			challengeSelection++;
 			if (challengeSelection >= totalSlots) {
 				challengeSelection -= totalSlots;
 			}
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.right) {
 			// Right, like confirm, opens the options only for unlocked entries, and also hides
 			// objectsToHide. Those are shown again when returning to State_Challenge.
@@ -274,7 +274,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 				menuSelection = 0;
 				listTargetX -= 16;
 				infoTargetX -= 16;
-				FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		} else if (FPStage.menuInput.confirm) {
 			if (challengeUnlocked[slotID[challengeSelection]]) {
@@ -282,7 +282,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 				menuSelection = 0;
 				listTargetX -= 16;
 				infoTargetX -= 16;
-				FPAudio.PlayMenuSfx(MenuSfxType.MENU);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		} else if (FPStage.menuInput.cancel) {
 			menuPosition = new Vector2(0,-360);
@@ -301,12 +301,12 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 			menuSelection--;
 			if (menuSelection < 0)
 				menuSelection += buttonCount;
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection >= buttonCount)
 				menuSelection -= buttonCount;
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.left || FPStage.menuInput.cancel) {
 			for (int i = 0; i < objectsToHide.Length; i++) {
 				objectsToHide[i].SetActive(true);
@@ -314,14 +314,14 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 			state = State_Challenge;
 			listTargetX += 16;
 			infoTargetX += 16;
-			FPAudio.PlayMenuSfx(MenuSfxType.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (menuSelection == 0 && FPStage.menuInput.confirm) {
 			genericTimer = 0;
 			state = State_Transition;
-			FPAudio.PlayMenuSfx(MenuSfxType.MENU);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			FPAudio.FadeMusic(0.03f);
 		} else if (menuSelection == 1 && FPStage.menuInput.confirm) {
-			FPAudio.PlayMenuSfx(MenuSfxType.MENU);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			menuPosition = new Vector2(0,-360);
 			genericTimer = 0;
 			state = State_Exit;
@@ -344,7 +344,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 			st.SetTransitionColor(0,0,0);
 			st.BeginTransition();
 			
-			FPAudio.PlayMenuSfx(MenuSfxType.OPTION);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			FPSaveManager.currentArenaChallenge = challengeSpawnID[slotID[challengeSelection]];
 			
 			enabled = false;

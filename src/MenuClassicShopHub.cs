@@ -121,7 +121,7 @@ public class MenuClassicShopHub : MonoBehaviour
 			{
 				menuSelection += buttonCount;
 			}
-			FPAudio.PlayMenuSfx(FPSfx.MENU_CLICK);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down)
 		{
@@ -130,7 +130,7 @@ public class MenuClassicShopHub : MonoBehaviour
 			{
 				menuSelection -= buttonCount;
 			}
-			FPAudio.PlayMenuSfx(FPSfx.MENU_CLICK);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel)
 		{
@@ -140,7 +140,7 @@ public class MenuClassicShopHub : MonoBehaviour
 			{
 				menuSelection = buttonCount - 1;
 				genericTimer = 10;
-				FPAudio.PlayMenuSfx(FPSfx.MENU_CLICK);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -158,7 +158,7 @@ public class MenuClassicShopHub : MonoBehaviour
 			switch(shopTypes[menuSelection])
 			{
 				case FPShopType.SHOP_CLASSIC:
-					FPAudio.PlayMenuSfx(FPSfx.MENU_CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					MenuShop theShop = Instantiate(shopMenu);
 					theShop.itemsForSale = parentMenu.itemsForSale;
 					theShop.itemCosts = parentMenu.itemCosts;
@@ -171,7 +171,7 @@ public class MenuClassicShopHub : MonoBehaviour
 					break;
 
 				case FPShopType.SHOP_NPC:
-					FPAudio.PlayMenuSfx(FPSfx.MENU_CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					theShop = Instantiate(shopMenu);
 					theShop.itemsForSale = shopkeepers[menuSelection].itemsForSale;
 					theShop.itemCosts = shopkeepers[menuSelection].itemCosts;
@@ -185,7 +185,7 @@ public class MenuClassicShopHub : MonoBehaviour
 					break;
 
 				case FPShopType.MUSIC:
-					FPAudio.PlayMenuSfx(FPSfx.MENU_CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					theShop = Instantiate(shopMenu);
 					// Music entries are marked by FPPowerup.NONE; MenuShop treats item value 0 as
 					// a vinyl and reads musicID instead.
@@ -205,7 +205,7 @@ public class MenuClassicShopHub : MonoBehaviour
 					break;
 
 				case FPShopType.EXCHANGE:
-					FPAudio.PlayMenuSfx(FPSfx.MENU_CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					targetMenu = Instantiate(exchangeMenu.gameObject);
 					state = State_WaitForMenu;
 					break;

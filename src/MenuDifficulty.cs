@@ -324,7 +324,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection += itemSelectionCount;
 			}
 			
-			FPAudio.PlayMenuSfx (MenuSfx.NAV);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down)
 		{
@@ -335,7 +335,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection -= itemSelectionCount;
 			}
 			
-			FPAudio.PlayMenuSfx (MenuSfx.NAV);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel)
 		{
@@ -345,7 +345,7 @@ public class MenuDifficulty : MonoBehaviour
 			{
 				menuSelection = itemSelectionEnd;
 				genericTimer = 10;
-				FPAudio.PlayMenuSfx (MenuSfx.NAV);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -398,7 +398,7 @@ public class MenuDifficulty : MonoBehaviour
 						if (activePotions[i] > 0)
 						{
 							// Active potions force advanced inventory
-							byte potionInventoryId = FPSaveManager.GetPotionInventoryID(i);
+							byte potionInventoryId = (byte)FPSaveManager.GetPotionInventoryID(i);
 
 							// The potion's position in activePotions maps to a different inventory
 							// slot.
@@ -406,7 +406,7 @@ public class MenuDifficulty : MonoBehaviour
 						}
 					}
 
-					FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+					FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 					cursor.optionSelected = true;
 					
 					state = State_Go;
@@ -438,11 +438,11 @@ public class MenuDifficulty : MonoBehaviour
 					// Selection starts on the first custom slot.
 					menuSelection = 5;
 
-					FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+					FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 				}
 				else if (menuSelection == 4)
 				{
-					FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+					FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 
 					// Close
 					Destroy(this.gameObject);
@@ -475,7 +475,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection += itemSelectionCount;
 			}
 			
-			FPAudio.PlayMenuSfx (MenuSfx.NAV);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down)
 		{
@@ -486,7 +486,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection -= itemSelectionCount;
 			}
 			
-			FPAudio.PlayMenuSfx (MenuSfx.NAV);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel)
 		{
@@ -494,7 +494,7 @@ public class MenuDifficulty : MonoBehaviour
 			{
 				menuSelection = itemSelectionEnd;
 				genericTimer = 10;
-				FPAudio.PlayMenuSfx (MenuSfx.NAV);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -514,7 +514,7 @@ public class MenuDifficulty : MonoBehaviour
 					// The panel cursor starts on the item the slot already holds.
 					itemSelection = customItems[0];
 
-					FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+					FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 				}
 				
 			}
@@ -527,7 +527,7 @@ public class MenuDifficulty : MonoBehaviour
 					state = State_ItemPanel;
 					itemSelection = customItems[1];
 
-					FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+					FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 				}
 			}
 			if (menuSelection == 7)
@@ -543,7 +543,7 @@ public class MenuDifficulty : MonoBehaviour
 					FPSaveManager.inventory[(int)firstItem] = 2;
 					FPSaveManager.inventory[(int)secondItem] = 2;
 
-					FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+					FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 
 					// Switch to game start state
 					state = State_Go;
@@ -578,7 +578,7 @@ public class MenuDifficulty : MonoBehaviour
 
 					menuSelection = 3;
 
-					FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+					FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 				}
 				
 			}
@@ -631,7 +631,7 @@ public class MenuDifficulty : MonoBehaviour
 				itemSelection += customItemList.Length;
 			}
 			
-			FPAudio.PlayMenuSfx (MenuSfx.PAUSE_NAV);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.right)
 		{
@@ -642,7 +642,7 @@ public class MenuDifficulty : MonoBehaviour
 				itemSelection -= customItemList.Length;
 			}
 			
-			FPAudio.PlayMenuSfx (MenuSfx.PAUSE_NAV);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		}
 		
 		// Confirm
@@ -662,7 +662,7 @@ public class MenuDifficulty : MonoBehaviour
 			}
 			customItems[i] = itemSelection;
 			
-			FPAudio.PlayMenuSfx (MenuSfx.CONFIRM);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 
 			// Switch to main panel
 			state = State_ItemSelect;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Display settings screen; each change is written to FPSaveManager at once and saved to prefs when
@@ -127,7 +126,7 @@ public class MenuDisplay : MonoBehaviour
                 }
             }
 
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down)
         {
@@ -146,14 +145,14 @@ public class MenuDisplay : MonoBehaviour
                 }
             }
 
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel && menuSelection < buttonCount - 1)
         {
             menuSelection = buttonCount - 1;
             genericTimer = 10f;
 
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         if (FPStage.menuInput.right)
@@ -164,7 +163,7 @@ public class MenuDisplay : MonoBehaviour
                 // screen size 1..4, auto zoom 0..3, target FPS 0..7.
                 FPSaveManager.screenFiltering = (byte)Mathf.Min(FPSaveManager.screenFiltering + 1, 1);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
                 FPCamera.stageCamera.UpdateScreenFilter();
             }
@@ -174,28 +173,28 @@ public class MenuDisplay : MonoBehaviour
                 // Resolution is applied at once so the window resizes while browsing.
                 FPSaveManager.SetResolution(FPSaveManager.screenSize);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_AUTOZOOM)
             {
                 FPSaveManager.autoZoom = (byte)Mathf.Min(FPSaveManager.autoZoom + 1, 3);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_GUIDE)
             {
                 FPSaveManager.showGuide = (byte)Mathf.Min(FPSaveManager.showGuide + 1, 1);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_TEXT)
             {
                 FPSaveManager.textAnimation = (byte)Mathf.Min(FPSaveManager.textAnimation + 1, 1);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_VSYNC)
@@ -206,7 +205,7 @@ public class MenuDisplay : MonoBehaviour
                 QualitySettings.vSyncCount = FPSaveManager.vSync;
                 FPStage.SetVsync();
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_FRAMERATE)
@@ -215,7 +214,7 @@ public class MenuDisplay : MonoBehaviour
                 // frame.
                 FPSaveManager.targetFPS = (byte)Mathf.Min(FPSaveManager.targetFPS + 1, 7);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
                 FPSaveManager.SetTargetFPS();
             }
@@ -226,7 +225,7 @@ public class MenuDisplay : MonoBehaviour
             {
                 FPSaveManager.screenFiltering = (byte)Mathf.Max(FPSaveManager.screenFiltering - 1, 0);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
                 FPCamera.stageCamera.UpdateScreenFilter();
             }
@@ -236,28 +235,28 @@ public class MenuDisplay : MonoBehaviour
                 FPSaveManager.SetResolution(FPSaveManager.screenSize);
                 FPSaveManager.SavePrefs();
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_AUTOZOOM)
             {
                 FPSaveManager.autoZoom = (byte)Mathf.Max(FPSaveManager.autoZoom - 1, 0);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_GUIDE)
             {
                 FPSaveManager.showGuide = (byte)Mathf.Max(FPSaveManager.showGuide - 1, 0);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_TEXT)
             {
                 FPSaveManager.textAnimation = (byte)Mathf.Max(FPSaveManager.textAnimation - 1, 0);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_VSYNC)
@@ -266,14 +265,14 @@ public class MenuDisplay : MonoBehaviour
                 QualitySettings.vSyncCount = FPSaveManager.vSync;
                 FPStage.SetVsync();
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
             }
             else if (menuSelection == OPTION_FRAMERATE)
             {
                 FPSaveManager.targetFPS = (byte)Mathf.Max(FPSaveManager.targetFPS - 1, 0);
 
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_10);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
                 cursor.Refresh(20);
                 FPSaveManager.SetTargetFPS();
             }
@@ -317,7 +316,7 @@ public class MenuDisplay : MonoBehaviour
                 }
 
                 Destroy(this.gameObject);
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
             }
         }
 

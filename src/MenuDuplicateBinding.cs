@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Text;
 using System.Collections.Generic;
 using Rewired;
@@ -118,7 +117,7 @@ public class MenuDuplicateBinding : MonoBehaviour
                 selectedOption += 1;
             }
             optionButtons[selectedOption].selected = true;
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.up)
         {
@@ -131,7 +130,7 @@ public class MenuDuplicateBinding : MonoBehaviour
                 selectedOption = optionButtons.Length - 1;
             }
             optionButtons[selectedOption].selected = true;
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.confirm)
         {
@@ -141,7 +140,7 @@ public class MenuDuplicateBinding : MonoBehaviour
                 sourceMenu.SetDuplicateBindingResult(selectedOption + 1);
                 sourceMenu.transform.localPosition = new Vector3(0, 0, 0);
             }
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
             Destroy(this.gameObject);
         }
         else if (FPStage.menuInput.cancel)
@@ -155,7 +154,7 @@ public class MenuDuplicateBinding : MonoBehaviour
                     sourceMenu.SetDuplicateBindingResult(SelectedResult_Cancel);
                     sourceMenu.transform.localPosition = new Vector3(0, 0, 0);
                 }
-                FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 Destroy(this.gameObject);
             }
             else

@@ -363,10 +363,10 @@ public class MenuExchange : MonoBehaviour
             // Only crystal and core trades award badges.
             switch (currentExchangeType) {
                 case TYPE_CRYSTAL:
-                    FPSaveManager.BadgeCheck((int)FPSaveBadge.ID.EXCHANGE_CRYSTAL);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_TRADEGEM);
                     break;
                 case TYPE_CORE:
-                    FPSaveManager.BadgeCheck((int)FPSaveBadge.ID.EXCHANGE_CORE);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_TRADECORE);
                     break;
             }
         }

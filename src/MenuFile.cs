@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
 using Rewired;
 
 public class MenuFile : MonoBehaviour {
@@ -437,17 +436,17 @@ public class MenuFile : MonoBehaviour {
 			if (menuSelection < 0) {
 				menuSelection += buttonCount;
 			}
-			FPAudio.PlayMenuSfx (SfxMenu.SELECT);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection ++;
 			if (menuSelection >= buttonCount) {
 				menuSelection -= buttonCount;
 			}
-			FPAudio.PlayMenuSfx (SfxMenu.SELECT);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.cancel && menuSelection < buttonCount - 1) {
 			menuSelection = buttonCount - 1;
 			genericTimer = 10f;
-			FPAudio.PlayMenuSfx (SfxMenu.SELECT);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 		}
 		
 		if (menuSelection == 0) {
@@ -456,14 +455,14 @@ public class MenuFile : MonoBehaviour {
 				if (fileSelection < 1) {
 					fileSelection = files.Length;
 				}
-				FPAudio.PlayMenuSfx (SfxMenu.TICK);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 				cursor.Refresh (20f);
 			} else if (FPStage.menuInput.right) {
 				fileSelection ++;
 				if (fileSelection > files.Length) {
 					fileSelection = 1;
 				}
-				FPAudio.PlayMenuSfx (SfxMenu.TICK);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
 				cursor.Refresh (20f);
 			}
 		}
@@ -504,7 +503,7 @@ public class MenuFile : MonoBehaviour {
 				genericTimer = 0.0f;
 				state = State_Transition;
 				cursor.optionSelected = true;
-				FPAudio.PlayMenuSfx (SfxMenu.CONFIRM);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 				FPAudio.FadeMusic (0.03f);
 			} else if (!files [fileSelection - 1].error.activeSelf) {
 				// Create clean save file
@@ -526,7 +525,7 @@ public class MenuFile : MonoBehaviour {
 				cursor.optionSelected = true;
 				
 				// Play confirm SFX
-				FPAudio.PlayMenuSfx (SfxMenu.CONFIRM);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 			}
 		} else if (FPStage.menuInput.confirm && menuSelection == 1 && !menuOptions [1].locked) {
 			if (!setForDeletion [fileSelection - 1]) {
@@ -540,7 +539,7 @@ public class MenuFile : MonoBehaviour {
 				files [fileSelection - 1].off.SetActive (false);
 				files [fileSelection - 1].GetComponent <SpriteRenderer> ().sortingOrder = 8;
 			}
-			FPAudio.PlayMenuSfx (SfxMenu.CONFIRM);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 		} else if (menuSelection == buttonCount - 1) {	// Return to title
 			if (FPStage.menuInput.confirm || FPStage.menuInput.cancel) {
 				// Iterate through setForDeletion array
@@ -554,7 +553,7 @@ public class MenuFile : MonoBehaviour {
 				Destroy (gameObject);
 				
 				// Play confirm SFX
-				FPAudio.PlayMenuSfx (SfxMenu.CONFIRM);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 			}
 		}
 		
@@ -599,7 +598,7 @@ public class MenuFile : MonoBehaviour {
 				// Load scene!
 				sTrans.SetTransitionColor (0, 0, 0);
 				sTrans.BeginTransition ();
-				FPAudio.PlayMenuSfx (SfxMenu.CONFIGSELECT);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_NEXT);
 				// Disabling stops Update, so the transition cannot begin a second time.
 				this.enabled = false;
 			}

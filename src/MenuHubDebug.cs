@@ -213,13 +213,13 @@ public class MenuHubDebug : MonoBehaviour
             menuSelection--;
             // Wraps around, so pressing up on the first button selects the last one.
             if (menuSelection < 0) { menuSelection += buttonCount; }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down) 
         {
             menuSelection++;
             if (menuSelection >= buttonCount) { menuSelection -= buttonCount; }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel)
         {
@@ -229,7 +229,7 @@ public class MenuHubDebug : MonoBehaviour
             {
                 menuSelection = buttonCount-1;
                 genericTimer = 10f;
-                FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+                FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
             }
         }
 
@@ -250,7 +250,7 @@ public class MenuHubDebug : MonoBehaviour
             {
                 storyFlagToEdit++;
             }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_pause_move);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.left)
         {
@@ -258,7 +258,7 @@ public class MenuHubDebug : MonoBehaviour
             {
                 storyFlagToEdit--;
             }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_pause_move);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
 
         //Button delay
@@ -275,7 +275,7 @@ public class MenuHubDebug : MonoBehaviour
                 genericTimer = 0f;
                 state = new FPObjectState (State_Transition);
                 cursor.optionSelected = true;
-                FPAudio.PlayMenuSfx (FPSoundID.menu_select);
+                FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
             }
         }
 
@@ -309,7 +309,7 @@ public class MenuHubDebug : MonoBehaviour
 
         screenTransition.SetTransitionColor (0f, 0f, 0f);
         screenTransition.BeginTransition();
-        FPAudio.PlayMenuSfx (FPSoundID.menu_open);
+        FPAudio.PlayMenuSfx (FPAudio.SFX_NEXT);
         // Disabling the component stops Update, so the transition is started only once.
         this.enabled = false;
     }

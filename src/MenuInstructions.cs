@@ -201,7 +201,7 @@ public class MenuInstructions : MonoBehaviour
 					FPStage.pauseMenuObj.GetComponent<FPPauseMenu>().ResetMenuPosition();
 				}
 				Destroy(this.gameObject);
-				FPAudio.PlayMenuSfx(MenuSfx.CONFIRM);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Settings hub that opens the controls, audio, display and assist screens and waits while one is
@@ -83,7 +82,7 @@ public class MenuSettings : MonoBehaviour
                 menuSelection += buttonCount;
             }
 
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down)
         {
@@ -93,14 +92,14 @@ public class MenuSettings : MonoBehaviour
                 menuSelection -= buttonCount;
             }
 
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel && menuSelection < buttonCount - 1)
         {
             menuSelection = buttonCount - 1;
             genericTimer = 10f;
 
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CURSOR_00);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         if (genericTimer > 0)
@@ -110,7 +109,7 @@ public class MenuSettings : MonoBehaviour
             MenuControls menu = Instantiate(controlsMenu);
             menu.sourceMenu = this;
             targetMenu = menu.gameObject;
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
             state = State_WaitForMenu;
             // Moving the hub far off screen hides it while the sub-menu is open without stopping
@@ -122,7 +121,7 @@ public class MenuSettings : MonoBehaviour
             MenuAudio menu = Instantiate(audioMenu);
             menu.sourceMenu = this;
             targetMenu = menu.gameObject;
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
             state = State_WaitForMenu;
             transform.localPosition = new Vector3(0f, -9999f, 0f);
@@ -132,7 +131,7 @@ public class MenuSettings : MonoBehaviour
             MenuDisplay menu = Instantiate(displayMenu);
             menu.sourceMenu = this;
             targetMenu = menu.gameObject;
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
             state = State_WaitForMenu;
             transform.localPosition = new Vector3(0f, -9999f, 0f);
@@ -142,7 +141,7 @@ public class MenuSettings : MonoBehaviour
             MenuAssist menu = Instantiate(assistMenu);
             menu.sourceMenu = this;
             targetMenu = menu.gameObject;
-            FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
             state = State_WaitForMenu;
             transform.localPosition = new Vector3(0f, -9999f, 0f);
@@ -155,7 +154,7 @@ public class MenuSettings : MonoBehaviour
 
                 if (sourceMenu != null)
                 {
-                    FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                     Instantiate(sourceMenu);
                     Destroy(this.gameObject);
                 }
@@ -168,7 +167,7 @@ public class MenuSettings : MonoBehaviour
                     }
 
                     Destroy(this.gameObject);
-                    FPAudio.PlayMenuSfx(MenuSfxPlaylist.CLICK1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 }
             }
         }

@@ -273,7 +273,7 @@ public class MenuShop : MonoBehaviour
 		{
 			itemCursor.SetActive(false);
 			state = State_Options;
-			FPAudio.PlaySfx(FPSfx.MENU_CLICK);
+			FPAudio.PlaySfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel)
 		{
@@ -281,7 +281,7 @@ public class MenuShop : MonoBehaviour
 			// Cancel jumps straight to DONE rather than BUY.
 			menuSelection = 1;
 			state = State_Options;
-			FPAudio.PlaySfx(FPSfx.MENU_CLICK);
+			FPAudio.PlaySfx(FPAudio.SFX_MOVE);
 		}
 
 		UpdateMenuPosition();
@@ -315,10 +315,10 @@ public class MenuShop : MonoBehaviour
 			inputLockTimer -= FPStage.frame;
 			if(inputLockTimer <= 0)
             {
-				FPSaveManager.BadgeCheck((int)FPBadgeID.A_FRIENDSHIP_MADE, 0);
-				FPSaveManager.BadgeCheck((int)FPBadgeID.ONE_CARD_DOWN, 0);
-				FPSaveManager.BadgeCheck((int)FPBadgeID.NEERA_UNLOCKED, 0);
-				FPSaveManager.BadgeCheck((int)FPBadgeID.CLASSIC_CARD_COLLECTOR, 0);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLCHARMS, 0);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLITEMS, 0);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLSTONES, 0);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MUSIC, 0);
             }
         }
         else
@@ -344,18 +344,18 @@ public class MenuShop : MonoBehaviour
 
                     menuSelection = 0;
                     state = State_ItemSelect;
-                    FPAudio.PlaySfx(FPSfx.MENU_CLICK);
+                    FPAudio.PlaySfx(FPAudio.SFX_MOVE);
                 }
                 else
                 {
                     menuSelection--;
-                    FPAudio.PlaySfx(FPSfx.MENU_CLICK);
+                    FPAudio.PlaySfx(FPAudio.SFX_MOVE);
                 }
             }
             else if (FPStage.menuInput.down && menuSelection == 0)
             {
                 menuSelection++;
-                FPAudio.PlaySfx(FPSfx.MENU_CLICK);
+                FPAudio.PlaySfx(FPAudio.SFX_MOVE);
             }
             else if (FPStage.menuInput.confirm)
             {
@@ -784,9 +784,9 @@ public class MenuShop : MonoBehaviour
 		menuItemGet.MenuItemGetTimerExpired -= OnMenuItemGetTimerExpired;
 		inputLockTimer = 0f;
 
-		FPSaveManager.BadgeCheck((int)FPBadgeID.A_FRIENDSHIP_MADE, 0);
-		FPSaveManager.BadgeCheck((int)FPBadgeID.ONE_CARD_DOWN, 0);
-		FPSaveManager.BadgeCheck((int)FPBadgeID.NEERA_UNLOCKED, 0);
-		FPSaveManager.BadgeCheck((int)FPBadgeID.CLASSIC_CARD_COLLECTOR, 0);
+		FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLCHARMS, 0);
+		FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLITEMS, 0);
+		FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLSTONES, 0);
+		FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MUSIC, 0);
 	}
 }

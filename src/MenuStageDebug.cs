@@ -126,13 +126,13 @@ public class MenuStageDebug : MonoBehaviour
         {
             menuSelection--;
             if (menuSelection < 0) { menuSelection += buttonCount; }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down) 
         {
             menuSelection++;
             if (menuSelection >= buttonCount) { menuSelection -= buttonCount; }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel)
         {
@@ -140,7 +140,7 @@ public class MenuStageDebug : MonoBehaviour
             {
                 menuSelection = buttonCount-1;
                 genericTimer = 10f;
-                FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+                FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
             }
         }
 
@@ -170,7 +170,7 @@ public class MenuStageDebug : MonoBehaviour
                 //Crystals
                 crystalsToAdd += 10;
             }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_pause_move);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.left)
         {
@@ -194,7 +194,7 @@ public class MenuStageDebug : MonoBehaviour
                 // The crystal count has no lower bound and can go negative.
                 crystalsToAdd -= 10;
             }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_pause_move);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
 
         //Button delay
@@ -212,7 +212,7 @@ public class MenuStageDebug : MonoBehaviour
                 genericTimer = 0f;
                 state = new FPObjectState (State_Transition);
                 cursor.optionSelected = true;
-                FPAudio.PlayMenuSfx (FPSoundID.menu_select);
+                FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
             }
         }
 
@@ -277,7 +277,7 @@ public class MenuStageDebug : MonoBehaviour
 
         screenTransition.SetTransitionColor (0f, 0f, 0f);
         screenTransition.BeginTransition();
-        FPAudio.PlayMenuSfx (FPSoundID.menu_open);
+        FPAudio.PlayMenuSfx (FPAudio.SFX_NEXT);
         this.enabled = false;
     }
 }

@@ -211,13 +211,13 @@ public class MenuStageSelect : MonoBehaviour
         {
             menuSelection--;
             if (menuSelection < minSelection) { menuSelection += arrayCount; }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down) 
         {
             menuSelection++;
             if (menuSelection > maxSelection) { menuSelection -= arrayCount; }
-            FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel)
         {
@@ -226,7 +226,7 @@ public class MenuStageSelect : MonoBehaviour
             {
                 menuSelection = 1;
                 genericTimer = 10f;
-                FPAudio.PlayMenuSfx (FPSoundID.menu_hover);
+                FPAudio.PlayMenuSfx (FPAudio.SFX_MOVE);
             }
         }
 
@@ -247,7 +247,7 @@ public class MenuStageSelect : MonoBehaviour
             genericTimer = 0f;
             state = new FPObjectState (State_Transition);
             cursor.optionSelected = true;
-            FPAudio.PlayMenuSfx (FPSoundID.menu_select);
+            FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
             // Fades the music during the 30-frame wait before the wipe.
             FPAudio.FadeMusic (0.03f);
         }
@@ -256,7 +256,7 @@ public class MenuStageSelect : MonoBehaviour
         {
             if (FPStage.menuInput.confirm || FPStage.menuInput.cancel)
             {
-                FPAudio.PlayMenuSfx (FPSoundID.menu_select);
+                FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
                 // Destroying the whole object closes the prompt, including the HUD digits parented
                 // to it.
                 Destroy (this.gameObject);
@@ -290,7 +290,7 @@ public class MenuStageSelect : MonoBehaviour
 
         screenTransition.SetTransitionColor (0f, 0f, 0f); //Black screen
         screenTransition.BeginTransition();
-        FPAudio.PlayMenuSfx (FPSoundID.menu_open);
+        FPAudio.PlayMenuSfx (FPAudio.SFX_NEXT);
         // Disabling the component stops Update, so the transition is started only once.
         this.enabled = false;
     }

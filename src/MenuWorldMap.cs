@@ -441,9 +441,9 @@ public class MenuWorldMap : MonoBehaviour {
 			}
 			
 			//HUD - chest record
-			if(current.pointers.hudChestItem == FPItemType.NONE) {
+			if(current.pointers.hudChestItem == FPPowerup.NONE) {
 				hudCollectibles[2].sprite = null;
-			}else if(current.pointers.hudChestItem != FPItemType.NONE && FPSaveManager.inventory[(int)current.pointers.hudChestItem] > 0) {
+			}else if(current.pointers.hudChestItem != FPPowerup.NONE && FPSaveManager.inventory[(int)current.pointers.hudChestItem] > 0) {
 				hudCollectibles[2].sprite = hudCollectibleSprites[5];
 			}else{
 				hudCollectibles[2].sprite = hudCollectibleSprites[4];

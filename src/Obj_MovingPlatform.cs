@@ -1,13 +1,5 @@
 using UnityEngine;
 
-public enum FPPlatformTypes {
-	LINEAR,					//Moves linearly in a specified direction, looping back after peaking.
-	CIRCULAR,				//Moves in a perfect circle at a radius of amplitude.
-	PENDULUM,				//Moves in a semi-circle shape at a radius of amplitude.
-	LINEAR_HARD,			//Same as the first one, except it won't alter the speed that allows it to move smoothly.
-	BOUNCE,					//Moves upwards when standing on it, simular to popup trees in Sonic 1/2/3.
-}
-
 /// <summary>
 /// Platform that follows a path around pivotPos chosen by platformType, or rises when stood on, and
 /// carries any player standing on it.

@@ -90,7 +90,7 @@ public class ObjectSpawner : FPBaseObject
                 for (int i = 0; i < objectList.Length; i++)
                 {
                     // Only one object is woken per period even if several are dormant.
-                    if (objectList[i].activationMode == FPActivationMode.DORMANT)
+                    if (objectList[i].activationMode == FPActivationMode.NEVER_ACTIVE)
                     {
                         objectList[i].activationMode = FPActivationMode.ALWAYS_ACTIVE;
                         objectList[i].gameObject.SetActive(true);

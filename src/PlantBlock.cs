@@ -81,7 +81,7 @@ public class PlantBlock : FPBaseEnemy
         {
             this.state();
         }
-        if (this.direction == Directions.LEFT)
+        if (this.direction == FPDirection.FACING_LEFT)
         {
             this.scale.x = -1f;
         }

@@ -1407,6 +1407,18 @@ public class PlayerBoss : FPBaseEnemy
         audioChannel[CHANNEL_VOICE].PlayOneShot(voiceClip);
     }
 
+    // Animation events call the one-argument forms by name, so the int some callers add (its use
+    // is not known) gets its own overloads and is ignored.
+    public void Action_PlayVoice(AudioClip voiceClip, int unused)
+    {
+        Action_PlayVoice(voiceClip);
+    }
+
+    public void Action_PlayVoiceArray(string voiceArray, int unused)
+    {
+        Action_PlayVoiceArray(voiceArray);
+    }
+
     public void Action_PlayVoiceArray(string voiceArray)
     {
         if (isTalking)

@@ -166,15 +166,15 @@ public class PlayerBossNeera : PlayerBoss
 		// Make touch hitbox passable to player
 		switch (this.DamageCheck())
 		{
-			case InstadeathType.NOT_INSTADEATH:
+			case DAMAGED:
 				this.flashTime = 2f;
 				break;
-			case InstadeathType.NORMAL_INSTADEATH:
+			case KILLED:
 				// Keeps the boss updating while off screen so the knocked-out fall can finish.
 				this.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				this.velocity.y = 4.5f;
 				break;
-			case InstadeathType.FROZEN_INSTADEATH:
+			case FROZEN:
 				// Any current state is replaced; State_Frozen builds the ice block on its next run
 				// and returns to State_Init when it thaws.
 				this.state = this.State_Frozen;

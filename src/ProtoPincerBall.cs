@@ -165,7 +165,7 @@ public class ProtoPincerBall : FPBase360 {
 				for (int a = 0; a < activateOnDetection.Length; a++) {
 					// Linked objects set to on-screen-only or skip keep their mode; all others are
 					// forced always active so they run off screen too.
-					if (activateOnDetection [a].activationMode != FPActivationMode.ONLY_ACTIVE_ONSCREEN && activateOnDetection [a].activationMode != FPActivationMode.SKIP) {
+					if (activateOnDetection [a].activationMode != FPActivationMode.XY_RANGE && activateOnDetection [a].activationMode != FPActivationMode.SKIP) {
 						activateOnDetection [a].activationMode = FPActivationMode.ALWAYS_ACTIVE;
 					}
 				}
@@ -194,7 +194,7 @@ public class ProtoPincerBall : FPBase360 {
 
 					if (activateOnDetection != null) {
 						for (int a = 0; a < activateOnDetection.Length; a++) {
-							if (activateOnDetection [a].activationMode != FPActivationMode.ONLY_ACTIVE_ONSCREEN && activateOnDetection [a].activationMode != FPActivationMode.SKIP) {
+							if (activateOnDetection [a].activationMode != FPActivationMode.XY_RANGE && activateOnDetection [a].activationMode != FPActivationMode.SKIP) {
 								activateOnDetection [a].activationMode = FPActivationMode.ALWAYS_ACTIVE;
 							}
 						}

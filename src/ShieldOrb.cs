@@ -89,7 +89,7 @@ public class ShieldOrb : FPBaseObject {
 				targetX = returnX;
 				targetY = returnY;
 			}
-			else if (parentObject.direction == FPDirection.LEFT) {
+			else if (parentObject.direction == FPDirection.FACING_LEFT) {
 				// While the player is rolling the orb sits straight over them instead of 40 units
 				// behind.
 				if (parentObject.currentAnimation == "Rolling") {
@@ -220,7 +220,7 @@ public class ShieldOrb : FPBaseObject {
 				targetX = returnX;
 				targetY = returnY;
 			}
-			else if (parentNPC.direction == FPDirection.LEFT) {
+			else if (parentNPC.direction == FPDirection.FACING_LEFT) {
 				// NPC orbs never take the rolling case and always sit 40 units behind.
 				targetX = parentNPC.position.x + 40;
 				targetY = parentNPC.position.y + 16 + Mathf.Sin(Mathf.Deg2Rad * floatStep) * 4;

@@ -234,7 +234,7 @@ public class SpikeTerrain : MonoBehaviour {
 						AddPlayerSensorIndicesToCheckedList (player, playerSensorIndices, 0, player.onGround ? 5 : 3, 1, player.onGround);
 					}
 					if (player.colliderWall != null) {
-						AddPlayerSensorIndicesToCheckedList (player, playerSensorIndices, player.direction == FPPlayer.direction_e.LEFT ? 5 : 6 , 11, 2, player.onGround);
+						AddPlayerSensorIndicesToCheckedList (player, playerSensorIndices, player.direction == FPDirection.FACING_LEFT ? 5 : 6 , 11, 2, player.onGround);
 					}
 					if (player.colliderRoof != null) {
 						AddPlayerSensorIndicesToCheckedList (player, playerSensorIndices, 11, 14, 1, player.onGround);

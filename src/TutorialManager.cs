@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Rewired;
 
 /// <summary>
@@ -164,7 +163,7 @@ public class TutorialManager : MonoBehaviour
 				}
 				transition.SetTransitionColor(0.0f, 0.0f, 0.0f);
 				transition.BeginTransition();
-				FPAudio.PlayMenuSfx (FPMenuSfx.MENU_SELECT);
+				FPAudio.PlayMenuSfx (FPAudio.SFX_NEXT);
 				// The empty State_Done stops the timer, so the transition begins only once.
 				state = State_Done;
 			}

@@ -1,8 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using Aspects;
-using Moves;
-using BehaviorSequences;
 using Rewired;
 
 public class TutorialTV : FPBaseObject
@@ -10,9 +7,9 @@ public class TutorialTV : FPBaseObject
     public FPObjectState state;
     [Header("TV Settings")]
     public WhichAnimation tutorialAnimation;
-    public WhichInput tutorialButton = WhichInput.NULL;
+    public WhichInput tutorialButton = WhichInput.NONE;
     public AndOr comboType;
-    public WhichInput tutorialComboButton = WhichInput.NULL;
+    public WhichInput tutorialComboButton = WhichInput.NONE;
     public bool holdInput = false;
 
     [Header("Child Settings")]
@@ -30,7 +27,7 @@ public class TutorialTV : FPBaseObject
     public GameObject comboText;
     public MenuButtonGraphic pfButton;
 
-    private WhichInput selectedInput = WhichInput.NULL;
+    private WhichInput selectedInput = WhichInput.NONE;
     private float genericTimer;
     private int genericState;
     private Vector3 tutChildStart;
@@ -46,7 +43,7 @@ public class TutorialTV : FPBaseObject
     void Start()
     {
 		TextMesh comboTextMesh = comboText.GetComponent<TextMesh>();
-        if (tutorialComboButton == WhichInput.NULL)
+        if (tutorialComboButton == WhichInput.NONE)
         {
 			if (holdInput)
 			{

@@ -1,0 +1,76 @@
+// The scenes of the game as the engine's scene data would hold them: the objects each scene's code
+// looks up or instantiates, with blank placeholder art. What a screen does is the game's own code.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	public const string DemoStage = "DragonValley";
+
+	public static void RegisterAll()
+	{
+		Engine.RegisterScene("MainMenu", MainMenu);
+		Engine.RegisterScene("Loading", Loading);
+	}
+
+	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
+	public static FPStage Scaffold(FPTransitionTypes transition, string stageName = "")
+	{
+		Build.Obj<FPSaveManager>("Save Manager");
+		FPStage stage = Build.Obj<FPStage>("Stage");
+		stage.stageName = stageName;
+		stage.playerList = new FPPlayer[0];
+		stage.badgeMessage = Build.Prefab<BadgeMessage>("Badge Message");
+		FPCamera cam = Build.Obj<FPCamera>("Stage Camera");
+		cam.parallaxLayers = new ParallaxLayer[0];
+		Build.Fill(cam);
+		FPAudio audio = Build.Obj<FPAudio>("Audio");
+		Build.Fill(audio, "sfxList", 23);
+		audio.musicLoopPoints = new FPAudioLoopData[0];
+		Build.Obj<FPResources>("Resources");
+		FPScreenTransition transitionObj = Build.Obj<SpriteRenderer>("Screen Transition").gameObject.AddComponent<FPScreenTransition>();
+		transitionObj.transitionType = transition;
+		Build.Fill(transitionObj);
+		Sparkle sparkle = Build.Obj<Animator>("Sparkle").gameObject.AddComponent<Sparkle>();
+		sparkle.gameObject.AddComponent<SpriteRenderer>();
+		Build.Fill(sparkle);
+		return stage;
+	}
+
+	static void MainMenu()
+	{
+		Scaffold(FPTransitionTypes.FADE_IN);
+		MenuSettings settings = SettingsMenu();
+		GameObject gallery = Build.Prefab<MenuGallery>("MenuGallery", "badgeOrder", 0, "badges", 0, "badgeBlankSprites", 0, "badgeSprites", 0).gameObject;
+		MenuStageSelect stageSelect = Build.Prefab<MenuStageSelect>("MenuStageSelect", "pfButtons", 2, "menuSpritesRegular", 2, "menuSpritesSelected", 2,
+			"itemSlot", 2, "pfText", 2, "stageID", new[] { 1 }, "sceneToLoad", new[] { DemoStage });
+		MenuDifficulty difficulty = Build.Prefab<MenuDifficulty>("MenuDifficulty", "menuOptions", 9, "pfText", 2, "potions", 9, "itemIcon", 2,
+			"customItems", new int[2], "customItemList", new FPPowerup[0], "customItemIconList", 0, "nextMenu", stageSelect.gameObject);
+		MenuCharacterSelect character = Build.Prefab<MenuCharacterSelect>("MenuCharacterSelect", "characterSprites", 4, "nameLabelSprites", 4,
+			"ring", 2, "infoText", 2, "buttonPlaceholders", 4, "confirmationLabels", 2, "nextMenu", difficulty.gameObject);
+		MenuMain main = Build.Prefab<MenuMain>("MenuMain", "menuOptions", 7, "panels", 4, "characterMenu", character.gameObject,
+			"settingsMenu", settings.gameObject, "badgesMenu", gallery);
+		MenuTitleScreen title = Build.Prefab<MenuTitleScreen>("MenuTitleScreen", "background", 3, "logo", 7, "nextMenu", main.gameObject);
+		MenuSplashScreen splash = Build.Prefab<MenuSplashScreen>("MenuSplashScreen", "nextMenu", title.gameObject);
+		MenuContinue continueMenu = Build.Prefab<MenuContinue>("MenuContinue", "menuOptions", 3, "pfText", 3, "pfBagChain", 4, "bagSprites", 4,
+			"mainMenu", main.gameObject);
+		Build.Fill(Build.Obj<MenuStartup>("Menu Startup"), "splashMenu", splash.gameObject, "titleMenu", title.gameObject,
+			"mainMenu", main.gameObject, "continueMenu", continueMenu.gameObject);
+	}
+
+	/// <summary>MenuSettings and its sub-menus (audio, display, assist, controls).</summary>
+	public static MenuSettings SettingsMenu()
+	{
+		MenuAudio audio = Build.Prefab<MenuAudio>("MenuAudio", "menuOptions", 4, "pfSliderBar", 3, "pfSliderText", 3);
+		MenuDisplay display = Build.Prefab<MenuDisplay>("MenuDisplay", "menuOptions", 8, "pfText", 7);
+		MenuAssist assist = Build.Prefab<MenuAssist>("MenuAssist", "menuOptions", 5, "pfText", 4, "pfSliderBar", 4, "pfSliderText", 4);
+		MenuControls controls = Build.Prefab<MenuControls>("MenuControls");
+		return Build.Prefab<MenuSettings>("MenuSettings", "menuOptions", 5, "textboxSprites", 2, "controlsMenu", controls,
+			"audioMenu", audio, "displayMenu", display, "assistMenu", assist);
+	}
+
+	static void Loading()
+	{
+		Scaffold(FPTransitionTypes.FADE_IN);
+		Build.Obj<LoadingScreen>("Loading Screen");
+	}
+}

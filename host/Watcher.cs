@@ -1,0 +1,44 @@
+// "--show": prints the active menus, their selected option and texts, and the player, each time they change.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public class Watcher
+{
+	string last = "";
+
+	public void Print(int frame)
+	{
+		string now = Describe();
+		if (now == last) return;
+		last = now;
+		Console.WriteLine("[frame " + frame + "]\n" + now);
+	}
+
+	public static string Describe()
+	{
+		var sb = new StringBuilder();
+		foreach (MonoBehaviour m in Engine.AllComponents<MonoBehaviour>())
+		{
+			string type = m.GetType().Name;
+			if (!m.isActiveAndEnabled || !(type.StartsWith("Menu") || type.EndsWith("Menu")) || type == "MenuText" || type == "MenuCursor" || type == "MenuOption" || type == "MenuButtonGraphic") continue;
+			FieldInfo sel = m.GetType().GetField("menuSelection");
+			sb.Append("  ").Append(type);
+			if (sel != null) sb.Append(" selected=").Append(sel.GetValue(m));
+			var texts = m.GetComponentsInChildren<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " "))
+				.Concat(m.GetComponentsInChildren<SuperTextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " ")));
+			string joined = string.Join(" | ", texts);
+			if (joined.Length > 0) sb.Append(" texts: ").Append(joined);
+			sb.Append('\n');
+		}
+		GameObject player = GameObject.Find("Player 1");
+		if (player != null)
+		{
+			Vector3 p = player.transform.position;
+			sb.Append("  Player 1 at (").Append(Mathf.Round(p.x)).Append(", ").Append(Mathf.Round(p.y)).Append(")\n");
+		}
+		return sb.ToString();
+	}
+}
