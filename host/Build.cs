@@ -1,6 +1,7 @@
 // Scene-building helpers of the host: named children with components, prefabs, and blank stand-ins
 // for the inspector values (art, sounds, sub-objects) that the engine's scene data would hold.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -32,6 +33,7 @@ public static class Build
 		}
 		Component c = go.GetComponent(type) ?? go.AddComponent(type);
 		if (IsGamePart(type)) Fill(c);
+		if (c is MenuText text) text.paragraph = new string[10].Select(_ => "").ToArray();
 		return c;
 	}
 

@@ -18,6 +18,7 @@ public static partial class Scenes
 		Build.Obj<FPSaveManager>("Save Manager");
 		FPStage stage = Build.Obj<FPStage>("Stage");
 		stage.stageName = stageName;
+		stage.disablePausing = stageName == "";
 		stage.playerList = new FPPlayer[0];
 		stage.badgeMessage = Build.Prefab<BadgeMessage>("Badge Message");
 		FPCamera cam = Build.Obj<FPCamera>("Stage Camera");

@@ -23,7 +23,7 @@ public class Watcher
 		foreach (MonoBehaviour m in Engine.AllComponents<MonoBehaviour>())
 		{
 			string type = m.GetType().Name;
-			if (!m.isActiveAndEnabled || !(type.StartsWith("Menu") || type.EndsWith("Menu")) || type == "MenuText" || type == "MenuCursor" || type == "MenuOption" || type == "MenuButtonGraphic") continue;
+			if (!m.isActiveAndEnabled || !(type.StartsWith("Menu") || type.EndsWith("Menu")) || type == "MenuStartup" || type == "MenuText" || type == "MenuCursor" || type == "MenuOption" || type == "MenuButtonGraphic") continue;
 			FieldInfo sel = m.GetType().GetField("menuSelection");
 			sb.Append("  ").Append(type);
 			if (sel != null) sb.Append(" selected=").Append(sel.GetValue(m));

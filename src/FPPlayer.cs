@@ -151,13 +151,6 @@ public class FPPlayer : FPBaseObject
 	const int CHANNEL_LOOP = 3;
 	[HideInInspector] public AudioSource[] audioChannel;
 
-	// SpikeTerrain compares player.direction with direction_e.LEFT.
-	public static class direction_e
-	{
-		public const FPDirection LEFT = FPDirection.FACING_LEFT;
-		public const FPDirection RIGHT = FPDirection.FACING_RIGHT;
-	}
-
 	private new void Start()
 	{
 		base.Start();

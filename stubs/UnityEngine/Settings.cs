@@ -44,5 +44,18 @@ namespace UnityEngine
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 
+	// The stand-in's own: puts the values above back to their start (for Engine.Reset).
+	internal static class Settings
+	{
+		internal static void Reset()
+		{
+			Screen.SetResolution(1280, 720, false);
+			Screen.currentResolution = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+			QualitySettings.vSyncCount = 1;
+			Cursor.visible = true;
+			Gizmos.color = Color.white;
+		}
+	}
+
 	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 }
