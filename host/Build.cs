@@ -32,6 +32,7 @@ public static class Build
 			if (type.Name == "MenuText") { go.AddComponent<TextMesh>(); go.AddComponent<SuperTextMesh>(); }
 		}
 		Component c = go.GetComponent(type) ?? go.AddComponent(type);
+		if (c is MenuText shown) shown.textMesh = go.GetComponent<TextMesh>(); // its own text, not a blank child
 		if (IsGamePart(type)) Fill(c);
 		if (c is MenuText text) text.paragraph = new string[10].Select(_ => "").ToArray();
 		return c;

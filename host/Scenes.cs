@@ -10,6 +10,7 @@ public static partial class Scenes
 	{
 		Engine.RegisterScene("MainMenu", MainMenu);
 		Engine.RegisterScene("Loading", Loading);
+		Engine.RegisterScene(DemoStage, DemoStage_Build);
 	}
 
 	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
@@ -44,12 +45,26 @@ public static partial class Scenes
 		GameObject gallery = Build.Prefab<MenuGallery>("MenuGallery", "badgeOrder", 0, "badges", 0, "badgeBlankSprites", 0, "badgeSprites", 0).gameObject;
 		MenuStageSelect stageSelect = Build.Prefab<MenuStageSelect>("MenuStageSelect", "pfButtons", 2, "menuSpritesRegular", 2, "menuSpritesSelected", 2,
 			"itemSlot", 2, "pfText", 2, "stageID", new[] { 1 }, "sceneToLoad", new[] { DemoStage });
+		stageSelect.pfHudDigit = Build.Child<FPHudDigit>(stageSelect, "Time Digit").gameObject;
+		stageSelect.pfHudPowerup = Build.Child<FPHudDigit>(stageSelect, "Item Icon").gameObject;
 		MenuDifficulty difficulty = Build.Prefab<MenuDifficulty>("MenuDifficulty", "menuOptions", 9, "pfText", 2, "potions", 9, "itemIcon", 2,
+			"easyItems", NoItems(), "normalItems", NoItems(), "hardItems", NoItems(),
 			"customItems", new int[2], "customItemList", new FPPowerup[0], "customItemIconList", 0, "nextMenu", stageSelect.gameObject);
-		MenuCharacterSelect character = Build.Prefab<MenuCharacterSelect>("MenuCharacterSelect", "characterSprites", 4, "nameLabelSprites", 4,
+		MenuCharacterSelect character = Build.Prefab<MenuCharacterSelect>("MenuCharacterSelect", "nameLabelSprites", 4,
 			"ring", 2, "infoText", 2, "buttonPlaceholders", 4, "confirmationLabels", 2, "nextMenu", difficulty.gameObject);
+		character.characterSprites = new MenuCharacterWheel[4];
+		for (int i = 0; i < 4; i++)
+		{
+			// Portrait i turns to the front (angle 180) when character i is chosen.
+			MenuCharacterWheel wheel = Build.Child<SpriteRenderer>(character, "Portrait " + i).gameObject.AddComponent<MenuCharacterWheel>();
+			wheel.parentObject = character;
+			wheel.rotationOffset = 180 - 90 * i;
+			wheel.distance = new Vector2(128, 32);
+			character.characterSprites[i] = wheel;
+		}
 		MenuMain main = Build.Prefab<MenuMain>("MenuMain", "menuOptions", 7, "panels", 4, "characterMenu", character.gameObject,
 			"settingsMenu", settings.gameObject, "badgesMenu", gallery);
+		for (int i = 4; i < 7; i++) main.menuOptions[i].gameObject.SetActive(false); // the gallery's options
 		MenuTitleScreen title = Build.Prefab<MenuTitleScreen>("MenuTitleScreen", "background", 3, "logo", 7, "nextMenu", main.gameObject);
 		MenuSplashScreen splash = Build.Prefab<MenuSplashScreen>("MenuSplashScreen", "nextMenu", title.gameObject);
 		MenuContinue continueMenu = Build.Prefab<MenuContinue>("MenuContinue", "menuOptions", 3, "pfText", 3, "pfBagChain", 4, "bagSprites", 4,
@@ -58,15 +73,28 @@ public static partial class Scenes
 			"mainMenu", main.gameObject, "continueMenu", continueMenu.gameObject);
 	}
 
+	/// <summary>A difficulty's item preset: no items, no potions.</summary>
+	static FPItemSet NoItems() => new FPItemSet { powerups = new FPPowerup[2], activePotions = new byte[9] };
+
 	/// <summary>MenuSettings and its sub-menus (audio, display, assist, controls).</summary>
 	public static MenuSettings SettingsMenu()
 	{
 		MenuAudio audio = Build.Prefab<MenuAudio>("MenuAudio", "menuOptions", 4, "pfSliderBar", 3, "pfSliderText", 3);
 		MenuDisplay display = Build.Prefab<MenuDisplay>("MenuDisplay", "menuOptions", 8, "pfText", 7);
+		for (int i = 0; i < 7; i++)
+		{
+			// MenuDisplay finds each row's slider and value text by child name.
+			Build.Child<SpriteRenderer>(display.menuOptions[i], "slider");
+			Build.Child<MenuText>(display.menuOptions[i], "slidertext");
+		}
 		MenuAssist assist = Build.Prefab<MenuAssist>("MenuAssist", "menuOptions", 5, "pfText", 4, "pfSliderBar", 4, "pfSliderText", 4);
-		MenuControls controls = Build.Prefab<MenuControls>("MenuControls");
-		return Build.Prefab<MenuSettings>("MenuSettings", "menuOptions", 5, "textboxSprites", 2, "controlsMenu", controls,
+		MenuDuplicateBinding duplicate = Build.Prefab<MenuDuplicateBinding>("MenuDuplicateBinding", "optionButtons", 3);
+		MenuControls controls = Build.Prefab<MenuControls>("MenuControls", "menuOptions", 10, "bindingText", 9, "duplicateBindingMenu", duplicate);
+		MenuSettings settings = Build.Prefab<MenuSettings>("MenuSettings", "menuOptions", 5, "textboxSprites", 2, "controlsMenu", controls,
 			"audioMenu", audio, "displayMenu", display, "assistMenu", assist);
+		// No source menu: opened from MenuMain, which waits for it to close (in a stage, the pause menu comes back).
+		settings.sourceMenu = null;
+		return settings;
 	}
 
 	static void Loading()

@@ -23,10 +23,14 @@ public class Watcher
 		foreach (MonoBehaviour m in Engine.AllComponents<MonoBehaviour>())
 		{
 			string type = m.GetType().Name;
-			if (!m.isActiveAndEnabled || !(type.StartsWith("Menu") || type.EndsWith("Menu")) || type == "MenuStartup" || type == "MenuText" || type == "MenuCursor" || type == "MenuOption" || type == "MenuButtonGraphic") continue;
-			FieldInfo sel = m.GetType().GetField("menuSelection");
+			// Menus are the scene's root objects (their parts are children); MenuStartup only starts one.
+			if (!m.isActiveAndEnabled || m.transform.parent != null || !(type.StartsWith("Menu") || type.EndsWith("Menu")) || type == "MenuStartup") continue;
 			sb.Append("  ").Append(type);
-			if (sel != null) sb.Append(" selected=").Append(sel.GetValue(m));
+			foreach (string name in new[] { "menuSelection", "character", "selectedOption" })
+			{
+				FieldInfo sel = m.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+				if (sel != null && sel.FieldType == typeof(int)) sb.Append(' ').Append(name == "menuSelection" ? "selected" : name).Append('=').Append(sel.GetValue(m));
+			}
 			var texts = m.GetComponentsInChildren<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " "))
 				.Concat(m.GetComponentsInChildren<SuperTextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " ")));
 			string joined = string.Join(" | ", texts);

@@ -188,6 +188,13 @@ public class FPPlayer : FPBaseObject
 		}
 		lastGround = position;
 
+		// The player stays active off screen, and the stage camera follows the first player.
+		activationMode = FPActivationMode.ALWAYS_ACTIVE;
+		if (FPCamera.stageCamera.target == null)
+		{
+			FPCamera.SetCameraTarget(gameObject);
+		}
+
 		energyRecoverRateCurrent = energyRecoverRate;
 		jumpReleaseFlag = false;
 		jumpAbilityFlag = false;

@@ -60,6 +60,7 @@ namespace UnityEngine
 			Resources.made.Clear();
 			Input.Clear();
 			Time.Reset();
+			Settings.Reset();
 			activeScene = "";
 			pendingScene = null;
 			pendingOp = null;

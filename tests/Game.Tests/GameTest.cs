@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,15 +11,44 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	protected readonly List<string> log = new List<string>();
+	protected readonly List<string> scenesLoaded = new List<string>();
 
 	protected GameTest()
 	{
 		Engine.Reset();
 		Directory.CreateDirectory(dataPath);
 		Engine.PersistentDataPath = dataPath;
+		Engine.LogHandler = line => log.Add(line);
+		Engine.SceneLoaded += name => scenesLoaded.Add(name);
 		Engine.Seed(1);
 		Scenes.RegisterAll();
 	}
+
+	/// <summary>Presses key for the given frames, then releases it and steps once more.</summary>
+	protected static void Tap(KeyCode key, int frames = 1)
+	{
+		Engine.Press(key);
+		Engine.Run(frames);
+		Engine.Release(key);
+		Engine.Step();
+	}
+
+	/// <summary>Steps until the condition holds; fails after max frames.</summary>
+	protected static void RunUntil(Func<bool> condition, int max = 1200)
+	{
+		for (int i = 0; i < max; i++)
+		{
+			if (condition()) return;
+			Engine.Step();
+		}
+		Assert.True(condition(), "condition not met after " + max + " frames");
+	}
+
+	protected static T Find<T>() where T : UnityEngine.Object => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+
+	/// <summary>Errors the game's scripts raised (the engine logs them and goes on).</summary>
+	protected IEnumerable<string> Errors => log.Where(l => l.StartsWith("Error"));
 
 	public void Dispose()
 	{
