@@ -81,7 +81,7 @@ public static partial class Scenes
 		MacerBall ball = go.AddComponent<MacerBall>();
 		FPHitBox box = new FPHitBox { left = -16, right = 16, top = 16, bottom = -16, enabled = true };
 		Build.Fill(ball, "health", 6f, "enablePhysics", true, "halfWidth", 16f, "halfHeight", 16f, "gravityStrength", -0.25f,
-			"hbWeakpoint", box, "hbBlock", box, "sfxExplode", 1);
+			"hbWeakpoint", box, "hbBlock", box);
 		go.transform.position = at;
 	}
 
@@ -113,11 +113,16 @@ public static partial class Scenes
 
 	static void PauseMenu()
 	{
+		MenuInstructions guide = Build.Prefab<MenuInstructions>("MenuInstructions", "numberOfPages", 2, "buttonUp", 0, "buttonDown", 0, "buttonLeft", 0,
+			"buttonRight", 0, "buttonJump", 0, "buttonAttack", 0, "buttonSpecial", 0, "buttonGuard", 0, "buttonConfirm", 0,
+			"spritesLilac", 0, "spritesCarol", 0, "spritesMilla", 0, "spritesNeera", 0);
+		guide.sourceMenu = null; // back to the pause menu
 		FPPauseMenu pause = Build.Obj<FPPauseMenu>("Hud Pause Menu");
-		Build.Fill(pause, "pfButtons", 7, "pfItemBox", 2, "itemIcon", 2, "menuSpritesRegular", 10, "menuSpritesSelected", 10,
-			"potionSlot", 10, "spriteBottom", 10, "spriteMiddle", 10, "spriteTop", 10, "spriteBottle", 3, "settingsMenu", SettingsMenu(),
-			"guideMenu", Build.Prefab<MenuInstructions>("MenuInstructions"), "cameraMenu", Build.Prefab<MenuPhoto>("MenuPhoto"));
+		Build.Fill(pause, "pfButtons", 7, "pfItemBox", 2, "menuSpritesRegular", 10, "menuSpritesSelected", 10, "potionSlot", 10,
+			"spriteBottom", 10, "spriteMiddle", 10, "spriteTop", 10, "spriteBottle", 3, "settingsMenu", SettingsMenu(), "guideMenu", guide,
+			"cameraMenu", Build.Prefab<MenuPhoto>("MenuPhoto"), "itemIcon", new[] { ItemIcon(), ItemIcon() });
 		foreach (GameObject button in pause.pfButtons) Build.Child<MenuText>(button.transform, "Text");
-		for (int i = 0; i < 2; i++) pause.itemIcon[i] = Digit("Item Icon " + i, 60).GetComponent<FPHudDigit>();
 	}
+
+	static FPHudDigit ItemIcon() => Digit("Item Icon", 60).GetComponent<FPHudDigit>();
 }

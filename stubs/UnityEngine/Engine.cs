@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -81,7 +82,8 @@ namespace UnityEngine
 				foreach (Component c in components.ToArray())
 					if (!c.started && c.awoken && Runs(c)) { c.started = true; Call(c, START); any = true; }
 			}
-			foreach (Component c in components.ToArray()) if (c.started && Runs(c)) Call(c, UPDATE);
+			// As in the engine, a behaviour switched on during the Update pass gets its first Update next frame.
+			foreach (Component c in components.Where(c => c.started && Runs(c)).ToArray()) if (Runs(c)) Call(c, UPDATE);
 			foreach (Coroutine co in coroutines.ToArray())
 			{
 				if (co.done || co.startFrame == Time.frameCount) continue;

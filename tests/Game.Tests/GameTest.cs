@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,8 +15,18 @@ public abstract class GameTest : IDisposable
 	protected readonly List<string> log = new List<string>();
 	protected readonly List<string> scenesLoaded = new List<string>();
 
+	// The game's static fields as a fresh process has them, put back before each test.
+	static readonly List<(FieldInfo field, object value)> gameStatics = typeof(FPStage).Assembly.GetTypes()
+		.Where(t => !t.ContainsGenericParameters)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		.Where(f => !f.IsLiteral && !f.IsInitOnly)
+		.Select(f => (f, Copy(f.GetValue(null)))).ToList();
+
+	static object Copy(object value) => value is Array a ? a.Clone() : value;
+
 	protected GameTest()
 	{
+		foreach (var (field, value) in gameStatics) field.SetValue(null, Copy(value));
 		Engine.Reset();
 		Directory.CreateDirectory(dataPath);
 		Engine.PersistentDataPath = dataPath;

@@ -1,0 +1,174 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The demo stage through the host's builder: the player under keys, HUD, checkpoint, death, pause.</summary>
+public class StageTests : GameTest
+{
+	static FPPlayer Player => GameObject.Find("Player 1")?.GetComponent<FPPlayer>();
+
+	/// <summary>Loads the stage and runs until the title card hands the player over.</summary>
+	static FPPlayer Enter()
+	{
+		FPStage.checkpointEnabled = false;
+		Engine.LoadScene(Scenes.DemoStage);
+		Engine.Step();
+		RunUntil(() => FPStage.timeEnabled, 400);
+		return Player;
+	}
+
+	/// <summary>Holds key until the condition holds, then releases it.</summary>
+	static void Hold(KeyCode key, Func<bool> until, int max = 600)
+	{
+		Engine.Press(key);
+		RunUntil(until, max);
+		Engine.Release(key);
+	}
+
+	/// <summary>Taps each key in turn, a few frames apart (menus wait for input between presses).</summary>
+	static void Keys(params KeyCode[] keys)
+	{
+		foreach (KeyCode key in keys)
+		{
+			Tap(key);
+			Engine.Run(6);
+		}
+	}
+
+	/// <summary>Runs right into the pit, where the crush zone knocks the player out.</summary>
+	static void RunIntoPit()
+	{
+		Hold(KeyCode.RightArrow, () => Player.state == Player.State_CrushKO);
+	}
+
+	[Fact] // J14: from the menus into the stage; the player spawns locked until the title card ends, then the timer runs
+	public void MenusLeadIntoTheStageAndTheTitleCardHandsOverThePlayer()
+	{
+		Engine.LoadScene("MainMenu");
+		for (int i = 0; !scenesLoaded.Contains(Scenes.DemoStage); i++)
+		{
+			Assert.True(i < 40, "stage not reached");
+			Tap(KeyCode.Return);
+			Engine.Run(60);
+		}
+		RunUntil(() => Player != null, 10);
+		Assert.Equal(new Vector2(160, Scenes.GroundY + 32), Player.position);
+		Assert.Null(Player.inputMethod);
+		RunUntil(() => FPStage.timeEnabled, 400);
+		Engine.Run(90);
+		Assert.NotNull(Player.inputMethod);
+		Assert.Equal(1, FPStage.currentStage.seconds);
+		Assert.Equal(FPSaveManager.character, Player.characterID);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J15: run, jump up through the platform onto it, crouch, look up, guard; an attack lowers an enemy's health
+	public void PlayerRunsJumpsOntoThePlatformAndAttacks()
+	{
+		FPPlayer p = Enter();
+		Hold(KeyCode.RightArrow, () => p.position.x > Scenes.PlatformX - 40);
+		RunUntil(() => p.groundVel == 0, 60);
+		Hold(KeyCode.Z, () => p.velocity.y < 0);
+		RunUntil(() => p.onGround, 60);
+		Assert.Equal(Scenes.PlatformY + 32, p.position.y);
+		Engine.Press(KeyCode.DownArrow);
+		Engine.Run(2);
+		Assert.True(p.state == p.State_Crouching);
+		Engine.Release(KeyCode.DownArrow);
+		Engine.Press(KeyCode.UpArrow);
+		Engine.Run(2);
+		Assert.True(p.state == p.State_LookUp);
+		Engine.Release(KeyCode.UpArrow);
+		Engine.Step();
+		Tap(KeyCode.Space);
+		Assert.True(p.state == p.State_Guard);
+
+		MacerBall ball = Engine.AllComponents<MacerBall>().First(b => b.isActiveAndEnabled);
+		Hold(KeyCode.RightArrow, () => p.position.x > ball.position.x - 100);
+		Tap(KeyCode.X);
+		Engine.Run(16);
+		Assert.True(ball.health < 6);
+		Assert.Equal(7, p.health);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J21 (and J18): the HUD shows the timer and lives; an enemy's touch costs a petal, which the HUD shows
+	public void HudShowsTimerLivesAndTheHealthAnEnemyTakes()
+	{
+		FPPlayer p = Enter();
+		FPHudMaster hud = Find<FPHudMaster>();
+		FPHudDigit lastPetal = hud.GetComponentsInChildren<FPHudDigit>().Last(d => d.name.StartsWith("HUD Petal"));
+		Engine.Run(130);
+		Assert.Equal(2, hud.hudTime[3].digitValue);
+		Assert.Equal(p.lives, hud.hudLives[0].digitValue);
+		Assert.Equal(10, lastPetal.digitValue);
+		Hold(KeyCode.RightArrow, () => p.state == p.State_Hurt);
+		Assert.Equal(6, p.health);
+		Engine.Run(20);
+		Assert.Equal(0, lastPetal.digitValue);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J20: a checkpoint passed, a crush costs a life and the stage restarts at the checkpoint
+	public void CrushCostsALifeAndRespawnsAtTheCheckpoint()
+	{
+		Enter();
+		RunIntoPit();
+		Assert.True(FPStage.checkpointEnabled);
+		RunUntil(() => scenesLoaded.Count(s => s == Scenes.DemoStage) == 2, 400);
+		RunUntil(() => FPStage.timeEnabled, 400);
+		Assert.Equal(1, Player.lives);
+		Assert.Equal(new Vector2(Scenes.CheckpointX, Scenes.GroundY + 32), Player.position);
+		Assert.Empty(Errors);
+	}
+
+	[Theory] // J20: with no life left the game goes back to the menu scene: the title in the demo, the continue menu outside it
+	[InlineData(true, typeof(MenuTitleScreen))]
+	[InlineData(false, typeof(MenuContinue))]
+	public void LastLifeLeadsBackToTheMenu(bool demo, Type menu)
+	{
+		try
+		{
+			FPSaveManager.demoMode = demo;
+			Enter().lives = 0;
+			RunIntoPit();
+			RunUntil(() => scenesLoaded.Last() == "MainMenu" && UnityEngine.Object.FindObjectOfType(menu) != null, 500);
+			Assert.Empty(Errors);
+		}
+		finally
+		{
+			FPSaveManager.demoMode = true;
+		}
+	}
+
+	[Fact] // J22: pause, resume; the camera option moves the view and comes back; restart reloads; quit goes to the menu
+	public void PauseMenuResumesShowsTheViewRestartsAndQuits()
+	{
+		Enter();
+		Keys(KeyCode.Return);
+		Assert.Equal(FPStageState.STATE_PAUSED, FPStage.state);
+		Keys(KeyCode.Z);
+		Assert.Equal(FPStageState.STATE_RUNNING, FPStage.state);
+
+		Keys(KeyCode.Escape, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.Z);
+		Transform view = FPCamera.stageCamera.parallaxLayers[0].cam.transform;
+		float x = view.position.x;
+		Engine.Press(KeyCode.RightArrow);
+		Engine.Run(10);
+		Engine.Release(KeyCode.RightArrow);
+		Assert.True(view.position.x > x + 30);
+		Keys(KeyCode.X);
+		Assert.Null(Find<MenuPhoto>());
+		Assert.True(FPStage.pauseMenuObj.activeSelf);
+		Assert.Equal(x, view.position.x);
+
+		Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Z, KeyCode.UpArrow, KeyCode.Z);
+		RunUntil(() => scenesLoaded.Count(s => s == Scenes.DemoStage) == 2, 200);
+		RunUntil(() => FPStage.timeEnabled, 400);
+		Engine.Run(50);
+		Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Z, KeyCode.UpArrow, KeyCode.Z);
+		RunUntil(() => scenesLoaded.Last() == "MainMenu", 200);
+		Assert.Empty(Errors);
+	}
+}
