@@ -1,10 +1,10 @@
 // The demo stage as the engine's scene data would hold it: terrain boxes, the player prefabs, spawn point,
-// HUD, pause menu, checkpoint, enemies and a crush pit. What happens there is the game's own code.
+// HUD, pause menu, checkpoint, enemies, a pit to fall in and a crush zone. What happens there is the game's own code.
 using UnityEngine;
 
 public static partial class Scenes
 {
-	/// <summary>Ground top (player stands with its centre 32 above), the platform's top, the pit and the checkpoint.</summary>
+	/// <summary>Ground top (player stands with its centre 32 above), the platform's top, the pit (no floor) and the checkpoint.</summary>
 	public const float GroundY = -480, PlatformY = -400, PlatformX = 480, PitLeft = 1600, PitRight = 1800, CheckpointX = 1000;
 
 	static void DemoStage_Build()
@@ -17,11 +17,11 @@ public static partial class Scenes
 		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = 3000, ySize = 800, xFactor = 1, yFactor = 1 } };
 		cam.xBoundaryR = cam.newXboundaryR = 3000;
 		cam.yBoundaryB = cam.newYboundaryB = -800;
+		cam.enableFallingKO = true;
 
 		// Terrain: ground with a pit, walls at both ends, one platform to jump on.
 		Terrain("Terrain Solid", PitLeft / 2, GroundY - 200, PitLeft, 400);
 		Terrain("Terrain Solid", (PitRight + 3000) / 2, GroundY - 200, 3000 - PitRight, 400);
-		Terrain("Terrain Solid", (PitLeft + PitRight) / 2, -824, PitRight - PitLeft, 112);
 		Terrain("Terrain Solid", -32, -400, 64, 800);
 		Terrain("Terrain Solid", 3032, -400, 64, 800);
 		Terrain("Terrain Platform", PlatformX, PlatformY - 8, 160, 16);
@@ -36,7 +36,7 @@ public static partial class Scenes
 		for (int i = 0; i < 2; i++) Enemy(new Vector3(760 + i * 500, GroundY + 64, 0));
 		FPCrushZone crush = Build.Obj<FPCrushZone>("Pit Crush Zone");
 		crush.hbTouch = new FPHitBox { left = -(PitRight - PitLeft) / 2, right = (PitRight - PitLeft) / 2, top = 64, bottom = -32, enabled = true };
-		crush.transform.position = new Vector3((PitLeft + PitRight) / 2, -736, 0);
+		crush.transform.position = new Vector3(2400, GroundY + 32, 0);
 		FPCheckpoint checkpoint = Build.Obj<FPCheckpoint>("Checkpoint");
 		Build.Fill(checkpoint, "range", new Vector2(64, 128), "deleteObjects", 0, "enableObjects", 0);
 		checkpoint.transform.position = new Vector3(CheckpointX, GroundY + 32, 0);

@@ -231,6 +231,12 @@ public class FPPlayer : FPBaseObject
 			state();
 		}
 
+		// Falling out of the bottom of the view knocks the player out where the stage allows it.
+		if (FPCamera.stageCamera != null && FPCamera.stageCamera.enableFallingKO && position.y < FPCamera.stageCamera.bottom - halfHeight)
+		{
+			Action_Crush();
+		}
+
 		// Interpret Damage
 		if (healthDamage > 0)
 		{

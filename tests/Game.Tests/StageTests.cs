@@ -36,7 +36,7 @@ public class StageTests : GameTest
 		}
 	}
 
-	/// <summary>Runs right into the pit, where the crush zone knocks the player out.</summary>
+	/// <summary>Runs right into the pit: falling out of the view knocks the player out.</summary>
 	static void RunIntoPit()
 	{
 		Hold(KeyCode.RightArrow, () => Player.state == Player.State_CrushKO);
@@ -110,8 +110,8 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J20: a checkpoint passed, a crush costs a life and the stage restarts at the checkpoint
-	public void CrushCostsALifeAndRespawnsAtTheCheckpoint()
+	[Fact] // J20: a checkpoint passed, a fall out of the view costs a life and the stage restarts at the checkpoint
+	public void FallCostsALifeAndRespawnsAtTheCheckpoint()
 	{
 		Enter();
 		RunIntoPit();
