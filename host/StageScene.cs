@@ -34,7 +34,7 @@ public static partial class Scenes
 		Effect<HitSpark>();
 		Effect<GuardFlash>();
 		for (int i = 0; i < 2; i++) Enemy(new Vector3(760 + i * 500, GroundY + 64, 0));
-		FPCrushZone crush = Build.Obj<FPCrushZone>("Pit Crush Zone");
+		FPCrushZone crush = Build.Obj<FPCrushZone>("Crush Zone");
 		crush.hbTouch = new FPHitBox { left = -(PitRight - PitLeft) / 2, right = (PitRight - PitLeft) / 2, top = 64, bottom = -32, enabled = true };
 		crush.transform.position = new Vector3(2400, GroundY + 32, 0);
 		FPCheckpoint checkpoint = Build.Obj<FPCheckpoint>("Checkpoint");
