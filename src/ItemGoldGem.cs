@@ -1,26 +1,13 @@
 using UnityEngine;
 
-public class ItemGoldGem : FPBaseObject {
+public class ItemGoldGem : ItemPickup {
 
-	//Misc. object vars
-	public FPObjectState state;
 	public static int classID = -1;
 	[HideInInspector] public int collectableID;
-	private FPHitBox hbItem;
-
-	[Header("Sfx Settings")]
-	public AudioClip sfxCollect;
 
 	// Use this for initialization
 	void Start () {
-		state = new FPObjectState(State_Idle);
-		hbItem.left = -12f;
-		hbItem.top = 12f;
-		hbItem.right = 12f;
-		hbItem.bottom = -12f;
-		hbItem.enabled = true;
-		//Do not remove this. This will register the object.
-		base.Start();
+		SetUpPickup();
 		classID = FPStage.RegisterObjectType(this, this.GetType(), 4);
 		objectID = classID;
 	}
@@ -34,98 +21,23 @@ public class ItemGoldGem : FPBaseObject {
 	}
 
 	/// <summary>
-	/// A gold gem from the pool starts idle and still; callers that throw it set velocity and
-	/// State_Released after this runs.
+	/// A gold gem from the pool belongs to no box until the box that throws it says so.
 	/// </summary>
 	public override void ObjectCreated(){
 		base.ObjectCreated();
-		state = new FPObjectState(State_Idle);
-		velocity = Vector2.zero;
 		collectableID = 0;
-	}
-
-	// Update is called once per frame
-	void Update () {
-		if(FPStage.objectsRegistered){
-			if(state != null){state();}
-		}
-	}
-
-	/// <summary>
-	/// Waiting to be collected by the player.
-	/// </summary>
-	private void State_Idle(){
-		CollisionCheck();
-	}
-
-	/// <summary>
-	/// Thrown out of a gold gem box: falls, bounces on terrain and settles.
-	/// </summary>
-	public void State_Released(){
-		velocity.y -= 0.5f * FPStage.deltaTime;
-		Action_Bounce();
-		CollisionCheck();
 	}
 
 	/// <summary>
 	/// Marks the stage collectable as taken, so its box only gives crystals from now on, and counts
 	/// the gem. collectableID is 1-based; 0 means the gem belongs to no box. The total stops at 99.
 	/// </summary>
-	private void Action_Collect(){
+	protected override void Collect(FPPlayer player){
 		if(collectableID > 0){
 			int stage = FPStage.currentStage.stageID;
 			FPSaveManager.stageCollectables[stage].status = FPSaveManager.ExpandByteArray(FPSaveManager.stageCollectables[stage].status, collectableID + 1);
 			FPSaveManager.stageCollectables[stage].status[collectableID - 1] = 1;
 		}
 		FPSaveManager.totalGoldGems = Mathf.Min(FPSaveManager.totalGoldGems + 1, 99);
-	}
-
-	/// <summary>
-	/// Collect effect: sparkle, sound and removal.
-	/// </summary>
-	private void Action_Get(){
-		if(FPStage.ConfirmClassWithPoolTypeID(typeof(Sparkle), Sparkle.classID)){
-			FPStage.CreateStageObject(Sparkle.classID, position.x, position.y);
-		}
-		FPAudio.PlayCollectibleSfx(sfxCollect);
-		FPStage.DestroyStageObject(this);
-	}
-
-	/// <summary>
-	/// Moves by velocity. On terrain the step is undone: a wall sends it back at half speed, a
-	/// floor or ceiling bounces it at half speed, and bounces slower than 2 come to rest.
-	/// </summary>
-	private void Action_Bounce(){
-		position.x += velocity.x * FPStage.deltaTime;
-		position.y += velocity.y * FPStage.deltaTime;
-
-		if(FPCollision.CheckTerrainCircleThroughPlatforms(this, 8f)){
-			position.y -= velocity.y * FPStage.deltaTime;
-			if(FPCollision.CheckTerrainCircleThroughPlatforms(this, 8f)){
-				// Still touching with the vertical step undone, so the contact is a wall.
-				position.x -= velocity.x * FPStage.deltaTime;
-				velocity.x = -velocity.x * 0.5f;
-			} else {
-				velocity.y = (Mathf.Abs(velocity.y) > 2f) ? -velocity.y * 0.5f : 0f;
-				velocity.x *= 0.9f;
-			}
-		}
-	}
-
-	/// <summary>
-	/// Check for player collision.
-	/// </summary>
-	private void CollisionCheck(){
-		FPBaseObject baseObject = null;
-		while(FPStage.ForEach(FPPlayer.classID, ref baseObject)){
-			FPPlayer player = (FPPlayer)baseObject;
-			// Knocked-out or crushed players cannot collect the gem.
-			if(player.state != new FPObjectState(player.State_KO) && player.state != new FPObjectState(player.State_CrushKO) && FPCollision.CheckOOBB(this, hbItem, baseObject, player.hbTouch, false, false, false)){
-				Action_Collect();
-				FPStage.ForEachBreak();
-				Action_Get();
-				return;
-			}
-		}
 	}
 }
