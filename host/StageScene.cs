@@ -1,11 +1,14 @@
 // The demo stage as the engine's scene data would hold it: terrain boxes, the player prefabs, spawn point,
-// HUD, pause menu, checkpoint, enemies, a pit to fall in and a crush zone. What happens there is the game's own code.
+// HUD, pause menu, checkpoint, pickups, gadgets, enemies, a pit to fall in, a crush zone and the star card with
+// its results screen. What happens there is the game's own code.
 using UnityEngine;
 
 public static partial class Scenes
 {
 	/// <summary>Ground top (player stands with its centre 32 above), the platform's top, the pit (no floor) and the checkpoint.</summary>
 	public const float GroundY = -480, PlatformY = -400, PlatformX = 480, PitLeft = 1600, PitRight = 1800, CheckpointX = 1000;
+	/// <summary>The stage's right end; past the pit an exit zone moves the player on to the star card.</summary>
+	public const float StageRight = 10000, ExitZoneX = 2050, StarCardX = 9800;
 
 	static void DemoStage_Build()
 	{
@@ -14,25 +17,44 @@ public static partial class Scenes
 		stage.playerList = new FPPlayer[5];
 		for (int i = 0; i < 5; i++) stage.playerList[i] = PlayerPrefab((FPCharacterID)i);
 		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = 3000, ySize = 800, xFactor = 1, yFactor = 1 } };
-		cam.xBoundaryR = cam.newXboundaryR = 3000;
+		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = StageRight, ySize = 800, xFactor = 1, yFactor = 1 } };
+		cam.xBoundaryR = cam.newXboundaryR = StageRight;
 		cam.yBoundaryB = cam.newYboundaryB = -800;
 		cam.enableFallingKO = true;
 
 		// Terrain: ground with a pit, walls at both ends, one platform to jump on.
 		Terrain("Terrain Solid", PitLeft / 2, GroundY - 200, PitLeft, 400);
-		Terrain("Terrain Solid", (PitRight + 3000) / 2, GroundY - 200, 3000 - PitRight, 400);
+		Terrain("Terrain Solid", (PitRight + StageRight) / 2, GroundY - 200, StageRight - PitRight, 400);
 		Terrain("Terrain Solid", -32, -400, 64, 800);
-		Terrain("Terrain Solid", 3032, -400, 64, 800);
+		Terrain("Terrain Solid", StageRight + 32, -400, 64, 800);
 		Terrain("Terrain Platform", PlatformX, PlatformY - 8, 160, 16);
 
 		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
 		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
 		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
 
-		// The pooled objects the player and the enemies spawn.
+		// The pooled objects the player, the items and the enemies spawn.
 		Effect<HitSpark>();
 		Effect<GuardFlash>();
+		Effect<Spark>("sprites", 1, "spriteAngle", new float[1]);
+		Effect<Glass>();
+		Effect<Debris>("sfxDebris", 1);
+		Effect<Dust>();
+		Effect<SmokeBlast>();
+		Effect<WhiteBurst>();
+		Effect<HitBlock>();
+		Effect<Splash>();
+		Effect<Shade>();
+		Effect<ShadeTrail>();
+		Effect<Explosion>("childParticles", new FPChildSprite[0], "hbTouch", Box(32, 32));
+		Effect<BigExplosion>("shrapnel", new FPChildSprite[0], "shrapnelFrames", 1);
+		Effect<Warning>();
+		Effect<CrystalBonus>();
+		Effect<InvincibilityStar>();
+		Effect<ShieldHit>();
+		Effect<ShieldOrb>();
+		Effect<LinePulse>().gameObject.AddComponent<LineRenderer>();
+		Effect<ProjectileBasic>();
 		for (int i = 0; i < 2; i++) Enemy(new Vector3(760 + i * 500, GroundY + 64, 0));
 		FPCrushZone crush = Build.Obj<FPCrushZone>("Crush Zone");
 		crush.hbTouch = new FPHitBox { left = -(PitRight - PitLeft) / 2, right = (PitRight - PitLeft) / 2, top = 64, bottom = -32, enabled = true };
@@ -41,14 +63,119 @@ public static partial class Scenes
 		Build.Fill(checkpoint, "range", new Vector2(64, 128), "deleteObjects", 0, "enableObjects", 0);
 		checkpoint.transform.position = new Vector3(CheckpointX, GroundY + 32, 0);
 
+		Pickups(stage);
+		Gadgets();
+		Enemies();
+
 		FPHudMaster hud = Hud();
 		FPScreenTransition transition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
 		transition.stageHud = hud;
 		transition.transitionSpeed = 16;
 		PauseMenu();
+		Place<ItemStarCard>(StarCardX, GroundY + 48, "stageHud", hud, "resultsMenu", ResultsMenu());
 	}
 
-	static FPPlayer PlayerPrefab(FPCharacterID id)
+	/// <summary>Where each item, gadget and enemy stands (the player's centre height on the ground is Floor).</summary>
+	public const float Floor = GroundY + 32, CrystalX = 240, PetalX = 380, CoreX = 600, ItemBoxX = 2650, FloatingBoxX = 2750,
+		SpeedGateX = 2900, SpringX = 3100, DoorX = 3400, TargetDoorX = 3700, MovingPlatformX = 4000, CollapsingPlatformX = 4350,
+		PushBlockX = 4700, WaterX = 5100, BreakableX = 5500, EmitterX = 5800, BumperX = 6100, BladeBombX = 6700, DrakeFlyX = 7200,
+		KakuganX = 7700, KeonX = 8200, SpikeX = 8700, ExitTargetX = 9300;
+
+	/// <summary>A row of crystals, a petal and a core on the way to the first enemy; past the pit a box holding the
+	/// stage's gold gem (listed in the stage's items), a floating box of crystals and a speed gate.</summary>
+	static void Pickups(FPStage stage)
+	{
+		for (int i = 0; i < 5; i++) Place<ItemCrystal>(CrystalX + i * 24, Floor);
+		Place<ItemPetal>(PetalX, Floor);
+		Place<ItemCore>(CoreX, Floor);
+		Place<ItemGoldGem>(-200, -200); // the pool the box throws the gem from
+		ItemBox box = Place<ItemBox>(ItemBoxX, GroundY + 24, "itemType", FPItemBoxTypes.BOX_GOLDGEM, "sfxShield", 0, "sfxExplodeChain", 0);
+		Solid(box, "Terrain Solid", 40, 48);
+		stage.itemList = new[] { box.gameObject };
+		Place<ItemFloatingBox>(FloatingBoxX, GroundY + 96, "itemType", FPItemFloatingBoxTypes.BOX_CRYSTALS);
+		SpeedGate gate = Place<SpeedGate>(SpeedGateX, GroundY + 64, "gateWidth", 32f, "gateHeight", 64f, "orbSprites", 4,
+			"hbTouch", Box(16, 64));
+		gate.childOrbs = new[] { Build.Prefab<SpriteRenderer>("Gate Orb").gameObject.AddComponent<FPChildSprite>() };
+	}
+
+	/// <summary>A spring, two doors leading to each other, moving, collapsing and pushed platforms, a pool of water,
+	/// a breakable wall with an emitter firing explosive shots at it, a bumper and the exit zone past the pit.</summary>
+	static void Gadgets()
+	{
+		Solid(Place<Spring>(SpringX, GroundY + 8, "springStrength", 16f, "springFrames", 6), "Terrain Solid", 32, 16);
+		FPDoor door = Place<FPDoor>(DoorX, Floor, "hbTouch", Box(24, 32), "hinges", 2, "depthBlocks", 2);
+		FPDoor target = Place<FPDoor>(TargetDoorX, Floor, "hbTouch", Box(24, 32), "hinges", 2, "depthBlocks", 2, "targetDoor", door);
+		door.targetDoor = target;
+		Solid(Place<FPMovingPlatform>(MovingPlatformX, GroundY + 96, "amplitudeX", 96f, "platformSpeed", 1f), "Terrain Platform", 96, 16);
+		FPCollapsingPlatform collapsing = Place<FPCollapsingPlatform>(CollapsingPlatformX, GroundY + 96, "hbTouch", Box(48, 24), "segments", 4);
+		Solid(collapsing, "Terrain Platform", 96, 16);
+		Solid(Place<FPPushBlock>(PushBlockX, GroundY + 32), "Terrain Solid", 64, 64);
+		Place<FPWaterSquare>(WaterX, GroundY + 96, "hbTouch", new FPHitBox { left = -150, right = 150, top = 96, bottom = -96, enabled = true });
+		Solid(Place<FPBreakable>(BreakableX, GroundY + 64, "hbSolid", Box(20, 64), "debrisSprites", 4), "Terrain Solid", 32, 128);
+		ProjectileEmitter emitter = Build.Obj<ProjectileEmitter>("Projectile Emitter");
+		Build.Fill(emitter, "startSpeed", new Vector2(-4, 0), "delay", 90f, "faction", "Enemy", "explodeType", FPExplodeType.EXPLOSION);
+		emitter.transform.position = new Vector3(EmitterX, Floor, 0);
+		Solid(Place<FPBumper>(BumperX, GroundY + 16, "strength", 12f), "Terrain Solid", 48, 32);
+		Transform exitTarget = new GameObject("Exit Target").transform;
+		exitTarget.position = new Vector3(ExitTargetX, Floor, 0);
+		FPExitZone exit = Build.Obj<FPExitZone>("Exit Zone");
+		Build.Fill(exit, "range", new Vector2(40, 64), "targetLocation", exitTarget, "nextScene", "");
+		exit.transform.position = new Vector3(ExitZoneX, Floor, 0);
+	}
+
+	/// <summary>The enemies and hazards, each far enough from the next to be met alone: a homing blade bomb, a drake
+	/// that shoots, a chasing mine, a burrowing enemy and a strip of spikes.</summary>
+	static void Enemies()
+	{
+		Place<BladeBomb>(BladeBombX, GroundY + 96, "health", 1f, "hbWeakpoint", Box(16, 16), "detectionRange", 200f, "maxSpeed", 4f, "enablePhysics", true,
+			"halfWidth", 16f, "halfHeight", 16f);
+		DrakeFly drake = Place<DrakeFly>(DrakeFlyX, Floor, "health", 3f, "hbWeakpoint", Box(20, 16), "flySpeed", 1f, "flyHeight", 16f,
+			"flyRange", 64f, "bodySpacing", 20f, "shotVelocityX", -4f, "debrisSprites", 4);
+		drake.body = new[] { Build.Prefab<SpriteRenderer>("Drake Body").gameObject.AddComponent<FPChildSprite>() };
+		Place<KakuganMine>(KakuganX, GroundY + 96, "hbTouch", Box(12, 12), "hbDetect", Box(160, 160), "turnSpeed", 4f, "maxSpeed", 3f);
+		Place<Keon>(KeonX, Floor, "health", 2f, "hbWeakpoint", Box(16, 24), "hbAttack", Box(16, 24), "detectRange", new Vector2(200, 100),
+			"enablePhysics", true, "halfWidth", 16f, "halfHeight", 24f, "debrisSprites", 4);
+		SpikeTerrain spikes = Build.Obj<SpikeTerrain>("Spikes");
+		Build.Fill(spikes, "hbTouch", new FPHitBox { left = -64, right = 64, top = 16, bottom = -8, enabled = true }, "textureMaterial", 0);
+		spikes.transform.position = new Vector3(SpikeX, GroundY, 0);
+	}
+
+	/// <summary>A hitbox of the given half width and half height around the object.</summary>
+	static FPHitBox Box(float halfWidth, float halfHeight) => new FPHitBox { left = -halfWidth, right = halfWidth, top = halfHeight, bottom = -halfHeight, enabled = true };
+
+	/// <summary>A stage object at (x, y): a sprite with an animator and T, with fields as Build.Fill sets them.</summary>
+	static T Place<T>(float x, float y, params object[] spec) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.AddComponent<SpriteRenderer>();
+		go.AddComponent<Animator>();
+		T c = go.AddComponent<T>();
+		Build.Fill(c, spec);
+		go.transform.position = new Vector3(x, y, 0);
+		return c;
+	}
+
+	/// <summary>Gives a stage object a box collider of terrain that the player stands on or runs into.</summary>
+	static void Solid(Component c, string tag, float w, float h)
+	{
+		c.gameObject.tag = tag;
+		c.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
+	}
+
+	/// <summary>The results screen's prefab: header, time, crystals, lives, items and total panels, one button.</summary>
+	static FPResultsMenu ResultsMenu()
+	{
+		FPResultsMenu results = Build.Prefab<FPResultsMenu>("Results Menu", "objectList", 11, "pfButtons", 1, "menuSpritesRegular", 1,
+			"menuSpritesSelected", 1, "headerSprite", 2, "adventureCutscene", new FPResultsMenuSceneChange[0]);
+		foreach (int text in new[] { FPResultsMenu.PF_TIMETEXT, FPResultsMenu.PF_GEMSTEXT }) results.objectList[text].AddComponent<TextMesh>();
+		results.pfHudDigit = Digit("Results Digit");
+		results.pfHudPowerup = Digit("Results Item Icon", 60);
+		results.potionSlot = Digit("Results Bottle");
+		results.potionSprite = Digit("Results Potion");
+		return results;
+	}
+
+static FPPlayer PlayerPrefab(FPCharacterID id)
 	{
 		GameObject go = Engine.CreatePrefab("Player " + id);
 		go.AddComponent<SpriteRenderer>();
@@ -60,10 +187,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>A scene instance of a pooled effect, so its type registers and can be spawned.</summary>
-	static void Effect<T>() where T : FPBaseObject
-	{
-		Build.Obj<Animator>(typeof(T).Name).gameObject.AddComponent<SpriteRenderer>().gameObject.AddComponent<T>();
-	}
+	static T Effect<T>(params object[] spec) where T : FPBaseObject => Place<T>(0, 0, spec);
 
 	static void Terrain(string tag, float x, float y, float w, float h)
 	{

@@ -171,4 +171,44 @@ public class StageTests : GameTest
 		RunUntil(() => scenesLoaded.Last() == "MainMenu", 200);
 		Assert.Empty(Errors);
 	}
+
+	/// <summary>Puts the player on the ground at x, standing still, and lets the camera and objects there catch up.</summary>
+	static FPPlayer Teleport(float x, float y = Scenes.Floor)
+	{
+		FPPlayer p = Player;
+		p.position = new Vector2(x, y);
+		p.velocity = Vector2.zero;
+		p.groundVel = 0;
+		p.direction = FPDirection.FACING_RIGHT;
+		Engine.Run(30);
+		return p;
+	}
+
+	static T Nearest<T>(float x) where T : Component => Engine.AllComponents<T>().OrderBy(c => Mathf.Abs(c.transform.position.x - x)).First();
+
+	[Fact] // J16: crystals count on the HUD and toward a life, a petal heals, a box breaks under an attack and gives the stage's gold gem
+	public void ItemsAreCollectedCountedAndReleased()
+	{
+		FPPlayer p = Enter();
+		p.health = 5;
+		p.crystals = 3; // three crystals short of the next life
+		Hold(KeyCode.RightArrow, () => p.position.x > Scenes.CoreX + 20);
+		Engine.Release(KeyCode.RightArrow);
+		Engine.Run(10);
+		Assert.Equal(5, p.totalCrystals);
+		Assert.Equal(3, p.lives);
+		Assert.Equal(p.extraLifeCost - 2, p.crystals);
+		Assert.Equal(6, p.health);
+		Assert.Equal(1, p.cores);
+		Hold(KeyCode.LeftArrow, () => p.position.x < Scenes.CrystalX - 20);
+		Assert.Equal(5, p.totalCrystals); // taken crystals are gone
+
+		Teleport(Scenes.ItemBoxX - 50);
+		Tap(KeyCode.X);
+		Engine.Run(20);
+		Assert.Single(Engine.AllComponents<ItemGoldGem>(), g => g.isActiveAndEnabled && g.state == g.State_Released);
+		Hold(KeyCode.RightArrow, () => FPSaveManager.totalGoldGems == 1, 60);
+		Assert.Equal(1, FPSaveManager.stageCollectables[1].status[0]);
+		Assert.Empty(Errors);
+	}
 }
