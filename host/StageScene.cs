@@ -1,6 +1,7 @@
 // The demo stage as the engine's scene data would hold it: terrain boxes, the player prefabs, spawn point,
 // HUD, pause menu, checkpoint, pickups, gadgets, enemies, a pit to fall in, a crush zone and the star card with
 // its results screen. What happens there is the game's own code.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -106,11 +107,12 @@ public static partial class Scenes
 		FPDoor door = Place<FPDoor>(DoorX, Floor, "hbTouch", Box(24, 32), "hinges", 2, "depthBlocks", 2);
 		FPDoor target = Place<FPDoor>(TargetDoorX, Floor, "hbTouch", Box(24, 32), "hinges", 2, "depthBlocks", 2, "targetDoor", door);
 		door.targetDoor = target;
+		foreach (SpriteRenderer hinge in door.hinges.Concat(target.hinges)) hinge.sprite = new Sprite { rect = new Rect(0, 0, 32, 96) };
 		Solid(Place<FPMovingPlatform>(MovingPlatformX, GroundY + 96, "amplitudeX", 96f, "platformSpeed", 1f), "Terrain Platform", 96, 16);
-		FPCollapsingPlatform collapsing = Place<FPCollapsingPlatform>(CollapsingPlatformX, GroundY + 96, "hbTouch", Box(48, 24), "segments", 4);
+		FPCollapsingPlatform collapsing = Place<FPCollapsingPlatform>(CollapsingPlatformX, GroundY + 96, "hbTouch", Box(48, 24), "segments", 8);
 		Solid(collapsing, "Terrain Platform", 96, 16);
-		Solid(Place<FPPushBlock>(PushBlockX, GroundY + 32), "Terrain Solid", 64, 64);
-		Place<FPWaterSquare>(WaterX, GroundY + 96, "hbTouch", new FPHitBox { left = -150, right = 150, top = 96, bottom = -96, enabled = true });
+		Solid(Place<FPPushBlock>(PushBlockX, GroundY + 32, "enablePhysics", true, "halfWidth", 32f, "halfHeight", 32f), "Terrain Solid", 64, 64);
+		Place<FPWaterSquare>(WaterX, GroundY + 200, "hbTouch", Box(150, 200));
 		Solid(Place<FPBreakable>(BreakableX, GroundY + 64, "hbSolid", Box(20, 64), "debrisSprites", 4), "Terrain Solid", 32, 128);
 		ProjectileEmitter emitter = Build.Obj<ProjectileEmitter>("Projectile Emitter");
 		Build.Fill(emitter, "startSpeed", new Vector2(-4, 0), "delay", 90f, "faction", "Enemy", "explodeType", FPExplodeType.EXPLOSION);

@@ -211,4 +211,46 @@ public class StageTests : GameTest
 		Assert.Equal(1, FPSaveManager.stageCollectables[1].status[0]);
 		Assert.Empty(Errors);
 	}
+
+	[Fact] // J17: spring, doors, moving platform, push block, water, breakable wall, bumper and the exit zone act on the player
+	public void GadgetsMoveThePlayer()
+	{
+		FPPlayer p = Enter();
+		Teleport(Scenes.SpringX - 60);
+		Hold(KeyCode.RightArrow, () => p.velocity.y > 10, 60);
+
+		Teleport(Scenes.DoorX);
+		Engine.Press(KeyCode.UpArrow);
+		RunUntil(() => Mathf.Abs(p.position.x - Scenes.TargetDoorX) < 1, 300);
+		Engine.Release(KeyCode.UpArrow);
+
+		Teleport(Scenes.MovingPlatformX, Scenes.GroundY + 96 + 8 + 32);
+		Collider2D platform = Nearest<FPMovingPlatform>(Scenes.MovingPlatformX).GetComponent<Collider2D>();
+		Assert.Equal(platform, p.colliderGround);
+		float x = p.position.x;
+		Engine.Run(20);
+		Assert.NotEqual(x, p.position.x);
+		Assert.Equal(platform, p.colliderGround);
+
+		Teleport(Scenes.PushBlockX - 80);
+		FPPushBlock block = Nearest<FPPushBlock>(Scenes.PushBlockX);
+		x = block.position.x;
+		Hold(KeyCode.RightArrow, () => block.position.x > x + 16, 120);
+
+		Teleport(Scenes.WaterX);
+		Assert.NotNull(p.targetWaterSurface);
+		float top = p.position.y;
+		Engine.Press(KeyCode.Z);
+		for (int i = 0; i < 90; i++, Engine.Step()) top = Mathf.Max(top, p.position.y);
+		Engine.Release(KeyCode.Z);
+		Assert.True(top > Scenes.Floor + 150, "water halves gravity: a jump rises higher"); // on land about 108
+
+		Teleport(Scenes.BreakableX - 100);
+		FPBreakable wall = Nearest<FPBreakable>(Scenes.BreakableX);
+		RunUntil(() => wall.broken, 300);
+
+		Teleport(Scenes.ExitZoneX - 80);
+		Hold(KeyCode.RightArrow, () => p.position.x > Scenes.ExitTargetX - 1, 200);
+		Assert.Empty(Errors);
+	}
 }
