@@ -1,0 +1,264 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Adventure mode: the world map scene, its location box, item sets, shop, pause, jukebox, album, missions, badges.</summary>
+public class AdventureTests : MenuTest
+{
+	/// <summary>Loads the world map and runs until it takes input (Z confirms there: Return is also Pause).</summary>
+	static MenuWorldMap StartMap()
+	{
+		Engine.LoadScene("AdventureMenu");
+		Engine.Run(10);
+		return Find<MenuWorldMap>();
+	}
+
+	/// <summary>Taps a direction and lets the player icon walk the road.</summary>
+	static void Walk(KeyCode direction)
+	{
+		Tap(direction);
+		Engine.Run(60);
+	}
+
+	/// <summary>Opens the global pause and enters folder n (0 inventory, 1 log, 2 badges, 3 misc).</summary>
+	static MenuGlobalPause OpenFolder(int n)
+	{
+		Key(KeyCode.Escape);
+		MenuGlobalPause pause = Open<MenuGlobalPause>();
+		for (int i = 0; i < n; i++) Key(KeyCode.DownArrow);
+		Key(KeyCode.RightArrow);
+		return pause;
+	}
+
+	static string StateOf(MenuGlobalPause pause) => pause.state.Method.Name;
+
+	[Fact] // J25: a joined location is reached and kept when a menu opens; nothing is joined left of the hub
+	public void WalkingReachesJoinedLocationsOnly()
+	{
+		StartMap();
+		Walk(KeyCode.LeftArrow);
+		Key(KeyCode.Escape);
+		Open<MenuGlobalPause>();
+		Assert.Equal(1, FPSaveManager.lastMap);
+		Assert.Equal(Scenes.MapHub, FPSaveManager.lastMapLocation);
+		Key(KeyCode.Escape);
+		Assert.Null(Find<MenuGlobalPause>());
+		Walk(KeyCode.LeftArrow);
+		Key(KeyCode.Z);
+		Open<MenuWorldMapConfirm>();
+		Assert.Equal(Scenes.MapHub, FPSaveManager.lastMapLocation);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J26: Start in the location box wipes to the demo stage through Loading
+	public void LocationBoxStartsTheDemoStage()
+	{
+		Engine.RegisterScene(Scenes.DemoStage, () => { });
+		FPStage.checkpointEnabled = true;
+		StartMap();
+		Key(KeyCode.Z);
+		Open<MenuWorldMapConfirm>();
+		Key(KeyCode.Z);
+		RunUntil(() => scenesLoaded.Count == 3, 300);
+		Assert.Equal(new[] { "AdventureMenu", "Loading", Scenes.DemoStage }, scenesLoaded);
+		Assert.Equal(Scenes.DemoStage, FPSaveManager.debugStageName);
+		Assert.False(FPStage.checkpointEnabled);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J27: the second set gets the owned item in its first slot and becomes the active set
+	public void ItemSetChangeIsKept()
+	{
+		FPSaveManager.inventory[(int)FPPowerup.ELEMENT_BURST] = 1;
+		StartMap();
+		Key(KeyCode.Z);
+		Open<MenuWorldMapConfirm>();
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Z);
+		Open<MenuItemSet>();
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Z);
+		Open<MenuItemSelect>();
+		Key(KeyCode.DownArrow); // the first item slot
+		Key(KeyCode.Z);
+		Key(KeyCode.RightArrow); // past "empty" to the owned item
+		Key(KeyCode.Z);
+		Key(KeyCode.UpArrow); // back to the options row: accept
+		Key(KeyCode.Z);
+		RunUntil(() => Find<MenuItemSelect>() == null, 120);
+		Assert.Null(Find<MenuItemSet>());
+		Assert.Equal(1, FPSaveManager.activeItemSet);
+		Assert.Equal(FPPowerup.ELEMENT_BURST, FPSaveManager.itemSets[1].powerups[0]);
+		Assert.Equal(FPPowerup.NONE, FPSaveManager.itemSets[0].powerups[0]);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J28: the hub's quick shop refuses an item dearer than the crystals held, then sells a cheaper one
+	public void ShopSpendsCrystalsOnlyWhenEnough()
+	{
+		FPSaveManager.totalCrystals = 150;
+		StartMap();
+		Walk(KeyCode.LeftArrow);
+		Key(KeyCode.Z);
+		Open<MenuWorldMapConfirm>();
+		Key(KeyCode.RightArrow);
+		Key(KeyCode.Z);
+		Open<MenuShop>();
+		Key(KeyCode.Z); // to BUY, on the first item (300)
+		Key(KeyCode.Z);
+		Assert.Equal(150, FPSaveManager.totalCrystals);
+		Assert.Equal(0, FPSaveManager.inventory[(int)Scenes.ShopItems[0]]);
+		Assert.Null(Find<MenuItemGet>());
+		Key(KeyCode.UpArrow);
+		Key(KeyCode.RightArrow); // the second item (100)
+		Key(KeyCode.Z);
+		Key(KeyCode.Z);
+		Assert.Equal(150 - Scenes.ShopCosts[1], FPSaveManager.totalCrystals);
+		Assert.Equal(1, FPSaveManager.inventory[(int)Scenes.ShopItems[1]]);
+		Assert.NotNull(Find<MenuItemGet>());
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J31: each folder opens and cancel comes back; Save & Quit writes the slot and wipes to MainMenu
+	public void GlobalPauseOpensFoldersAndSavesAndQuits()
+	{
+		FPSaveManager.NewGame(1);
+		StartMap();
+		MenuGlobalPause pause = OpenFolder(0);
+		string[] states = { "State_Inventory", "State_Log", "State_Badges", "State_Misc" };
+		for (int f = 0; f < 4; f++)
+		{
+			if (f > 0)
+			{
+				Key(KeyCode.DownArrow);
+				Key(KeyCode.RightArrow);
+			}
+			Assert.Equal(states[f], StateOf(pause));
+			if (f == 3) break;
+			Key(KeyCode.Escape);
+			Assert.Equal("State_FolderSelect", StateOf(pause));
+		}
+		for (int i = 0; i < 4; i++) Key(KeyCode.DownArrow); // Save & Quit
+		string slot = Path.Combine(dataPath, "1.json");
+		Assert.False(File.Exists(slot)); // the demo writes no Adventure slot
+		FPSaveManager.demoMode = false;
+		try
+		{
+			Key(KeyCode.Z);
+			Assert.True(File.Exists(slot));
+		}
+		finally
+		{
+			FPSaveManager.demoMode = true;
+		}
+		RunUntil(() => scenesLoaded.Count == 3, 300);
+		Assert.Equal(new[] { "AdventureMenu", "Loading", "MainMenu" }, scenesLoaded);
+		Assert.Equal(2, FPSaveManager.menuToLoad);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J32: the jukebox plays the chosen track; Done puts the map's song back
+	public void JukeboxPlaysTheTrackAndRestoresTheSong()
+	{
+		FPSaveManager.musicTracks[1] = true;
+		StartMap();
+		Assert.Equal("Map Music", FPAudio.GetCurrentMusic().name);
+		OpenFolder(3);
+		Key(KeyCode.Z);
+		MenuJukebox jukebox = Open<MenuJukebox>();
+		Key(KeyCode.Z);
+		Assert.Same(jukebox.music[1], FPAudio.GetCurrentMusic());
+		for (int i = 0; i < 3; i++) Key(KeyCode.DownArrow); // Done
+		Key(KeyCode.Z);
+		Assert.Equal("Map Music", FPAudio.GetCurrentMusic().name);
+		RunUntil(() => Find<MenuJukebox>() == null, 120);
+		Engine.Run(2);
+		Assert.Equal("State_Misc", StateOf(Find<MenuGlobalPause>()));
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J34: the mission location's prompt closes on cancel and on confirm wipes to the mission's scene
+	public void MissionPromptLoadsItsScene()
+	{
+		Engine.RegisterScene(Scenes.MissionScene, () => { });
+		StartMap();
+		Walk(KeyCode.RightArrow);
+		Key(KeyCode.Z);
+		Open<MenuBasic>();
+		Key(KeyCode.Escape);
+		Assert.Null(Find<MenuBasic>());
+		Key(KeyCode.Z);
+		Open<MenuBasic>();
+		Key(KeyCode.Z);
+		RunUntil(() => scenesLoaded.Count == 3, 300);
+		Assert.Equal(new[] { "AdventureMenu", "Loading", Scenes.MissionScene }, scenesLoaded);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J34: with the arc started, the map opens on the mission cards; Go marks the card's path and wipes to its scene
+	public void MissionCardLoadsItsScene()
+	{
+		Engine.RegisterScene(Scenes.DemoStage, () => { });
+		FPSaveManager.storyFlag[(int)FPStoryFlagList.Arc1_Intro] = 1;
+		StartMap();
+		Open<MenuMission>();
+		Key(KeyCode.RightArrow);
+		Key(KeyCode.Z);
+		Key(KeyCode.Z);
+		RunUntil(() => scenesLoaded.Count == 3, 300);
+		Assert.Equal(1, FPSaveManager.storyFlag[(int)FPStoryFlagList.Player_BrevonShame_1]);
+		Assert.Equal(0, FPSaveManager.storyFlag[(int)FPStoryFlagList.Player_DragonValley_1]);
+		Assert.Equal(new[] { "AdventureMenu", "Loading", Scenes.DemoStage }, scenesLoaded);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J12: back on the map after a menu, a badge whose condition holds unlocks with its message; the gallery shows it
+	public void BadgeUnlocksAndTheGalleryShowsIt()
+	{
+		for (int i = (int)FPPowerup.WOOD_CHARM; i <= (int)FPPowerup.METAL_CHARM; i++) FPSaveManager.inventory[i] = 1;
+		FPSaveManager.demoMode = false;
+		try
+		{
+			StartMap();
+			Key(KeyCode.Z);
+			Open<MenuWorldMapConfirm>();
+			Key(KeyCode.Escape);
+			Key(KeyCode.Escape);
+			Assert.Null(Find<MenuWorldMapConfirm>());
+			RunUntil(() => FPSaveManager.badges[FPSaveManager.BADGE_ALLCHARMS] == 1, 60);
+			Assert.Equal(FPSaveManager.BADGE_ALLCHARMS, Find<BadgeMessage>().id);
+		}
+		finally
+		{
+			FPSaveManager.demoMode = true;
+		}
+		Engine.LoadScene("Gallery");
+		Engine.Run(10);
+		MenuGallery gallery = Find<MenuGallery>();
+		Assert.Same(gallery.badgeSprites[FPSaveManager.BADGE_ALLCHARMS], gallery.badges[FPSaveManager.BADGE_ALLCHARMS].sprite);
+		Assert.Same(gallery.badgeBlankSprites[1], gallery.badges[FPSaveManager.BADGE_ALLSTONES].sprite);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J12: the album shows only unlocked pictures, steps and wraps; cancel hands back to the pause
+	public void AlbumStepsThroughUnlockedPictures()
+	{
+		FPSaveManager.galleryUnlock[2] = true;
+		FPSaveManager.galleryUnlock[5] = true;
+		StartMap();
+		OpenFolder(3);
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Z);
+		MenuAlbum album = Open<MenuAlbum>();
+		Assert.Same(album.pictures[2], album.picture.sprite);
+		Key(KeyCode.RightArrow);
+		Assert.Same(album.pictures[5], album.picture.sprite);
+		Key(KeyCode.RightArrow);
+		Assert.Same(album.pictures[2], album.picture.sprite);
+		Key(KeyCode.Escape);
+		RunUntil(() => Find<MenuAlbum>() == null, 60);
+		Engine.Run(2);
+		Assert.Equal("State_Misc", StateOf(Find<MenuGlobalPause>()));
+		Assert.Empty(Errors);
+	}
+}
