@@ -17,8 +17,8 @@ public static partial class Scenes
 	public static readonly FPPowerup[] ShopItems = { FPPowerup.MAX_LIFE_UP, FPPowerup.ELEMENT_BURST, FPPowerup.MORE_PETALS, FPPowerup.NONE };
 	public static readonly int[] ShopCosts = { 300, 100, 200, 50 };
 
-	// The badge grid of MenuGallery and of MenuGlobalPause's badge folder (same field names): 7 columns, 3 rows shown.
-	static readonly object[] BadgeGrid = { "badgeOrder", Enumerable.Range(0, FPSaveManager.BADGE_MERGA + 1).ToArray(), "badges", 21,
+	/// <summary>The badge grid of MenuGallery and of MenuGlobalPause's badge folder (same field names): 7 columns, 3 rows shown.</summary>
+	public static readonly object[] BadgeGrid = { "badgeOrder", Enumerable.Range(0, FPSaveManager.BADGE_MERGA + 1).ToArray(), "badges", 21,
 		"badgeBlankSprites", 2, "badgeSprites", FPSaveManager.BADGE_MERGA + 1 };
 
 	static void AdventureMenu()
@@ -137,7 +137,7 @@ public static partial class Scenes
 			"recordTabs", 5, "recordTabSprites", 2, "recordNames", 5, "recordTimes", 5, "recordRanks", 5, "recordRankSprites", 6,
 			"stageIconSprites", stages, "hudCollectibles", 2, "hudCollectibleSprites", 4, "hudVinylID", new FPMusicTrack[stages],
 			"hudChestItem", new FPPowerup[stages], "npcTabs", 5, "npcTabSprites", 2, "npcNames", 5, "menuOptions", 5,
-			"menuJukebox", jukebox, "menuAlbum", Build.Prefab<MenuAlbum>("MenuAlbum", "pictures", 8), "menuGuide", guide,
+			"menuJukebox", jukebox, "menuAlbum", AlbumMenu(), "menuGuide", guide,
 			"menuSettings", SettingsMenu() }).ToArray());
 		pause.npcPreviewSprite.gameObject.AddComponent<Animator>();
 		// Folder tabs are numbered from 1: inventory (overview, details), log (records, citizens), badges, misc.
@@ -154,6 +154,9 @@ public static partial class Scenes
 		}
 		return pause;
 	}
+
+	/// <summary>The album of gallery pictures (blank placeholders), opened by MenuGlobalPause and MenuMain's gallery.</summary>
+	public static MenuAlbum AlbumMenu() => Build.Prefab<MenuAlbum>("MenuAlbum", "pictures", 8);
 
 	/// <summary>A try that starts at the badge gallery, which the demo's main menu keeps locked.</summary>
 	static void Gallery()
