@@ -24,9 +24,9 @@ public class Watcher
 		{
 			string type = m.GetType().Name;
 			// Menus are the scene's root objects (their parts are children); MenuStartup only starts one.
-			if (!m.isActiveAndEnabled || m.transform.parent != null || !(type.StartsWith("Menu") || type.EndsWith("Menu")) || type == "MenuStartup") continue;
+			if (!m.isActiveAndEnabled || m.transform.parent != null || !(type.StartsWith("Menu") || type.EndsWith("Menu") || type == "FistsOfFrog") || type == "MenuStartup") continue;
 			sb.Append("  ").Append(type);
-			foreach (string name in new[] { "menuSelection", "character", "selectedOption" })
+			foreach (string name in new[] { "menuSelection", "character", "selectedOption", "selectedCard" })
 			{
 				FieldInfo sel = m.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (sel != null && sel.FieldType == typeof(int)) sb.Append(' ').Append(name == "menuSelection" ? "selected" : name).Append('=').Append(sel.GetValue(m));
