@@ -48,10 +48,11 @@ public static partial class Scenes
 			new CardStack { position = new Vector2(-168, -160), spacing = new Vector2(16, 0) },
 			new CardStack { position = new Vector2(168, 160), spacing = new Vector2(-16, 0), rotation = 180 },
 		};
-		cards.elementStacks = Enumerable.Range(0, 5).Select(s => new CardStack
+		// Wood, earth (the centre pile, room for every earth card), water, fire, metal: a slot per rank.
+		var rows = new[] { new Vector2(-200, 48), Vector2.zero, new Vector2(40, 48), new Vector2(-200, -48), new Vector2(40, -48) };
+		cards.elementStacks = rows.Select((at, s) => new CardStack
 		{
-			cardID = new int[s == 1 ? 10 : 9], cardObj = new GameObject[s == 1 ? 10 : 9],
-			position = s == 1 ? new Vector2(0, 0) : new Vector2(s < 1 ? -200 : 40, s % 2 == 0 ? 48 : -48), spacing = s == 1 ? new Vector2(0, 2) : new Vector2(20, 0),
+			cardID = new int[s == 1 ? 10 : 9], cardObj = new GameObject[s == 1 ? 10 : 9], position = at, spacing = s == 1 ? new Vector2(0, 2) : new Vector2(20, 0),
 		}).ToArray();
 	}
 

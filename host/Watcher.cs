@@ -24,7 +24,7 @@ public class Watcher
 		{
 			string type = m.GetType().Name;
 			// Menus are the scene's root objects (their parts are children); MenuStartup only starts one.
-			if (!m.isActiveAndEnabled || m.transform.parent != null || !(type.StartsWith("Menu") || type.EndsWith("Menu") || type == "FistsOfFrog") || type == "MenuStartup") continue;
+			if (!m.isActiveAndEnabled || m.transform.parent != null || !(type.StartsWith("Menu") || type.EndsWith("Menu") || type == "FistsOfFrog" || type == "PlayerDialog") || type == "MenuStartup") continue;
 			sb.Append("  ").Append(type);
 			foreach (string name in new[] { "menuSelection", "character", "selectedOption", "selectedCard" })
 			{
