@@ -13,6 +13,7 @@ public static partial class Scenes
 		Engine.RegisterScene(DemoStage, DemoStage_Build);
 		Engine.RegisterScene("AdventureMenu", AdventureMenu);
 		Engine.RegisterScene("Gallery", Gallery);
+		RegisterDebugScenes();
 	}
 
 	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
