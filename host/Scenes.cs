@@ -45,7 +45,7 @@ public static partial class Scenes
 	{
 		Scaffold(FPTransitionTypes.FADE_IN);
 		MenuSettings settings = SettingsMenu();
-		GameObject gallery = Build.Prefab<MenuGallery>("MenuGallery", "badgeOrder", 0, "badges", 0, "badgeBlankSprites", 0, "badgeSprites", 0).gameObject;
+		GameObject gallery = Build.Prefab<MenuGallery>("MenuGallery", BadgeGrid).gameObject;
 		MenuStageSelect stageSelect = Build.Prefab<MenuStageSelect>("MenuStageSelect", "pfButtons", 2, "menuSpritesRegular", 2, "menuSpritesSelected", 2,
 			"itemSlot", 2, "pfText", 2, "stageID", new[] { 1 }, "sceneToLoad", new[] { DemoStage });
 		stageSelect.pfHudDigit = Build.Child<FPHudDigit>(stageSelect, "Time Digit").gameObject;
@@ -66,7 +66,7 @@ public static partial class Scenes
 			character.characterSprites[i] = wheel;
 		}
 		MenuMain main = Build.Prefab<MenuMain>("MenuMain", "menuOptions", 7, "panels", 4, "characterMenu", character.gameObject,
-			"settingsMenu", settings.gameObject, "badgesMenu", gallery);
+			"settingsMenu", settings.gameObject, "badgesMenu", gallery, "albumMenu", AlbumMenu().gameObject);
 		for (int i = 4; i < 7; i++) main.menuOptions[i].gameObject.SetActive(false); // the gallery's options
 		MenuTitleScreen title = Build.Prefab<MenuTitleScreen>("MenuTitleScreen", "background", 3, "logo", 7, "nextMenu", main.gameObject);
 		MenuSplashScreen splash = Build.Prefab<MenuSplashScreen>("MenuSplashScreen", "nextMenu", title.gameObject);

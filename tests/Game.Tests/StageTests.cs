@@ -253,4 +253,55 @@ public class StageTests : GameTest
 		Hold(KeyCode.RightArrow, () => p.position.x > Scenes.ExitTargetX - 1, 200);
 		Assert.Empty(Errors);
 	}
+
+	[Fact] // J18: the emitter fires, its shot hurts the player; an enemy hit by attacks loses health and is destroyed, dropping its core
+	public void ProjectilesHurtThePlayerAndAttacksDestroyEnemies()
+	{
+		FPPlayer p = Enter();
+		Teleport(Scenes.EmitterX - 150);
+		RunUntil(() => Engine.AllComponents<ProjectileBasic>().Any(s => s.isActiveAndEnabled && s.position.x < Scenes.EmitterX), 120);
+		RunUntil(() => p.state == p.State_Hurt, 120);
+		Assert.True(p.health < p.healthMax);
+
+		Teleport(Scenes.DrakeFlyX - 200);
+		DrakeFly drake = Nearest<DrakeFly>(Scenes.DrakeFlyX);
+		float health = drake.health;
+		int cores = p.cores;
+		for (int i = 0; i < 12 && drake.health > 0; i++)
+		{
+			p.invincibilityTime = 60; // hits taken in the fight do not matter here
+			p.position = new Vector2(drake.position.x - 40, Scenes.Floor);
+			p.direction = FPDirection.FACING_RIGHT;
+			Tap(KeyCode.X);
+			Engine.Run(20);
+			Assert.True(drake.health < health || drake.health <= 0);
+		}
+		RunUntil(() => !drake.isActiveAndEnabled, 200);
+		Hold(KeyCode.RightArrow, () => p.cores > cores, 200); // its core, thrown where it fell
+		Assert.Empty(Errors);
+	}
+
+	[Theory] // J23: the star card stops the clock, the player wins, the results tally time and crystals, keep the faster time and lead back to the menu
+	[InlineData(999999, false)]
+	[InlineData(101, true)]
+	public void StarCardClearsTheStageAndTheResultsSaveIt(int record, bool recordKept)
+	{
+		FPSaveManager.timeRecord[1] = record;
+		FPSaveManager.totalCrystals = 10;
+		FPPlayer p = Enter();
+		Hold(KeyCode.RightArrow, () => p.totalCrystals == 5);
+		Engine.Release(KeyCode.RightArrow);
+		Teleport(Scenes.StarCardX - 100);
+		Hold(KeyCode.RightArrow, () => p.state == p.State_Victory, 60);
+		Assert.False(FPStage.timeEnabled);
+		int time = FPStage.currentStage.milliSeconds + FPStage.currentStage.seconds * 100 + FPStage.currentStage.minutes * 6000;
+		RunUntil(() => Find<FPResultsMenu>() != null, 200);
+		Engine.Run(800); // header, panels, tally
+		Assert.Equal(recordKept ? record : time, FPSaveManager.timeRecord[1]);
+		Tap(KeyCode.Return);
+		RunUntil(() => scenesLoaded.Last() == "MainMenu", 300);
+		Assert.True(FPSaveManager.totalCrystals > 10 + 5, "the 5 crystals and a bonus on them are added");
+		Assert.Equal(4, FPSaveManager.menuToLoad);
+		Assert.Empty(Errors);
+	}
 }
