@@ -145,8 +145,15 @@ public class MenuGameMode : MonoBehaviour {
                     secretGameMode = true;
 
                 FPAudio.PlayMenuSfx(2);
-                targetMenu = Instantiate(characterMenu.gameObject);
-                // Input and this state stop until the character menu is destroyed.
+                // Classic asks first; its prompt hands the character menu on to this menu.
+                if(menuSelection == 1) {
+                    MenuClassicPrompt prompt = Instantiate(warningMenu);
+                    prompt.previousMenu = this;
+                    targetMenu = prompt.gameObject;
+                }
+                else
+                    targetMenu = Instantiate(characterMenu.gameObject);
+                // Input and this state stop until the prompt and the character menu are destroyed.
                 state = new FPObjectState(State_WaitForMenu);
             }
             // Back
