@@ -95,6 +95,7 @@ public static partial class Scenes
 			Build.Fill(wall.gameObject.AddComponent<TutorialBarrier>(), "tutMan", manager, "barrierFlag", i);
 			wall.transform.position = new Vector3(x + BarrierOffset, GroundY + 96, 0);
 			if (lessons[i] == PlayerStates.NEERA_FOCUS) Fuel(new Vector3(x, GroundY + 32, 0));
+			if (lessons[i] == PlayerStates.MILLA_REFLECT) Shooter(new Vector3(x + BarrierOffset - 48, GroundY + 40, 0));
 		}
 
 		// The turret stands in the first lesson (Neera freezes it there); the TV shows that lesson.
@@ -129,5 +130,13 @@ public static partial class Scenes
 		ItemFuel fuel = Build.Obj<ItemFuel>("Item Fuel");
 		Build.Fill(fuel, "iconSprite", 5);
 		fuel.transform.position = at;
+	}
+
+	/// <summary>An emitter shooting left at the player, for Milla's shield to send a shot back.</summary>
+	static void Shooter(Vector3 at)
+	{
+		ProjectileEmitter emitter = Build.Obj<ProjectileEmitter>("Projectile Emitter");
+		Build.Fill(emitter, "faction", "Enemy", "startSpeed", new Vector2(-4, 0), "delay", 120f, "distanceToFire", 400f);
+		emitter.transform.position = at;
 	}
 }
