@@ -413,6 +413,8 @@ public class MenuFile : MonoBehaviour {
 		setForDeletion [fileSelection - 1] = false;
 		files [fileSelection - 1].off.SetActive (false);
 		files [fileSelection - 1].GetComponent <SpriteRenderer> ().sortingOrder = 8;
+		// Called once the new game has started, so its file is kept.
+		newGameMenu = false;
 	}
 	
 	// Update is called once per frame
@@ -628,10 +630,10 @@ public class MenuFile : MonoBehaviour {
 			setForDeletion [fileSelection - 1] = false;
 			files [fileSelection - 1].GetComponent <SpriteRenderer> ().sortingOrder = 8;
 			state = State_Main;
+			
+			// Reset new game flag
+			newGameMenu = false;
 		}
-		
-		// Reset new game flag
-		newGameMenu = false;
 	}
 }
 

@@ -114,13 +114,13 @@ public class FileTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J05: with the mode unlocked, Classic asks first; No goes back, Yes opens the character menu
+	[Fact] // J05: with the mode unlocked, Classic asks first; No goes back to the modes, cancel closes them, Yes opens the character menu
 	public void ModeMenuSetsClassicThroughItsPrompt()
 	{
 		OpenFiles();
 		FPSaveManager.badges[0x3F] = 1;
 		Key(KeyCode.Return);
-		MenuGameMode mode = Open<MenuGameMode>();
+		Open<MenuGameMode>();
 		Key(KeyCode.DownArrow);
 		Key(KeyCode.Return);
 		Assert.Equal(FPGameMode.CLASSIC, FPSaveManager.gameMode);
@@ -128,8 +128,11 @@ public class FileTests : MenuTest
 		Key(KeyCode.DownArrow);
 		Key(KeyCode.Return);
 		Assert.Null(Find<MenuClassicPrompt>());
-		Key(KeyCode.UpArrow);
-		Assert.Equal(0, mode.menuSelection);
+		Key(KeyCode.Escape);
+		Key(KeyCode.Escape);
+		Assert.Null(Find<MenuGameMode>());
+		Key(KeyCode.Return);
+		Open<MenuGameMode>();
 		Key(KeyCode.DownArrow);
 		Key(KeyCode.Return);
 		Open<MenuClassicPrompt>();
@@ -142,12 +145,13 @@ public class FileTests : MenuTest
 	[Fact] // J04, J05: cancel backs out of character select to the slots (nothing saved), then closes the file screen
 	public void CancelBacksOutOfTheNewGame() => OutsideDemo(() =>
 	{
-		OpenFiles();
+		MenuFile menu = OpenFiles();
 		Key(KeyCode.Return);
 		Open<MenuCharacterSelect>();
 		Key(KeyCode.Escape);
 		Assert.Null(Find<MenuCharacterSelect>());
 		Assert.False(File.Exists(SlotFile(1)));
+		Assert.True(menu.files[0].off.activeSelf); // still an empty slot
 		Key(KeyCode.Escape);
 		Assert.NotNull(Find<MenuFile>());
 		Key(KeyCode.Escape);
