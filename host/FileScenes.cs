@@ -47,7 +47,7 @@ public static partial class Scenes
 
 	/// <summary>
 	/// A tutorial stage: ground, the character's lessons (a zone asking for a move and the barrier it bursts),
-	/// a TV showing the first lesson, a turret and a fuel item. The last lesson's flag clears the stage.
+	/// what a lesson needs (the fuel, a shooter), a TV showing the first lesson and a turret. The last lesson's flag clears the stage.
 	/// </summary>
 	static void Tutorial(FPCharacterID who)
 	{
@@ -106,16 +106,10 @@ public static partial class Scenes
 		TutorialTV tv = Build.Obj<TutorialTV>("Tutorial TV");
 		Build.Fill(tv, "tutorialAnimation", who switch
 		{
-			FPCharacterID.CAROL => WhichAnimation.ANY_RUN,
 			FPCharacterID.MILLA => WhichAnimation.MILLA_BLASTER,
 			FPCharacterID.NEERA => WhichAnimation.NEERA_LASSO,
 			_ => WhichAnimation.ANY_RUN,
-		}, "tutorialButton", who switch
-		{
-			FPCharacterID.MILLA => WhichInput.SPECIAL,
-			FPCharacterID.NEERA => WhichInput.SPECIAL,
-			_ => WhichInput.RIGHT,
-		});
+		}, "tutorialButton", who == FPCharacterID.MILLA || who == FPCharacterID.NEERA ? WhichInput.SPECIAL : WhichInput.RIGHT);
 		tv.transform.position = new Vector3(LessonX - 96, GroundY + 96, 0);
 
 		FPScreenTransition transition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
