@@ -14,6 +14,7 @@ public static partial class Scenes
 		Engine.RegisterScene("AdventureMenu", AdventureMenu);
 		Engine.RegisterScene("Gallery", Gallery);
 		RegisterDebugScenes();
+		RegisterFileScenes();
 	}
 
 	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
