@@ -24,16 +24,20 @@ public class Watcher
 		{
 			string type = m.GetType().Name;
 			// Menus are the scene's root objects (their parts are children); MenuStartup only starts one.
-			if (!m.isActiveAndEnabled || m.transform.parent != null || !(type.StartsWith("Menu") || type.EndsWith("Menu")) || type == "MenuStartup") continue;
+			// Dialog boxes show their texts too; the NPC controller's box is an object of its own.
+			bool dialog = type.EndsWith("Dialog") || type == "NPCController";
+			if (!m.isActiveAndEnabled || m.transform.parent != null || !(type.StartsWith("Menu") || type.EndsWith("Menu") || dialog) || type == "MenuStartup") continue;
+			Component shown = m is NPCController npc && npc.dialogBox != null ? npc.dialogBox.transform : m;
+			var texts = shown.GetComponentsInChildren<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " "))
+				.Concat(shown.GetComponentsInChildren<SuperTextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " ")));
+			string joined = string.Join(" | ", texts);
+			if (dialog && joined.Length == 0) continue;
 			sb.Append("  ").Append(type);
 			foreach (string name in new[] { "menuSelection", "character", "selectedOption" })
 			{
 				FieldInfo sel = m.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (sel != null && sel.FieldType == typeof(int)) sb.Append(' ').Append(name == "menuSelection" ? "selected" : name).Append('=').Append(sel.GetValue(m));
 			}
-			var texts = m.GetComponentsInChildren<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " "))
-				.Concat(m.GetComponentsInChildren<SuperTextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " ")));
-			string joined = string.Join(" | ", texts);
 			if (joined.Length > 0) sb.Append(" texts: ").Append(joined);
 			sb.Append('\n');
 		}

@@ -431,7 +431,8 @@ public class FPPlayer : FPBaseObject
 		if (speed == 0)
 		{
 			idleTimer += FPStage.deltaTime;
-			SetPlayerAnimation("Idle");
+			// A player seated by a chair stays seated until moving.
+			if (currentAnimation != "Sit" && currentAnimation != "Sit_Loop") SetPlayerAnimation("Idle");
 		}
 		else if (speed > 14)
 		{
@@ -769,7 +770,7 @@ public class FPPlayer : FPBaseObject
 		{
 			return;
 		}
-		SetPlayerAnimation("Crouching");
+		if (currentAnimation != "Sit" && currentAnimation != "Sit_Loop") SetPlayerAnimation("Crouching");
 		if (!input.down)
 		{
 			state = State_Ground;

@@ -121,6 +121,11 @@ public class NPCController : MonoBehaviour
 		dialogBox.transform.localScale = new Vector3((dialogBox.transform.localScale.x * (t - 1.0f) + 1.0f) / t, 1.0f, 1.0f);
 		arrow.transform.localScale = new Vector3(0.0f, 0.0f, 0.0f);
 		
+		// Input is read here too, so a confirm left from the last talk's option cannot skip the
+		// first line of the next one.
+		if (FPStage.state != FPStageState.STATE_PAUSED)
+			FPStage.UpdateMenuInput(false);
+		
 		// After 15 time units, snap to full width and only then write the text, so it never shows
 		// in a half-open box.
 		if (openTimer >= 15.0f)

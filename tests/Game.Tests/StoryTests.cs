@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The story scenes through the host's builders: hub NPCs, cutscenes, time capsules and audio logs, credits.</summary>
+public class StoryTests : GameTest
+{
+	static FPPlayer Player => GameObject.Find("Player 1")?.GetComponent<FPPlayer>();
+
+	/// <summary>Loads a scene and runs until its objects are registered.</summary>
+	static void Enter(string scene)
+	{
+		Engine.LoadScene(scene);
+		RunUntil(() => FPStage.objectsRegistered, 20);
+	}
+
+	/// <summary>Holds key until the condition holds, then releases it.</summary>
+	static void Hold(KeyCode key, Func<bool> until, int max = 600)
+	{
+		Engine.Press(key);
+		RunUntil(until, max);
+		Engine.Release(key);
+		Engine.Step();
+	}
+
+	/// <summary>Taps a key, then lets the input delays pass.</summary>
+	static void Key(KeyCode key, int wait = 20)
+	{
+		Tap(key);
+		Engine.Run(wait);
+	}
+
+	/// <summary>A blank scene standing for one another helper builds, so a test sees that the game asked for it.</summary>
+	static void Placeholder(string scene) => Engine.RegisterScene(scene, () => Scenes.Scaffold(FPTransitionTypes.FADE_IN));
+
+	static string NpcText => NPCController.stage.dialogBox.GetComponentsInChildren<MenuText>()[1].GetComponent<SuperTextMesh>().text;
+
+	[Fact] // J29: Up beside the NPC opens its dialog, Confirm steps through it, options set flags and open the shop; the zone plays once; the chair
+	public void HubNpcTalksSetsFlagsOpensTheShopAndTheZonePlaysOnce()
+	{
+		Enter(Scenes.Hub);
+		RunUntil(() => Player != null && Player.inputMethod != null, 100);
+		FPHubNPC npc = Find<FPHubNPC>();
+		FPHubNPCPartner partner = npc.GetComponentInChildren<FPHubNPCPartner>();
+		Hold(KeyCode.RightArrow, () => Player.position.x > Scenes.NpcX - 90);
+		RunUntil(() => Player.groundVel == 0, 60);
+		Tap(KeyCode.UpArrow);
+		RunUntil(() => NpcText == npc.dialog[0].lines[0].text, 60);
+		Assert.Equal(1, FPSaveManager.npcFlag[FPSaveManager.GetNPCNumber(npc.NPCName)]);
+		Assert.Null(partner.transform.parent);
+		Key(KeyCode.Return);
+		Assert.Equal(npc.dialog[0].lines[1].text, NpcText);
+		Key(KeyCode.Return);
+		Key(KeyCode.Return);
+		// Options: Shop, Open the gate, Bye.
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Return, 60);
+		Assert.True(FPSaveManager.stageDoorFlags[1]);
+		Assert.Equal("", NpcText);
+		Assert.True(partner.onGround);
+
+		// The zone's lines play as the player walks in, and not again on the way back; down on the chair sits.
+		PlayerDialog zoneBox = GameObject.Find("Zone Dialog Box").GetComponent<PlayerDialog>();
+		Hold(KeyCode.RightArrow, () => FPSaveManager.activatedDialogZones[0]);
+		RunUntil(() => zoneBox.pfText.GetComponent<SuperTextMesh>().text == "This must be the old square.", 30);
+		Hold(KeyCode.RightArrow, () => Player.position.x > Scenes.ChairX - 10);
+		RunUntil(() => Player.groundVel == 0, 60);
+		Hold(KeyCode.DownArrow, () => Player.currentAnimation == "Sit", 30);
+		RunUntil(() => zoneBox.state == zoneBox.State_Default, 400);
+		Assert.Equal("I should look around.", zoneBox.pfText.GetComponent<SuperTextMesh>().text);
+		Hold(KeyCode.LeftArrow, () => Player.position.x < Scenes.NpcX + 90);
+		RunUntil(() => Player.groundVel == 0, 60);
+		Assert.True(zoneBox.state == zoneBox.State_Default);
+
+		Tap(KeyCode.UpArrow);
+		RunUntil(() => NpcText == npc.dialog[0].lines[0].text, 60);
+		Key(KeyCode.Return);
+		Key(KeyCode.Return);
+		Key(KeyCode.Return);
+		Key(KeyCode.Return);
+		Assert.NotNull(Find<MenuShop>());
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J37: the cutscene's events run in order (a walk, a line, a hop); pause opens its menu, Resume goes on, Skip leaves for the next scene
+	public void CutsceneRunsItsEventsPausesResumesAndSkips()
+	{
+		Placeholder("AdventureMenu");
+		Enter(Scenes.CutsceneMerga);
+		FPEventSequence seq = Find<FPEventSequence>();
+		FPBaseObject lilac = GameObject.Find("Lilac").GetComponent<FPBaseObject>(), carol = GameObject.Find("Carol").GetComponent<FPBaseObject>();
+		PlayerDialog box = GameObject.Find("Dialog Box").GetComponent<PlayerDialog>();
+		Func<string> line = () => box.pfText.GetComponent<SuperTextMesh>().text;
+		Engine.Run(20);
+		Assert.True(lilac.position.x > 100 && lilac.position.x < 300);
+		Assert.True(lilac.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Walking"));
+		RunUntil(() => line() == "Something is wrong in the throne room.", 40);
+		RunUntil(() => carol.position.y > Scenes.GroundY + 40, 60);
+		Assert.Equal(FPDirection.FACING_LEFT, carol.direction);
+
+		MenuCutscenePause pause = Find<MenuCutscenePause>();
+		Key(KeyCode.Escape, 40);
+		Assert.Equal(0, pause.transform.position.x);
+		Assert.Equal(FPStageState.STATE_PAUSED, FPStage.state);
+		float x = carol.position.x;
+		Key(KeyCode.Return);
+		Assert.Equal(FPStageState.STATE_RUNNING, FPStage.state);
+		RunUntil(() => carol.position.x < x, 5);
+		RunUntil(() => line() == "Stay close.", 200);
+		Assert.Equal(new Vector2(380, Scenes.GroundY + 32), carol.position);
+		Assert.Equal(300, lilac.position.x);
+		Assert.True(lilac.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+
+		Key(KeyCode.Escape, 40);
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Return);
+		Assert.True(seq.state != seq.State_Event);
+		RunUntil(() => scenesLoaded.Last() == "AdventureMenu", 120);
+		Assert.Empty(Errors);
+	}
+}
