@@ -78,7 +78,7 @@ public static partial class Scenes
 
 		PlayerDialogZone zone = Build.Obj<PlayerDialogZone>("Dialog Zone");
 		Build.Fill(zone, "range", new Vector2(64, 128), "dialogBox", DialogBox("Zone Dialog Box"),
-			"dialogSystem", Story("Square", "Lilac", "This must be the old square.", "Lilac", "I should look around."), "menuCutscene", null,
+			"dialogSystem", Story("Square", "Lilac", "This must be the old square.", "Lilac", "I should look around."),
 			"dialogSequence", Calls(1, 2));
 		zone.transform.position = new Vector3(ZoneX, GroundY + 32, 0);
 		Chair chair = Build.Obj<Chair>("Chair");
@@ -190,11 +190,12 @@ public static partial class Scenes
 		// The capsule machine's scene waits while the capsule menu is open.
 		FPBaseObject machine = Actor("Capsule Machine", 320, -180);
 		FPEventSequence seq = Build.Obj<FPEventSequence>("Event Sequence");
-		Build.Fill(seq, "events", new[] { new FPDialogEvent { description = "Machine opens", time = 1, targetObject = machine, pose = "Open" } }, "dialogBox", null);
+		Build.Fill(seq, "events", new[] { new FPDialogEvent { description = "Machine opens", time = 30, targetObject = machine, pose = "Open" } });
 		FPBaseObject capsule = Actor("Capsule", 320, -180);
 		MenuTimeCapsule menu = Build.Obj<MenuTimeCapsule>("MenuTimeCapsule");
 		Build.Fill(menu, "capsuleList", FPSaveManager.MAX_TIME_CAPSULES, "capsuleSprites", FPSaveManager.MAX_TIME_CAPSULES,
-			"capsuleSlots", FPSaveManager.MAX_TIME_CAPSULES, "targetCapsule", capsule, "eventSequence", new[] { seq }, "nextMenu", null, "nextScene", "AdventureMenu");
+			"capsuleSlots", FPSaveManager.MAX_TIME_CAPSULES, "targetCapsule", capsule, "eventSequence", new[] { seq }, "nextScene", "AdventureMenu");
+		menu.nextMenu = null;
 		for (int i = 0; i < menu.capsuleList.Length; i++) menu.capsuleList[i].transform.localPosition = new Vector3(-240 + 40 * i, -40, 0);
 	}
 

@@ -119,4 +119,72 @@ public class StoryTests : GameTest
 		RunUntil(() => scenesLoaded.Last() == "AdventureMenu", 120);
 		Assert.Empty(Errors);
 	}
+
+	[Fact] // J33: the capsule found in a stage is placed (2) and saved while the scene's events wait; its log then plays with subtitles
+	public void TimeCapsuleIsRecordedAndItsLogPlaysWithSubtitles()
+	{
+		try
+		{
+			FPSaveManager.demoMode = false;
+			FPSaveManager.NewGame(1);
+			FPSaveManager.gameMode = FPGameMode.ADVENTURE;
+			FPSaveManager.timeCapsules[0] = 1;
+			Placeholder("AdventureMenu");
+			Enter(Scenes.TimeCapsule);
+			Engine.Run(5);
+			Assert.Equal(2, FPSaveManager.timeCapsules[0]);
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "1.json")));
+			Animator machine = GameObject.Find("Capsule Machine").GetComponent<Animator>();
+			Engine.Run(150);
+			Assert.False(machine.GetCurrentAnimatorStateInfo(0).IsName("Open"));
+			Key(KeyCode.Return, 80);
+			Key(KeyCode.Return, 60);
+			Assert.True(machine.GetCurrentAnimatorStateInfo(0).IsName("Open"));
+			RunUntil(() => scenesLoaded.Last() == "AdventureMenu", 120);
+		}
+		finally
+		{
+			FPSaveManager.demoMode = true;
+		}
+
+		Enter(Scenes.AudioLogs);
+		Engine.Run(5);
+		Key(KeyCode.RightArrow);
+		Key(KeyCode.Return);
+		PlayerDialog box = Engine.AllComponents<PlayerDialog>().First(b => b.isActiveAndEnabled);
+		RunUntil(() => box.pfText.GetComponent<SuperTextMesh>().text == "This is the first record.", 200);
+		Assert.Contains(Engine.AllComponents<AudioSource>(), a => a.isPlaying && a.clip?.name == "Log 1");
+		Assert.Contains(Engine.AllComponents<AudioSource>(), a => a.isPlaying && a.clip?.name == "Log Music");
+		RunUntil(() => box.pfText.GetComponent<SuperTextMesh>().text == "Keep it safe.", 200);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J36: the credits list the cleared stage, run faster while a button is held, and leave for the next scene
+	public void CreditsRunAndLeaveForTheNextScene()
+	{
+		FPSaveManager.timeRecord[1] = 12345;
+		FPSaveManager.lastEventScene = "AdventureSquare";
+		Enter(Scenes.Credits);
+		Engine.Run(5);
+		Assert.Contains(Engine.AllComponents<TextMesh>(), t => t.text == FPStage.TimeToString(12345));
+		Assert.Null(FPSaveManager.lastEventScene);
+		MenuCredits credits = Find<MenuCredits>();
+		FPBaseObject view = GameObject.Find("Credits Camera").GetComponent<FPBaseObject>();
+		float y = view.position.y;
+		Engine.Run(10);
+		float normal = y - view.position.y;
+		y = view.position.y;
+		Engine.Press(KeyCode.Z);
+		Engine.Run(60);
+		y = view.position.y;
+		Engine.Run(10);
+		Assert.True(y - view.position.y > 2 * normal);
+		RunUntil(() => credits.option.selected, 400);
+		Engine.Release(KeyCode.Z);
+		Assert.True(GameObject.Find("Lilac").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Wave"));
+		Key(KeyCode.Return);
+		RunUntil(() => scenesLoaded.Last() == "MainMenu", 120);
+		Assert.Equal(4, FPSaveManager.menuToLoad);
+		Assert.Empty(Errors);
+	}
 }
