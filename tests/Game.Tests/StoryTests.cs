@@ -173,7 +173,6 @@ public class StoryTests : GameTest
 		float y = view.position.y;
 		Engine.Run(10);
 		float normal = y - view.position.y;
-		y = view.position.y;
 		Engine.Press(KeyCode.Z);
 		Engine.Run(60);
 		y = view.position.y;
