@@ -15,6 +15,7 @@ public static partial class Scenes
 		Engine.RegisterScene("Gallery", Gallery);
 		RegisterDebugScenes();
 		RegisterFileScenes();
+		RegisterStory();
 	}
 
 	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
