@@ -46,6 +46,7 @@ public static partial class Scenes
 		transition.stageHud = hud;
 		transition.transitionSpeed = 16;
 		PauseMenu();
+		PlayerMoves();
 	}
 
 	static FPPlayer PlayerPrefab(FPCharacterID id)

@@ -41,7 +41,8 @@ public class Watcher
 		if (player != null)
 		{
 			Vector3 p = player.transform.position;
-			sb.Append("  Player 1 at (").Append(Mathf.Round(p.x)).Append(", ").Append(Mathf.Round(p.y)).Append(")\n");
+			FPPlayer fp = player.GetComponent<FPPlayer>();
+			sb.Append("  Player 1 at (").Append(Mathf.Round(p.x)).Append(", ").Append(Mathf.Round(p.y)).Append(") ").Append(fp?.state?.Method.Name).Append('\n');
 		}
 		return sb.ToString();
 	}

@@ -309,6 +309,22 @@ public class FPPlayer : FPBaseObject
 			flashTime = Mathf.Max(flashTime, 2);
 		}
 
+		// Carol can warp to her thrown disc while it is in reach and not warped to yet.
+		canWarp = carolJumpDisc != null && carolJumpDisc.parentObject == this && !carolJumpDisc.parentIsWarping
+			&& !carolJumpDisc.parentHasWarpedSuccessfully && (carolJumpDisc.position - position).magnitude <= carolJumpDisc.maxDistanceFromParent;
+
+		// Neera running faster than 14 leaves ice on the ground.
+		if (characterID == FPCharacterID.NEERA && onGround && Mathf.Abs(groundVel) > 14)
+		{
+			IceFloor iceFloor = Spawn<IceFloor>(IceFloor.classID, position.x + Mathf.Sin(Mathf.Deg2Rad * angle) * 32, position.y - Mathf.Cos(Mathf.Deg2Rad * angle) * 32);
+			if (iceFloor != null)
+			{
+				iceFloor.angle = angle;
+				iceFloor.parentSpeed = Mathf.Abs(groundVel);
+				iceFloor.genericTimer = 0;
+			}
+		}
+
 		audioChannel[CHANNEL_VOICE].volume = FPSaveManager.volumeVoices;
 
 		base.LateUpdate();
@@ -708,6 +724,9 @@ public class FPPlayer : FPBaseObject
 		{
 			Action_Jump();
 		}
+		else if (input.specialPress && Action_Special())
+		{
+		}
 		else if (input.attackPress)
 		{
 			Action_Attack();
@@ -715,6 +734,18 @@ public class FPPlayer : FPBaseObject
 		else if (input.guardPress)
 		{
 			Action_Guard();
+		}
+		else if (input.down && !input.up && characterID == FPCharacterID.CAROL && Mathf.Abs(groundVel) >= 1)
+		{
+			// Carol rolls when ducking on the run.
+			genericTimer = 0;
+			SetPlayerAnimation("Rolling");
+			CarolSpin spin = Spawn<CarolSpin>(CarolSpin.classID, -100, -100);
+			if (spin != null)
+			{
+				spin.parentObject = this;
+			}
+			state = State_Carol_Roll;
 		}
 		else if (input.down && !input.up && Mathf.Abs(groundVel) < 1)
 		{
@@ -751,13 +782,30 @@ public class FPPlayer : FPBaseObject
 			return;
 		}
 
-		if (input.attackPress)
+		if (input.specialPress && Action_Special())
+		{
+		}
+		else if (input.jumpPress && characterID == FPCharacterID.LILAC && !jumpAbilityFlag)
+		{
+			// Dragon Cyclone: once per jump, starting with at least 5 upward speed.
+			velocity.y = Mathf.Max(velocity.y, 5);
+			jumpAbilityFlag = true;
+			genericTimer = 0;
+			state = State_Lilac_Cyclone;
+		}
+		else if (input.attackPress)
 		{
 			Action_Attack();
 		}
 		else if (input.guardPress)
 		{
 			Action_Guard();
+		}
+		else if (characterID == FPCharacterID.CAROL && colliderWall != null && velocity.y < jumpRelease
+			&& ((input.left && direction == FPDirection.FACING_LEFT) || (input.right && direction == FPDirection.FACING_RIGHT)))
+		{
+			velocity = Vector2.zero;
+			state = State_Carol_Wall;
 		}
 	}
 
@@ -777,6 +825,12 @@ public class FPPlayer : FPBaseObject
 		else if (input.jumpPress)
 		{
 			Action_Jump();
+		}
+		else if (input.attackPress && characterID == FPCharacterID.MILLA && millaCubeEnergy <= 0)
+		{
+			genericTimer = 0;
+			SetPlayerAnimation("Dig");
+			state = State_Milla_Dig;
 		}
 		else if (input.guardPress)
 		{
@@ -821,7 +875,12 @@ public class FPPlayer : FPBaseObject
 			jumpAbilityFlag = false;
 		}
 		genericTimer += FPStage.deltaTime;
-		if (genericTimer >= 20 && (!input.guardHold || genericTimer >= 40))
+		// Lilac's second Guard press is the Blink Dash.
+		if (characterID == FPCharacterID.LILAC && input.guardPress && genericTimer > 1)
+		{
+			Action_Blink();
+		}
+		else if (genericTimer >= 20 && (!input.guardHold || genericTimer >= 40))
 		{
 			if (onGround)
 			{
@@ -912,9 +971,15 @@ public class FPPlayer : FPBaseObject
 		// above waiting for revival (recoveryTimer counts; FPHudMaster reloads at 150).
 		if (genericTimer <= 0)
 		{
+			// The KO launch plays in slow motion (quarter speed) until the timer reaches -1.
 			if (genericTimer < -1)
 			{
 				genericTimer += FPStage.deltaTime;
+				FPStage.SetGameSpeed(0.25f);
+			}
+			else
+			{
+				FPStage.SetGameSpeed(1);
 			}
 			if (!onGround)
 			{
@@ -923,6 +988,7 @@ public class FPPlayer : FPBaseObject
 			else
 			{
 				genericTimer = 1;
+				FPStage.SetGameSpeed(1);
 				SetPlayerAnimation("KO_Ground", 1, 0.5f);
 			}
 		}
@@ -1166,29 +1232,909 @@ public class FPPlayer : FPBaseObject
 		}
 	}
 
-	// The character-specific moves are not entered yet; they fall back to plain movement.
-	void State_Fallback()
+	#endregion
+
+	#region Character Moves
+	// Each character's own moves, as the rivals do them in PlayerBossLilac/Carol/Milla/Neera: the
+	// Special button is the energy move, Attack and Guard have character variants.
+	const float CAROL_WARP_TIME = 25f;
+	const float CAROL_WARP_MIN_VELOCITY = 4f;
+	const float CAROL_WARP_MAX_VELOCITY = 16f;
+	float storedVelocity;
+	bool warpToBike;
+
+	// Spawns a pooled object when the stage holds its pool, else returns null.
+	T Spawn<T>(int id, float x, float y) where T : FPBaseObject
 	{
-		state = onGround ? new FPObjectState(State_Ground) : State_InAir;
-		state();
+		return FPStage.ConfirmClassWithPoolTypeID(typeof(T), id) ? (T)FPStage.CreateStageObject(id, x, y) : null;
 	}
 
-	public void State_Lilac_Blink() { State_Fallback(); }
-	public void State_Lilac_Cyclone() { State_Fallback(); }
-	public void State_Lilac_DivekickPt2() { State_Fallback(); }
-	public void State_Lilac_DragonBoostPt1() { State_Fallback(); }
-	public void State_Lilac_DragonBoostPt2() { State_Fallback(); }
-	public void State_Carol_JumpDiscWarp() { State_Fallback(); }
-	public void State_Carol_Roll() { State_Fallback(); }
-	public void State_Carol_Wall() { State_Fallback(); }
-	public void State_Milla_Attack() { State_Fallback(); }
-	public void State_Milla_Dig() { State_Fallback(); }
-	public void State_Milla_Shield() { State_Fallback(); }
-	public void State_Milla_ShieldRelease() { State_Fallback(); }
-	public void State_Neera_AttackForward() { State_Fallback(); }
-	public void State_Neera_AttackNeutral() { State_Fallback(); }
-	public void State_Neera_AttackNeutralPt2() { State_Fallback(); }
-	public void State_Neera_Freeze() { State_Fallback(); }
+	// Attack box around the whole body (boosts, spins, rolls).
+	void SetBodyAttackBox(bool enabled)
+	{
+		hbAttack.left = -32;
+		hbAttack.right = 32;
+		hbAttack.top = 32;
+		hbAttack.bottom = -32;
+		hbAttack.enabled = enabled;
+	}
+
+	void SetAttackStats(float power, float hitstun, float enemyInvTime, float knockbackX, float knockbackY, int sfx)
+	{
+		attackPower = power * GetAttackModifier();
+		attackHitstun = hitstun;
+		attackEnemyInvTime = enemyInvTime;
+		attackKnockback.x = (direction == FPDirection.FACING_LEFT) ? -knockbackX : knockbackX;
+		attackKnockback.y = knockbackY;
+		attackSfx = sfx;
+	}
+
+	// Back to plain movement once a move is over.
+	void EndMove()
+	{
+		hbAttack.enabled = false;
+		genericTimer = 0;
+		if (onGround)
+		{
+			state = State_Ground;
+		}
+		else
+		{
+			SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+			state = State_InAir;
+		}
+	}
+
+	// The Special button; false when the character has nothing to do with it now.
+	bool Action_Special()
+	{
+		switch (characterID)
+		{
+			case FPCharacterID.LILAC:
+				// In the air one boost until landing (boostCount is cleared by landing and gadgets).
+				if (energy < 100f || (!onGround && boostCount > 0))
+				{
+					return false;
+				}
+				Action_DragonBoost();
+				return true;
+			case FPCharacterID.CAROL:
+				if (canWarp)
+				{
+					return Action_Carol_JumpDiscWarp(carolJumpDisc, false);
+				}
+				if (energy < 100f || carolJumpDisc != null)
+				{
+					return false;
+				}
+				Action_Carol_JumpDiscThrow(false);
+				return true;
+			case FPCharacterID.BIKECAROL:
+				if (energy < 100f || carolJumpDisc != null)
+				{
+					return false;
+				}
+				Action_Carol_JumpDiscThrow(true);
+				return true;
+			case FPCharacterID.MILLA:
+				Action_MillaShieldSpawn(false);
+				state = State_Milla_Shield;
+				return true;
+			case FPCharacterID.NEERA:
+				if (energy < 100f)
+				{
+					return false;
+				}
+				// Down lays the Spike Trap, otherwise the Ice Lasso freeze is thrown ahead.
+				specialAttackDirection = input.down ? -90 : 0;
+				genericTimer = 0;
+				SetPlayerAnimation(onGround ? "Freeze" : "AirFreeze");
+				state = State_Neera_Freeze;
+				return true;
+		}
+		return false;
+	}
+
+	// Lilac ---------------------------------------------------------------
+	void Action_DragonBoost()
+	{
+		genericTimer = 0;
+		specialAttackDirection = 2;
+		if (!onGround)
+		{
+			boostCount++;
+		}
+		SetPlayerAnimation("Rolling");
+		// The flame follows Lilac while she charges (Rolling at full energy) and boosts.
+		BoostFlame flame = Spawn<BoostFlame>(BoostFlame.classID, -100, -100);
+		if (flame != null)
+		{
+			flame.parentObject = this;
+			flame.spriteRenderer.sprite = flame.defaultSprite;
+		}
+		state = State_Lilac_DragonBoostPt1;
+	}
+
+	public void State_Lilac_DragonBoostPt1()
+	{
+		invincibilityTime = Mathf.Max(invincibilityTime, 15);
+		if (onGround)
+		{
+			ApplyGroundForces();
+			angle = 0;
+		}
+		else
+		{
+			// In the air the charge brakes both axes toward zero.
+			velocity.x = (velocity.x > 0) ? Mathf.Max(0, velocity.x - 0.125f * FPStage.deltaTime) : Mathf.Min(0, velocity.x + 0.125f * FPStage.deltaTime);
+			velocity.y = (velocity.y > 0) ? Mathf.Max(0, velocity.y - 0.125f * FPStage.deltaTime) : Mathf.Min(0, velocity.y + 0.125f * FPStage.deltaTime);
+			if (input.left)
+			{
+				direction = FPDirection.FACING_LEFT;
+			}
+			else if (input.right)
+			{
+				direction = FPDirection.FACING_RIGHT;
+			}
+		}
+
+		// Up picks a diagonal rise (0), down a diagonal dive (1), left or right a flat dash (2).
+		if (genericTimer < 30)
+		{
+			genericTimer += FPStage.deltaTime;
+			if (input.up)
+			{
+				specialAttackDirection = 0;
+			}
+			else if (input.down)
+			{
+				specialAttackDirection = 1;
+			}
+			else if (input.left || input.right)
+			{
+				specialAttackDirection = 2;
+			}
+			SetPlayerAnimation("Rolling");
+			if (Mathf.Repeat(genericTimer, 4) < 1)
+			{
+				Spawn<Sparkle>(Sparkle.classID, position.x + UnityEngine.Random.Range(-24f, 24f), position.y + UnityEngine.Random.Range(-24f, 24f));
+			}
+			Process360Movement();
+			return;
+		}
+
+		float dirX = (direction == FPDirection.FACING_LEFT) ? -1 : 1;
+		switch (specialAttackDirection)
+		{
+			case 0:
+				velocity = new Vector2(12 * dirX, 12);
+				onGround = false;
+				break;
+			case 1:
+				velocity = new Vector2(12 * dirX, -12);
+				onGround = false;
+				break;
+			default:
+				if (onGround)
+				{
+					// A faster ground speed is kept.
+					groundVel = (dirX < 0) ? Mathf.Min(-18, groundVel) : Mathf.Max(18, groundVel);
+				}
+				else
+				{
+					velocity = new Vector2(18 * dirX, 0);
+				}
+				break;
+		}
+		// Two fireballs ride the boost on opposite phases of their wave and fly on once it ends.
+		for (int i = 0; i < 2; i++)
+		{
+			BoostFireball fireball = Spawn<BoostFireball>(BoostFireball.classID, position.x, position.y);
+			if (fireball != null)
+			{
+				fireball.parentObject = this;
+				fireball.faction = faction;
+				fireball.direction = direction;
+				fireball.waveOffset = i * 180;
+			}
+		}
+		genericTimer = 0;
+		SetPlayerAnimation("Dragonboost");
+		state = State_Lilac_DragonBoostPt2;
+		FPCamera.stageCamera.screenShake = Mathf.Max(FPCamera.stageCamera.screenShake, 10f);
+		Process360Movement();
+	}
+
+	public void State_Lilac_DragonBoostPt2()
+	{
+		invincibilityTime = Mathf.Max(invincibilityTime, 15);
+		// Special again detonates the boost.
+		if (input.specialPress)
+		{
+			Action_BoostBreaker(false);
+			return;
+		}
+		if (genericTimer >= 34)
+		{
+			angle = 0;
+			EndMove();
+			SetPlayerAnimation("Jumping", 0.25f, 0.25f);
+			return;
+		}
+
+		// Only unstunned time advances the boost and drains energy (3.4 a frame empties the bar).
+		if (hitStun <= 0)
+		{
+			SetPlayerAnimation("Dragonboost");
+			energy = Mathf.Max(0, energy - 3.4f * FPStage.deltaTime);
+			genericTimer += FPStage.deltaTime;
+		}
+		if (onGround)
+		{
+			// At least 15 ground speed; a wall turns the boost around.
+			if (direction == FPDirection.FACING_LEFT && groundVel > -15)
+			{
+				groundVel = -15;
+			}
+			else if (direction == FPDirection.FACING_RIGHT && groundVel < 15)
+			{
+				groundVel = 15;
+			}
+			if (colliderWall != null && onGroundLastFrame)
+			{
+				groundVel = -prevGroundVel;
+				direction ^= FPDirection.FACING_RIGHT;
+			}
+			velocity.y = 0;
+			angle = groundAngle;
+		}
+		else
+		{
+			// Walls and ceilings bounce the boost; the body turns along the flight.
+			if (colliderWall != null)
+			{
+				velocity.x = -prevVelocity.x;
+				direction ^= FPDirection.FACING_RIGHT;
+			}
+			else if (colliderRoof != null)
+			{
+				velocity.x = prevVelocity.x;
+				velocity.y = -prevVelocity.y;
+			}
+			if (velocity.x != 0)
+			{
+				angle = Mathf.Atan2(velocity.y, velocity.x) * Mathf.Rad2Deg + ((direction == FPDirection.FACING_RIGHT) ? 0 : 180);
+				angle = Mathf.Repeat(angle + 360, 360);
+			}
+		}
+		if (hitStun <= 0 && Mathf.Repeat(genericTimer, 2) < 1)
+		{
+			BoostFlameTrail trail = Spawn<BoostFlameTrail>(BoostFlameTrail.classID, position.x + UnityEngine.Random.Range(-24f, 24f), position.y + UnityEngine.Random.Range(-24f, 24f));
+			if (trail != null)
+			{
+				float back = (direction == FPDirection.FACING_LEFT) ? 9 : -9;
+				trail.velocity.x = velocity.x + Mathf.Cos(Mathf.Deg2Rad * angle) * back;
+				trail.velocity.y = velocity.y + Mathf.Sin(Mathf.Deg2Rad * angle) * back;
+				trail.angle = angle;
+			}
+		}
+		SetAttackStats(5, 4, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 6);
+		SetBodyAttackBox(true);
+		Process360Movement();
+	}
+
+	public void State_Lilac_Cyclone()
+	{
+		ApplyAirForces();
+		RotatePlayerUpright();
+		// Lighter gravity; holding up glides down at 3 at most.
+		velocity.y = Mathf.Max(-24, velocity.y + (gravityStrength + 0.225f) * FPStage.deltaTime);
+		quadrant = 0;
+		if (input.up && velocity.y < -3)
+		{
+			velocity.y = -3;
+		}
+		if (Mathf.Repeat(genericTimer, 8) < 1)
+		{
+			Spawn<Sparkle>(Sparkle.classID, position.x + UnityEngine.Random.Range(-32f, 32f), position.y + UnityEngine.Random.Range(-24f, 24f));
+		}
+		genericTimer += FPStage.deltaTime;
+		SetPlayerAnimation("Cyclone");
+		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 1.5f), prevVelocity.y * 0.5f, 4);
+		SetBodyAttackBox(true);
+		Process360Movement();
+		if (onGround)
+		{
+			hbAttack.enabled = false;
+			Land();
+		}
+		else if (genericTimer >= 80)
+		{
+			EndMove();
+		}
+	}
+
+	void Action_Divekick()
+	{
+		// The kick adds 2 sideways speed (at least 3) and 5 downward.
+		velocity.x = (direction == FPDirection.FACING_LEFT) ? Mathf.Min(velocity.x - 2, -3) : Mathf.Max(velocity.x + 2, 3);
+		velocity.y = Mathf.Min(velocity.y, 0) - 5;
+		genericTimer = 0;
+		SetPlayerAnimation("Divekick");
+		state = State_Lilac_DivekickPt2;
+	}
+
+	public void State_Lilac_DivekickPt2()
+	{
+		SetAttackStats(2, 4, 6, 0, prevVelocity.y, 5);
+		attackKnockback.x = prevVelocity.x * 0.5f;
+		SetAttackBox(true);
+		hbAttack.bottom = -40;
+		if (MoveInAir())
+		{
+			hbAttack.enabled = false;
+			Land();
+		}
+	}
+
+	void Action_Blink()
+	{
+		genericTimer = 0;
+		guardTime = 30;
+		float burst = (direction == FPDirection.FACING_LEFT) ? -32 : 32;
+		if (onGround)
+		{
+			groundVel += burst;
+		}
+		else
+		{
+			velocity.x += burst;
+		}
+		superArmor = true;
+		SetPlayerAnimation("Blink");
+		state = State_Lilac_Blink;
+	}
+
+	public void State_Lilac_Blink()
+	{
+		genericTimer += FPStage.deltaTime;
+		superArmor = true;
+		// Four frames of flat travel, or until a wall.
+		if (genericTimer >= 4 || colliderWall != null)
+		{
+			Action_StopBlink();
+			EndMove();
+			return;
+		}
+		velocity.y = 0;
+		SetAttackStats(8, 0, 10, Mathf.Max(Mathf.Abs(prevVelocity.x * 0.375f), 4.5f), prevVelocity.y * 0.5f, 5);
+		SetBodyAttackBox(true);
+		Process360Movement();
+	}
+
+	// Carol ---------------------------------------------------------------
+	void Action_Carol_JumpDiscThrow(bool bike)
+	{
+		CarolJumpDisc disc = Spawn<CarolJumpDisc>(CarolJumpDisc.classID, position.x, position.y);
+		if (disc == null)
+		{
+			return;
+		}
+		carolJumpDisc = disc;
+		disc.parentObject = this;
+		disc.faction = faction;
+		disc.longSpecials = IsPowerupActive(FPPowerup.LONG_SPECIALS);
+		specialAttackDirection = 0;
+		// Level throw at travelSpeed plus Carol's own speed; in the air her fall is not added.
+		float ownX = onGround ? groundVel * Mathf.Cos(groundAngle * Mathf.Deg2Rad) : velocity.x;
+		float dirX = (direction == FPDirection.FACING_LEFT) ? -1 : 1;
+		disc.velocity.x = Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * disc.travelSpeed * dirX + ownX;
+		disc.velocity.y = Mathf.Sin(Mathf.Deg2Rad * specialAttackDirection) * disc.travelSpeed;
+		energy = 0;
+		if (bike)
+		{
+			// The Bike Throw sends the motorcycle itself; Carol goes on foot and keeps it as her item.
+			disc.animator.Play("Bike");
+			Action_Carol_SetRider(FPCharacterID.CAROL, FPResources.ANIMATOR_CAROL);
+		}
+		SetPlayerAnimation(onGround ? "Throw" : "AirThrow");
+	}
+
+	bool Action_Carol_JumpDiscWarp(CarolJumpDisc disc, bool toBike)
+	{
+		if (disc == null || disc.parentObject != this || disc.parentIsWarping || disc.parentHasWarpedSuccessfully)
+		{
+			return false;
+		}
+		disc.state = disc.State_Hang;
+		disc.genericTimer = disc.hangTime;
+		disc.parentIsWarping = true;
+		warpToBike = toBike;
+		SetPlayerAnimation("Rolling");
+		CarolSpin spin = Spawn<CarolSpin>(CarolSpin.classID, -100, -100);
+		if (spin != null)
+		{
+			spin.parentObject = this;
+		}
+		genericTimer = CAROL_WARP_TIME;
+		storedVelocity = Mathf.Abs(onGround ? groundVel : velocity.x);
+		velocity = Vector2.zero;
+		groundVel = 0;
+		state = State_Carol_JumpDiscWarp;
+		return true;
+	}
+
+	public void State_Carol_JumpDiscWarp()
+	{
+		onGround = false;
+		invincibilityTime = Mathf.Max(2, invincibilityTime);
+		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 6), prevVelocity.y * 0.5f, 7);
+		SetBodyAttackBox(true);
+		if (genericTimer > 0)
+		{
+			if (carolJumpDisc == null)
+			{
+				genericTimer = 0;
+			}
+			else if (hitStun <= 0)
+			{
+				Vector2 toDisc = carolJumpDisc.position - position;
+				// Moving away from the disc means it was passed: the warp ends.
+				if (Vector2.Dot(velocity, toDisc) < -1.0e-3f)
+				{
+					genericTimer = 0;
+				}
+				else
+				{
+					// Speed ramps up to cover the distance in the time left, within 4..16.
+					float speed = velocity.magnitude;
+					float expected = (toDisc.magnitude / genericTimer) * CAROL_WARP_TIME;
+					float decay = 1f - ((carolJumpDisc.maxDistanceFromParent - expected) / carolJumpDisc.maxDistanceFromParent);
+					speed = Mathf.Max(speed, Mathf.Clamp(expected / (CAROL_WARP_TIME * decay), CAROL_WARP_MIN_VELOCITY, CAROL_WARP_MAX_VELOCITY));
+					velocity = toDisc.normalized * speed;
+					if (speed * FPStage.deltaTime >= toDisc.magnitude)
+					{
+						genericTimer = 0;
+					}
+					else
+					{
+						genericTimer -= FPStage.deltaTime;
+					}
+				}
+			}
+			Process360Movement();
+			return;
+		}
+
+		Spawn<WhiteBurst>(WhiteBurst.classID, position.x, position.y)?.SetParentObject(this);
+		for (int i = 0; i < 4; i++)
+		{
+			Spark spark = Spawn<Spark>(Spark.classID, position.x, position.y);
+			if (spark != null)
+			{
+				spark.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (i * 90 + 45)) * 20;
+				spark.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (i * 90 + 45)) * 20;
+				spark.SetAngle();
+			}
+		}
+		// Out of the warp at least 10 along the flight, with a hop.
+		float warpDirection = (velocity != Vector2.zero) ? Mathf.Atan2(velocity.y, velocity.x) : ((direction == FPDirection.FACING_LEFT) ? Mathf.PI : 0);
+		velocity.x = Mathf.Cos(warpDirection) * Mathf.Max(storedVelocity, 10);
+		velocity.y = Mathf.Sin(warpDirection) * 2 + 5;
+		storedVelocity = 0;
+		if (carolJumpDisc != null)
+		{
+			carolJumpDisc.parentHasWarpedSuccessfully = true;
+			carolJumpDisc.parentIsWarping = false;
+			JumpDiscWarpImpact impact = Spawn<JumpDiscWarpImpact>(JumpDiscWarpImpact.classID, position.x, position.y);
+			if (impact != null)
+			{
+				impact.parentPlayer = this;
+				impact.faction = faction;
+				impact.attackKnockback = velocity * 0.5f;
+			}
+			hitStun = 10;
+			invincibilityTime = Mathf.Max(invincibilityTime, 50);
+			flashTime = Mathf.Max(flashTime, 50);
+			// A target still standing pops Carol up into the air.
+			FPBaseEnemy target = carolJumpDisc.targetEnemy as FPBaseEnemy;
+			if (target != null && target.health > 0)
+			{
+				velocity.y = 8;
+			}
+			if (warpToBike)
+			{
+				// Warping to the thrown motorcycle puts Carol back on it.
+				carolJumpDisc.parentObject = null;
+				FPStage.DestroyStageObject(carolJumpDisc);
+				carolJumpDisc = null;
+				Action_Carol_AddBike();
+			}
+		}
+		warpToBike = false;
+		canWarp = false;
+		hbAttack.enabled = false;
+		SetPlayerAnimation("Jumping", 0, 0);
+		state = State_InAir;
+	}
+
+	public void State_Carol_Roll()
+	{
+		// The roll keeps its momentum: only slope and friction act on it.
+		input.left = false;
+		input.right = false;
+		if (!MoveOnGround())
+		{
+			return;
+		}
+		SetPlayerAnimation("Rolling");
+		SetAnimatorSpeed(Mathf.Abs(groundVel) * 0.15f);
+		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 6), prevVelocity.y * 0.5f, 7);
+		SetBodyAttackBox(true);
+		if (input.jumpPress)
+		{
+			Action_Jump();
+		}
+		else if (input.attackPress)
+		{
+			Action_Attack();
+		}
+		else if (Mathf.Abs(groundVel) < 1)
+		{
+			EndMove();
+		}
+	}
+
+	public void State_Carol_Wall()
+	{
+		// Carol clings to the wall she jumped at and slides down it slowly.
+		SetPlayerAnimation("WallCling");
+		velocity.x = (direction == FPDirection.FACING_LEFT) ? -1 : 1;
+		velocity.y = Mathf.Max(-2, velocity.y + gravityStrength * FPStage.deltaTime);
+		Process360Movement();
+		if (onGround)
+		{
+			Land();
+		}
+		else if (input.jumpPress)
+		{
+			// Wall jump away from the wall.
+			direction ^= FPDirection.FACING_RIGHT;
+			velocity.x = (direction == FPDirection.FACING_LEFT) ? -6 : 6;
+			velocity.y = jumpStrength;
+			jumpReleaseFlag = true;
+			jumpAbilityFlag = false;
+			SetPlayerAnimation("Jumping");
+			Action_PlaySfx(sfxJump, CHANNEL_SFX);
+			state = State_InAir;
+		}
+		else if (colliderWall == null)
+		{
+			state = State_InAir;
+		}
+	}
+
+	// Who rides: BIKECAROL plays with the motorcycle's animations, CAROL with her own.
+	void Action_Carol_SetRider(FPCharacterID id, int animatorID)
+	{
+		characterID = id;
+		if (animator != null && FPResources.animator[animatorID] != null)
+		{
+			animator.runtimeAnimatorController = FPResources.animator[animatorID];
+		}
+		currentAnimation = string.Empty;
+	}
+
+	public void Action_Carol_AddBike()
+	{
+		// The fuel puts Carol on the motorcycle, which she keeps as her special item.
+		hasSpecialItem = true;
+		Action_Carol_SetRider(FPCharacterID.BIKECAROL, FPResources.ANIMATOR_BIKECAROL);
+		if (onGround)
+		{
+			state = State_Ground;
+		}
+		else
+		{
+			SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+			state = State_InAir;
+		}
+	}
+
+	// Milla ---------------------------------------------------------------
+	void Action_MillaShieldSpawn(bool super)
+	{
+		Action_MillaAim();
+		genericTimer = 0;
+		MillaShield shield = Spawn<MillaShield>(MillaShield.classID, -100, -100);
+		if (shield == null)
+		{
+			return;
+		}
+		shield.parentObject = this;
+		shield.faction = faction;
+		shield.superShield = super;
+		shield.attackPower = super ? 10 : 2;
+		shield.attackEnemyInvTime = super ? 20 : 5;
+		shield.animator.Play(super ? "SuperShield" : "Spawn", -1, 0);
+	}
+
+	// The shield's aim (degrees from forward) follows the held directions.
+	void Action_MillaAim()
+	{
+		bool sideways = input.left || input.right;
+		if (input.up && !input.down)
+		{
+			specialAttackDirection = sideways ? 45 : 90;
+		}
+		else if (input.down && !input.up)
+		{
+			specialAttackDirection = (sideways || onGround) ? -45 : -90;
+		}
+		else
+		{
+			specialAttackDirection = 0;
+		}
+		if (input.left)
+		{
+			direction = FPDirection.FACING_LEFT;
+		}
+		else if (input.right)
+		{
+			direction = FPDirection.FACING_RIGHT;
+		}
+	}
+
+	public void State_Milla_Shield()
+	{
+		Action_MillaAim();
+		MoveDuringMove(State_Milla_Shield);
+		SetPlayerAnimation(onGround ? "Shield" : "AirShield");
+		// Letting go of Special fires the shield.
+		genericTimer += FPStage.deltaTime;
+		if (genericTimer >= 2 && !input.specialHold)
+		{
+			genericTimer = 0;
+			state = State_Milla_ShieldRelease;
+		}
+	}
+
+	public void State_Milla_ShieldRelease()
+	{
+		MoveDuringMove(State_Milla_ShieldRelease);
+		genericTimer += FPStage.deltaTime;
+		if (genericTimer > 15)
+		{
+			EndMove();
+		}
+	}
+
+	public void State_Milla_Attack()
+	{
+		MoveDuringMove(State_Milla_Attack, false);
+		genericTimer += FPStage.deltaTime;
+		if (onGround)
+		{
+			SetAttackStats(4, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 5);
+			SetAttackBox(genericTimer < 16);
+		}
+		else
+		{
+			SetAttackStats(2, 2, 2, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 7);
+			SetBodyAttackBox(genericTimer < 16);
+		}
+		if (genericTimer >= 20)
+		{
+			EndMove();
+		}
+	}
+
+	public void State_Milla_Dig()
+	{
+		// Digging from a crouch: the box sweeps the ground just ahead.
+		input.left = false;
+		input.right = false;
+		if (!MoveOnGround())
+		{
+			hbAttack.enabled = false;
+			return;
+		}
+		genericTimer += FPStage.deltaTime;
+		SetAttackStats(4, 4, 5, 4.5f, 0, 5);
+		SetAttackBox(genericTimer < 16);
+		hbAttack.top = -8;
+		hbAttack.bottom = -40;
+		if (genericTimer >= 20)
+		{
+			hbAttack.enabled = false;
+			genericTimer = 0;
+			state = input.down ? new FPObjectState(State_Crouching) : State_Ground;
+		}
+	}
+
+	// A guarded hit gives Milla a cube and full cube energy.
+	void Action_MillaCubeSpawn()
+	{
+		millaCubeEnergy = 100f;
+		if (!cubeSpawned)
+		{
+			MillaMasterCube cube = Spawn<MillaMasterCube>(MillaMasterCube.classID, position.x, position.y);
+			if (cube != null)
+			{
+				cube.parentObject = this;
+				cubeSpawned = true;
+			}
+		}
+	}
+
+	// Neera ---------------------------------------------------------------
+	public void State_Neera_AttackNeutral()
+	{
+		MoveDuringMove(state);
+		genericTimer += FPStage.deltaTime;
+		SetAttackStats(4, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 5);
+		SetAttackBox(genericTimer < 12);
+		// Attack again chains: with a direction the Spear Drive, without the Sniper Drive.
+		if (genericTimer >= 6 && input.attackPress)
+		{
+			genericTimer = 0;
+			if (input.left || input.right)
+			{
+				direction = input.left ? FPDirection.FACING_LEFT : FPDirection.FACING_RIGHT;
+				Action_ForwardDash(6);
+				SetPlayerAnimation(onGround ? "AttackForward" : "AirAttackForward");
+				state = State_Neera_AttackForward;
+			}
+			else
+			{
+				SetPlayerAnimation(onGround ? "AttackNeutral2" : "AirAttackNeutral_Loop");
+				Action_NeeraProjectile();
+				state = State_Neera_AttackNeutralPt2;
+			}
+		}
+		else if (genericTimer >= 20)
+		{
+			EndMove();
+		}
+	}
+
+	public void State_Neera_AttackForward()
+	{
+		MoveDuringMove(state);
+		genericTimer += FPStage.deltaTime;
+		SetAttackStats(6, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 7), prevVelocity.y * 0.5f, 5);
+		SetAttackBox(genericTimer < 16);
+		if (genericTimer >= 24)
+		{
+			EndMove();
+		}
+	}
+
+	public void State_Neera_AttackNeutralPt2()
+	{
+		MoveDuringMove(state);
+		genericTimer += FPStage.deltaTime;
+		if (genericTimer >= 20)
+		{
+			EndMove();
+		}
+	}
+
+	public void State_Neera_Freeze()
+	{
+		MoveDuringMove(state);
+		genericTimer += FPStage.deltaTime;
+		// The throw leaves at frame 8 of the move.
+		if (genericTimer >= 8 && energy >= 100f)
+		{
+			if (specialAttackDirection < 0)
+			{
+				Action_NeeraSlam();
+			}
+			else
+			{
+				Action_NeeraFreeze();
+			}
+		}
+		if (genericTimer >= 30)
+		{
+			EndMove();
+		}
+	}
+
+	// Moving during a move: still on the ground (unless free), drifting in the air; the move's state stays.
+	void MoveDuringMove(FPObjectState move, bool standStill = true)
+	{
+		if (onGround)
+		{
+			if (standStill)
+			{
+				input.left = false;
+				input.right = false;
+			}
+			MoveOnGround();
+		}
+		else if (MoveInAir())
+		{
+			Land();
+		}
+		state = move;
+	}
+
+	void Action_ForwardDash(float dashSpeed)
+	{
+		float dash = (direction == FPDirection.FACING_LEFT) ? -dashSpeed : dashSpeed;
+		if (onGround)
+		{
+			groundVel += dash;
+		}
+		else
+		{
+			velocity.x += dash;
+		}
+	}
+
+	void Action_NeeraProjectile()
+	{
+		float dirX = (direction == FPDirection.FACING_LEFT) ? -1 : 1;
+		ProjectileBasic projectile = Spawn<ProjectileBasic>(ProjectileBasic.classID, position.x + dirX * Mathf.Cos(Mathf.Deg2Rad * angle) * 32, position.y + dirX * Mathf.Sin(Mathf.Deg2Rad * angle) * 32 + 8);
+		if (projectile == null)
+		{
+			return;
+		}
+		projectile.velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 20 * dirX;
+		projectile.velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 20 * dirX;
+		projectile.direction = direction;
+		projectile.angle = angle;
+		projectile.explodeType = FPExplodeType.WHITEBURST;
+		projectile.sfxExplode = null;
+		projectile.parentObject = this;
+		projectile.faction = faction;
+	}
+
+	void Action_NeeraFreeze()
+	{
+		float dirX = (direction == FPDirection.FACING_LEFT) ? -1 : 1;
+		float cos = Mathf.Cos(Mathf.Deg2Rad * angle);
+		float sin = Mathf.Sin(Mathf.Deg2Rad * angle);
+		NeeraFreeze freeze = Spawn<NeeraFreeze>(NeeraFreeze.classID, position.x + dirX * cos * 32 + sin * 8, position.y + cos * 8 + dirX * sin * 32);
+		if (freeze != null)
+		{
+			// The orb flies at 8 ahead plus half of Neera's forward speed.
+			freeze.velocity.x = cos * 8 * dirX + ((dirX < 0) ? Mathf.Min(0, velocity.x * 0.5f) : Mathf.Max(0, velocity.x * 0.5f));
+			freeze.velocity.y = sin * 8 * dirX;
+			freeze.direction = direction;
+			freeze.angle = angle;
+			freeze.gravityStrength = 0;
+			freeze.explodeTimer = IsPowerupActive(FPPowerup.LONG_SPECIALS) ? 240 : 120;
+			freeze.parentObject = this;
+			freeze.faction = faction;
+		}
+		energy = 0;
+	}
+
+	void Action_NeeraSlam()
+	{
+		// Four ice shards fan out ahead; each leaves an ice wall where it breaks.
+		float dirX = (direction == FPDirection.FACING_LEFT) ? -1 : 1;
+		for (int i = 0; i < 4; i++)
+		{
+			ProjectileBasic shard = Spawn<ProjectileBasic>(ProjectileBasic.classID, position.x + dirX * 40, position.y - 12);
+			if (shard == null)
+			{
+				break;
+			}
+			shard.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (i * 15 + 25)) * (8 - i * 2) * dirX;
+			shard.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (i * 15 + 25)) * (9 + i % 2 * 3) - (onGround ? 0 : 3);
+			shard.direction = direction;
+			shard.explodeType = FPExplodeType.ICEWALL;
+			shard.parentObject = this;
+			shard.faction = faction;
+			shard.longSpecials = IsPowerupActive(FPPowerup.LONG_SPECIALS);
+			shard.timeBeforeCollisions = 8;
+		}
+		energy = 0;
+	}
 	#endregion
 
 	#region Actions
@@ -1232,6 +2178,31 @@ public class FPPlayer : FPBaseObject
 
 	void Action_Attack()
 	{
+		switch (characterID)
+		{
+			case FPCharacterID.LILAC:
+				if (!onGround && input.down && !input.up)
+				{
+					Action_Divekick();
+					return;
+				}
+				break;
+			case FPCharacterID.MILLA:
+				genericTimer = 0;
+				SetPlayerAnimation(onGround ? "Attack" : "AirAttack");
+				// With cube energy the attack is the Super Burst of the shield.
+				if (millaCubeEnergy > 0)
+				{
+					Action_MillaShieldSpawn(true);
+				}
+				state = State_Milla_Attack;
+				return;
+			case FPCharacterID.NEERA:
+				genericTimer = 0;
+				SetPlayerAnimation(onGround ? "AttackNeutral" : "AirAttackNeutral");
+				state = State_Neera_AttackNeutral;
+				return;
+		}
 		genericTimer = 0;
 		attackPower = 2;
 		attackHitstun = 4;
@@ -1256,6 +2227,11 @@ public class FPPlayer : FPBaseObject
 	void Action_Guard()
 	{
 		if (IsPowerupActive(FPPowerup.NO_GUARDING))
+		{
+			return;
+		}
+		// Carol calls back the thrown motorcycle: she warps to it and rides on.
+		if (characterID == FPCharacterID.CAROL && canWarp && hasSpecialItem && Action_Carol_JumpDiscWarp(carolJumpDisc, true))
 		{
 			return;
 		}
@@ -1384,11 +2360,38 @@ public class FPPlayer : FPBaseObject
 
 	public void Action_BoostBreaker(bool a)
 	{
+		// The boost bursts: half the energy is kept, the flight slows and pops upward.
 		if (FPStage.ConfirmClassWithPoolTypeID(typeof(BoostExplosion), BoostExplosion.classID))
 		{
 			BoostExplosion boostExplosion = (BoostExplosion)FPStage.CreateStageObject(BoostExplosion.classID, position.x, position.y);
+			boostExplosion.attackKnockback = attackKnockback * 0.5f;
+			boostExplosion.attackEnemyInvTime = attackEnemyInvTime;
+			boostExplosion.parentObject = this;
 			boostExplosion.faction = faction;
 		}
+		for (int i = 0; i < 4; i++)
+		{
+			Spark spark = Spawn<Spark>(Spark.classID, position.x, position.y);
+			if (spark != null)
+			{
+				spark.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (90 * i + 45)) * 20;
+				spark.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (90 * i + 45)) * 20;
+				spark.SetAngle();
+			}
+		}
+		if (onGround)
+		{
+			velocity.x = groundVel * Mathf.Cos(groundAngle * Mathf.Deg2Rad);
+			velocity.y = groundVel * Mathf.Sin(groundAngle * Mathf.Deg2Rad);
+		}
+		genericTimer = 0;
+		onGround = false;
+		angle = 0;
+		energy *= 0.5f;
+		hbAttack.enabled = false;
+		velocity.x *= 0.5f;
+		velocity.y = (velocity.y <= 0) ? velocity.y * 0.25f + 8 : velocity.y - 4;
+		FPCamera.stageCamera.screenShake = Mathf.Max(FPCamera.stageCamera.screenShake, 10f);
 		SetPlayerAnimation("Jumping", 0.5f, 0.5f);
 		state = State_InAir;
 	}
@@ -1411,15 +2414,29 @@ public class FPPlayer : FPBaseObject
 		superArmor = false;
 	}
 
-	public void Action_Carol_AddBike()
-	{
-		// Carol keeps the motorcycle as her special item (shown on the HUD).
-		hasSpecialItem = true;
-	}
-
 	public void Action_MillaMultiCube()
 	{
-		millaCubeEnergy = 100f;
+		// Each fuel adds a cube stacked above the ones Milla has; the bottom one holds the energy.
+		int cubes = 0;
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(MillaMasterCube.classID, ref obj))
+		{
+			if (((MillaMasterCube)obj).parentObject == this)
+			{
+				cubes++;
+			}
+		}
+		MillaMasterCube cube = Spawn<MillaMasterCube>(MillaMasterCube.classID, position.x, position.y);
+		if (cube != null)
+		{
+			cube.parentObject = this;
+			cube.cubeSpawnID = cubes;
+			cubeSpawned = true;
+		}
+		if (cubes == 0)
+		{
+			millaCubeEnergy = 100f;
+		}
 	}
 
 	void Action_TakeDamage()
@@ -1433,6 +2450,10 @@ public class FPPlayer : FPBaseObject
 		{
 			healthDamage = 0;
 			Action_PlaySfx(sfxShieldBlock, CHANNEL_SFX);
+			if (characterID == FPCharacterID.MILLA)
+			{
+				Action_MillaCubeSpawn();
+			}
 		}
 		else if (shieldHealth > 0)
 		{

@@ -1,0 +1,106 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The four characters' own moves in the demo stage: the input enters the move, its object spawns and does its work.</summary>
+public class CharacterTests : GameTest
+{
+	/// <summary>Loads the demo stage with the character chosen and runs until the player is handed over.</summary>
+	static FPPlayer Enter(FPCharacterID character)
+	{
+		FPSaveManager.character = character;
+		FPStage.checkpointEnabled = false;
+		Engine.LoadScene(Scenes.DemoStage);
+		Engine.Step();
+		RunUntil(() => FPStage.timeEnabled, 400);
+		Tap(KeyCode.RightArrow);
+		Engine.Run(10);
+		return GameObject.Find("Player 1").GetComponent<FPPlayer>();
+	}
+
+	/// <summary>An object placed in the stage as its scene data would hold it.</summary>
+	static T Place<T>(float x, float y, params object[] spec) where T : FPBaseObject
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.AddComponent<SpriteRenderer>();
+		go.AddComponent<Animator>();
+		T obj = go.AddComponent<T>();
+		Build.Fill(obj, spec);
+		go.transform.position = new Vector3(x, y, 0);
+		obj.position = new Vector2(x, y);
+		return obj;
+	}
+
+	static FPHitBox Box(float r) => new FPHitBox { left = -r, right = r, top = r, bottom = -r, enabled = true };
+
+	static T Active<T>() where T : FPBaseObject => Engine.AllComponents<T>().FirstOrDefault(o => o.isActiveAndEnabled && o.transform.position.x > -1000);
+
+	[Fact] // J15 Lilac: Special charges the dragon boost (its flame follows her), the boost breaks a block in its way
+	public void LilacDragonBoostBreaksABlock()
+	{
+		FPPlayer p = Enter(FPCharacterID.LILAC);
+		FPBreakable block = Place<FPBreakable>(p.position.x + 300, p.position.y, "hbSolid", Box(32), "debrisSprites", 4);
+		Engine.Step();
+		Tap(KeyCode.C);
+		Assert.True(p.state == p.State_Lilac_DragonBoostPt1);
+		Assert.Same(p, Active<BoostFlame>().parentObject);
+		Engine.Press(KeyCode.RightArrow);
+		RunUntil(() => p.state == p.State_Lilac_DragonBoostPt2, 40);
+		Engine.Release(KeyCode.RightArrow);
+		RunUntil(() => block.broken, 40);
+		Assert.True(p.energy < 100);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J15 Carol: Special throws the jump disc; Special again while it is in reach warps her to it with an impact
+	public void CarolWarpsToHerThrownJumpDisc()
+	{
+		FPPlayer p = Enter(FPCharacterID.CAROL);
+		Tap(KeyCode.C);
+		CarolJumpDisc disc = p.carolJumpDisc;
+		Assert.NotNull(disc);
+		Assert.Same(p, disc.parentObject);
+		Engine.Run(20);
+		Assert.True(disc.position.x > p.position.x + 100);
+		Assert.True(p.canWarp);
+		Tap(KeyCode.C);
+		Assert.True(p.state == p.State_Carol_JumpDiscWarp);
+		RunUntil(() => p.state != p.State_Carol_JumpDiscWarp, 60);
+		Assert.True(Vector2.Distance(p.position, disc.position) < 24);
+		Assert.NotNull(Active<JumpDiscWarpImpact>());
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J15 Milla: holding Special raises her shield, which sends an enemy shot back
+	public void MillaShieldBlocksAProjectile()
+	{
+		FPPlayer p = Enter(FPCharacterID.MILLA);
+		Engine.Press(KeyCode.C);
+		Engine.Run(2);
+		Assert.True(p.state == p.State_Milla_Shield);
+		Assert.Same(p, Active<MillaShield>().parentObject);
+		ProjectileBasic shot = Place<ProjectileBasic>(p.position.x + 200, p.position.y + 8, "hbTouch", Box(8), "faction", "Enemy", "destroyOnHit", true);
+		shot.velocity = new Vector2(-6, 0);
+		RunUntil(() => shot.faction == p.faction, 60);
+		Engine.Release(KeyCode.C);
+		Assert.True(shot.velocity.x > 0);
+		Engine.Run(20);
+		Assert.Equal(p.healthMax, p.health);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J15 Neera: Special throws the freeze ahead, which freezes an enemy it reaches
+	public void NeeraFreezeFreezesAnEnemy()
+	{
+		FPPlayer p = Enter(FPCharacterID.NEERA);
+		Turretus turret = Place<Turretus>(p.position.x + 150, p.position.y, "health", 10f, "hbWeakpoint", Box(16), "hbBlock", Box(16));
+		Engine.Step();
+		Tap(KeyCode.C);
+		Assert.True(p.state == p.State_Neera_Freeze);
+		RunUntil(() => Active<NeeraFreeze>() != null, 20);
+		Assert.Same(p, Active<NeeraFreeze>().parentObject);
+		RunUntil(() => turret.frozen, 60);
+		Assert.True(p.energy < 100);
+		Assert.Empty(Errors);
+	}
+}
