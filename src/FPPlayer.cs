@@ -1261,7 +1261,7 @@ public class FPPlayer : FPBaseObject
 
 	void SetAttackStats(float power, float hitstun, float enemyInvTime, float knockbackX, float knockbackY, int sfx)
 	{
-		attackPower = power * GetAttackModifier();
+		attackPower = power;
 		attackHitstun = hitstun;
 		attackEnemyInvTime = enemyInvTime;
 		attackKnockback.x = (direction == FPDirection.FACING_LEFT) ? -knockbackX : knockbackX;

@@ -103,4 +103,19 @@ public class CharacterTests : GameTest
 		Assert.True(p.energy < 100);
 		Assert.Empty(Errors);
 	}
+
+	[Fact] // J15/J20: a knockout launches the player in slow motion (quarter speed), then the game runs at full speed again
+	public void KnockOutPlaysInSlowMotion()
+	{
+		FPPlayer p = Enter(FPCharacterID.LILAC);
+		p.health = 0.5f;
+		Engine.Press(KeyCode.RightArrow);
+		RunUntil(() => p.state == p.State_KO, 300);
+		Engine.Release(KeyCode.RightArrow);
+		Engine.Step();
+		Assert.Equal(0.25f, Time.timeScale);
+		RunUntil(() => p.genericTimer > 0, 200);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Errors);
+	}
 }
