@@ -1970,6 +1970,8 @@ public class FPPlayer : FPBaseObject
 	// Neera ---------------------------------------------------------------
 	public void State_Neera_AttackNeutral()
 	{
+		bool left = input.left;
+		bool right = input.right;
 		MoveDuringMove(state);
 		genericTimer += FPStage.deltaTime;
 		SetAttackStats(4, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 5);
@@ -1978,9 +1980,9 @@ public class FPPlayer : FPBaseObject
 		if (genericTimer >= 6 && input.attackPress)
 		{
 			genericTimer = 0;
-			if (input.left || input.right)
+			if (left || right)
 			{
-				direction = input.left ? FPDirection.FACING_LEFT : FPDirection.FACING_RIGHT;
+				direction = left ? FPDirection.FACING_LEFT : FPDirection.FACING_RIGHT;
 				Action_ForwardDash(6);
 				SetPlayerAnimation(onGround ? "AttackForward" : "AirAttackForward");
 				state = State_Neera_AttackForward;
