@@ -726,6 +726,7 @@ public class FPPlayer : FPBaseObject
 		}
 		else if (input.specialPress && Action_Special())
 		{
+			// The character's special move has begun.
 		}
 		else if (input.attackPress)
 		{
@@ -784,6 +785,7 @@ public class FPPlayer : FPBaseObject
 
 		if (input.specialPress && Action_Special())
 		{
+			// The character's special move has begun.
 		}
 		else if (input.jumpPress && characterID == FPCharacterID.LILAC && !jumpAbilityFlag)
 		{
