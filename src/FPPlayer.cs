@@ -1316,7 +1316,7 @@ public class FPPlayer : FPBaseObject
 				{
 					return false;
 				}
-				Action_Carol_JumpDiscThrow(true);
+				Action_Carol_BikeThrow();
 				return true;
 			case FPCharacterID.MILLA:
 				Action_MillaShieldSpawn(false);
@@ -1635,11 +1635,17 @@ public class FPPlayer : FPBaseObject
 		energy = 0;
 		if (bike)
 		{
-			// The Bike Throw sends the motorcycle itself; Carol goes on foot and keeps it as her item.
+			// Carol goes on foot and keeps the thrown motorcycle as her item.
 			disc.animator.Play("Bike");
 			Action_Carol_SetRider(FPCharacterID.CAROL, FPResources.ANIMATOR_CAROL);
 		}
 		SetPlayerAnimation(onGround ? "Throw" : "AirThrow");
+	}
+
+	// The Bike Throw sends the motorcycle itself as the disc.
+	public void Action_Carol_BikeThrow()
+	{
+		Action_Carol_JumpDiscThrow(true);
 	}
 
 	bool Action_Carol_JumpDiscWarp(CarolJumpDisc disc, bool toBike)
