@@ -55,7 +55,7 @@ public static partial class Scenes
 		Effect<ShieldHit>();
 		Effect<ShieldOrb>();
 		Effect<LinePulse>().gameObject.AddComponent<LineRenderer>();
-		Effect<ProjectileBasic>();
+		Effect<ProjectileBasic>("hbTouch", Box(8, 8), "destroyOnHit", true);
 		for (int i = 0; i < 2; i++) Enemy(new Vector3(760 + i * 500, GroundY + 64, 0));
 		FPCrushZone crush = Build.Obj<FPCrushZone>("Crush Zone");
 		crush.hbTouch = new FPHitBox { left = -(PitRight - PitLeft) / 2, right = (PitRight - PitLeft) / 2, top = 64, bottom = -32, enabled = true };
@@ -73,6 +73,7 @@ public static partial class Scenes
 		transition.stageHud = hud;
 		transition.transitionSpeed = 16;
 		PauseMenu();
+		PlayerMoves();
 		Place<ItemStarCard>(StarCardX, GroundY + 48, "stageHud", hud, "resultsMenu", ResultsMenu());
 	}
 
@@ -143,10 +144,10 @@ public static partial class Scenes
 	}
 
 	/// <summary>A hitbox of the given half width and half height around the object.</summary>
-	static FPHitBox Box(float halfWidth, float halfHeight) => new FPHitBox { left = -halfWidth, right = halfWidth, top = halfHeight, bottom = -halfHeight, enabled = true };
+	public static FPHitBox Box(float halfWidth, float halfHeight) => new FPHitBox { left = -halfWidth, right = halfWidth, top = halfHeight, bottom = -halfHeight, enabled = true };
 
 	/// <summary>A stage object at (x, y): a sprite with an animator and T, with fields as Build.Fill sets them.</summary>
-	static T Place<T>(float x, float y, params object[] spec) where T : Component
+	public static T Place<T>(float x, float y, params object[] spec) where T : Component
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		go.AddComponent<SpriteRenderer>();
@@ -188,8 +189,8 @@ static FPPlayer PlayerPrefab(FPCharacterID id)
 		return p;
 	}
 
-	/// <summary>A scene instance of a pooled effect, so its type registers and can be spawned.</summary>
-	static T Effect<T>(params object[] spec) where T : FPBaseObject => Place<T>(0, 0, spec);
+	/// <summary>A scene instance of a pooled object, kept out of the play area, so its type registers and can be spawned.</summary>
+	static T Effect<T>(params object[] spec) where T : FPBaseObject => Place<T>(-2000, 2000, spec);
 
 	static void Terrain(string tag, float x, float y, float w, float h)
 	{
