@@ -8,8 +8,8 @@ public static partial class Scenes
 {
 	/// <summary>Ground top (player stands with its centre 32 above), the platform's top, the pit (no floor) and the checkpoint.</summary>
 	public const float GroundY = -480, PlatformY = -400, PlatformX = 480, PitLeft = 1600, PitRight = 1800, CheckpointX = 1000;
-	/// <summary>The stage's right end; past the pit an exit zone moves the player on to the star card.</summary>
-	public const float StageRight = 10000, ExitZoneX = 2050, StarCardX = 9800;
+	/// <summary>The stage's right end; past the pit and a drake an exit zone moves the player on to the star card.</summary>
+	public const float StageRight = 10000, ExitZoneX = 2250, StarCardX = 9800;
 
 	static void DemoStage_Build()
 	{
@@ -59,7 +59,7 @@ public static partial class Scenes
 		for (int i = 0; i < 2; i++) Enemy(new Vector3(760 + i * 500, GroundY + 64, 0));
 		FPCrushZone crush = Build.Obj<FPCrushZone>("Crush Zone");
 		crush.hbTouch = new FPHitBox { left = -(PitRight - PitLeft) / 2, right = (PitRight - PitLeft) / 2, top = 64, bottom = -32, enabled = true };
-		crush.transform.position = new Vector3(2400, GroundY + 32, 0);
+		crush.transform.position = new Vector3(CrushX, GroundY + 32, 0);
 		FPCheckpoint checkpoint = Build.Obj<FPCheckpoint>("Checkpoint");
 		Build.Fill(checkpoint, "range", new Vector2(64, 128), "deleteObjects", 0, "enableObjects", 0);
 		checkpoint.transform.position = new Vector3(CheckpointX, GroundY + 32, 0);
@@ -80,8 +80,8 @@ public static partial class Scenes
 	/// <summary>Where each item, gadget and enemy stands (the player's centre height on the ground is Floor).</summary>
 	public const float Floor = GroundY + 32, CrystalX = 240, PetalX = 380, CoreX = 600, ItemBoxX = 2650, FloatingBoxX = 2750,
 		SpeedGateX = 2900, SpringX = 3100, DoorX = 3400, TargetDoorX = 3700, MovingPlatformX = 4000, CollapsingPlatformX = 4350,
-		PushBlockX = 4700, WaterX = 5100, BreakableX = 5500, EmitterX = 5800, BumperX = 6100, BladeBombX = 6700, DrakeFlyX = 7200,
-		KakuganX = 7700, KeonX = 8200, SpikeX = 8700, ExitTargetX = 9300;
+		PushBlockX = 4700, WaterX = 5100, BreakableX = 5500, EmitterX = 5800, BumperX = 6100, BladeBombX = 6700, DrakeFlyX = 2000,
+		KakuganX = 7700, KeonX = 8200, SpikeX = 8700, CrushX = 9000, ExitTargetX = 9300;
 
 	/// <summary>A row of crystals, a petal and a core on the way to the first enemy; past the pit a box holding the
 	/// stage's gold gem (listed in the stage's items), a floating box of crystals and a speed gate.</summary>
@@ -126,8 +126,8 @@ public static partial class Scenes
 		exit.transform.position = new Vector3(ExitZoneX, Floor, 0);
 	}
 
-	/// <summary>The enemies and hazards, each far enough from the next to be met alone: a homing blade bomb, a drake
-	/// that shoots, a chasing mine, a burrowing enemy and a strip of spikes.</summary>
+	/// <summary>The enemies and hazards, each far enough from the next to be met alone: a drake that shoots just past
+	/// the pit, then a homing blade bomb, a chasing mine, a burrowing enemy and a strip of spikes.</summary>
 	static void Enemies()
 	{
 		Place<BladeBomb>(BladeBombX, GroundY + 96, "health", 1f, "hbWeakpoint", Box(16, 16), "detectionRange", 200f, "maxSpeed", 4f, "enablePhysics", true,

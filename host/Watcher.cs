@@ -46,7 +46,9 @@ public class Watcher
 		{
 			Vector3 p = player.transform.position;
 			FPPlayer fp = player.GetComponent<FPPlayer>();
-			sb.Append("  Player 1 at (").Append(Mathf.Round(p.x)).Append(", ").Append(Mathf.Round(p.y)).Append(") ").Append(fp?.state?.Method.Name).Append('\n');
+			sb.Append("  Player 1 at (").Append(Mathf.Round(p.x)).Append(", ").Append(Mathf.Round(p.y)).Append(") ").Append(fp?.state?.Method.Name);
+			if (fp != null) sb.Append(", health ").Append(fp.health).Append(", crystals ").Append(fp.totalCrystals).Append(", cores ").Append(fp.cores);
+			sb.Append('\n');
 		}
 		return sb.ToString();
 	}

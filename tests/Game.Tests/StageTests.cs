@@ -263,7 +263,7 @@ public class StageTests : GameTest
 		RunUntil(() => p.state == p.State_Hurt, 120);
 		Assert.True(p.health < p.healthMax);
 
-		Teleport(Scenes.DrakeFlyX - 200);
+		Teleport(Scenes.DrakeFlyX - 150);
 		DrakeFly drake = Nearest<DrakeFly>(Scenes.DrakeFlyX);
 		float health = drake.health;
 		int cores = p.cores;
