@@ -11,6 +11,7 @@ public static partial class Scenes
 		Engine.RegisterScene("MainMenu", MainMenu);
 		Engine.RegisterScene("Loading", Loading);
 		Engine.RegisterScene(DemoStage, DemoStage_Build);
+		RegisterArenaScenes();
 	}
 
 	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
