@@ -59,7 +59,7 @@ public static partial class Scenes
 	static void ClassicMenu()
 	{
 		Scaffold(FPTransitionTypes.FADE_IN);
-		Effect<LinePulse>();
+		Build.Obj<LineRenderer>("Line Pulse").gameObject.AddComponent<LinePulse>().segments = 16; // reveals tiles
 		MenuExchange exchange = Build.Prefab<MenuExchange>("MenuExchange", "menuOptions", 6, "itemCounter", 5, "itemRequirements", new[] { 1000, 100, 50, 50, 50 },
 			"particleSprites", 5);
 		for (int i = 2; i < 5; i++) exchange.menuOptions[i].gameObject.SetActive(false); // tiks, shades, flowers: shown once found
@@ -116,6 +116,7 @@ public static partial class Scenes
 	{
 		FPStage stage = Scaffold(FPTransitionTypes.TITLECARD, name);
 		stage.showRetryMenu = true;
+		stage.returnScene = ""; // none: leaving goes to the arena menu
 		stage.playerList = new FPPlayer[5];
 		for (int i = 0; i < 5; i++) stage.playerList[i] = PlayerPrefab((FPCharacterID)i);
 		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();

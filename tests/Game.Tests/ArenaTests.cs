@@ -84,9 +84,149 @@ public class ArenaTests : GameTest
 			Engine.Release(toward);
 			Engine.Run(60);
 		}
-		RunUntil(() => Find<FPResultsMenu>() != null, 300);
-		for (int i = 0; i < 20 && scenesLoaded.Last() != "ArenaMenu"; i++) { Tap(KeyCode.Z); Engine.Run(60); }
+		LeaveResults();
 		Assert.True(FPSaveManager.challengeRecord[record] > 0);
+		Assert.Empty(Errors);
+	}
+
+	/// <summary>Confirms through the results until the arena menu loads.</summary>
+	void LeaveResults()
+	{
+		RunUntil(() => Find<FPResultsMenu>() != null, 300);
+		for (int i = 0; i < 20 && scenesLoaded.Last() != "ArenaMenu"; i++)
+		{
+			Tap(KeyCode.Z);
+			Engine.Run(60);
+		}
+	}
+
+	[Fact] // J35: the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord
+	public void ArenaChallengeStartsWithItsIdAndItsResultWritesTheRecord()
+	{
+		FPSaveManager.gameMode = FPGameMode.CLASSIC;
+		Engine.LoadScene("ArenaMenu");
+		Engine.Run(30);
+		Keys(KeyCode.Z);
+		Engine.Run(30);
+		Keys(KeyCode.Z, KeyCode.Z);
+		RunUntil(() => scenesLoaded.Contains(Scenes.ChallengeScene), 300);
+		Assert.Equal(1, FPSaveManager.currentArenaChallenge);
+		RunUntil(() => FPStage.timeEnabled, 400);
+		FPPlayer p = Player;
+		Engine.Press(KeyCode.RightArrow);
+		for (int i = 0; i < 20 && p.state != p.State_Victory; i++)
+		{
+			Tap(KeyCode.Z, 15);
+			Engine.Run(15);
+		}
+		Engine.Release(KeyCode.RightArrow);
+		LeaveResults();
+		Assert.True(FPSaveManager.challengeRecord[1] > 0);
+		Assert.Equal("ArenaMenu", scenesLoaded.Last());
+		Assert.Empty(Errors);
+	}
+
+	[Theory] // J20: a knock-out in an arena stage pauses it under the retry menu: retry reloads the same scene, the other option leaves to the arena menu
+	[InlineData(false, Scenes.ChallengeScene)]
+	[InlineData(true, "ArenaMenu")]
+	public void ArenaRetryMenuRetriesOrLeaves(bool leave, string scene)
+	{
+		FPPlayer p = Enter(Scenes.ChallengeScene);
+		p.healthDamage = 99;
+		RunUntil(() => Find<ArenaRetryMenu>() != null, 600);
+		Assert.Equal(FPStageState.STATE_PAUSED, FPStage.state);
+		Engine.Run(40);
+		if (leave) Keys(KeyCode.DownArrow);
+		Keys(KeyCode.Z);
+		RunUntil(() => scenesLoaded.Count > 1 && scenesLoaded.Last() == scene, 300);
+		Assert.Empty(Errors);
+	}
+
+	[Theory] // J20: out of lives after a checkpoint, the continue menu spends crystals and returns to the stage at its checkpoint with two lives; too few crystals: refused
+	[InlineData(150, 50, true)]
+	[InlineData(50, 50, false)]
+	public void ContinueSpendsCrystalsAndReturnsToTheCheckpoint(int crystals, int left, bool continues)
+	{
+		try
+		{
+			FPSaveManager.demoMode = false;
+			FPSaveManager.totalCrystals = crystals;
+			FPPlayer p = Enter(Scenes.DemoStage);
+			p.lives = 0;
+			Hold(KeyCode.RightArrow, () => p.state == p.State_CrushKO);
+			RunUntil(() => Find<MenuContinue>() != null, 500);
+			Engine.Run(30);
+			Keys(KeyCode.Z);
+			Engine.Run(120);
+			Assert.Equal(left, FPSaveManager.totalCrystals);
+			Assert.Equal(continues, scenesLoaded.Last() != "MainMenu");
+			if (continues)
+			{
+				RunUntil(() => FPStage.timeEnabled && Player != null, 600);
+				Assert.Equal(Scenes.DemoStage, scenesLoaded.Last());
+				Assert.Equal(new Vector2(Scenes.CheckpointX, Scenes.GroundY + 32), Player.position);
+				Assert.Equal(2, Player.lives);
+			}
+			Assert.Empty(Errors);
+		}
+		finally
+		{
+			FPSaveManager.demoMode = true;
+		}
+	}
+
+	/// <summary>Cancel moves to the menu's last option (close), confirm closes it.</summary>
+	static void Close<T>() where T : MonoBehaviour
+	{
+		Keys(KeyCode.X);
+		Engine.Run(10);
+		Keys(KeyCode.Z);
+		RunUntil(() => Find<T>() == null, 60);
+	}
+
+	[Fact] // J30: the classic map saves, shows a found capsule's reminder, reveals the tiles a cleared stage opens, moves between them; the exchange trades crystals for a gold gem (too few: refused); a stage tile starts its stage
+	public void ClassicMapRevealsTilesExchangesCrystalsAndStartsAStage()
+	{
+		FPSaveManager.NewGame(1);
+		FPSaveManager.timeRecord[1] = 6000;
+		FPSaveManager.totalCrystals = 1500;
+		Engine.LoadScene("ClassicMenu");
+		RunUntil(() => Find<MenuReminder>() != null, 600);
+		FPSaveManager.timeCapsules[0] = 0;
+		FPSaveManager.gameMode = FPGameMode.DEMO;
+		FPSaveManager.LoadFromFile(1);
+		Assert.Equal(FPGameMode.CLASSIC, FPSaveManager.gameMode);
+		Assert.Equal(2, FPSaveManager.timeCapsules[0]);
+		Engine.Run(40);
+		Keys(KeyCode.Z);
+		RunUntil(() => Find<MenuReminder>() == null, 60);
+
+		MenuClassic map = Find<MenuClassic>();
+		RunUntil(() => FPSaveManager.mapTileReveal[1] && FPSaveManager.mapTileReveal[2], 600);
+		Engine.Run(60);
+		Keys(KeyCode.RightArrow);
+		Assert.Equal((Vector3)Scenes.ClassicTiles[1], map.playerIcon.transform.position);
+		Keys(KeyCode.LeftArrow);
+		Assert.Equal((Vector3)Scenes.ClassicTiles[0], map.playerIcon.transform.position);
+
+		Keys(KeyCode.Space, KeyCode.DownArrow, KeyCode.Z);
+		RunUntil(() => Find<MenuExchange>() != null, 60);
+		Keys(KeyCode.Z);
+		RunUntil(() => FPSaveManager.totalGoldGems == 1, 300);
+		Assert.Equal(500, FPSaveManager.totalCrystals);
+		Keys(KeyCode.Z);
+		Engine.Run(60);
+		Assert.Equal(1, FPSaveManager.totalGoldGems);
+		Assert.Equal(500, FPSaveManager.totalCrystals);
+		Close<MenuExchange>();
+		Close<MenuClassicShopHub>();
+
+		Engine.Run(20);
+		Keys(KeyCode.Z);
+		RunUntil(() => Find<MenuWorldMapConfirm>() != null, 60);
+		Engine.Run(20);
+		Keys(KeyCode.Z);
+		RunUntil(() => scenesLoaded.Last() == Scenes.DemoStage, 300);
 		Assert.Empty(Errors);
 	}
 }
