@@ -157,6 +157,12 @@ public static partial class Scenes
 			return;
 		}
 
+		// What a boss leaves when it falls apart.
+		Pool<Debris>("sfxDebris", 1);
+		Pool<Explosion>("childParticles", 0);
+		Pool<SmokeBlast>();
+		Pool<Shade>();
+		Pool<ShadeTrail>();
 		FPBaseEnemy b = boss(new Vector3(900, GroundY + 32, 0));
 		FPBossHud bossHud = b.gameObject.AddComponent<FPBossHud>();
 		GameObject bar = Engine.CreatePrefab("Boss Bar");
@@ -236,7 +242,7 @@ public static partial class Scenes
 			"engageRange", new FPHitBox { left = -400, right = 400, top = 200, bottom = -200, enabled = true });
 		Pool<StingerBomb>();
 		Effect<SmallShockwave>();
-		Effect<Shade>();
+		Pool<Warning>();
 		boss.childLeftEye = Weakpoint(boss, -16);
 		boss.childRightEye = Weakpoint(boss, 16);
 		return boss;

@@ -43,6 +43,9 @@ public class Watcher
 			Vector3 p = player.transform.position;
 			sb.Append("  Player 1 at (").Append(Mathf.Round(p.x)).Append(", ").Append(Mathf.Round(p.y)).Append(")\n");
 		}
+		foreach (FPBossHud hud in Engine.AllComponents<FPBossHud>())
+			if (hud.isActiveAndEnabled && hud.GetState() != FPBossHud.STATE_HIDDEN)
+				sb.Append("  Boss ").Append(hud.targetBoss.name).Append(" health ").Append(Mathf.Ceil(hud.targetBoss.health)).Append('\n');
 		return sb.ToString();
 	}
 }

@@ -100,7 +100,7 @@ public class ArenaTests : GameTest
 		}
 	}
 
-	[Fact] // J35: the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord
+	[Fact] // J35: the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord and lead back to the arena, whose Back leaves to the main menu
 	public void ArenaChallengeStartsWithItsIdAndItsResultWritesTheRecord()
 	{
 		FPSaveManager.gameMode = FPGameMode.CLASSIC;
@@ -123,6 +123,9 @@ public class ArenaTests : GameTest
 		LeaveResults();
 		Assert.True(FPSaveManager.challengeRecord[1] > 0);
 		Assert.Equal("ArenaMenu", scenesLoaded.Last());
+		Engine.Run(30);
+		Keys(KeyCode.UpArrow, KeyCode.Z);
+		RunUntil(() => scenesLoaded.Last() == "MainMenu", 300);
 		Assert.Empty(Errors);
 	}
 
