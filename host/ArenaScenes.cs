@@ -186,12 +186,15 @@ public static partial class Scenes
 
 	static FPChildSprite ChildSprite() => Build.Prefab<SpriteRenderer>("Child Sprite").gameObject.AddComponent<FPChildSprite>();
 
-	static T BossObject<T>(Vector3 at, params object[] spec) where T : FPBaseEnemy
+	static T BossObject<T>(Vector3 at, params object[] spec) where T : FPBaseEnemy => (T)BossObject(typeof(T), at, spec);
+
+	/// <summary>A boss of the given type at the arena's far side, awake while within 400 of the view.</summary>
+	static FPBaseEnemy BossObject(Type type, Vector3 at, params object[] spec)
 	{
-		GameObject go = new GameObject(typeof(T).Name);
+		GameObject go = new GameObject(type.Name);
 		go.AddComponent<SpriteRenderer>();
 		go.AddComponent<Animator>();
-		T boss = go.AddComponent<T>();
+		var boss = (FPBaseEnemy)go.AddComponent(type);
 		FPHitBox box = new FPHitBox { left = -24, right = 24, top = 32, bottom = -32, enabled = true };
 		Build.Fill(boss, new object[] { "hbWeakpoint", box, "hbBlock", box, "enablePhysics", true, "halfWidth", 24f, "halfHeight", 32f, "activationRange", new Vector2(400, 400) }.Concat(spec).ToArray());
 		go.transform.position = at;
@@ -213,13 +216,12 @@ public static partial class Scenes
 			case BossCharacterID.MILLA: Pool<MillaMasterCube>(); Pool<MillaCube>(); Pool<MillaShield>().gameObject.AddComponent<SpriteOutline>(); break;
 		}
 		Type type = new[] { typeof(PlayerBossLilac), typeof(PlayerBossCarol), typeof(PlayerBossMilla), typeof(PlayerBossNeera) }[i];
-		var boss = (PlayerBoss)typeof(Scenes).GetMethod(nameof(BossObject), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-			.MakeGenericMethod(type).Invoke(null, new object[] { at, new object[] { "characterID", rival, "health", 100f, "hasStarCard", true,
+		var boss = (PlayerBoss)BossObject(type, at, "characterID", rival, "health", 100f, "hasStarCard", true,
 			"enablePhysics", true, "halfWidth", 10f, "halfHeight", 32f, "topSpeed", 8f, "acceleration", 0.1f, "deceleration", 0.2f, "airAceleration", 0.1f,
 			"gravityStrength", -0.375f, "jumpStrength", 7f, "bossActivation", new Vector2(300, 200),
 			"vaAttack", 1, "vaHardAttack", 1, "vaSpecialA", 1, "vaSpecialB", 1, "vaHit", 1, "vaRevive", 1, "vaStart", 1, "vaClear", 1, "vaExtra", 1, "debrisSprites", 4,
 			"hbHurt", new FPHitBox { left = -12, right = 12, top = 28, bottom = -32, enabled = true },
-			"hbTouch", new FPHitBox { left = -12, right = 12, top = 28, bottom = -32, enabled = true } } });
+			"hbTouch", new FPHitBox { left = -12, right = 12, top = 28, bottom = -32, enabled = true });
 		boss.childSprite = null;
 		if (rival == BossCharacterID.LILAC)
 		{
@@ -261,6 +263,7 @@ public static partial class Scenes
 		return eye;
 	}
 
+	/// <summary>Pangu with its arms; nothing in the game's code puts it in its boss mode (State_Boss), so it waits to be ridden.</summary>
 	static FPBaseEnemy PanguBoss(Vector3 at)
 	{
 		Pangu boss = BossObject<Pangu>(at, "health", 30f, "leftArm", 0, "rightArm", 0, "leftArmSprite", 0, "rightArmSprite", 0, "parts", new Renderer[0]);
