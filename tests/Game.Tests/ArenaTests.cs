@@ -98,6 +98,7 @@ public class ArenaTests : GameTest
 			Tap(KeyCode.Z);
 			Engine.Run(60);
 		}
+		Assert.Equal("ArenaMenu", scenesLoaded.Last());
 	}
 
 	[Fact] // J35: the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord and lead back to the arena, whose Back leaves to the main menu
@@ -122,7 +123,6 @@ public class ArenaTests : GameTest
 		Engine.Release(KeyCode.RightArrow);
 		LeaveResults();
 		Assert.True(FPSaveManager.challengeRecord[1] > 0);
-		Assert.Equal("ArenaMenu", scenesLoaded.Last());
 		Engine.Run(30);
 		Keys(KeyCode.UpArrow, KeyCode.Z);
 		RunUntil(() => scenesLoaded.Last() == "MainMenu", 300);
