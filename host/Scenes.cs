@@ -16,6 +16,7 @@ public static partial class Scenes
 		RegisterDebugScenes();
 		RegisterFileScenes();
 		RegisterStory();
+		RegisterArenaScenes();
 	}
 
 	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>

@@ -2,6 +2,7 @@
 // HUD, pause menu, checkpoint, pickups, gadgets, enemies, a pit to fall in, a crush zone and the star card with
 // its results screen. What happens there is the game's own code.
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -97,7 +98,7 @@ public static partial class Scenes
 		Place<ItemFloatingBox>(FloatingBoxX, GroundY + 96, "itemType", FPItemFloatingBoxTypes.BOX_CRYSTALS);
 		SpeedGate gate = Place<SpeedGate>(SpeedGateX, GroundY + 64, "gateWidth", 32f, "gateHeight", 64f, "orbSprites", 4,
 			"hbTouch", Box(16, 64));
-		gate.childOrbs = new[] { Build.Prefab<SpriteRenderer>("Gate Orb").gameObject.AddComponent<FPChildSprite>() };
+		gate.childOrbs = new[] { ChildSprite() };
 	}
 
 	/// <summary>A spring, two doors leading to each other, moving, collapsing and pushed platforms, a pool of water,
@@ -134,7 +135,7 @@ public static partial class Scenes
 			"halfWidth", 16f, "halfHeight", 16f);
 		DrakeFly drake = Place<DrakeFly>(DrakeFlyX, Floor, "health", 3f, "hbWeakpoint", Box(20, 16), "flySpeed", 1f, "flyHeight", 16f,
 			"flyRange", 64f, "bodySpacing", 20f, "shotVelocityX", -4f, "debrisSprites", 4);
-		drake.body = new[] { Build.Prefab<SpriteRenderer>("Drake Body").gameObject.AddComponent<FPChildSprite>() };
+		drake.body = new[] { ChildSprite() };
 		Place<KakuganMine>(KakuganX, GroundY + 96, "hbTouch", Box(12, 12), "hbDetect", Box(160, 160), "turnSpeed", 4f, "maxSpeed", 3f);
 		Place<Keon>(KeonX, Floor, "health", 2f, "hbWeakpoint", Box(16, 24), "hbAttack", Box(16, 24), "detectRange", new Vector2(200, 100),
 			"enablePhysics", true, "halfWidth", 16f, "halfHeight", 24f, "debrisSprites", 4);
@@ -165,20 +166,18 @@ public static partial class Scenes
 		c.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
 	}
 
-	/// <summary>The results screen's prefab: header, time, crystals, lives, items and total panels, one button.</summary>
-	static FPResultsMenu ResultsMenu()
+	/// <summary>The results screen's prefab: header, time, crystals, lives, items and total panels, one button (or as spec says).</summary>
+	static FPResultsMenu ResultsMenu(params object[] spec)
 	{
-		FPResultsMenu results = Build.Prefab<FPResultsMenu>("Results Menu", "objectList", 11, "pfButtons", 1, "menuSpritesRegular", 1,
-			"menuSpritesSelected", 1, "headerSprite", 2, "adventureCutscene", new FPResultsMenuSceneChange[0]);
+		FPResultsMenu results = Build.Prefab<FPResultsMenu>("Results Menu", new object[] { "objectList", 11, "pfButtons", 1, "menuSpritesRegular", 1,
+			"menuSpritesSelected", 1, "headerSprite", 2, "adventureCutscene", new FPResultsMenuSceneChange[0], "pfHudDigit", Digit("Results Digit"),
+			"pfHudPowerup", ItemIcon().gameObject, "potionSlot", Digit("Results Bottle"), "potionSprite", Digit("Results Potion") }.Concat(spec).ToArray());
 		foreach (int text in new[] { FPResultsMenu.PF_TIMETEXT, FPResultsMenu.PF_GEMSTEXT }) results.objectList[text].AddComponent<TextMesh>();
-		results.pfHudDigit = Digit("Results Digit");
-		results.pfHudPowerup = Digit("Results Item Icon", 60);
-		results.potionSlot = Digit("Results Bottle");
-		results.potionSprite = Digit("Results Potion");
+		Build.Fill(results.rankIcon, "digitFrames", 6);
 		return results;
 	}
 
-static FPPlayer PlayerPrefab(FPCharacterID id)
+	static FPPlayer PlayerPrefab(FPCharacterID id)
 	{
 		GameObject go = Engine.CreatePrefab("Player " + id);
 		go.AddComponent<SpriteRenderer>();
@@ -189,8 +188,14 @@ static FPPlayer PlayerPrefab(FPCharacterID id)
 		return p;
 	}
 
-	/// <summary>A scene instance of a pooled object, kept out of the play area, so its type registers and can be spawned.</summary>
-	static T Effect<T>(params object[] spec) where T : FPBaseObject => Place<T>(-2000, 2000, spec);
+	/// <summary>A scene instance of a pooled object, kept out of the play area, so its type registers and can be spawned;
+	/// a child sprite it makes copies of is a blank one.</summary>
+	static T Effect<T>(params object[] spec) where T : FPBaseObject
+	{
+		T obj = Place<T>(-2000, 2000, spec);
+		foreach (FieldInfo f in typeof(T).GetFields().Where(f => f.FieldType == typeof(FPChildSprite) && f.GetValue(obj) == null)) f.SetValue(obj, ChildSprite());
+		return obj;
+	}
 
 	static void Terrain(string tag, float x, float y, float w, float h)
 	{
