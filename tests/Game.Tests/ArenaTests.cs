@@ -6,33 +6,6 @@ using Xunit;
 /// <summary>Classic map, arena menus, boss fights, continue and retry through the host's builders.</summary>
 public class ArenaTests : GameTest
 {
-	static FPPlayer Player => GameObject.Find("Player 1")?.GetComponent<FPPlayer>();
-
-	static FPPlayer Enter(string scene)
-	{
-		FPStage.checkpointEnabled = false;
-		Engine.LoadScene(scene);
-		Engine.Step();
-		RunUntil(() => FPStage.timeEnabled, 400);
-		return Player;
-	}
-
-	static void Hold(KeyCode key, Func<bool> until, int max = 600)
-	{
-		Engine.Press(key);
-		RunUntil(until, max);
-		Engine.Release(key);
-	}
-
-	static void Keys(params KeyCode[] keys)
-	{
-		foreach (KeyCode key in keys)
-		{
-			Tap(key);
-			Engine.Run(6);
-		}
-	}
-
 	/// <summary>Runs toward target until within distance (at most a second).</summary>
 	static void Approach(FPPlayer p, FPBaseObject target, float distance)
 	{

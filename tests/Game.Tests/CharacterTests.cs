@@ -9,13 +9,10 @@ public class CharacterTests : GameTest
 	static FPPlayer Enter(FPCharacterID character)
 	{
 		FPSaveManager.character = character;
-		FPStage.checkpointEnabled = false;
-		Engine.LoadScene(Scenes.DemoStage);
-		Engine.Step();
-		RunUntil(() => FPStage.timeEnabled, 400);
+		FPPlayer p = Enter();
 		Tap(KeyCode.RightArrow);
 		Engine.Run(10);
-		return GameObject.Find("Player 1").GetComponent<FPPlayer>();
+		return p;
 	}
 
 	static T Active<T>() where T : FPBaseObject => Engine.AllComponents<T>().FirstOrDefault(o => o.isActiveAndEnabled && o.transform.position.x > -1000);

@@ -56,6 +56,36 @@ public abstract class GameTest : IDisposable
 		Assert.True(condition(), "condition not met after " + max + " frames");
 	}
 
+	protected static FPPlayer Player => GameObject.Find("Player 1")?.GetComponent<FPPlayer>();
+
+	/// <summary>Loads a stage and runs until the title card hands the player over.</summary>
+	protected static FPPlayer Enter(string scene = Scenes.DemoStage)
+	{
+		FPStage.checkpointEnabled = false;
+		Engine.LoadScene(scene);
+		Engine.Step();
+		RunUntil(() => FPStage.timeEnabled, 400);
+		return Player;
+	}
+
+	/// <summary>Holds key until the condition holds, then releases it.</summary>
+	protected static void Hold(KeyCode key, Func<bool> until, int max = 600)
+	{
+		Engine.Press(key);
+		RunUntil(until, max);
+		Engine.Release(key);
+	}
+
+	/// <summary>Taps each key in turn, a few frames apart (menus wait for input between presses).</summary>
+	protected static void Keys(params KeyCode[] keys)
+	{
+		foreach (KeyCode key in keys)
+		{
+			Tap(key);
+			Engine.Run(6);
+		}
+	}
+
 	protected static T Find<T>() where T : UnityEngine.Object => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 
 	/// <summary>Errors the game's scripts raised (the engine logs them and goes on).</summary>

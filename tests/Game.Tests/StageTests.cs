@@ -6,36 +6,6 @@ using Xunit;
 /// <summary>The demo stage through the host's builder: the player under keys, HUD, checkpoint, death, pause.</summary>
 public class StageTests : GameTest
 {
-	static FPPlayer Player => GameObject.Find("Player 1")?.GetComponent<FPPlayer>();
-
-	/// <summary>Loads the stage and runs until the title card hands the player over.</summary>
-	static FPPlayer Enter()
-	{
-		FPStage.checkpointEnabled = false;
-		Engine.LoadScene(Scenes.DemoStage);
-		Engine.Step();
-		RunUntil(() => FPStage.timeEnabled, 400);
-		return Player;
-	}
-
-	/// <summary>Holds key until the condition holds, then releases it.</summary>
-	static void Hold(KeyCode key, Func<bool> until, int max = 600)
-	{
-		Engine.Press(key);
-		RunUntil(until, max);
-		Engine.Release(key);
-	}
-
-	/// <summary>Taps each key in turn, a few frames apart (menus wait for input between presses).</summary>
-	static void Keys(params KeyCode[] keys)
-	{
-		foreach (KeyCode key in keys)
-		{
-			Tap(key);
-			Engine.Run(6);
-		}
-	}
-
 	/// <summary>Runs right into the pit: falling out of the view knocks the player out.</summary>
 	static void RunIntoPit()
 	{

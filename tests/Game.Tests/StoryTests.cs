@@ -6,21 +6,17 @@ using Xunit;
 /// <summary>The story scenes through the host's builders: hub NPCs, cutscenes, time capsules and audio logs, credits.</summary>
 public class StoryTests : GameTest
 {
-	static FPPlayer Player => GameObject.Find("Player 1")?.GetComponent<FPPlayer>();
-
 	/// <summary>Loads a scene and runs until its objects are registered.</summary>
-	static void Enter(string scene)
+	static void Open(string scene)
 	{
 		Engine.LoadScene(scene);
 		RunUntil(() => FPStage.objectsRegistered, 20);
 	}
 
-	/// <summary>Holds key until the condition holds, then releases it.</summary>
-	static void Hold(KeyCode key, Func<bool> until, int max = 600)
+	/// <summary>Holds key until the condition holds, then releases it and steps once.</summary>
+	static void HoldThenStep(KeyCode key, Func<bool> until, int max = 600)
 	{
-		Engine.Press(key);
-		RunUntil(until, max);
-		Engine.Release(key);
+		Hold(key, until, max);
 		Engine.Step();
 	}
 
@@ -39,11 +35,11 @@ public class StoryTests : GameTest
 	[Fact] // J29: Up beside the NPC opens its dialog, Confirm steps through it, options set flags and open the shop; the zone plays once; the chair
 	public void HubNpcTalksSetsFlagsOpensTheShopAndTheZonePlaysOnce()
 	{
-		Enter(Scenes.Hub);
+		Open(Scenes.Hub);
 		RunUntil(() => Player != null && Player.inputMethod != null, 100);
 		FPHubNPC npc = Find<FPHubNPC>();
 		FPHubNPCPartner partner = npc.GetComponentInChildren<FPHubNPCPartner>();
-		Hold(KeyCode.RightArrow, () => Player.position.x > Scenes.NpcX - 90);
+		HoldThenStep(KeyCode.RightArrow, () => Player.position.x > Scenes.NpcX - 90);
 		RunUntil(() => Player.groundVel == 0, 60);
 		Tap(KeyCode.UpArrow);
 		RunUntil(() => NpcText == npc.dialog[0].lines[0].text, 60);
@@ -62,14 +58,14 @@ public class StoryTests : GameTest
 
 		// The zone's lines play as the player walks in, and not again on the way back; down on the chair sits.
 		PlayerDialog zoneBox = GameObject.Find("Zone Dialog Box").GetComponent<PlayerDialog>();
-		Hold(KeyCode.RightArrow, () => FPSaveManager.activatedDialogZones[0]);
+		HoldThenStep(KeyCode.RightArrow, () => FPSaveManager.activatedDialogZones[0]);
 		RunUntil(() => zoneBox.pfText.GetComponent<SuperTextMesh>().text == "This must be the old square.", 30);
-		Hold(KeyCode.RightArrow, () => Player.position.x > Scenes.ChairX - 10);
+		HoldThenStep(KeyCode.RightArrow, () => Player.position.x > Scenes.ChairX - 10);
 		RunUntil(() => Player.groundVel == 0, 60);
-		Hold(KeyCode.DownArrow, () => Player.currentAnimation == "Sit", 30);
+		HoldThenStep(KeyCode.DownArrow, () => Player.currentAnimation == "Sit", 30);
 		RunUntil(() => zoneBox.state == zoneBox.State_Default, 400);
 		Assert.Equal("I should look around.", zoneBox.pfText.GetComponent<SuperTextMesh>().text);
-		Hold(KeyCode.LeftArrow, () => Player.position.x < Scenes.NpcX + 90);
+		HoldThenStep(KeyCode.LeftArrow, () => Player.position.x < Scenes.NpcX + 90);
 		RunUntil(() => Player.groundVel == 0, 60);
 		Assert.True(zoneBox.state == zoneBox.State_Default);
 
@@ -87,7 +83,7 @@ public class StoryTests : GameTest
 	public void CutsceneRunsItsEventsPausesResumesAndSkips()
 	{
 		Placeholder("AdventureMenu");
-		Enter(Scenes.CutsceneMerga);
+		Open(Scenes.CutsceneMerga);
 		FPEventSequence seq = Find<FPEventSequence>();
 		FPBaseObject lilac = GameObject.Find("Lilac").GetComponent<FPBaseObject>(), carol = GameObject.Find("Carol").GetComponent<FPBaseObject>();
 		PlayerDialog box = GameObject.Find("Dialog Box").GetComponent<PlayerDialog>();
@@ -130,7 +126,7 @@ public class StoryTests : GameTest
 			FPSaveManager.gameMode = FPGameMode.ADVENTURE;
 			FPSaveManager.timeCapsules[0] = 1;
 			Placeholder("AdventureMenu");
-			Enter(Scenes.TimeCapsule);
+			Open(Scenes.TimeCapsule);
 			Engine.Run(5);
 			Assert.Equal(2, FPSaveManager.timeCapsules[0]);
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "1.json")));
@@ -147,7 +143,7 @@ public class StoryTests : GameTest
 			FPSaveManager.demoMode = true;
 		}
 
-		Enter(Scenes.AudioLogs);
+		Open(Scenes.AudioLogs);
 		Engine.Run(5);
 		Key(KeyCode.RightArrow);
 		Key(KeyCode.Return);
@@ -164,7 +160,7 @@ public class StoryTests : GameTest
 	{
 		FPSaveManager.timeRecord[1] = 12345;
 		FPSaveManager.lastEventScene = "AdventureSquare";
-		Enter(Scenes.Credits);
+		Open(Scenes.Credits);
 		Engine.Run(5);
 		Assert.Contains(Engine.AllComponents<TextMesh>(), t => t.text == FPStage.TimeToString(12345));
 		Assert.Null(FPSaveManager.lastEventScene);
