@@ -114,22 +114,10 @@ public static partial class Scenes
 	/// </summary>
 	static void Arena(string name, int challengeID, Func<Vector3, FPBaseEnemy> boss)
 	{
-		FPStage stage = Scaffold(FPTransitionTypes.TITLECARD, name);
+		FPStage stage = Stage(FPTransitionTypes.TITLECARD, name, 1280);
 		stage.showRetryMenu = true;
 		stage.returnScene = ""; // none: leaving goes to the arena menu
-		stage.playerList = new FPPlayer[5];
-		for (int i = 0; i < 5; i++) stage.playerList[i] = PlayerPrefab((FPCharacterID)i);
-		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = 1280, ySize = 800, xFactor = 1, yFactor = 1 } };
-		cam.xBoundaryR = cam.newXboundaryR = 1280;
-		cam.yBoundaryB = cam.newYboundaryB = -800;
-		Terrain("Terrain Solid", 640, GroundY - 200, 1280, 400);
-		Terrain("Terrain Solid", -32, -400, 64, 800);
-		Terrain("Terrain Solid", 1312, -400, 64, 800);
 		Terrain("Terrain Solid", 640, 32, 1280, 64);
-		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
-		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
-		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
 		Effect<HitSpark>();
 		Effect<GuardFlash>();
 		Effect<Dust>();

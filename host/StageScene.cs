@@ -14,26 +14,14 @@ public static partial class Scenes
 
 	static void DemoStage_Build()
 	{
-		FPStage stage = Scaffold(FPTransitionTypes.TITLECARD, FPSaveManager.GetStageName(1));
+		FPStage stage = Stage(FPTransitionTypes.TITLECARD, FPSaveManager.GetStageName(1), StageRight, false);
 		stage.stageID = 1;
-		stage.playerList = new FPPlayer[5];
-		for (int i = 0; i < 5; i++) stage.playerList[i] = PlayerPrefab((FPCharacterID)i);
-		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = StageRight, ySize = 800, xFactor = 1, yFactor = 1 } };
-		cam.xBoundaryR = cam.newXboundaryR = StageRight;
-		cam.yBoundaryB = cam.newYboundaryB = -800;
-		cam.enableFallingKO = true;
+		GameObject.Find("Stage Camera").GetComponent<FPCamera>().enableFallingKO = true;
 
-		// Terrain: ground with a pit, walls at both ends, one platform to jump on.
+		// Terrain: ground with a pit, one platform to jump on.
 		Terrain("Terrain Solid", PitLeft / 2, GroundY - 200, PitLeft, 400);
 		Terrain("Terrain Solid", (PitRight + StageRight) / 2, GroundY - 200, StageRight - PitRight, 400);
-		Terrain("Terrain Solid", -32, -400, 64, 800);
-		Terrain("Terrain Solid", StageRight + 32, -400, 64, 800);
 		Terrain("Terrain Platform", PlatformX, PlatformY - 8, 160, 16);
-
-		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
-		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
-		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
 
 		// The pooled objects the player, the items and the enemies spawn.
 		Effect<HitSpark>();
@@ -76,6 +64,26 @@ public static partial class Scenes
 		PauseMenu();
 		PlayerMoves();
 		Place<ItemStarCard>(StarCardX, GroundY + 48, "stageHud", hud, "resultsMenu", ResultsMenu());
+	}
+
+	/// <summary>A stage of the given width: the scene's scaffold, the five player prefabs, the camera's view and bounds, walls
+	/// at both ends with the ground between them (unless the stage lays its own), and the player's spawn point.</summary>
+	static FPStage Stage(FPTransitionTypes transition, string name, float width, bool ground = true)
+	{
+		FPStage stage = Scaffold(transition, name);
+		stage.playerList = new FPPlayer[5];
+		for (int i = 0; i < 5; i++) stage.playerList[i] = PlayerPrefab((FPCharacterID)i);
+		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
+		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = width, ySize = 800, xFactor = 1, yFactor = 1 } };
+		cam.xBoundaryR = cam.newXboundaryR = width;
+		cam.yBoundaryB = cam.newYboundaryB = -800;
+		if (ground) Terrain("Terrain Solid", width / 2, GroundY - 200, width, 400);
+		Terrain("Terrain Solid", -32, -400, 64, 800);
+		Terrain("Terrain Solid", width + 32, -400, 64, 800);
+		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
+		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
+		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
+		return stage;
 	}
 
 	/// <summary>Where each item, gadget and enemy stands (the player's centre height on the ground is Floor).</summary>

@@ -28,19 +28,7 @@ public static partial class Scenes
 		{
 			Engine.RegisterResource(name, Build.Prefab<SpriteRenderer>(name).gameObject.AddComponent<FPChildSprite>());
 		}
-		FPStage stage = Scaffold(FPTransitionTypes.FADE_IN, Hub);
-		stage.playerList = new FPPlayer[5];
-		for (int i = 0; i < 5; i++) stage.playerList[i] = PlayerPrefab((FPCharacterID)i);
-		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = 2000, ySize = 800, xFactor = 1, yFactor = 1 } };
-		cam.xBoundaryR = cam.newXboundaryR = 2000;
-		cam.yBoundaryB = cam.newYboundaryB = -800;
-		Terrain("Terrain Solid", 1000, GroundY - 200, 2000, 400);
-		Terrain("Terrain Solid", -32, -400, 64, 800);
-		Terrain("Terrain Solid", 2032, -400, 64, 800);
-		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
-		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
-		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
+		Stage(FPTransitionTypes.FADE_IN, Hub, 2000);
 		Hud();
 		PauseMenu();
 
