@@ -53,15 +53,16 @@ public static partial class Scenes
 	{
 		PlayerStates[] lessons = who switch
 		{
-			FPCharacterID.CAROL => new[] { PlayerStates.CAROL_NOBIKE },
+			FPCharacterID.CAROL => new[] { PlayerStates.CAROL_HASBIKE, PlayerStates.CAROL_NOBIKE },
 			FPCharacterID.MILLA => new[] { PlayerStates.MILLA_REFLECT },
 			FPCharacterID.NEERA => new[] { PlayerStates.NEERA_FREEZE, PlayerStates.NEERA_FOCUS },
 			_ => new[] { PlayerStates.NEERA_FOCUS }, // Lilac's fuel powers her up as Neera's does
 		};
 		float width = LessonX + lessons.Length * LessonSpacing;
 		FPStage stage = Scaffold(FPTransitionTypes.TITLECARD, "Tutorial");
-		stage.playerList = new FPPlayer[5];
-		for (int i = 0; i < 5; i++) stage.playerList[i] = PlayerPrefab((FPCharacterID)i);
+		// Each tutorial holds its own character, whoever the file's character is.
+		FPPlayer player = PlayerPrefab(who);
+		stage.playerList = new[] { player, player, player, player, player };
 		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
 		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = width, ySize = 800, xFactor = 1, yFactor = 1 } };
 		cam.xBoundaryR = cam.newXboundaryR = width;
@@ -78,6 +79,8 @@ public static partial class Scenes
 		Effect<WhiteBurst>();
 		Effect<ItemCrystal>();
 		Effect<ProjectileBasic>();
+		Effect<HitBlock>();
+		PlayerMoves();
 
 		TutorialManager manager = Build.Obj<TutorialManager>("Tutorial Manager");
 		Build.Fill(manager, "noDamage", true, "clearFlag", lessons.Length - 1, "nextScene", "MainMenu",
@@ -94,7 +97,7 @@ public static partial class Scenes
 			wall.gameObject.AddComponent<SpriteRenderer>();
 			Build.Fill(wall.gameObject.AddComponent<TutorialBarrier>(), "tutMan", manager, "barrierFlag", i);
 			wall.transform.position = new Vector3(x + BarrierOffset, GroundY + 96, 0);
-			if (lessons[i] == PlayerStates.NEERA_FOCUS) Fuel(new Vector3(x, GroundY + 32, 0));
+			if (lessons[i] == PlayerStates.NEERA_FOCUS || lessons[i] == PlayerStates.CAROL_HASBIKE) Fuel(new Vector3(x, GroundY + 32, 0));
 			if (lessons[i] == PlayerStates.MILLA_REFLECT) Shooter(new Vector3(x + BarrierOffset - 48, GroundY + 40, 0));
 		}
 

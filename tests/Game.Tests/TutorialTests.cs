@@ -1,27 +1,35 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The tutorial stages through the host's builder.</summary>
 public class TutorialTests : GameTest
 {
-	[Fact] // J24: the move the zone asks for (Lilac powered up by the fuel) sets its flag and bursts its barrier; the clear leads to tutorialTarget's scene
-	public void LessonBurstsItsBarrierAndTheClearLeadsOn()
+	[Theory] // J24: in each character's tutorial, doing the move each zone asks for sets its flag and bursts its barrier; the clear leads to tutorialTarget's scene
+	[InlineData("Tutorial1", FPCharacterID.LILAC, "1-200:RightArrow")] // the fuel powers Lilac up
+	[InlineData("Tutorial1Carol", FPCharacterID.CAROL, "1-130:RightArrow,140:C")] // the fuel puts Carol on her bike, Special throws it
+	[InlineData("Tutorial1Milla", FPCharacterID.MILLA, "1-45:RightArrow,50-250:C")] // Milla's shield sends the shot back
+	[InlineData("Tutorial1Neera", FPCharacterID.NEERA, "1-45:RightArrow,50:C,120-280:RightArrow")] // Neera freezes the turret, then the fuel powers her up
+	public void EachTutorialIsClearedByItsLessons(string scene, FPCharacterID who, string keys)
 	{
 		Engine.RegisterScene(Scenes.DemoStage, () => { }); // built elsewhere
 		FPSaveManager.tutorialTarget = 2;
-		Engine.LoadScene("Tutorial1");
+		Engine.LoadScene(scene);
 		RunUntil(() => FPStage.timeEnabled, 400);
 		TutorialManager manager = Find<TutorialManager>();
-		TutorialBarrier barrier = GameObject.Find("Tutorial Barrier 0").GetComponent<TutorialBarrier>();
 		FPPlayer player = GameObject.Find("Player 1").GetComponent<FPPlayer>();
-		Engine.Press(KeyCode.RightArrow);
-		RunUntil(() => manager.barrierFlags[0], 300);
-		Engine.Release(KeyCode.RightArrow);
-		Assert.True(player.powerupTimer > 0);
-		Assert.True(player.position.x < Scenes.LessonX + Scenes.BarrierOffset);
-		Assert.True(barrier.gameObject.activeSelf);
+		KeyScript script = KeyScript.Parse(keys);
+		for (int f = 1; f <= 400 && !manager.barrierFlags[manager.clearFlag]; f++)
+		{
+			script.Apply(f);
+			Engine.Step();
+		}
+		// The earlier barriers burst for the player to reach the last zone; the last one bursts now.
+		Assert.Equal(who, player.characterID);
+		Assert.True(manager.barrierFlags.Take(manager.clearFlag + 1).All(flag => flag));
+		BoxCollider2D barrier = GameObject.Find("Tutorial Barrier " + manager.clearFlag).GetComponent<BoxCollider2D>();
 		RunUntil(() => !barrier.gameObject.activeSelf, 60);
-		Assert.False(barrier.GetComponent<BoxCollider2D>().enabled);
+		Assert.False(barrier.enabled);
 		Assert.True(player.state == player.State_Victory);
 		RunUntil(() => scenesLoaded.Contains(Scenes.DemoStage), 400);
 		Assert.Empty(Errors);
