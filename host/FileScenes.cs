@@ -59,23 +59,13 @@ public static partial class Scenes
 			_ => new[] { PlayerStates.NEERA_FOCUS }, // Lilac's fuel powers her up as Neera's does
 		};
 		float width = LessonX + lessons.Length * LessonSpacing;
-		FPStage stage = Scaffold(FPTransitionTypes.TITLECARD, "Tutorial");
+		FPStage stage = Stage(FPTransitionTypes.TITLECARD, "Tutorial", width);
 		// Each tutorial holds its own character, whoever the file's character is.
-		FPPlayer player = PlayerPrefab(who);
+		FPPlayer player = stage.playerList[(int)who];
 		stage.playerList = new[] { player, player, player, player, player };
-		FPCamera cam = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		cam.parallaxLayers = new[] { new ParallaxLayer { layerMask = StageLayerIDs.FG_PLANE, xSize = width, ySize = 800, xFactor = 1, yFactor = 1 } };
-		cam.xBoundaryR = cam.newXboundaryR = width;
-		cam.yBoundaryB = cam.newYboundaryB = -800;
-		Terrain("Terrain Solid", width / 2, GroundY - 200, width, 400);
-		Terrain("Terrain Solid", -32, -400, 64, 800);
-		Terrain("Terrain Solid", width + 32, -400, 64, 800);
-		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
-		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
-		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
 		Effect<HitSpark>();
 		Effect<GuardFlash>();
-		Build.Obj<Animator>("Explosion").gameObject.AddComponent<SpriteRenderer>().gameObject.AddComponent<Explosion>().childParticles = new FPChildSprite[0];
+		Effect<Explosion>("childParticles", new FPChildSprite[0]);
 		Effect<WhiteBurst>();
 		Effect<ItemCrystal>();
 		Effect<ProjectileBasic>();
