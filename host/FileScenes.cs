@@ -53,7 +53,7 @@ public static partial class Scenes
 	{
 		PlayerStates[] lessons = who switch
 		{
-			FPCharacterID.CAROL => new[] { PlayerStates.CAROL_HASBIKE, PlayerStates.CAROL_NOBIKE },
+			FPCharacterID.CAROL => new[] { PlayerStates.CAROL_HASBIKE, PlayerStates.CAROL_NOBIKE, PlayerStates.CAROL_BIKERECALL },
 			FPCharacterID.MILLA => new[] { PlayerStates.MILLA_REFLECT },
 			FPCharacterID.NEERA => new[] { PlayerStates.NEERA_FREEZE, PlayerStates.NEERA_FOCUS },
 			_ => new[] { PlayerStates.NEERA_FOCUS }, // Lilac's fuel powers her up as Neera's does

@@ -1753,17 +1753,17 @@ public class FPPlayer : FPBaseObject
 			}
 			if (warpToBike)
 			{
-				// Warping to the thrown motorcycle puts Carol back on it.
+				// Warping to the thrown motorcycle puts Carol back on it, still spinning in the air.
 				carolJumpDisc.parentObject = null;
 				FPStage.DestroyStageObject(carolJumpDisc);
 				carolJumpDisc = null;
 				Action_Carol_AddBike();
 			}
 		}
+		hbAttack.enabled = false;
+		SetPlayerAnimation(warpToBike ? "Rolling" : "Jumping", 0, 0);
 		warpToBike = false;
 		canWarp = false;
-		hbAttack.enabled = false;
-		SetPlayerAnimation("Jumping", 0, 0);
 		state = State_InAir;
 	}
 
