@@ -99,7 +99,7 @@ public static partial class Scenes
 		TutorialTV tv = Build.Obj<TutorialTV>("Tutorial TV");
 		Build.Fill(tv, "tutorialAnimation", who switch
 		{
-			FPCharacterID.MILLA => WhichAnimation.MILLA_BLASTER,
+			FPCharacterID.MILLA => WhichAnimation.MILLA_SHIELD,
 			FPCharacterID.NEERA => WhichAnimation.NEERA_LASSO,
 			_ => WhichAnimation.ANY_RUN,
 		}, "tutorialButton", who == FPCharacterID.MILLA || who == FPCharacterID.NEERA ? WhichInput.SPECIAL : WhichInput.RIGHT);
