@@ -47,7 +47,8 @@ public class Watcher
 			Vector3 p = player.transform.position;
 			FPPlayer fp = player.GetComponent<FPPlayer>();
 			sb.Append("  Player 1 at (").Append(Mathf.Round(p.x)).Append(", ").Append(Mathf.Round(p.y)).Append(") ").Append(fp?.state?.Method.Name);
-			if (fp != null) sb.Append(", health ").Append(fp.health).Append(", crystals ").Append(fp.totalCrystals).Append(", cores ").Append(fp.cores);
+			if (fp != null) sb.Append(", health ").Append(fp.health).Append(", crystals ").Append(fp.totalCrystals).Append(", cores ").Append(fp.cores)
+				.Append(", petals ").Append(fp.healthMax).Append(", lives ").Append(fp.lives).Append(", stock cost ").Append(fp.extraLifeCost);
 			sb.Append('\n');
 		}
 		foreach (FPBossHud hud in Engine.AllComponents<FPBossHud>())

@@ -23,6 +23,7 @@ public class FPPlayer : FPBaseObject
 	[HideInInspector] public float invincibilityTime;
 	[HideInInspector] public float flashTime;
 	float skidTimer;
+	float bipolarTimer;
 
 	[Header("Player Physics Stats")]
 	public float topSpeed = 8f;
@@ -196,6 +197,7 @@ public class FPPlayer : FPBaseObject
 		}
 
 		energyRecoverRateCurrent = energyRecoverRate;
+		ApplyStartItems();
 		jumpReleaseFlag = false;
 		jumpAbilityFlag = false;
 		inputMethod = GetInputFromPlayer1;
@@ -206,6 +208,49 @@ public class FPPlayer : FPBaseObject
 	{
 		base.ResetStaticVars();
 		classID = -1;
+	}
+
+	// The equipped items and potions that set the stock cost, the life petals and, on a fresh start
+	// (a checkpoint restart keeps what StageStart restored), the stocks, crystals and shield.
+	void ApplyStartItems()
+	{
+		extraLifeCost -= potions[FPSaveManager.POTION_CHEAPER_STOCKS] * 15;
+		if (IsPowerupActive(FPPowerup.PRICY_STOCKS)) extraLifeCost += 100;
+		if (IsPowerupActive(FPPowerup.EXPENSIVE_STOCKS)) extraLifeCost += 250;
+		if (IsPowerupActive(FPPowerup.MAX_LIFE_UP)) healthMax += 1;
+		if (IsPowerupActive(FPPowerup.MAX_LIFE_DOWN)) healthMax -= 1;
+		if (FPStage.checkpointEnabled)
+		{
+			return;
+		}
+		health = healthMax;
+
+		// Stocks as MenuContinue grants them on a continue; every 4 potion units give one more, and
+		// each unit left over starts the stage 25% of the way to the next.
+		int stocks = 2;
+		foreach (FPPowerup p in powerups)
+		{
+			switch (p)
+			{
+				case FPPowerup.EXTRA_STOCK: stocks++; break;
+				case FPPowerup.MINUS_STOCK: stocks--; break;
+				case FPPowerup.STOCK_DRAIN: stocks = 0; break;
+			}
+		}
+		int units = potions[FPSaveManager.POTION_EXTRA_STOCK];
+		lives = (byte)Mathf.Max(stocks + units / 4, 0);
+		crystals = extraLifeCost - extraLifeCost * (units % 4) / 4;
+
+		// A charm starts the stage with its shield, as strong as a shield box gives it.
+		FPPowerup[] charms = { FPPowerup.WOOD_CHARM, FPPowerup.EARTH_CHARM, FPPowerup.WATER_CHARM, FPPowerup.FIRE_CHARM, FPPowerup.METAL_CHARM };
+		for (int i = 0; i < charms.Length; i++)
+		{
+			if (IsPowerupActive(charms[i]))
+			{
+				shieldID = (byte)i;
+				shieldHealth = 2 + potions[FPSaveManager.POTION_STRONG_SHIELDS] + (IsPowerupActive(FPPowerup.STRONG_SHIELDS) ? 3 : 0);
+			}
+		}
 	}
 
 	private void Update()
@@ -279,6 +324,22 @@ public class FPPlayer : FPBaseObject
 		if (buttonPromptTimer > 2 && state != State_KO)
 		{
 			buttonPromptAction = string.Empty;
+		}
+
+		// Life Oscillation: every 30 seconds of the stage clock the life meter is drained, then fully restored.
+		if (IsPowerupActive(FPPowerup.BIPOLAR_LIFE) && FPStage.timeEnabled && state != State_KO && state != State_CrushKO)
+		{
+			int period = (int)(bipolarTimer / 1800);
+			bipolarTimer += dt;
+			if ((int)(bipolarTimer / 1800) != period)
+			{
+				health = (period % 2 == 0) ? 0 : healthMax;
+			}
+		}
+		// One Hit KO: the life meter is always empty.
+		if (IsPowerupActive(FPPowerup.ONE_HIT_KO))
+		{
+			health = Mathf.Min(health, 0);
 		}
 
 		// Energy
@@ -478,9 +539,10 @@ public class FPPlayer : FPBaseObject
 	public void ApplyGroundForces()
 	{
 		float top = topSpeed * speedMultiplier;
-		if (IsPowerupActive(FPPowerup.SPEED_UP) && quadrant == 0)
+		// Each speed potion adds 5% on flat ground.
+		if (quadrant == 0)
 		{
-			top += 1;
+			top *= 1 + potions[FPSaveManager.POTION_SPEED_UP] * 0.05f;
 		}
 
 		if (inputLock > 0)
@@ -1264,7 +1326,7 @@ public class FPPlayer : FPBaseObject
 
 	void SetAttackStats(float power, float hitstun, float enemyInvTime, float knockbackX, float knockbackY, int sfx)
 	{
-		attackPower = power;
+		attackPower = power * GetAttackModifier();
 		attackHitstun = hitstun;
 		attackEnemyInvTime = enemyInvTime;
 		attackKnockback.x = (direction == FPDirection.FACING_LEFT) ? -knockbackX : knockbackX;
@@ -2151,11 +2213,8 @@ public class FPPlayer : FPBaseObject
 	#region Actions
 	public void Action_Jump()
 	{
-		float strength = jumpStrength;
-		if (IsPowerupActive(FPPowerup.JUMP_UP))
-		{
-			strength += 1;
-		}
+		// Each jump potion adds 4%.
+		float strength = jumpStrength * (1 + potions[FPSaveManager.POTION_JUMP_UP] * 0.04f);
 		// From the ground the jump leaves along the ground normal; off rails, ladders and bars it
 		// only sets the upward speed.
 		if (onGround)
@@ -2215,7 +2274,7 @@ public class FPPlayer : FPBaseObject
 				return;
 		}
 		genericTimer = 0;
-		attackPower = 2;
+		attackPower = 2 * GetAttackModifier();
 		attackHitstun = 4;
 		attackEnemyInvTime = 5;
 		attackKnockback.x = (direction == FPDirection.FACING_LEFT) ? -4.5f : 4.5f;
@@ -2237,10 +2296,6 @@ public class FPPlayer : FPBaseObject
 
 	void Action_Guard()
 	{
-		if (IsPowerupActive(FPPowerup.NO_GUARDING))
-		{
-			return;
-		}
 		// Carol calls back the thrown motorcycle: she warps to it and rides on.
 		if (characterID == FPCharacterID.CAROL && canWarp && hasSpecialItem && Action_Carol_JumpDiscWarp(carolJumpDisc, true))
 		{
@@ -2255,6 +2310,16 @@ public class FPPlayer : FPBaseObject
 		{
 			GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
 			guardFlash.parentObject = this;
+		}
+		// Shadow Guard: a shadow clone slides out beside the player and copies its attacks.
+		if (IsPowerupActive(FPPowerup.SHADOW_GUARD))
+		{
+			PlayerShadow shadow = Spawn<PlayerShadow>(PlayerShadow.classID, position.x, position.y);
+			if (shadow != null)
+			{
+				shadow.parentObject = this;
+				shadow.faction = faction;
+			}
 		}
 	}
 
@@ -2456,8 +2521,8 @@ public class FPPlayer : FPBaseObject
 		{
 			healthDamage = 0;
 		}
-		// A guard in its first 15 frames blocks the hit.
-		else if (guardTime > 15)
+		// A guard in its first 15 frames blocks the hit, unless No Guarding is equipped.
+		else if (guardTime > 15 && !IsPowerupActive(FPPowerup.NO_GUARDING))
 		{
 			healthDamage = 0;
 			Action_PlaySfx(sfxShieldBlock, CHANNEL_SFX);
@@ -2583,8 +2648,14 @@ public class FPPlayer : FPBaseObject
 	#region Queries
 	public float GetAttackModifier()
 	{
-		// Each attack-up potion adds 10%.
-		return 1f + potions[FPSaveManager.POTION_ATTACK_UP] * 0.1f;
+		// Each attack-up potion adds 4%; the Payback Ring doubles the power once no stocks are left,
+		// as Double Damage doubles the damage taken.
+		float modifier = 1f + potions[FPSaveManager.POTION_ATTACK_UP] * 0.04f;
+		if (IsPowerupActive(FPPowerup.PAYBACK_RING) && lives == 0)
+		{
+			modifier *= 2;
+		}
+		return modifier;
 	}
 
 	public bool IsPowerupActive(FPPowerup p)
@@ -2599,11 +2670,12 @@ public class FPPlayer : FPBaseObject
 		{
 			velocity.y = Mathf.Max(velocity.y, 4f);
 		}
-		// Regeneration potions drain a little life from every hit.
+		// Each regeneration potion absorbs 10% of the damage a physical attack inflicted.
 		if (source == null && potions[FPSaveManager.POTION_REGENERATION] > 0)
 		{
-			health = Mathf.Min(healthMax, health + potions[FPSaveManager.POTION_REGENERATION] * 0.05f);
+			health = Mathf.Min(healthMax, health + damageInflicted * potions[FPSaveManager.POTION_REGENERATION] * 0.1f);
 		}
+		damageInflicted = 0;
 	}
 	#endregion
 }

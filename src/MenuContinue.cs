@@ -248,9 +248,8 @@ public class MenuContinue : MonoBehaviour {
 
 				if (FPSaveManager.itemSets[FPSaveManager.activeItemSet].activePotions.Length > 0) {
 					for (int i = 0; i < FPSaveManager.itemSets[FPSaveManager.activeItemSet].activePotions.Length; i++) {
-						var itemID = FPSaveManager.itemSets[FPSaveManager.activeItemSet].activePotions[i];
-						// Adds the stored potion value divided by 4, truncated to a byte.
-						if (itemID == 0) FPSaveManager.lives += (byte)(FPSaveManager.itemSets[FPSaveManager.activeItemSet].activePotions[i] / 4);
+						// Extra Stock potions: every 4 units add a life.
+						if (i == FPSaveManager.POTION_EXTRA_STOCK) FPSaveManager.lives += (byte)(FPSaveManager.itemSets[FPSaveManager.activeItemSet].activePotions[i] / 4);
 					}
 				}
 
