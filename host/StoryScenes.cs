@@ -153,10 +153,11 @@ public static partial class Scenes
 		}.ToList();
 		if (globe)
 		{
-			// The camera zooms in on the globe's broadcast while the last line plays.
+			// The camera zooms in on the globe's broadcast while the last line plays; the stage keeps it off until its event.
 			CutsceneZoom zoom = Build.Obj<CutsceneZoom>("Cutscene Zoom");
 			zoom.zoomAmount = 1.5f;
 			zoom.zoomSpeed = 0.02f;
+			zoom.activationMode = FPActivationMode.NEVER_ACTIVE;
 			events.Add(new FPDialogEvent { description = "Zoom on the globe", time = 250, activateObject = zoom });
 			MenuGlobeCommercial commercial = Build.Obj<MenuGlobeCommercial>("MenuGlobeCommercial");
 			Build.Fill(commercial, "dialogBox", box, "dialogSystem", story);
@@ -167,7 +168,7 @@ public static partial class Scenes
 			// The screen fades out and back in as the scene changes place.
 			events.Add(new FPDialogEvent { description = "Fade", time = 250, fade = true });
 		}
-		Build.Fill(seq, "events", events.ToArray(), "dialogSystem", story, "dialogBox", box, "nextScene", globe ? "GlobeOpera1" : "AdventureMenu");
+		Build.Fill(seq, "events", events.ToArray(), "dialogSystem", story, "dialogBox", box, "nextScene", "AdventureMenu");
 		MenuCutscenePause pause = Build.Obj<MenuCutscenePause>("MenuCutscenePause");
 		Build.Fill(pause, "menuOptions", 2, "targetEvents", new[] { seq });
 	}

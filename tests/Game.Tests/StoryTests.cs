@@ -116,6 +116,23 @@ public class StoryTests : GameTest
 		Assert.Empty(Errors);
 	}
 
+	[Fact] // J37: an object the events switch on stays off until its event (the globe's zoom), then runs; the end leads on
+	public void CutsceneObjectWaitsForItsEvent()
+	{
+		Placeholder("AdventureMenu");
+		Open(Scenes.CutsceneGlobe);
+		FPBaseObject zoom = Find<FPEventSequence>().events.Last().activateObject;
+		PlayerDialog box = GameObject.Find("Dialog Box").GetComponent<PlayerDialog>();
+		RunUntil(() => box.pfText.GetComponent<SuperTextMesh>().text == "Look, the globe is on again!", 200);
+		Assert.False(zoom.gameObject.activeSelf);
+		Assert.Equal(1f, FPCamera.stageCamera.GetZoom());
+		RunUntil(() => zoom.gameObject.activeSelf, 200);
+		Engine.Run(10);
+		Assert.True(FPCamera.stageCamera.GetZoom() > 1f);
+		RunUntil(() => scenesLoaded.Last() == "AdventureMenu", 400);
+		Assert.Empty(Errors);
+	}
+
 	[Fact] // J33: the capsule found in a stage is placed (2) and saved while the scene's events wait; its log then plays with subtitles
 	public void TimeCapsuleIsRecordedAndItsLogPlaysWithSubtitles()
 	{
