@@ -185,21 +185,27 @@ public static partial class Scenes
 		Build.Fill(menu, "capsuleList", FPSaveManager.MAX_TIME_CAPSULES, "capsuleSprites", FPSaveManager.MAX_TIME_CAPSULES,
 			"capsuleSlots", FPSaveManager.MAX_TIME_CAPSULES, "targetCapsule", capsule, "eventSequence", new[] { seq }, "nextScene", "AdventureMenu");
 		menu.nextMenu = null;
-		for (int i = 0; i < menu.capsuleList.Length; i++) menu.capsuleList[i].transform.localPosition = new Vector3(-240 + 40 * i, -40, 0);
+		// The slots stay hidden until the save's capsules fill them.
+		for (int i = 0; i < menu.capsuleList.Length; i++)
+		{
+			menu.capsuleList[i].transform.localPosition = new Vector3(-240 + 40 * i, -40, 0);
+			menu.capsuleSlots[i].SetActive(false);
+		}
 	}
 
 	static void AudioLogScene()
 	{
 		Scaffold(FPTransitionTypes.FADE_IN);
-		FPDialog logs = Stories(new[] { "Welcome", "Cordelia", "Welcome to the archive." },
-			new[] { "First log", "Cordelia", "This is the first record.", "Cordelia", "Keep it safe." },
-			new[] { "Second log", "Cordelia", "This is the second record." });
+		// The welcome, then a log for each capsule.
+		FPDialog logs = Stories(new[] { new[] { "Welcome", "Cordelia", "Welcome to the archive." },
+			new[] { "First log", "Cordelia", "This is the first record.", "Cordelia", "Keep it safe." } }
+			.Concat(Enumerable.Range(2, FPSaveManager.MAX_TIME_CAPSULES - 1).Select(i => new[] { "Log " + i, "Cordelia", "This is record " + i + "." })).ToArray());
 		MenuPangu menu = Build.Obj<MenuPangu>("MenuPangu");
 		GameObject footer = Build.Child<SuperTextMesh>(menu, "Footer").gameObject;
 		Build.Fill(menu, "rootOptions", FPSaveManager.MAX_TIME_CAPSULES + 2, "logOptions", 0, "playbackOptions", 0, "talkSprites", 4, "capsuleFolderFooter", footer,
 			"characterSprite", Build.Child<Animator>(menu, "Speaker").gameObject.AddComponent<SpriteRenderer>(), "characterTalkSprites", Build.Child<FPDialogSprites>(menu, "Talk Sprites"),
 			"pfDialogBox", DialogBox("Log Dialog Box", true), "dialogSystem", logs, "menuDialog", new FPMapDialog[0],
-			"audioLogs", Enumerable.Range(0, 3).Select(i => new FPAudioLog
+			"audioLogs", Enumerable.Range(0, logs.cutscenes.Length).Select(i => new FPAudioLog
 			{
 				name = logs.cutscenes[i].sceneTitle, audio = new AudioClip { name = "Log " + i }, music = new AudioClip { name = "Log Music" },
 				lines = new[] { new FPAudioLogLine { pose = "Talk" }, new FPAudioLogLine { time = 1, pose = "Nod" } },

@@ -133,7 +133,7 @@ public class StoryTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J33: the capsule found in a stage is placed (2) and saved while the scene's events wait; its log then plays with subtitles
+	[Fact] // J33: the capsule found in a stage is placed (2) and saved while the scene's events wait, and its slot appears; its log then plays with subtitles
 	public void TimeCapsuleIsRecordedAndItsLogPlaysWithSubtitles()
 	{
 		try
@@ -148,8 +148,11 @@ public class StoryTests : GameTest
 			Assert.Equal(2, FPSaveManager.timeCapsules[0]);
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "1.json")));
 			Animator machine = GameObject.Find("Capsule Machine").GetComponent<Animator>();
+			MenuTimeCapsule menu = Find<MenuTimeCapsule>();
+			Assert.DoesNotContain(menu.capsuleSlots, s => s.activeSelf);
 			Engine.Run(150);
 			Assert.False(machine.GetCurrentAnimatorStateInfo(0).IsName("Open"));
+			Assert.Equal(new[] { true, false }, menu.capsuleSlots.Take(2).Select(s => s.activeSelf));
 			Key(KeyCode.Return, 80);
 			Key(KeyCode.Return, 60);
 			Assert.True(machine.GetCurrentAnimatorStateInfo(0).IsName("Open"));
