@@ -116,7 +116,24 @@ public class StoryTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J33: the capsule found in a stage is placed (2) and saved while the scene's events wait; its log then plays with subtitles
+	[Fact] // J37: an object the events switch on stays off until its event (the globe's zoom), then runs; the end leads on
+	public void CutsceneObjectWaitsForItsEvent()
+	{
+		Placeholder("AdventureMenu");
+		Open(Scenes.CutsceneGlobe);
+		FPBaseObject zoom = Find<FPEventSequence>().events.Last().activateObject;
+		PlayerDialog box = GameObject.Find("Dialog Box").GetComponent<PlayerDialog>();
+		RunUntil(() => box.pfText.GetComponent<SuperTextMesh>().text == "Look, the globe is on again!", 200);
+		Assert.False(zoom.gameObject.activeSelf);
+		Assert.Equal(1f, FPCamera.stageCamera.GetZoom());
+		RunUntil(() => zoom.gameObject.activeSelf, 200);
+		Engine.Run(10);
+		Assert.True(FPCamera.stageCamera.GetZoom() > 1f);
+		RunUntil(() => scenesLoaded.Last() == "AdventureMenu", 400);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J33: the capsule found in a stage is placed (2) and saved while the scene's events wait, and its slot appears; its log then plays with subtitles
 	public void TimeCapsuleIsRecordedAndItsLogPlaysWithSubtitles()
 	{
 		try
@@ -131,8 +148,11 @@ public class StoryTests : GameTest
 			Assert.Equal(2, FPSaveManager.timeCapsules[0]);
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "1.json")));
 			Animator machine = GameObject.Find("Capsule Machine").GetComponent<Animator>();
+			MenuTimeCapsule menu = Find<MenuTimeCapsule>();
+			Assert.DoesNotContain(menu.capsuleSlots, s => s.activeSelf);
 			Engine.Run(150);
 			Assert.False(machine.GetCurrentAnimatorStateInfo(0).IsName("Open"));
+			Assert.Equal(new[] { true, false }, menu.capsuleSlots.Take(2).Select(s => s.activeSelf));
 			Key(KeyCode.Return, 80);
 			Key(KeyCode.Return, 60);
 			Assert.True(machine.GetCurrentAnimatorStateInfo(0).IsName("Open"));
