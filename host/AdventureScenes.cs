@@ -10,8 +10,11 @@ public static partial class Scenes
 	public const int MapStage = 0, MapHub = 1, MapMission = 2;
 	/// <summary>Where the hub and the mission lead (scenes built elsewhere).</summary>
 	public const string HubScene = "AdventureSquare", MissionScene = "Cutscene_RoyalPalace_Globe";
-	/// <summary>The story flag that opens the map's roads: MenuWorldMap sets it to 3 (walkable, mission not done).</summary>
+	/// <summary>The story flag that opens the map's roads: MenuWorldMap sets it to 3 (walkable) each time it starts.</summary>
 	const int RoadFlag = (int)FPStoryFlagList.WorldStarter;
+	/// <summary>The mission's story flag (18, the palace's opera briefing, whose cutscene is the mission scene): below 9 the
+	/// mission prompt offers the mission, from 9 (MenuHubDebug raises a flag to 9) it leads on to the second map.</summary>
+	public const int MissionFlag = 18;
 
 	/// <summary>What the shop sells (the vinyl is an item 0 entry) and for how many crystals.</summary>
 	public static readonly FPPowerup[] ShopItems = { FPPowerup.MAX_LIFE_UP, FPPowerup.ELEMENT_BURST, FPPowerup.MORE_PETALS, FPPowerup.NONE };
@@ -36,7 +39,7 @@ public static partial class Scenes
 			Location(FPSaveManager.GetStageName(1), FPMapLocationType.STAGE, 320, new FPMapRequirement { left = RoadFlag, right = RoadFlag },
 				new FPMapPointer { stageID = 1 }, left: MapHub, right: MapMission),
 			Location("", FPMapLocationType.HUB, 192, new FPMapRequirement { right = RoadFlag }, new FPMapPointer(), right: MapStage),
-			Location("", FPMapLocationType.EXIT_PROMPT, 448, new FPMapRequirement { self = RoadFlag, left = RoadFlag },
+			Location("", FPMapLocationType.EXIT_PROMPT, 448, new FPMapRequirement { self = MissionFlag, left = RoadFlag },
 				new FPMapPointer { mapID = 0 }, left: MapStage));
 		beyond.gameObject.SetActive(false);
 		MenuMission missions = Build.Prefab<MenuMission>("MenuMission", "missionSprites", 3, "clearStamps", 3,
@@ -45,7 +48,8 @@ public static partial class Scenes
 			"missionScene", new[] { DemoStage, DemoStage, DemoStage }, // the demo has one stage
 			"ring", 2, "showIfLocked", 0, "hideIfLocked", 0, "confirmationLabels", 2);
 		Build.Fill(map, "mapScreens", new[] { beyond, start }, "playerSprite", 64, "pfRoad", 2, "pfRoadLine", 0, "playerWalkSpeed", 4f,
-			"mapEvent", new FPMapRequirementChanger[0], "missionConfirmScenes", new[] { "", "", MissionScene }, "mapSprites", 6,
+			"mapEvent", new FPMapRequirementChanger[0], "mapSprites", 6,
+			"missionConfirmScenes", Enumerable.Range(0, MissionFlag + 1).Select(f => f == MissionFlag ? MissionScene : "").ToArray(), // by flag
 			"hudCollectibles", 3, "hudCollectibleSprites", 6, "menuConfirm", LocationBox(), "menuPause", GlobalPause(),
 			"menuMissionSelectA", missions, "menuMissionSelectB", missions, "menuMissionConfirm", Build.Prefab<MenuBasic>("MenuBasic"),
 			"menuDialog", new FPMapDialog[0], "hubDialog", new FPMapDialog[0], "cutscenes", new FPCutscene[0],

@@ -195,6 +195,23 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
+	[Fact] // J25: from its story flag 9 on, the mission location's exit leads to the other map, whose exit leads back
+	public void MissionExitLeadsToTheOtherMapAndBack()
+	{
+		FPSaveManager.storyFlag[Scenes.MissionFlag] = 9;
+		StartMap();
+		Walk(KeyCode.RightArrow);
+		Key(KeyCode.Z);
+		Engine.Run(30);
+		Assert.Null(Find<MenuBasic>());
+		Assert.Null(GameObject.Find("Map 1"));
+		Assert.NotNull(GameObject.Find("Map 0"));
+		Key(KeyCode.Z);
+		Engine.Run(30);
+		Assert.NotNull(GameObject.Find("Map 1"));
+		Assert.Empty(Errors);
+	}
+
 	[Fact] // J34: with the arc started, the map opens on the mission cards; Go marks the card's path and wipes to its scene
 	public void MissionCardLoadsItsScene()
 	{
