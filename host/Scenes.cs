@@ -54,8 +54,9 @@ public static partial class Scenes
 		stageSelect.pfHudDigit = Build.Child<FPHudDigit>(stageSelect, "Time Digit").gameObject;
 		stageSelect.pfHudPowerup = Build.Child<FPHudDigit>(stageSelect, "Item Icon").gameObject;
 		MenuDifficulty difficulty = Build.Prefab<MenuDifficulty>("MenuDifficulty", "menuOptions", 9, "pfText", 2, "potions", 9, "itemIcon", 2,
-			"easyItems", NoItems(), "normalItems", NoItems(), "hardItems", NoItems(),
-			"customItems", new int[2], "customItemList", new FPPowerup[0], "customItemIconList", 0, "nextMenu", stageSelect.gameObject);
+			"easyItems", Items(FPPowerup.MAX_LIFE_UP, FPPowerup.MORE_PETALS, (FPSaveManager.POTION_EXTRA_STOCK, 2), (FPSaveManager.POTION_STRONG_REVIVALS, 2)),
+			"normalItems", Items(FPPowerup.ELEMENT_BURST, FPPowerup.NONE), "hardItems", Items(FPPowerup.DOUBLE_DAMAGE, FPPowerup.NO_PETALS),
+			"customItems", new[] { 1, 3 }, "customItemList", CustomItems, "customItemIconList", CustomItems.Length, "nextMenu", stageSelect.gameObject);
 		MenuCharacterSelect character = Build.Prefab<MenuCharacterSelect>("MenuCharacterSelect", "nameLabelSprites", 4,
 			"ring", 2, "infoText", 2, "buttonPlaceholders", 4, "confirmationLabels", 2, "nextMenu", difficulty.gameObject);
 		character.characterSprites = new MenuCharacterWheel[4];
@@ -79,8 +80,18 @@ public static partial class Scenes
 			"mainMenu", main.gameObject, "continueMenu", continueMenu.gameObject);
 	}
 
-	/// <summary>A difficulty's item preset: no items, no potions.</summary>
-	static FPItemSet NoItems() => new FPItemSet { powerups = new FPPowerup[2], activePotions = new byte[9] };
+	/// <summary>A difficulty's starting items: two items and units of potions (by potion number). Easy helps, Hard handicaps for a
+	/// crystal bonus.</summary>
+	static FPItemSet Items(FPPowerup first, FPPowerup second, params (byte potion, byte units)[] potions)
+	{
+		var set = new FPItemSet { powerups = new[] { first, second }, activePotions = new byte[9] };
+		foreach (var (potion, units) in potions) set.activePotions[potion] = units;
+		return set;
+	}
+
+	/// <summary>The items Custom picks from (entry 0 leaves a slot empty): those of the presets.</summary>
+	static readonly FPPowerup[] CustomItems = { FPPowerup.NONE, FPPowerup.MAX_LIFE_UP, FPPowerup.MORE_PETALS, FPPowerup.ELEMENT_BURST,
+		FPPowerup.DOUBLE_DAMAGE, FPPowerup.NO_PETALS };
 
 	/// <summary>MenuSettings and its sub-menus (audio, display, assist, controls).</summary>
 	public static MenuSettings SettingsMenu()

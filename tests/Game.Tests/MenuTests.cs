@@ -103,7 +103,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J06
+	[Fact] // J06: Easy sets its items and potions in the item set and turns the assists on
 	public void EasyTurnsAssistsOnAndOpensStageSelect()
 	{
 		FPSaveManager.assistGuard = 0;
@@ -114,6 +114,8 @@ public class MenuTests : MenuTest
 		Open<MenuStageSelect>();
 		Assert.Equal(1, FPSaveManager.assistGuard);
 		Assert.Equal(1, FPSaveManager.assistContinue);
+		Assert.Equal(new[] { FPPowerup.MAX_LIFE_UP, FPPowerup.MORE_PETALS }, FPSaveManager.itemSets[0].powerups.Take(2));
+		Assert.Equal(2, FPSaveManager.inventory[(int)FPPowerup.STRONG_REVIVALS]); // its potion is owned
 		Assert.Empty(Errors);
 	}
 
