@@ -74,8 +74,13 @@ public static partial class Scenes
 		for (int i = 4; i < 7; i++) main.menuOptions[i].gameObject.SetActive(false); // the gallery's options
 		MenuTitleScreen title = Build.Prefab<MenuTitleScreen>("MenuTitleScreen", "background", 3, "logo", 7, "nextMenu", main.gameObject);
 		MenuSplashScreen splash = Build.Prefab<MenuSplashScreen>("MenuSplashScreen", "nextMenu", title.gameObject);
-		MenuContinue continueMenu = Build.Prefab<MenuContinue>("MenuContinue", "menuOptions", 3, "pfText", 3, "pfBagChain", 4, "bagSprites", 4,
-			"mainMenu", main.gameObject);
+		// Punch, continue, restart, quit; the last option's label has a second paragraph for the classic mode. The continue
+		// costs up to 500 crystals (50 with the assist, as the difficulty screen says); the bag pays up to 100, the lowest price.
+		MenuContinue continueMenu = Build.Prefab<MenuContinue>("MenuContinue", "menuOptions", 4, "pfText", 3, "pfBagChain", 4, "bagSprites", 4,
+			"priceRestart", 500, "crystalsToCollect", 100, "mainMenu", main.gameObject);
+		Build.Child<MenuText>(continueMenu.menuOptions[3], "Label");
+		Effect<HitSpark>(); // the punches' sparks and the crystals they pay
+		Effect<ItemCrystal>();
 		Build.Fill(Build.Obj<MenuStartup>("Menu Startup"), "splashMenu", splash.gameObject, "titleMenu", title.gameObject,
 			"mainMenu", main.gameObject, "continueMenu", continueMenu.gameObject);
 	}

@@ -118,8 +118,8 @@ public class ArenaTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Theory] // J20: out of lives after a checkpoint, the continue menu spends crystals and returns to the stage at its checkpoint with two lives; too few crystals: refused
-	[InlineData(150, 50, true)]
+	[Theory] // J20: out of lives after a checkpoint, the continue menu spends its price (at most 500 crystals) and returns to the stage at its checkpoint with two lives; too few crystals: refused
+	[InlineData(1250, 750, true)] // 600 for 1250 crystals, at most 500
 	[InlineData(50, 50, false)]
 	public void ContinueSpendsCrystalsAndReturnsToTheCheckpoint(int crystals, int left, bool continues)
 	{
@@ -134,7 +134,7 @@ public class ArenaTests : GameTest
 			RunUntil(() => Find<MenuContinue>() != null, 500);
 			Engine.Run(30);
 			Keys(KeyCode.Z);
-			Engine.Run(120);
+			Engine.Run(200); // the tally rolls down first
 			Assert.Equal(left + collected, FPSaveManager.totalCrystals);
 			Assert.Equal(continues, scenesLoaded.Last() != "MainMenu");
 			if (continues)
@@ -150,6 +150,18 @@ public class ArenaTests : GameTest
 		{
 			FPSaveManager.demoMode = true;
 		}
+	}
+
+	[Fact] // J20: on the continue screen, punches at the bag pay crystals
+	public void PunchingBagPaysCrystals()
+	{
+		FPSaveManager.menuToLoad = FPSaveManager.MENU_CONTINUE;
+		Engine.LoadScene("MainMenu");
+		Engine.Run(30);
+		Keys(KeyCode.UpArrow, KeyCode.Z, KeyCode.Z, KeyCode.Z);
+		Engine.Run(30);
+		Assert.True(FPSaveManager.totalCrystals > 0);
+		Assert.Empty(Errors);
 	}
 
 	/// <summary>Cancel moves to the menu's last option (close), confirm closes it.</summary>
