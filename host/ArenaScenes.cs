@@ -60,6 +60,7 @@ public static partial class Scenes
 	{
 		Scaffold(FPTransitionTypes.FADE_IN);
 		Build.Obj<LineRenderer>("Line Pulse").gameObject.AddComponent<LinePulse>().segments = 16; // reveals tiles
+		Effect<WhiteBurst>(); // a finished trade
 		MenuExchange exchange = Build.Prefab<MenuExchange>("MenuExchange", "menuOptions", 6, "itemCounter", 5, "itemRequirements", new[] { 1000, 100, 50, 50, 50 },
 			"particleSprites", 5);
 		for (int i = 2; i < 5; i++) exchange.menuOptions[i].gameObject.SetActive(false); // tiks, shades, flowers: shown once found
@@ -96,12 +97,15 @@ public static partial class Scenes
 		map.stages[0].up = 2;
 		map.stages[2].down = 0;
 		Build.Fill(map, "buttonIcons", 3, "hudCollectibles", 3, "hudCollectibleSprites", 6, "playerWalkSpeed", 5f,
-			"menuConfirm", confirm, "menuShop", shopHub, "menuTimeCapsule", reminder, "menuPause", Build.Prefab<MenuGlobalPause>("MenuGlobalPause"),
+			"menuConfirm", confirm, "menuShop", shopHub, "menuTimeCapsule", reminder, "menuPause", GlobalPause(),
 			"itemsForSale", new[] { FPPowerup.EXTRA_STOCK }, "itemCosts", new[] { 1 }, "starCardRequirements", new[] { 0 },
 			"musicForSale", new FPMusicTrack[0], "musicStarCardRequirements", new int[0]);
 		map.pfButton = Build.Prefab<MenuButtonGraphic>("Button Prompt");
-		map.fadeIn = Build.Child<ColorShifter>(map, "Fade In");
-		map.fadeOut = Build.Child<ColorShifter>(map, "Fade Out");
+		// The background swap's fades: a sprite that darkens (out) or clears (in) once.
+		map.fadeIn = Build.Child<SpriteRenderer>(map, "Fade In").gameObject.AddComponent<ColorShifter>();
+		map.fadeOut = Build.Child<SpriteRenderer>(map, "Fade Out").gameObject.AddComponent<ColorShifter>();
+		Build.Fill(map.fadeIn, "firstColor", Color.black, "secondColor", Color.clear, "speed", 18f, "once", true);
+		Build.Fill(map.fadeOut, "firstColor", Color.clear, "secondColor", Color.black, "speed", 18f, "once", true);
 		map.fadeIn.gameObject.SetActive(false);
 		map.fadeOut.gameObject.SetActive(false);
 		map.playerIconAnimator = map.playerIcon.AddComponent<Animator>();

@@ -30,7 +30,7 @@ public class MenuClassicTile
 /// <summary>
 /// World map screen driven by a state delegate. Update runs the current state, then camera easing,
 /// music and background swaps, and a one-time badge check. State_Intro leads to State_Capsule or
-/// State_Default, and State_Default leads to State_StageReveal or State_WaitForMenu.
+/// State_Default, and State_Default leads to State_StageReveal, State_Move or State_WaitForMenu.
 /// </summary>
 public class MenuClassic : MonoBehaviour
 {
@@ -516,6 +516,7 @@ public class MenuClassic : MonoBehaviour
 			FPAudio.PlaySfx(1);
 			// This delays the music and background swap in Update by 40.
 			swapTimer = 40f;
+			state = State_Move;
 		}
 
 		//openning menus

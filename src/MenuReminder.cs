@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Reminder box the classic map opens after a time capsule was found (MenuClassic records the
-/// capsule and saves before opening it): it slides in, shows the capsule and its message, and on
-/// confirm or cancel slides out and destroys itself, which hands control back to the map.
+/// capsule and saves before opening it): it slides in and, on confirm or cancel, slides out and
+/// destroys itself, which hands control back to the map.
 /// </summary>
 public class MenuReminder : MonoBehaviour
 {
@@ -11,8 +11,6 @@ public class MenuReminder : MonoBehaviour
 
 	[Header("Prefabs")]
 	public MenuCursor cursor;
-	public GameObject capsule;
-	public MenuText textMessage;
 
 	float genericTimer;
 	Vector2 menuPosition;

@@ -182,9 +182,15 @@ public class ArenaTests : GameTest
 		RunUntil(() => FPSaveManager.mapTileReveal[1] && FPSaveManager.mapTileReveal[2], 600);
 		Engine.Run(60);
 		Keys(KeyCode.RightArrow);
-		Assert.Equal((Vector3)Scenes.ClassicTiles[1], map.playerIcon.transform.position);
+		Assert.NotEqual((Vector3)Scenes.ClassicTiles[1], map.playerIcon.transform.position); // walks there
+		RunUntil(() => map.playerIcon.transform.position == (Vector3)Scenes.ClassicTiles[1], 60);
+		RunUntil(() => map.stages[1].background.gameObject.activeSelf, 120); // the fade swaps the background
+		Keys(KeyCode.Escape);
+		Assert.NotNull(Find<MenuGlobalPause>());
+		Keys(KeyCode.Escape);
+		RunUntil(() => Find<MenuGlobalPause>() == null, 60);
 		Keys(KeyCode.LeftArrow);
-		Assert.Equal((Vector3)Scenes.ClassicTiles[0], map.playerIcon.transform.position);
+		RunUntil(() => map.playerIcon.transform.position == (Vector3)Scenes.ClassicTiles[0], 60);
 
 		Keys(KeyCode.Space, KeyCode.DownArrow, KeyCode.Z);
 		RunUntil(() => Find<MenuExchange>() != null, 60);
