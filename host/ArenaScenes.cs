@@ -165,7 +165,7 @@ public static partial class Scenes
 
 	static T BossObject<T>(Vector3 at, params object[] spec) where T : FPBaseEnemy => (T)BossObject(typeof(T), at, spec);
 
-	/// <summary>A boss of the given type at the arena's far side, awake while within 400 of the view.</summary>
+	/// <summary>A boss of the given type at the arena's far side, awake anywhere in the arena (1280 wide).</summary>
 	static FPBaseEnemy BossObject(Type type, Vector3 at, params object[] spec)
 	{
 		GameObject go = new GameObject(type.Name);
@@ -173,7 +173,7 @@ public static partial class Scenes
 		go.AddComponent<Animator>();
 		var boss = (FPBaseEnemy)go.AddComponent(type);
 		FPHitBox box = new FPHitBox { left = -24, right = 24, top = 32, bottom = -32, enabled = true };
-		Build.Fill(boss, new object[] { "hbWeakpoint", box, "hbBlock", box, "enablePhysics", true, "halfWidth", 24f, "halfHeight", 32f, "activationRange", new Vector2(400, 400) }.Concat(spec).ToArray());
+		Build.Fill(boss, new object[] { "hbWeakpoint", box, "hbBlock", box, "enablePhysics", true, "halfWidth", 24f, "halfHeight", 32f, "activationRange", new Vector2(1280, 800) }.Concat(spec).ToArray());
 		go.transform.position = at;
 		return boss;
 	}
@@ -182,16 +182,9 @@ public static partial class Scenes
 	static FPBaseEnemy RivalBoss(int i, Vector3 at)
 	{
 		BossCharacterID rival = new[] { BossCharacterID.LILAC, BossCharacterID.CAROL, BossCharacterID.MILLA, BossCharacterID.NEERA }[i];
+		// The move objects it shares with the player are the stage's (PlayerMoves).
 		Effect<Spark>("sprites", 1, "spriteAngle", new float[1]);
 		Effect<ProjectileBasic>();
-		Effect<IceFloor>();
-		Effect<NeeraFreeze>();
-		switch (rival)
-		{
-			case BossCharacterID.LILAC: Effect<BoostExplosion>(); Effect<BoostFlame>(); Effect<BoostFlameTrail>(); break;
-			case BossCharacterID.CAROL: Effect<CarolJumpDisc>(); Effect<CarolSpin>(); Effect<JumpDiscWarpImpact>(); break;
-			case BossCharacterID.MILLA: Effect<MillaMasterCube>(); Effect<MillaCube>(); Effect<MillaShield>().gameObject.AddComponent<SpriteOutline>(); break;
-		}
 		Type type = new[] { typeof(PlayerBossLilac), typeof(PlayerBossCarol), typeof(PlayerBossMilla), typeof(PlayerBossNeera) }[i];
 		var boss = (PlayerBoss)BossObject(type, at, "characterID", rival, "health", 100f, "hasStarCard", true,
 			"enablePhysics", true, "halfWidth", 10f, "halfHeight", 32f, "topSpeed", 8f, "acceleration", 0.1f, "deceleration", 0.2f, "airAceleration", 0.1f,

@@ -70,7 +70,6 @@ public static partial class Scenes
 		Effect<ItemCrystal>();
 		Effect<ProjectileBasic>();
 		Effect<HitBlock>();
-		PlayerMoves();
 
 		TutorialManager manager = Build.Obj<TutorialManager>("Tutorial Manager");
 		Build.Fill(manager, "noDamage", true, "clearFlag", lessons.Length - 1, "nextScene", "MainMenu",

@@ -1,5 +1,5 @@
 // The pooled objects the four characters' moves spawn (FPPlayer's Special, Attack and Guard moves), as the
-// demo stage's scene data would hold them: one scene instance each registers its pool. Blank placeholder art.
+// scene data of every stage with a player would hold them: one scene instance each registers its pool. Blank placeholder art.
 using UnityEngine;
 
 public static partial class Scenes

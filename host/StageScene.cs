@@ -62,12 +62,11 @@ public static partial class Scenes
 		transition.stageHud = hud;
 		transition.transitionSpeed = 16;
 		PauseMenu();
-		PlayerMoves();
 		Place<ItemStarCard>(StarCardX, GroundY + 48, "stageHud", hud, "resultsMenu", ResultsMenu());
 	}
 
-	/// <summary>A stage of the given width: the scene's scaffold, the five player prefabs, the camera's view and bounds, walls
-	/// at both ends with the ground between them (unless the stage lays its own), and the player's spawn point.</summary>
+	/// <summary>A stage of the given width: the scene's scaffold, the five player prefabs and their moves' pools, the camera's view
+	/// and bounds, walls at both ends with the ground between them (unless the stage lays its own), and the player's spawn point.</summary>
 	static FPStage Stage(FPTransitionTypes transition, string name, float width, bool ground = true)
 	{
 		FPStage stage = Scaffold(transition, name);
@@ -83,6 +82,7 @@ public static partial class Scenes
 		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
 		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
 		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
+		PlayerMoves();
 		return stage;
 	}
 
