@@ -1,5 +1,5 @@
-// Classic mode's map, the arena menus, an arena challenge and the boss stages as the engine's scene data
-// would hold them, with blank placeholder art. What happens there is the game's own code.
+// Classic mode's map, the arena menus, an arena challenge, the boss stages and a stage holding Pangu as the
+// engine's scene data would hold them, with blank placeholder art. What happens there is the game's own code.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -7,7 +7,9 @@ using UnityEngine;
 public static partial class Scenes
 {
 	/// <summary>MenuArenaBossSelect's bossScenes: boss record 31 + index; the four rivals share one builder.</summary>
-	public static readonly string[] BossScenes = { "BossProtoPincer", "BossLilac", "BossCarol", "BossMilla", "BossNeera", "BossBlankBoss", "BossPangu" };
+	public static readonly string[] BossScenes = { "BossProtoPincer", "BossLilac", "BossCarol", "BossMilla", "BossNeera", "BossBlankBoss" };
+	/// <summary>A stage holding Pangu to ride (no code starts its boss mode, so it is no boss stage).</summary>
+	public const string PanguStage = "Pangu";
 	/// <summary>MenuArenaChallengeSelect's challengeScene (challenge record 1): reach the star card.</summary>
 	public const string ChallengeScene = "ArenaChallenge";
 	/// <summary>MenuClassic's tiles: 0 the demo stage, 1 a stage shown once tile 0 is cleared, 2 a hub.</summary>
@@ -25,7 +27,7 @@ public static partial class Scenes
 			Engine.RegisterScene(BossScenes[1 + i], () => Arena(BossScenes[1 + rival], 32 + rival, at => RivalBoss(rival, at)));
 		}
 		Engine.RegisterScene(BossScenes[5], () => Arena(BossScenes[5], 36, BlankBossBoss));
-		Engine.RegisterScene(BossScenes[6], () => Arena(BossScenes[6], 37, PanguBoss));
+		Engine.RegisterScene(PanguStage, PanguStage_Build);
 	}
 
 	/// <summary>A menu option list: n options, a cursor.</summary>
@@ -233,11 +235,18 @@ public static partial class Scenes
 		return eye;
 	}
 
-	/// <summary>Pangu with its arms; nothing in the game's code puts it in its boss mode (State_Boss), so it waits to be ridden.</summary>
-	static FPBaseEnemy PanguBoss(Vector3 at)
+	/// <summary>Where Pangu hovers: its bottom a jump above the player's head.</summary>
+	public const float PanguX = 480, PanguY = GroundY + 112;
+
+	/// <summary>Pangu hovering over the floor, flying back there when left (returnToStart): the player jumps up under it to
+	/// hang on, steers it and lets go by jumping.</summary>
+	static void PanguStage_Build()
 	{
-		Pangu boss = BossObject<Pangu>(at, "health", 30f, "leftArm", 0, "rightArm", 0, "leftArmSprite", 0, "rightArmSprite", 0, "parts", new Renderer[0]);
-		boss.flameObject.AddComponent<Animator>();
-		return boss;
+		Stage(FPTransitionTypes.FADE_IN, PanguStage, 1280);
+		Hud();
+		PauseMenu();
+		Pangu pangu = Place<Pangu>(PanguX, PanguY, "hbBlock", Box(24, 32), "enablePhysics", true, "halfWidth", 24f, "halfHeight", 32f, "returnToStart", true,
+			"leftArm", 0, "rightArm", 0, "leftArmSprite", 0, "rightArmSprite", 0, "parts", new Renderer[0]);
+		pangu.flameObject.AddComponent<Animator>();
 	}
 }

@@ -193,6 +193,7 @@ public static partial class Scenes
 		FPPlayer p = go.AddComponent<FPPlayer>();
 		Build.Fill(p, "characterID", id, "enablePhysics", true, "halfWidth", 10f, "halfHeight", 32f,
 			"animator", go.GetComponent<Animator>(), "spriteRenderer", go.GetComponent<SpriteRenderer>());
+		p.childAnimator = null; // the code takes it from childSprite, which these prefabs lack
 		return p;
 	}
 

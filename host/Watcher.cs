@@ -50,6 +50,9 @@ public class Watcher
 			if (fp != null) sb.Append(", health ").Append(fp.health).Append(", crystals ").Append(fp.totalCrystals).Append(", cores ").Append(fp.cores);
 			sb.Append('\n');
 		}
+		foreach (Pangu pangu in Engine.AllComponents<Pangu>())
+			if (pangu.isActiveAndEnabled)
+				sb.Append("  Pangu at (").Append(Mathf.Round(pangu.position.x)).Append(", ").Append(Mathf.Round(pangu.position.y)).Append(") ").Append(pangu.state?.Method.Name).Append('\n');
 		foreach (FPBossHud hud in Engine.AllComponents<FPBossHud>())
 			if (hud.isActiveAndEnabled && hud.GetState() != FPBossHud.STATE_HIDDEN)
 				sb.Append("  Boss ").Append(hud.targetBoss.name).Append(" health ").Append(Mathf.Ceil(hud.targetBoss.health)).Append('\n');

@@ -212,4 +212,25 @@ public class ArenaTests : GameTest
 		RunUntil(() => scenesLoaded.Last() == Scenes.DemoStage, 300);
 		Assert.Empty(Errors);
 	}
+
+	[Fact] // Pangu: a player falling onto it from below hangs on and steers it; let go, it flies back to its start and stops there
+	public void PanguCarriesThePlayerAndFliesHome()
+	{
+		Engine.LoadScene(Scenes.PanguStage);
+		Pangu pangu = null;
+		RunUntil(() => Player?.inputMethod != null && (pangu = Find<Pangu>()) != null, 100);
+		FPPlayer p = Player;
+		Hold(KeyCode.RightArrow, () => p.position.x > Scenes.PanguX - 60);
+		RunUntil(() => p.groundVel == 0, 60);
+		Hold(KeyCode.Z, () => p.state == p.State_Hanging, 120);
+		Hold(KeyCode.RightArrow, () => pangu.position.x > Scenes.PanguX + 60, 120);
+		Assert.Equal(p.State_Hanging, p.state);
+		Engine.Press(KeyCode.RightArrow);
+		Tap(KeyCode.Z, 20);
+		Engine.Run(40);
+		Engine.Release(KeyCode.RightArrow);
+		Assert.NotEqual(p.State_Hanging, p.state);
+		RunUntil(() => pangu.velocity == Vector2.zero && Mathf.Abs(pangu.position.x - Scenes.PanguX) < 40 && Mathf.Abs(pangu.position.y - Scenes.PanguY) < 40, 600);
+		Assert.Empty(Errors);
+	}
 }
