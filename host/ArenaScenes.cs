@@ -1,5 +1,5 @@
-// Classic mode's map, the arena menus, an arena challenge and the boss stages as the engine's scene data
-// would hold them, with blank placeholder art. What happens there is the game's own code.
+// Classic mode's map, the arena menus, an arena challenge, the boss stages and a stage holding Pangu as the
+// engine's scene data would hold them, with blank placeholder art. What happens there is the game's own code.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -7,7 +7,9 @@ using UnityEngine;
 public static partial class Scenes
 {
 	/// <summary>MenuArenaBossSelect's bossScenes: boss record 31 + index; the four rivals share one builder.</summary>
-	public static readonly string[] BossScenes = { "BossProtoPincer", "BossLilac", "BossCarol", "BossMilla", "BossNeera", "BossBlankBoss", "BossPangu" };
+	public static readonly string[] BossScenes = { "BossProtoPincer", "BossLilac", "BossCarol", "BossMilla", "BossNeera", "BossBlankBoss" };
+	/// <summary>A stage holding Pangu to ride (no code starts its boss mode, so it is no boss stage).</summary>
+	public const string PanguStage = "Pangu";
 	/// <summary>MenuArenaChallengeSelect's challengeScene (challenge record 1): reach the star card.</summary>
 	public const string ChallengeScene = "ArenaChallenge";
 	/// <summary>MenuClassic's tiles: 0 the demo stage, 1 a stage shown once tile 0 is cleared, 2 a hub.</summary>
@@ -25,7 +27,7 @@ public static partial class Scenes
 			Engine.RegisterScene(BossScenes[1 + i], () => Arena(BossScenes[1 + rival], 32 + rival, at => RivalBoss(rival, at)));
 		}
 		Engine.RegisterScene(BossScenes[5], () => Arena(BossScenes[5], 36, BlankBossBoss));
-		Engine.RegisterScene(BossScenes[6], () => Arena(BossScenes[6], 37, PanguBoss));
+		Engine.RegisterScene(PanguStage, PanguStage_Build);
 	}
 
 	/// <summary>A menu option list: n options, a cursor.</summary>
@@ -60,6 +62,7 @@ public static partial class Scenes
 	{
 		Scaffold(FPTransitionTypes.FADE_IN);
 		Build.Obj<LineRenderer>("Line Pulse").gameObject.AddComponent<LinePulse>().segments = 16; // reveals tiles
+		Effect<WhiteBurst>(); // a finished trade
 		MenuExchange exchange = Build.Prefab<MenuExchange>("MenuExchange", "menuOptions", 6, "itemCounter", 5, "itemRequirements", new[] { 1000, 100, 50, 50, 50 },
 			"particleSprites", 5);
 		for (int i = 2; i < 5; i++) exchange.menuOptions[i].gameObject.SetActive(false); // tiks, shades, flowers: shown once found
@@ -96,12 +99,15 @@ public static partial class Scenes
 		map.stages[0].up = 2;
 		map.stages[2].down = 0;
 		Build.Fill(map, "buttonIcons", 3, "hudCollectibles", 3, "hudCollectibleSprites", 6, "playerWalkSpeed", 5f,
-			"menuConfirm", confirm, "menuShop", shopHub, "menuTimeCapsule", reminder, "menuPause", Build.Prefab<MenuGlobalPause>("MenuGlobalPause"),
+			"menuConfirm", confirm, "menuShop", shopHub, "menuTimeCapsule", reminder, "menuPause", GlobalPause(),
 			"itemsForSale", new[] { FPPowerup.EXTRA_STOCK }, "itemCosts", new[] { 1 }, "starCardRequirements", new[] { 0 },
 			"musicForSale", new FPMusicTrack[0], "musicStarCardRequirements", new int[0]);
 		map.pfButton = Build.Prefab<MenuButtonGraphic>("Button Prompt");
-		map.fadeIn = Build.Child<ColorShifter>(map, "Fade In");
-		map.fadeOut = Build.Child<ColorShifter>(map, "Fade Out");
+		// The background swap's fades: a sprite that darkens (out) or clears (in) once.
+		map.fadeIn = Build.Child<SpriteRenderer>(map, "Fade In").gameObject.AddComponent<ColorShifter>();
+		map.fadeOut = Build.Child<SpriteRenderer>(map, "Fade Out").gameObject.AddComponent<ColorShifter>();
+		Build.Fill(map.fadeIn, "firstColor", Color.black, "secondColor", Color.clear, "speed", 18f, "once", true);
+		Build.Fill(map.fadeOut, "firstColor", Color.clear, "secondColor", Color.black, "speed", 18f, "once", true);
 		map.fadeIn.gameObject.SetActive(false);
 		map.fadeOut.gameObject.SetActive(false);
 		map.playerIconAnimator = map.playerIcon.AddComponent<Animator>();
@@ -161,7 +167,7 @@ public static partial class Scenes
 
 	static T BossObject<T>(Vector3 at, params object[] spec) where T : FPBaseEnemy => (T)BossObject(typeof(T), at, spec);
 
-	/// <summary>A boss of the given type at the arena's far side, awake while within 400 of the view.</summary>
+	/// <summary>A boss of the given type at the arena's far side, awake anywhere in the arena (1280 wide).</summary>
 	static FPBaseEnemy BossObject(Type type, Vector3 at, params object[] spec)
 	{
 		GameObject go = new GameObject(type.Name);
@@ -169,7 +175,7 @@ public static partial class Scenes
 		go.AddComponent<Animator>();
 		var boss = (FPBaseEnemy)go.AddComponent(type);
 		FPHitBox box = new FPHitBox { left = -24, right = 24, top = 32, bottom = -32, enabled = true };
-		Build.Fill(boss, new object[] { "hbWeakpoint", box, "hbBlock", box, "enablePhysics", true, "halfWidth", 24f, "halfHeight", 32f, "activationRange", new Vector2(400, 400) }.Concat(spec).ToArray());
+		Build.Fill(boss, new object[] { "hbWeakpoint", box, "hbBlock", box, "enablePhysics", true, "halfWidth", 24f, "halfHeight", 32f, "activationRange", new Vector2(1280, 800) }.Concat(spec).ToArray());
 		go.transform.position = at;
 		return boss;
 	}
@@ -178,16 +184,9 @@ public static partial class Scenes
 	static FPBaseEnemy RivalBoss(int i, Vector3 at)
 	{
 		BossCharacterID rival = new[] { BossCharacterID.LILAC, BossCharacterID.CAROL, BossCharacterID.MILLA, BossCharacterID.NEERA }[i];
+		// The move objects it shares with the player are the stage's (PlayerMoves).
 		Effect<Spark>("sprites", 1, "spriteAngle", new float[1]);
 		Effect<ProjectileBasic>();
-		Effect<IceFloor>();
-		Effect<NeeraFreeze>();
-		switch (rival)
-		{
-			case BossCharacterID.LILAC: Effect<BoostExplosion>(); Effect<BoostFlame>(); Effect<BoostFlameTrail>(); break;
-			case BossCharacterID.CAROL: Effect<CarolJumpDisc>(); Effect<CarolSpin>(); Effect<JumpDiscWarpImpact>(); break;
-			case BossCharacterID.MILLA: Effect<MillaMasterCube>(); Effect<MillaCube>(); Effect<MillaShield>().gameObject.AddComponent<SpriteOutline>(); break;
-		}
 		Type type = new[] { typeof(PlayerBossLilac), typeof(PlayerBossCarol), typeof(PlayerBossMilla), typeof(PlayerBossNeera) }[i];
 		var boss = (PlayerBoss)BossObject(type, at, "characterID", rival, "health", 100f, "hasStarCard", true,
 			"enablePhysics", true, "halfWidth", 10f, "halfHeight", 32f, "topSpeed", 8f, "acceleration", 0.1f, "deceleration", 0.2f, "airAceleration", 0.1f,
@@ -236,11 +235,18 @@ public static partial class Scenes
 		return eye;
 	}
 
-	/// <summary>Pangu with its arms; nothing in the game's code puts it in its boss mode (State_Boss), so it waits to be ridden.</summary>
-	static FPBaseEnemy PanguBoss(Vector3 at)
+	/// <summary>Where Pangu hovers: its bottom a jump above the player's head.</summary>
+	public const float PanguX = 480, PanguY = GroundY + 112;
+
+	/// <summary>Pangu hovering over the floor, flying back there when left (returnToStart): the player jumps up under it to
+	/// hang on, steers it and lets go by jumping.</summary>
+	static void PanguStage_Build()
 	{
-		Pangu boss = BossObject<Pangu>(at, "health", 30f, "leftArm", 0, "rightArm", 0, "leftArmSprite", 0, "rightArmSprite", 0, "parts", new Renderer[0]);
-		boss.flameObject.AddComponent<Animator>();
-		return boss;
+		Stage(FPTransitionTypes.FADE_IN, PanguStage, 1280);
+		Hud();
+		PauseMenu();
+		Pangu pangu = Place<Pangu>(PanguX, PanguY, "hbBlock", Box(24, 32), "enablePhysics", true, "halfWidth", 24f, "halfHeight", 32f, "returnToStart", true,
+			"leftArm", 0, "rightArm", 0, "leftArmSprite", 0, "rightArmSprite", 0, "parts", new Renderer[0]);
+		pangu.flameObject.AddComponent<Animator>();
 	}
 }

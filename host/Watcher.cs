@@ -51,6 +51,9 @@ public class Watcher
 				.Append(", petals ").Append(fp.healthMax).Append(", lives ").Append(fp.lives).Append(", stock cost ").Append(fp.extraLifeCost);
 			sb.Append('\n');
 		}
+		foreach (Pangu pangu in Engine.AllComponents<Pangu>())
+			if (pangu.isActiveAndEnabled)
+				sb.Append("  Pangu at (").Append(Mathf.Round(pangu.position.x)).Append(", ").Append(Mathf.Round(pangu.position.y)).Append(") ").Append(pangu.state?.Method.Name).Append('\n');
 		foreach (FPBossHud hud in Engine.AllComponents<FPBossHud>())
 			if (hud.isActiveAndEnabled && hud.GetState() != FPBossHud.STATE_HIDDEN)
 				sb.Append("  Boss ").Append(hud.targetBoss.name).Append(" health ").Append(Mathf.Ceil(hud.targetBoss.health)).Append('\n');

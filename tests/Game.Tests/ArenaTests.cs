@@ -194,9 +194,15 @@ public class ArenaTests : GameTest
 		RunUntil(() => FPSaveManager.mapTileReveal[1] && FPSaveManager.mapTileReveal[2], 600);
 		Engine.Run(60);
 		Keys(KeyCode.RightArrow);
-		Assert.Equal((Vector3)Scenes.ClassicTiles[1], map.playerIcon.transform.position);
+		Assert.NotEqual((Vector3)Scenes.ClassicTiles[1], map.playerIcon.transform.position); // walks there
+		RunUntil(() => map.playerIcon.transform.position == (Vector3)Scenes.ClassicTiles[1], 60);
+		RunUntil(() => map.stages[1].background.gameObject.activeSelf, 120); // the fade swaps the background
+		Keys(KeyCode.Escape);
+		Assert.NotNull(Find<MenuGlobalPause>());
+		Keys(KeyCode.Escape);
+		RunUntil(() => Find<MenuGlobalPause>() == null, 60);
 		Keys(KeyCode.LeftArrow);
-		Assert.Equal((Vector3)Scenes.ClassicTiles[0], map.playerIcon.transform.position);
+		RunUntil(() => map.playerIcon.transform.position == (Vector3)Scenes.ClassicTiles[0], 60);
 
 		Keys(KeyCode.Space, KeyCode.DownArrow, KeyCode.Z);
 		RunUntil(() => Find<MenuExchange>() != null, 60);
@@ -216,6 +222,27 @@ public class ArenaTests : GameTest
 		Engine.Run(20);
 		Keys(KeyCode.Z);
 		RunUntil(() => scenesLoaded.Last() == Scenes.DemoStage, 300);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // Pangu: a player falling onto it from below hangs on and steers it; let go, it flies back to its start and stops there
+	public void PanguCarriesThePlayerAndFliesHome()
+	{
+		Engine.LoadScene(Scenes.PanguStage);
+		Pangu pangu = null;
+		RunUntil(() => Player?.inputMethod != null && (pangu = Find<Pangu>()) != null, 100);
+		FPPlayer p = Player;
+		Hold(KeyCode.RightArrow, () => p.position.x > Scenes.PanguX - 60);
+		RunUntil(() => p.groundVel == 0, 60);
+		Hold(KeyCode.Z, () => p.state == p.State_Hanging, 120);
+		Hold(KeyCode.RightArrow, () => pangu.position.x > Scenes.PanguX + 60, 120);
+		Assert.Equal(p.State_Hanging, p.state);
+		Engine.Press(KeyCode.RightArrow);
+		Tap(KeyCode.Z, 20);
+		Engine.Run(40);
+		Engine.Release(KeyCode.RightArrow);
+		Assert.NotEqual(p.State_Hanging, p.state);
+		RunUntil(() => pangu.velocity == Vector2.zero && Mathf.Abs(pangu.position.x - Scenes.PanguX) < 40 && Mathf.Abs(pangu.position.y - Scenes.PanguY) < 40, 600);
 		Assert.Empty(Errors);
 	}
 }
