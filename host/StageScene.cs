@@ -80,7 +80,7 @@ public static partial class Scenes
 		Terrain("Terrain Solid", -32, -400, 64, 800);
 		Terrain("Terrain Solid", width + 32, -400, 64, 800);
 		PlayerSpawnPoint spawn = Build.Obj<PlayerSpawnPoint>("Player Spawn Point");
-		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5);
+		Build.Fill(spawn, "playerName", "Player 1", "characterMusic", 5, "powerup", Build.Prefab<ItemFuel>("Item Fuel", "iconSprite", 5));
 		spawn.transform.position = new Vector3(160, GroundY + 32, 0);
 		PlayerMoves();
 		return stage;
