@@ -128,6 +128,7 @@ public static partial class Scenes
 		Effect<GuardFlash>();
 		Effect<Dust>();
 		Effect<WhiteBurst>();
+		Effect<HitBlock>();
 
 		FPHudMaster hud = Hud();
 		hud.pfHudRetry = OptionMenu<ArenaRetryMenu>("ArenaRetryMenu", 2);
@@ -186,7 +187,6 @@ public static partial class Scenes
 		BossCharacterID rival = new[] { BossCharacterID.LILAC, BossCharacterID.CAROL, BossCharacterID.MILLA, BossCharacterID.NEERA }[i];
 		// The move objects it shares with the player are the stage's (PlayerMoves).
 		Effect<Spark>("sprites", 1, "spriteAngle", new float[1]);
-		Effect<ProjectileBasic>();
 		Type type = new[] { typeof(PlayerBossLilac), typeof(PlayerBossCarol), typeof(PlayerBossMilla), typeof(PlayerBossNeera) }[i];
 		var boss = (PlayerBoss)BossObject(type, at, "characterID", rival, "health", 100f, "hasStarCard", true,
 			"enablePhysics", true, "halfWidth", 10f, "halfHeight", 32f, "topSpeed", 8f, "acceleration", 0.1f, "deceleration", 0.2f, "airAceleration", 0.1f,

@@ -68,7 +68,6 @@ public static partial class Scenes
 		Effect<Explosion>("childParticles", new FPChildSprite[0]);
 		Effect<WhiteBurst>();
 		Effect<ItemCrystal>();
-		Effect<ProjectileBasic>();
 		Effect<HitBlock>();
 
 		TutorialManager manager = Build.Obj<TutorialManager>("Tutorial Manager");
@@ -90,10 +89,10 @@ public static partial class Scenes
 			if (lessons[i] == PlayerStates.MILLA_REFLECT) Shooter(new Vector3(x + BarrierOffset - 48, GroundY + 40, 0));
 		}
 
-		// The turret stands in the first lesson (Neera freezes it there); the TV shows that lesson.
+		// The turret stands in the first lesson (Neera freezes it there), of the shooter's faction, so its shots pass it; the TV shows that lesson.
 		Turretus turret = Build.Obj<Animator>("Turretus").gameObject.AddComponent<SpriteRenderer>().gameObject.AddComponent<Turretus>();
 		FPHitBox box = new FPHitBox { left = -16, right = 16, top = 16, bottom = -16, enabled = true };
-		Build.Fill(turret, "health", 3f, "halfWidth", 16f, "halfHeight", 16f, "hbWeakpoint", box, "hbBlock", box);
+		Build.Fill(turret, "faction", "Enemy", "health", 3f, "halfWidth", 16f, "halfHeight", 16f, "hbWeakpoint", box, "hbBlock", box);
 		turret.transform.position = new Vector3(LessonX + 64, GroundY + 16, 0);
 		TutorialTV tv = Build.Obj<TutorialTV>("Tutorial TV");
 		Build.Fill(tv, "tutorialAnimation", who switch

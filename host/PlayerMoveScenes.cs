@@ -22,6 +22,7 @@ public static partial class Scenes
 		Effect<NeeraFreeze>("hbTouch", Box(16, 16), "attackPower", 3f, "freezeTime", 180f, "enablePhysics", true, "halfWidth", 12f, "halfHeight", 12f);
 		Effect<NeeraIceWall>("hbTouch", Box(24, 24), "attackPower", 2f, "gravityStrength", -0.375f, "enablePhysics", true, "halfWidth", 16f, "halfHeight", 24f);
 		Effect<IceFloor>("halfWidth", 16f, "halfHeight", 4f);
+		Effect<ProjectileBasic>("hbTouch", Box(8, 8), "destroyOnHit", true); // Neera's shot and shards (and the stage's other shots)
 		Effect<PlayerShadow>("hbAttack", Box(32, 32)); // Shadow Guard's clone
 		// The ice a frozen enemy shows (FPResources loads it by name).
 		foreach (string ice in new[] { "IceBlock", "IceBlockBack" }) Engine.RegisterResource(ice, Build.Prefab<SpriteRenderer>(ice).gameObject.AddComponent<FPChildSprite>().gameObject);

@@ -44,7 +44,6 @@ public static partial class Scenes
 		Effect<ShieldHit>();
 		Effect<ShieldOrb>();
 		Effect<LinePulse>().gameObject.AddComponent<LineRenderer>();
-		Effect<ProjectileBasic>("hbTouch", Box(8, 8), "destroyOnHit", true);
 		for (int i = 0; i < 2; i++) Enemy(new Vector3(760 + i * 500, GroundY + 64, 0));
 		FPCrushZone crush = Build.Obj<FPCrushZone>("Crush Zone");
 		crush.hbTouch = new FPHitBox { left = -(PitRight - PitLeft) / 2, right = (PitRight - PitLeft) / 2, top = 64, bottom = -32, enabled = true };

@@ -202,7 +202,8 @@ public static partial class Scenes
 			.Concat(Enumerable.Range(2, FPSaveManager.MAX_TIME_CAPSULES - 1).Select(i => new[] { "Log " + i, "Cordelia", "This is record " + i + "." })).ToArray());
 		MenuPangu menu = Build.Obj<MenuPangu>("MenuPangu");
 		GameObject footer = Build.Child<SuperTextMesh>(menu, "Footer").gameObject;
-		Build.Fill(menu, "rootOptions", FPSaveManager.MAX_TIME_CAPSULES + 2, "logOptions", 0, "playbackOptions", 0, "talkSprites", 4, "capsuleFolderFooter", footer,
+		// The root options as State_Main's grid moves over them: rows 0-4, 5-10 and 11-15.
+		Build.Fill(menu, "rootOptions", 16, "logOptions", 0, "playbackOptions", 0, "talkSprites", 4, "capsuleFolderFooter", footer,
 			"characterSprite", Build.Child<Animator>(menu, "Speaker").gameObject.AddComponent<SpriteRenderer>(), "characterTalkSprites", Build.Child<FPDialogSprites>(menu, "Talk Sprites"),
 			"pfDialogBox", DialogBox("Log Dialog Box", true), "dialogSystem", logs, "menuDialog", new FPMapDialog[0],
 			"audioLogs", Enumerable.Range(0, logs.cutscenes.Length).Select(i => new FPAudioLog
@@ -210,7 +211,7 @@ public static partial class Scenes
 				name = logs.cutscenes[i].sceneTitle, audio = new AudioClip { name = "Log " + i }, music = new AudioClip { name = "Log Music" },
 				lines = new[] { new FPAudioLogLine { pose = "Talk" }, new FPAudioLogLine { time = 1, pose = "Nod" } },
 			}).ToArray());
-		// Option 0 (the welcome) is always open; capsule t opens option t + 1; the last is Back.
+		// Option 0 (the welcome) is always open; capsule t opens option t + 1; those past the logs stay locked; the last is Back.
 		for (int i = 1; i < menu.rootOptions.Length - 1; i++) menu.rootOptions[i].locked = true;
 	}
 

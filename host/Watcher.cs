@@ -33,7 +33,7 @@ public class Watcher
 			string joined = string.Join(" | ", texts);
 			if (dialog && joined.Length == 0) continue;
 			sb.Append("  ").Append(type);
-			foreach (string name in new[] { "menuSelection", "character", "selectedOption", "selectedCard", "currentMap", "currentLocation" })
+			foreach (string name in new[] { "menuSelection", "character", "selectedOption", "selectedCard", "currentMap", "currentLocation", "currentOption" })
 			{
 				FieldInfo sel = m.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (sel != null && sel.FieldType == typeof(int)) sb.Append(' ').Append(name == "menuSelection" ? "selected" : name).Append('=').Append(sel.GetValue(m));

@@ -62,6 +62,26 @@ public class ArenaTests : GameTest
 		Assert.Empty(Errors);
 	}
 
+	[Fact] // J15/J19: Neera's chained attack fires her shot, which hits a boss out of melee reach
+	public void NeeraShotHitsABossFromAfar()
+	{
+		FPSaveManager.character = FPCharacterID.NEERA;
+		FPPlayer p = Enter("BossBlankBoss");
+		FPBossHud hud = Find<FPBossHud>();
+		Hold(KeyCode.RightArrow, () => hud.GetState() != FPBossHud.STATE_HIDDEN); // the boss wakes 200 away
+		RunUntil(() => hud.GetState() == FPBossHud.STATE_NORMAL, 300);
+		FPBaseEnemy boss = hud.targetBoss;
+		float full = boss.health;
+		Assert.True(Mathf.Abs(boss.position.x - p.position.x) > 100); // her attack box reaches 40 ahead
+		Tap(KeyCode.X);
+		Engine.Run(8);
+		Tap(KeyCode.X);
+		Assert.Contains(Engine.AllComponents<ProjectileBasic>(), s => s.isActiveAndEnabled && s.parentObject == p);
+		RunUntil(() => boss.health < full, 40);
+		Assert.True(Mathf.Abs(boss.position.x - p.position.x) > 100);
+		Assert.Empty(Errors);
+	}
+
 	/// <summary>Confirms through the results until the arena menu loads.</summary>
 	void LeaveResults()
 	{

@@ -172,6 +172,16 @@ public class StoryTests : GameTest
 		Assert.Contains(Engine.AllComponents<AudioSource>(), a => a.isPlaying && a.clip?.name == "Log 1");
 		Assert.Contains(Engine.AllComponents<AudioSource>(), a => a.isPlaying && a.clip?.name == "Log Music");
 		RunUntil(() => box.pfText.GetComponent<SuperTextMesh>().text == "Keep it safe.", 200);
+		// Back on the grid (rows 0-4, 5-10, 11-15): Down from option 10 reaches Back, Up returns, Up again reaches 4.
+		MenuPangu logs = Find<MenuPangu>();
+		Key(KeyCode.Return);
+		Keys(Enumerable.Repeat(KeyCode.RightArrow, 9).ToArray());
+		Assert.True(logs.rootOptions[10].selected);
+		foreach (int option in new[] { 15, 10, 4 })
+		{
+			Keys(option == 15 ? KeyCode.DownArrow : KeyCode.UpArrow);
+			Assert.True(logs.rootOptions[option].selected);
+		}
 		Assert.Empty(Errors);
 	}
 
