@@ -6,8 +6,12 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	/// <summary>The start map's locations: the demo stage, the hub left of it, the mission prompt right of it.</summary>
-	public const int MapStage = 0, MapHub = 1, MapMission = 2;
+	/// <summary>The start map's locations: the demo stage, the hub left of it, the mission prompt right of it, and past the
+	/// mission an exit to the second map, whose road the map event opens once the demo stage is cleared.</summary>
+	public const int MapStage = 0, MapHub = 1, MapMission = 2, MapShortcut = 3;
+	/// <summary>The demo stage's story flag (its clear raises it to 1): it opens the shortcut's road and plays the map's
+	/// cutscene, which the next stage's flag puts away.</summary>
+	public static readonly int ClearFlag = FPSaveManager.GetStoryFlag(1), CutsceneEndFlag = FPSaveManager.GetStoryFlag(2);
 	/// <summary>Where the hub and the mission lead (scenes built elsewhere).</summary>
 	public const string HubScene = "AdventureSquare", MissionScene = "Cutscene_RoyalPalace_Globe";
 	/// <summary>The story flag that opens the map's roads: MenuWorldMap sets it to 3 (walkable) each time it starts.</summary>
@@ -40,20 +44,37 @@ public static partial class Scenes
 				new FPMapPointer { stageID = 1 }, left: MapHub, right: MapMission),
 			Location("", FPMapLocationType.HUB, 192, new FPMapRequirement { right = RoadFlag }, new FPMapPointer(), right: MapStage),
 			Location("", FPMapLocationType.EXIT_PROMPT, 448, new FPMapRequirement { self = MissionFlag, left = RoadFlag },
-				new FPMapPointer { mapID = 0 }, left: MapStage));
+				new FPMapPointer { mapID = 0 }, left: MapStage, right: MapShortcut),
+			Location("", FPMapLocationType.EXIT, 576, new FPMapRequirement { left = RoadFlag }, new FPMapPointer { mapID = 0 }, left: MapMission));
 		beyond.gameObject.SetActive(false);
 		MenuMission missions = Build.Prefab<MenuMission>("MenuMission", "missionSprites", 3, "clearStamps", 3,
 			"missionStoryFlag", new[] { (int)FPStoryFlagList.Player_DragonValley_1, (int)FPStoryFlagList.Player_BrevonShame_1, (int)FPStoryFlagList.Player_NeonJungle_1 },
 			"missionEndingFlag", new[] { (int)FPStoryFlagList.DragonValley_1, (int)FPStoryFlagList.BrevonShame_1, (int)FPStoryFlagList.NeonJungle_1 },
 			"missionScene", new[] { DemoStage, DemoStage, DemoStage }, // the demo has one stage
 			"ring", 2, "showIfLocked", 0, "hideIfLocked", 0, "confirmationLabels", 2);
+		// The map's dialogs, one short line for each character (scene 0 the demo stage's, 1 the hub's), and its cutscene (scene 2).
+		FPDialog story = Stories(
+			new[] { "Dragon Valley", "Lilac", "The valley is just ahead.", "Carol", "Race you to the valley!", "Milla", "The valley looks so pretty.", "Neera", "On to the valley." },
+			new[] { "Square", "Lilac", "Let's stop by the square.", "Carol", "Shopping time!", "Milla", "Can we see the square?", "Neera", "Report to the square." },
+			new[] { "Valley cleared", "Lilac", "We made it through the valley.", "Carol", "The road ahead is open now.", "Milla", "Let's keep going!" });
+		foreach (DialogLine line in story.cutscenes.Take(2).SelectMany(c => c.dialogLines)) line.lengthOffset = 0.5f;
+		DialogCall[] eachCharacter = Enumerable.Range(0, 4).Select(c => new DialogCall { ID = c + 1, characters = Enumerable.Range(0, 4).Select(k => k == c).ToArray() }).ToArray();
+		CutsceneDialog cutscene = Build.Prefab<CutsceneDialog>("CutsceneDialog", "pfDialogBox", DialogBox("Cutscene Dialog Box", true), "playOnStart", true, "yIncrement", -100f);
+		Build.Child<TextMesh>(cutscene.optionOkay, "Label").text = "Okay";
+		cutscene.optionOkay.gameObject.SetActive(false);
+		cutscene.scrollbarGroup.SetActive(false);
 		Build.Fill(map, "mapScreens", new[] { beyond, start }, "playerSprite", 64, "pfRoad", 2, "pfRoadLine", 0, "playerWalkSpeed", 4f,
-			"mapEvent", new FPMapRequirementChanger[0], "mapSprites", 6,
+			"mapEvent", new[] { new FPMapRequirementChanger { name = "Road past the mission", storyFlag = ClearFlag, storyFlagValue = 1, mapToChange = 1,
+				locationToChange = MapMission, newRequirements = new FPMapRequirement { self = MissionFlag, left = RoadFlag, right = RoadFlag } } }, "mapSprites", 6,
 			"missionConfirmScenes", Enumerable.Range(0, MissionFlag + 1).Select(f => f == MissionFlag ? MissionScene : "").ToArray(), // by flag
 			"hudCollectibles", 3, "hudCollectibleSprites", 6, "menuConfirm", LocationBox(), "menuPause", GlobalPause(),
 			"menuMissionSelectA", missions, "menuMissionSelectB", missions, "menuMissionConfirm", Build.Prefab<MenuBasic>("MenuBasic"),
-			"menuDialog", new FPMapDialog[0], "hubDialog", new FPMapDialog[0], "cutscenes", new FPCutscene[0],
-			"timeCapsuleMaps", new int[0], "timeCapsuleLocations", new int[0]);
+			"dialogSystem", story, "dialogBox", DialogBox("Map Dialog Box"), "menuCutscene", cutscene,
+			"menuDialog", new[] { new FPMapDialog { dialogSequence = new DialogCall[0] }, new FPMapDialog { sceneID = 0, dialogSequence = eachCharacter } }, // by stage ID
+			"hubDialog", new[] { new FPMapDialog { sceneID = 1, dialogSequence = eachCharacter } },
+			"cutscenes", new[] { new FPCutscene { name = "Valley cleared", sceneID = 2, dialogSequence = Calls(1, 2, 3), requiredStoryFlags = new[] { ClearFlag },
+				deactivateAtFlag = new[] { CutsceneEndFlag }, requiredMap = -1, requiredLocation = -1 } },
+			"timeCapsuleMaps", new[] { 1 }, "timeCapsuleLocations", new[] { MapHub });
 		map.cameraBorder.SetActive(false);
 	}
 

@@ -31,7 +31,7 @@ public class Watcher
 			var texts = shown.GetComponentsInChildren<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " "))
 				.Concat(shown.GetComponentsInChildren<SuperTextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " ")));
 			string joined = string.Join(" | ", texts);
-			if (dialog && joined.Length == 0) continue;
+			if (dialog && (joined.Length == 0 || m is PlayerDialog && m.transform.localScale == Vector3.zero)) continue; // a box parked off screen
 			sb.Append("  ").Append(type);
 			foreach (string name in new[] { "menuSelection", "character", "selectedOption", "selectedCard", "currentMap", "currentLocation", "currentOption" })
 			{

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,10 +33,14 @@ public class AdventureTests : MenuTest
 
 	static string StateOf(MenuGlobalPause pause) => pause.state.Method.Name;
 
-	[Fact] // J25: a joined location is reached and kept when a menu opens; nothing is joined left of the hub
+	[Fact] // J25: a joined location is reached and kept when a menu opens; nothing is joined left of the hub; its box plays the
+	// hub's dialog line for the character; with the game cleared and 13 capsules, the hub shows the new icon
 	public void WalkingReachesJoinedLocationsOnly()
 	{
-		StartMap();
+		FPSaveManager.storyFlag[46] = 1;
+		for (int i = 0; i < 13; i++) FPSaveManager.timeCapsules[i] = 1;
+		MenuWorldMap map = StartMap();
+		Assert.NotNull(map.mapScreens[1].map.locations[Scenes.MapHub].icon.transform.Find(map.newIcon.name + "(Clone)"));
 		Walk(KeyCode.LeftArrow);
 		Key(KeyCode.Escape);
 		Open<MenuGlobalPause>();
@@ -45,8 +50,52 @@ public class AdventureTests : MenuTest
 		Assert.Null(Find<MenuGlobalPause>());
 		Walk(KeyCode.LeftArrow);
 		Key(KeyCode.Z);
+		Assert.Equal("Lilac", map.dialogBox.pfName.GetComponent<TextMesh>().text);
+		Assert.Equal("Let's stop by the square.", map.dialogBox.pfText.GetComponent<SuperTextMesh>().text);
 		Open<MenuWorldMapConfirm>();
 		Assert.Equal(Scenes.MapHub, FPSaveManager.lastMapLocation);
+		Assert.Empty(Errors);
+	}
+
+	[Fact] // J25: the demo stage's clear opens the road past the mission and plays the map's cutscene, a box per line, until
+	// the next stage's flag; the stage's box plays its dialog while the flag is at most 1
+	public void StageClearOpensTheRoadAndPlaysTheCutscene()
+	{
+		GameObject icon = StartMap().playerIcon;
+		Walk(KeyCode.RightArrow);
+		Walk(KeyCode.RightArrow);
+		Assert.Equal(448, icon.transform.position.x); // still at the mission
+		Assert.Null(Find<CutsceneDialog>());
+		FPSaveManager.storyFlag[Scenes.ClearFlag] = 1;
+		FPSaveManager.character = FPCharacterID.CAROL;
+		MenuWorldMap map = StartMap();
+		CutsceneDialog cutscene = Find<CutsceneDialog>();
+		int Shown() => cutscene.panel.GetComponentsInChildren<SuperTextMesh>().Count(t => t.text != ""); // boxes with a line
+		RunUntil(() => Shown() == 1, 60);
+		Key(KeyCode.Z); // skips the first line
+		Assert.Equal(2, Shown());
+		Key(KeyCode.Z);
+		Assert.Equal(3, Shown());
+		Assert.True(cutscene.scrollbarGroup.activeSelf);
+		Key(KeyCode.Z);
+		Assert.True(cutscene.optionOkay.gameObject.activeSelf);
+		float scrolled = cutscene.panel.transform.localPosition.y;
+		Key(KeyCode.UpArrow);
+		Engine.Run(20);
+		Assert.True(cutscene.panel.transform.localPosition.y < scrolled - 50);
+		Key(KeyCode.Z);
+		Assert.Null(Find<CutsceneDialog>());
+		Walk(KeyCode.RightArrow);
+		Walk(KeyCode.RightArrow);
+		Assert.Equal(576, map.playerIcon.transform.position.x); // the shortcut
+		Walk(KeyCode.LeftArrow);
+		Walk(KeyCode.LeftArrow);
+		Key(KeyCode.Z);
+		Assert.Equal("Race you to the valley!", map.dialogBox.pfText.GetComponent<SuperTextMesh>().text);
+		FPSaveManager.storyFlag[Scenes.CutsceneEndFlag] = 1;
+		StartMap();
+		Engine.Run(60);
+		Assert.Null(Find<CutsceneDialog>());
 		Assert.Empty(Errors);
 	}
 
