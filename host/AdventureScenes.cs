@@ -52,7 +52,8 @@ public static partial class Scenes
 			"missionEndingFlag", new[] { (int)FPStoryFlagList.DragonValley_1, (int)FPStoryFlagList.BrevonShame_1, (int)FPStoryFlagList.NeonJungle_1 },
 			"missionScene", new[] { DemoStage, DemoStage, DemoStage }, // the demo has one stage
 			"ring", 2, "showIfLocked", 0, "hideIfLocked", 0, "confirmationLabels", 2);
-		// The map's dialogs, one short line for each character (scene 0 the demo stage's, 1 the hub's), and its cutscene (scene 2).
+		// The map's dialogs, a line for each character that shows half a second before the box takes input (scene 0 the demo
+		// stage's, 1 the hub's), and its cutscene (scene 2), whose lines last 2 seconds each unless Confirm skips them.
 		FPDialog story = Stories(
 			new[] { "Dragon Valley", "Lilac", "The valley is just ahead.", "Carol", "Race you to the valley!", "Milla", "The valley looks so pretty.", "Neera", "On to the valley." },
 			new[] { "Square", "Lilac", "Let's stop by the square.", "Carol", "Shopping time!", "Milla", "Can we see the square?", "Neera", "Report to the square." },
