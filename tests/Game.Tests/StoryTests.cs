@@ -32,15 +32,30 @@ public class StoryTests : GameTest
 
 	static string NpcText => NPCController.stage.dialogBox.GetComponentsInChildren<MenuText>()[1].GetComponent<SuperTextMesh>().text;
 
-	[Fact] // J29: Up beside the NPC opens its dialog, Confirm steps through it, options set flags and open the shop; the zone plays once; the chair
+	[Fact] // J29: Up beside the NPC opens its dialog, Confirm steps through it, topics and options lead on, set flags and open the shop; the zone plays once; the chair
 	public void HubNpcTalksSetsFlagsOpensTheShopAndTheZonePlaysOnce()
 	{
+		FPSaveManager.storyFlag[1] = 1; // the valley cleared: the flag's dialog comes first and lists the topic
 		Open(Scenes.Hub);
 		RunUntil(() => Player != null && Player.inputMethod != null, 100);
 		FPHubNPC npc = Find<FPHubNPC>();
 		FPHubNPCPartner partner = npc.GetComponentInChildren<FPHubNPCPartner>();
 		HoldThenStep(KeyCode.RightArrow, () => Player.position.x > Scenes.NpcX - 90);
 		RunUntil(() => Player.groundVel == 0, 60);
+		Tap(KeyCode.UpArrow);
+		RunUntil(() => NpcText == npc.dialog[1].lines[0].text, 60);
+		Key(KeyCode.Return);
+		Key(KeyCode.Return);
+		Assert.Equal(new[] { "Bye", "The valley" }, NPCController.stage.dialogBox.GetComponentsInChildren<TextMesh>()
+			.Where(t => t.name.StartsWith("Dialog Option")).Select(t => t.text));
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Return);
+		Assert.Equal(npc.dialog[2].lines[0].text, NpcText);
+		Key(KeyCode.Return);
+		Key(KeyCode.Return, 60);
+		Assert.Equal("", NpcText);
+
+		// The next talk is the greeting.
 		Tap(KeyCode.UpArrow);
 		RunUntil(() => NpcText == npc.dialog[0].lines[0].text, 60);
 		Assert.Equal(1, FPSaveManager.npcFlag[FPSaveManager.GetNPCNumber(npc.NPCName)]);
