@@ -61,7 +61,11 @@ public static partial class Scenes
 		transition.stageHud = hud;
 		transition.transitionSpeed = 16;
 		PauseMenu();
-		Place<ItemStarCard>(StarCardX, GroundY + 48, "stageHud", hud, "resultsMenu", ResultsMenu());
+		// In Adventure mode each character's first clear (the stage's story flag 1, which the results raise to 1, not yet
+		// past 1) leads to a cutscene, which goes on to the map.
+		Place<ItemStarCard>(StarCardX, GroundY + 48, "stageHud", hud, "resultsMenu", ResultsMenu("adventureCutscene",
+			new[] { FPCharacterID.LILAC, FPCharacterID.CAROL, FPCharacterID.MILLA, FPCharacterID.NEERA }
+				.Select(c => new FPResultsMenuSceneChange { character = c, scene = CutsceneMerga, storyFlag = 1, storyFlagValue = 1 }).ToArray()));
 	}
 
 	/// <summary>A stage of the given width: the scene's scaffold, the five player prefabs and their moves' pools, the camera's view

@@ -251,13 +251,17 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Theory] // J23: the star card stops the clock, the player wins, the results tally time and crystals, keep the faster time and lead back to the menu
-	[InlineData(999999, false)]
-	[InlineData(101, true)]
-	public void StarCardClearsTheStageAndTheResultsSaveIt(int record, bool recordKept)
+	[Theory] // J23: the star card stops the clock, the player wins, the results tally time and crystals, keep the faster time and lead on:
+	// the demo back to the menu, an Adventure first clear (the stage's flag not past 1) to its cutscene, a later one to the map
+	[InlineData(999999, false, FPGameMode.DEMO, 0, "MainMenu")]
+	[InlineData(101, true, FPGameMode.ADVENTURE, 0, Scenes.CutsceneMerga)]
+	[InlineData(101, true, FPGameMode.ADVENTURE, 2, "AdventureMenu")]
+	public void StarCardClearsTheStageAndTheResultsSaveIt(int record, bool recordKept, FPGameMode mode, byte stageFlag, string next)
 	{
 		FPSaveManager.timeRecord[1] = record;
 		FPSaveManager.totalCrystals = 10;
+		FPSaveManager.gameMode = mode;
+		FPSaveManager.storyFlag[1] = stageFlag;
 		FPPlayer p = Enter();
 		Hold(KeyCode.RightArrow, () => p.totalCrystals == 5);
 		Engine.Release(KeyCode.RightArrow);
@@ -269,9 +273,10 @@ public class StageTests : GameTest
 		Engine.Run(800); // header, panels, tally
 		Assert.Equal(recordKept ? record : time, FPSaveManager.timeRecord[1]);
 		Tap(KeyCode.Return);
-		RunUntil(() => scenesLoaded.Last() == "MainMenu", 300);
+		RunUntil(() => scenesLoaded.Last() == next, 300);
 		Assert.True(FPSaveManager.totalCrystals > 10 + 5, "the 5 crystals and a bonus on them are added");
-		Assert.Equal(4, FPSaveManager.menuToLoad);
+		if (next == Scenes.CutsceneMerga) Assert.Equal(next, FPSaveManager.lastEventScene);
+		else Assert.Equal(4, FPSaveManager.menuToLoad);
 		Assert.Empty(Errors);
 	}
 }
