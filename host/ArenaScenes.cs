@@ -12,8 +12,12 @@ public static partial class Scenes
 	public const string PanguStage = "Pangu";
 	/// <summary>MenuArenaChallengeSelect's challengeScene (challenge record 1): reach the star card.</summary>
 	public const string ChallengeScene = "ArenaChallenge";
+	/// <summary>The time capsule the challenge holds (reward sprite ChallengeCapsule + 1; capsule 0 is the classic map's).</summary>
+	public const int ChallengeCapsule = 1;
 	/// <summary>MenuClassic's tiles: 0 the demo stage, 1 a stage shown once tile 0 is cleared, 2 a hub.</summary>
 	public static readonly Vector2[] ClassicTiles = { new Vector2(0, 0), new Vector2(96, 0), new Vector2(0, 96) };
+	/// <summary>The vinyls of the classic shop hub's music shop (300 crystals each).</summary>
+	public static readonly FPMusicTrack[] ClassicVinyls = { FPMusicTrack.STAGE_VALLEY, FPMusicTrack.STAGE_PARK };
 
 	static void RegisterArenaScenes()
 	{
@@ -42,8 +46,8 @@ public static partial class Scenes
 	{
 		Scaffold(FPTransitionTypes.FADE_IN);
 		MenuArenaChallengeSelect challenges = Build.Prefab<MenuArenaChallengeSelect>("MenuArenaChallengeSelect", "graphicPanels", 0, "objectsToHide", 0,
-			"menuOptions", 2, "rewardSprites", 2, "challengeRewards", new[] { 500 }, "challengeUnlockRequirement", new[] { -1 },
-			"challengeScene", new[] { ChallengeScene }, "challengeSpawnID", new[] { 1 }, "timeCapsuleID", new[] { -1 });
+			"menuOptions", 2, "rewardSprites", ChallengeCapsule + 2, "challengeRewards", new[] { 500 }, "challengeUnlockRequirement", new[] { -1 },
+			"challengeScene", new[] { ChallengeScene }, "challengeSpawnID", new[] { 1 }, "timeCapsuleID", new[] { ChallengeCapsule });
 		challenges.textDescription.paragraph = new string[21].Select(_ => "").ToArray();
 		challenges.textRecordLocal = null;
 		challenges.pfChallengeLabel = Build.Prefab<MenuText>("Challenge Label");
@@ -69,14 +73,15 @@ public static partial class Scenes
 		MenuShop shop = Build.Prefab<MenuShop>("MenuShop", "playerIcons", 5, "detailSlots", 6, "detailName", 6, "currencySprites", 2,
 			"pfButtons", 2, "menuSpritesRegular", 2, "menuSpritesSelected", 2);
 		shop.pfItemBanner = Build.Prefab<MenuItemGet>("MenuItemGet");
-		MenuClassicShopHub shopHub = Build.Prefab<MenuClassicShopHub>("MenuClassicShopHub", "menuOptions", 3,
-			"shopTypes", new[] { FPShopType.SHOP_CLASSIC, FPShopType.EXCHANGE, FPShopType.SHOP_CLASSIC }, "shopkeepers", new FPHubNPC[3],
+		// The last option closes the hub (its type is not read).
+		MenuClassicShopHub shopHub = Build.Prefab<MenuClassicShopHub>("MenuClassicShopHub", "menuOptions", 4,
+			"shopTypes", new[] { FPShopType.SHOP_CLASSIC, FPShopType.EXCHANGE, FPShopType.MUSIC, FPShopType.SHOP_CLASSIC }, "shopkeepers", new FPHubNPC[4],
 			"shopMenu", shop, "exchangeMenu", exchange, "partsMenu", Build.Prefab<MenuParts>("MenuParts", "menuOptions", 1));
-		shopHub.description.paragraph = new string[3].Select(_ => "").ToArray();
+		shopHub.description.paragraph = new string[4].Select(_ => "").ToArray();
 		MenuWorldMapConfirm confirm = Build.Prefab<MenuWorldMapConfirm>("MenuWorldMapConfirm", "menuOptions", 4, "pfItemBox", 2, "itemIcon", new[] { ItemIcon(), ItemIcon() },
 			"potionSlot", 10, "spriteBottom", 10, "spriteMiddle", 10, "spriteTop", 10, "spriteBottle", 3, "stageIcon", 3, "hubIcon", 3,
 			"sceneToLoad", new[] { "", DemoStage, "" }, "cutsceneToLoad", new[] { "", "", "" }, "hubSceneToLoad", new[] { "", "ArenaMenu", "" },
-			"arenaID", 1, "arenaSceneClassic", "ArenaMenu", "arenaSceneClassicIncomplete", "ArenaMenu",
+			"arenaID", 1, "arenaSceneClassic", "ArenaMenu", "arenaSceneClassicIncomplete", "ArenaMenu", "menuItems", ItemSetMenu(),
 			"shopMenus", new GameObject[3], "shopkeepers", new FPHubNPC[3], "shopStoryFlagRequirement", new int[3]);
 		confirm.dialogBox = null;
 		confirm.pfCharacterPortrait = Build.Child<FPHudDigit>(confirm, "Portrait");
@@ -101,7 +106,7 @@ public static partial class Scenes
 		Build.Fill(map, "buttonIcons", 3, "hudCollectibles", 3, "hudCollectibleSprites", 6, "playerWalkSpeed", 5f,
 			"menuConfirm", confirm, "menuShop", shopHub, "menuTimeCapsule", reminder, "menuPause", GlobalPause(),
 			"itemsForSale", new[] { FPPowerup.EXTRA_STOCK }, "itemCosts", new[] { 1 }, "starCardRequirements", new[] { 0 },
-			"musicForSale", new FPMusicTrack[0], "musicStarCardRequirements", new int[0]);
+			"musicForSale", ClassicVinyls, "musicStarCardRequirements", new int[ClassicVinyls.Length]);
 		map.pfButton = Build.Prefab<MenuButtonGraphic>("Button Prompt");
 		// The background swap's fades: a sprite that darkens (out) or clears (in) once.
 		map.fadeIn = Build.Child<SpriteRenderer>(map, "Fade In").gameObject.AddComponent<ColorShifter>();
@@ -123,6 +128,7 @@ public static partial class Scenes
 		FPStage stage = Stage(FPTransitionTypes.TITLECARD, name, 1280);
 		stage.showRetryMenu = true;
 		stage.returnScene = ""; // none: leaving goes to the arena menu
+		if (boss == null) stage.timeCapsuleID = ChallengeCapsule;
 		Terrain("Terrain Solid", 640, 32, 1280, 64);
 		Effect<HitSpark>();
 		Effect<GuardFlash>();
@@ -137,7 +143,8 @@ public static partial class Scenes
 		transition.transitionSpeed = 16;
 		PauseMenu();
 
-		FPResultsMenu results = ResultsMenu("pfButtons", 2, "menuSpritesRegular", 2, "menuSpritesSelected", 2, "challengeMode", true, "challengeID", challengeID);
+		FPResultsMenu results = ResultsMenu("pfButtons", 2, "menuSpritesRegular", 2, "menuSpritesSelected", 2, "challengeMode", true, "challengeID", challengeID,
+			"timeCapsuleScene", TimeCapsule);
 		ItemStarCard card = Place<ItemStarCard>(0, 0, "resultsMenu", results, "stageHud", hud);
 		card.transform.position = boss == null ? new Vector3(1100, GroundY + 48, 0) : new Vector3(-4000, 4000, 0);
 		if (boss == null)

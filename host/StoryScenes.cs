@@ -176,14 +176,22 @@ public static partial class Scenes
 	static void TimeCapsuleScene()
 	{
 		Scaffold(FPTransitionTypes.FADE_IN);
-		// The capsule machine's scene waits while the capsule menu is open.
+		// The found capsule's picture (read before the menu places the capsule).
+		Build.Fill(Build.Obj<SpriteRenderer>("Capsule Picture").gameObject.AddComponent<MenuTimeCapsuleSprite>(), "capsuleSprites", FPSaveManager.MAX_TIME_CAPSULES);
+		// The capsule machine's scene waits while the capsule menu is open, then leads on: to the world map, or, in classic
+		// mode (the only way there is an arena challenge's capsule), where the adventure part is off, back to the arena.
 		FPBaseObject machine = Actor("Capsule Machine", 320, -180);
-		FPEventSequence seq = Build.Obj<FPEventSequence>("Event Sequence");
-		Build.Fill(seq, "events", new[] { new FPDialogEvent { description = "Machine opens", time = 30, targetObject = machine, pose = "Open" } });
+		ParentActivator adventure = Build.Obj<ParentActivator>("Adventure Only"), classic = Build.Obj<ParentActivator>("Classic Exit");
+		Build.Fill(adventure, "disableInClassicMode", true, "activationMode", FPActivationMode.ALWAYS_ACTIVE);
+		classic.activationMode = FPActivationMode.ALWAYS_ACTIVE;
+		FPEventSequence seq = Build.Child<FPEventSequence>(adventure, "Event Sequence"), toArena = Build.Child<FPEventSequence>(classic, "Event Sequence");
+		Build.Fill(seq, "events", new[] { new FPDialogEvent { description = "No arena", time = 2, deactivateObject = classic },
+			new FPDialogEvent { description = "Machine opens", time = 3, targetObject = machine, pose = "Open" } }, "nextScene", "AdventureMenu");
+		Build.Fill(toArena, "events", new[] { new FPDialogEvent { description = "Machine opens", time = 10, targetObject = machine, pose = "Open" } }, "nextScene", "ArenaMenu");
 		FPBaseObject capsule = Actor("Capsule", 320, -180);
 		MenuTimeCapsule menu = Build.Obj<MenuTimeCapsule>("MenuTimeCapsule");
 		Build.Fill(menu, "capsuleList", FPSaveManager.MAX_TIME_CAPSULES, "capsuleSprites", FPSaveManager.MAX_TIME_CAPSULES,
-			"capsuleSlots", FPSaveManager.MAX_TIME_CAPSULES, "targetCapsule", capsule, "eventSequence", new[] { seq }, "nextScene", "AdventureMenu");
+			"capsuleSlots", FPSaveManager.MAX_TIME_CAPSULES, "targetCapsule", capsule, "eventSequence", new[] { seq, toArena }, "nextScene", "");
 		menu.nextMenu = null;
 		// The slots stay hidden until the save's capsules fill them.
 		for (int i = 0; i < menu.capsuleList.Length; i++)
