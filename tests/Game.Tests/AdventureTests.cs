@@ -93,7 +93,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J28: the hub's quick shop refuses an item dearer than the crystals held, then sells a cheaper one
+	[Fact] // J28: the hub's quick shop refuses an item dearer than the crystals held, then sells a cheaper one; the classic shop hub's music shop sells a vinyl for 300 crystals, then refuses one
 	public void ShopSpendsCrystalsOnlyWhenEnough()
 	{
 		FPSaveManager.totalCrystals = 150;
@@ -116,6 +116,24 @@ public class AdventureTests : MenuTest
 		Assert.Equal(150 - Scenes.ShopCosts[1], FPSaveManager.totalCrystals);
 		Assert.Equal(1, FPSaveManager.inventory[(int)Scenes.ShopItems[1]]);
 		Assert.NotNull(Find<MenuItemGet>());
+
+		FPSaveManager.totalCrystals = 400;
+		Engine.LoadScene("ClassicMenu");
+		Engine.Run(60);
+		Key(KeyCode.Space);
+		Open<MenuClassicShopHub>();
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.DownArrow); // the music shop
+		Key(KeyCode.Z);
+		Open<MenuShop>();
+		Key(KeyCode.Z);
+		Key(KeyCode.Z); // BUY the first vinyl
+		Assert.True(FPSaveManager.musicTracks[(int)Scenes.ClassicVinyls[0]]);
+		Assert.Equal(100, FPSaveManager.totalCrystals);
+		Engine.Run(90); // the banner holds input
+		foreach (KeyCode key in new[] { KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.Z, KeyCode.Z }) Key(key); // the second: 300 > 100
+		Assert.False(FPSaveManager.musicTracks[(int)Scenes.ClassicVinyls[1]]);
+		Assert.Equal(100, FPSaveManager.totalCrystals);
 		Assert.Empty(Errors);
 	}
 

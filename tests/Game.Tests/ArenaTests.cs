@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Classic map, arena menus, boss fights, continue and retry through the host's builders.</summary>
-public class ArenaTests : GameTest
+public class ArenaTests : MenuTest
 {
 	/// <summary>Runs toward target until within distance (at most a second).</summary>
 	static void Approach(FPPlayer p, FPBaseObject target, float distance)
@@ -86,15 +86,21 @@ public class ArenaTests : GameTest
 	void LeaveResults()
 	{
 		RunUntil(() => Find<FPResultsMenu>() != null, 300);
-		for (int i = 0; i < 20 && scenesLoaded.Last() != "ArenaMenu"; i++)
+		ConfirmUntil("ArenaMenu");
+	}
+
+	/// <summary>Confirms every second until the scene loads.</summary>
+	void ConfirmUntil(string scene)
+	{
+		for (int i = 0; i < 20 && scenesLoaded.Last() != scene; i++)
 		{
 			Tap(KeyCode.Z);
 			Engine.Run(60);
 		}
-		Assert.Equal("ArenaMenu", scenesLoaded.Last());
+		Assert.Equal(scene, scenesLoaded.Last());
 	}
 
-	[Fact] // J35: the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord and lead back to the arena, whose Back leaves to the main menu
+	[Fact] // J35/J33: the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord; the first win finds the challenge's time capsule (its picture shown, placed) and leads back to the arena (the classic file stays classic), whose list checks the capsule off; a second win goes straight back; Back leaves to the main menu
 	public void ArenaChallengeStartsWithItsIdAndItsResultWritesTheRecord()
 	{
 		FPSaveManager.gameMode = FPGameMode.CLASSIC;
@@ -102,20 +108,39 @@ public class ArenaTests : GameTest
 		Engine.Run(30);
 		Keys(KeyCode.Z);
 		Engine.Run(30);
-		Keys(KeyCode.Z, KeyCode.Z);
-		RunUntil(() => scenesLoaded.Contains(Scenes.ChallengeScene), 300);
-		Assert.Equal(1, FPSaveManager.currentArenaChallenge);
-		RunUntil(() => FPStage.timeEnabled, 400);
-		FPPlayer p = Player;
-		Engine.Press(KeyCode.RightArrow);
-		for (int i = 0; i < 20 && p.state != p.State_Victory; i++)
+		Assert.False(Find<MenuArenaChallengeSelect>().rewardCheckmark.activeSelf);
+		for (int run = 0; run < 2; run++)
 		{
-			if (p.position.x < 900) Tap(KeyCode.Z, 15); // over the ball, then run on to the card
-			Engine.Run(15);
+			Keys(KeyCode.Z, KeyCode.Z);
+			RunUntil(() => scenesLoaded.Last() == Scenes.ChallengeScene, 300);
+			Assert.Equal(1, FPSaveManager.currentArenaChallenge);
+			RunUntil(() => FPStage.timeEnabled, 400);
+			FPPlayer p = Player;
+			Engine.Press(KeyCode.RightArrow);
+			for (int i = 0; i < 20 && p.state != p.State_Victory; i++)
+			{
+				if (p.position.x < 900) Tap(KeyCode.Z, 15); // over the ball, then run on to the card
+				Engine.Run(15);
+			}
+			Engine.Release(KeyCode.RightArrow);
+			RunUntil(() => Find<FPResultsMenu>() != null, 300);
+			if (run == 0)
+			{
+				ConfirmUntil(Scenes.TimeCapsule);
+				Engine.Run(5);
+				Assert.Equal("capsuleSprites " + Scenes.ChallengeCapsule, Find<MenuTimeCapsuleSprite>().GetComponent<SpriteRenderer>().sprite.name);
+				Assert.Equal(2, FPSaveManager.timeCapsules[Scenes.ChallengeCapsule]);
+			}
+			ConfirmUntil("ArenaMenu");
+			Assert.Single(scenesLoaded, Scenes.TimeCapsule);
+			Assert.Equal(FPGameMode.CLASSIC, FPSaveManager.gameMode);
+			Assert.True(FPSaveManager.challengeRecord[1] > 0);
+			Engine.Run(30);
+			Keys(KeyCode.Z);
+			Engine.Run(30);
+			Assert.True(Find<MenuArenaChallengeSelect>().rewardCheckmark.activeSelf);
 		}
-		Engine.Release(KeyCode.RightArrow);
-		LeaveResults();
-		Assert.True(FPSaveManager.challengeRecord[1] > 0);
+		Keys(KeyCode.X);
 		Engine.Run(30);
 		Keys(KeyCode.UpArrow, KeyCode.Z);
 		RunUntil(() => scenesLoaded.Last() == "MainMenu", 300);
@@ -193,7 +218,7 @@ public class ArenaTests : GameTest
 		RunUntil(() => Find<T>() == null, 60);
 	}
 
-	[Fact] // J30: the classic map saves, shows a found capsule's reminder, reveals the tiles a cleared stage opens, moves between them; the exchange trades crystals for a gold gem (too few: refused); a stage tile starts its stage
+	[Fact] // J30: the classic map saves, shows a found capsule's reminder, reveals the tiles a cleared stage opens, moves between them; the exchange trades crystals for a gold gem (too few: refused); a stage tile's box equips an item set (J27) and starts its stage
 	public void ClassicMapRevealsTilesExchangesCrystalsAndStartsAStage()
 	{
 		FPSaveManager.NewGame(1);
@@ -238,9 +263,21 @@ public class ArenaTests : GameTest
 
 		Engine.Run(20);
 		Keys(KeyCode.Z);
-		RunUntil(() => Find<MenuWorldMapConfirm>() != null, 60);
-		Engine.Run(20);
-		Keys(KeyCode.Z);
+		Open<MenuWorldMapConfirm>();
+		FPSaveManager.inventory[(int)FPPowerup.ELEMENT_BURST] = 1;
+		Key(KeyCode.DownArrow); // Items
+		Key(KeyCode.Z);
+		Open<MenuItemSet>();
+		Key(KeyCode.DownArrow); // the second set
+		Key(KeyCode.Z);
+		Open<MenuItemSelect>();
+		foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.Z, KeyCode.RightArrow, KeyCode.Z, KeyCode.UpArrow, KeyCode.Z }) Key(key);
+		RunUntil(() => Find<MenuItemSet>() == null, 120);
+		Assert.Equal(1, FPSaveManager.activeItemSet);
+		Assert.Equal(FPPowerup.ELEMENT_BURST, FPSaveManager.itemSets[1].powerups[0]);
+		Assert.NotNull(Find<MenuWorldMapConfirm>());
+		Key(KeyCode.UpArrow); // Start
+		Key(KeyCode.Z);
 		RunUntil(() => scenesLoaded.Last() == Scenes.DemoStage, 300);
 		Assert.Empty(Errors);
 	}
