@@ -178,8 +178,10 @@ public static partial class Scenes
 		Scaffold(FPTransitionTypes.FADE_IN);
 		// The found capsule's picture (read before the menu places the capsule).
 		Build.Fill(Build.Obj<SpriteRenderer>("Capsule Picture").gameObject.AddComponent<MenuTimeCapsuleSprite>(), "capsuleSprites", FPSaveManager.MAX_TIME_CAPSULES);
-		// The capsule machine's scene waits while the capsule menu is open, then leads on: to the world map, or, in classic
-		// mode (the only way there is an arena challenge's capsule), where the adventure part is off, back to the arena.
+		// The capsule machine's scene waits while the capsule menu is open, then its events lead on: to the world map, or,
+		// in classic mode (reached from an arena challenge), where the adventure part is off, back to the arena. The only
+		// switch on game mode is ParentActivator's off-in-classic one, so the adventure part's first event switches the
+		// arena exit off (time 2) before that exit's own event (time 10) ends the scene.
 		FPBaseObject machine = Actor("Capsule Machine", 320, -180);
 		ParentActivator adventure = Build.Obj<ParentActivator>("Adventure Only"), classic = Build.Obj<ParentActivator>("Classic Exit");
 		Build.Fill(adventure, "disableInClassicMode", true, "activationMode", FPActivationMode.ALWAYS_ACTIVE);
