@@ -65,7 +65,7 @@ public static partial class Scenes
 		// past 1) leads to a cutscene, which goes on to the map.
 		Place<ItemStarCard>(StarCardX, GroundY + 48, "stageHud", hud, "resultsMenu", ResultsMenu("adventureCutscene",
 			new[] { FPCharacterID.LILAC, FPCharacterID.CAROL, FPCharacterID.MILLA, FPCharacterID.NEERA }
-				.Select(c => new FPResultsMenuSceneChange { character = c, scene = CutsceneMerga, storyFlag = 1, storyFlagValue = 1 }).ToArray()));
+				.Select(c => new FPResultsMenuSceneChange { character = c, scene = CutsceneMerga, storyFlag = ClearFlag, storyFlagValue = 1 }).ToArray()));
 	}
 
 	/// <summary>A stage of the given width: the scene's scaffold, the five player prefabs and their moves' pools, the camera's view

@@ -56,14 +56,14 @@ public static partial class Scenes
 			lines = new[] { Line("Welcome to the square."), Line("The gate stays shut at night."), new NPCDialogLine { text = "Anything else?", options = options } },
 		}, new NPCDialog
 		{
-			description = "Valley news", priority = 2, enableAtStoryFlag = 1,
+			description = "Valley news", priority = 2, enableAtStoryFlag = ClearFlag,
 			lines = new[] { Line("You came back from the valley!"), new NPCDialogLine { text = "Want to hear about it?", options = new NPCDialogOption[0], showTopics = true } },
 		}, new NPCDialog
 		{
 			description = "The valley", priority = -1,
 			lines = new[] { Line("Dragons once lived in that valley."), Line("Their road leads past the gate.") },
 		});
-		npc.dialogTopics = new[] { new NPCDialogTopic { description = "The valley", enableAtStoryFlag = 1, dialogID = 2 } };
+		npc.dialogTopics = new[] { new NPCDialogTopic { description = "The valley", enableAtStoryFlag = ClearFlag, dialogID = 2 } };
 		npc.shopMenu = new[] { ShopMenu() };
 		npc.itemsForSale = new[] { FPPowerup.EXTRA_STOCK };
 		npc.itemCosts = new[] { 100 };
