@@ -261,7 +261,7 @@ public class StageTests : GameTest
 		FPSaveManager.timeRecord[1] = record;
 		FPSaveManager.totalCrystals = 10;
 		FPSaveManager.gameMode = mode;
-		FPSaveManager.storyFlag[1] = stageFlag;
+		FPSaveManager.storyFlag[Scenes.ClearFlag] = stageFlag;
 		FPPlayer p = Enter();
 		Hold(KeyCode.RightArrow, () => p.totalCrystals == 5);
 		Engine.Release(KeyCode.RightArrow);

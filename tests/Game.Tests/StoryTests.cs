@@ -35,7 +35,7 @@ public class StoryTests : GameTest
 	[Fact] // J29: Up beside the NPC opens its dialog, Confirm steps through it, topics and options lead on, set flags and open the shop; the zone plays once; the chair
 	public void HubNpcTalksSetsFlagsOpensTheShopAndTheZonePlaysOnce()
 	{
-		FPSaveManager.storyFlag[1] = 1; // the valley cleared: the flag's dialog comes first and lists the topic
+		FPSaveManager.storyFlag[Scenes.ClearFlag] = 1; // the valley cleared: the flag's dialog comes first and lists the topic
 		Open(Scenes.Hub);
 		RunUntil(() => Player != null && Player.inputMethod != null, 100);
 		FPHubNPC npc = Find<FPHubNPC>();
