@@ -109,7 +109,7 @@ public class AcidBall : FPBase360
             while (FPStage.ForEach(FPPlayer.classID, ref anyPlayer))
             {
                 FPPlayer player = (FPPlayer)anyPlayer;
-                if (player.invincibilityTime >= -5
+                if (player.invincibilityTime <= 0
                     && faction != player.faction
                     && FPCollision.CheckOOBB(this, hbTouch, anyPlayer, player.hbTouch, checkLayersForAttacks, false, false))
                 {
@@ -177,7 +177,7 @@ public class AcidBall : FPBase360
                 FPPlayer player = (FPPlayer)anyPlayer;
                 if (FPCollision.CheckOOBB(this, hbTouch, anyPlayer, player.hbTouch, checkLayersForAttacks, false, false) && player.invincibilityTime <= 0)
                 {
-                    if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 0f)
+                    if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
                     {
                         player.healthDamage = Mathf.Max(player.healthDamage, 0.5f);
                         FPAudio.PlaySfx(sfxExplode);
