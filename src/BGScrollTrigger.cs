@@ -121,9 +121,9 @@ public class BGScrollTrigger : MonoBehaviour
 		{
 			for (int i = 1; i < FPCamera.stageCamera.parallaxLayers.Length; i++)
 			{
-				// Stops at the first excluded layer, so every later layer keeps its speed too.
+				// Skips excluded layers, which keep their speed.
 				if (layerExclusions[i])
-					break;
+					continue;
 				
 				float currentSpeedX = FPCamera.stageCamera.parallaxLayers[i].xMoveSpeed;
 				float currentSpeedY = FPCamera.stageCamera.parallaxLayers[i].yMoveSpeed;
