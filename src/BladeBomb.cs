@@ -208,13 +208,12 @@ public class BladeBomb : FPBaseEnemy
                 //Slow Down
                 if (groundVel > 0)
                 {
-                    // Ground speed moves by 0.3 per unit and is clamped to magnitude 10 (0.1 ×
-                    // 100).
-                    groundVel = Mathf.Min(groundVel + 0.003f * 100 * FPStage.deltaTime, (0.1f * 100));
+                    // Ground speed moves toward zero by 0.3 per unit and stops at zero.
+                    groundVel = Mathf.Max(groundVel - 0.003f * 100 * FPStage.deltaTime, 0f);
                 }
                 else
                 {
-                    groundVel = Mathf.Max(groundVel + -0.003f * 100 * FPStage.deltaTime, (-0.1f * 100));
+                    groundVel = Mathf.Min(groundVel + 0.003f * 100 * FPStage.deltaTime, 0f);
                 }
 
             }
