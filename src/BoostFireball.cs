@@ -180,7 +180,7 @@ public class BoostFireball : FPBaseObject
             {
                 Quaternion q = Quaternion.Euler(0, 0, angle);
                 Vector2 trimp = new Vector2(0, 0);
-                trimp.x = xOffset;
+                trimp.x = 0;
                 trimp.y = yOffset;
                 trimp = q * trimp;
                 gwah.x = Mathf.Floor(orphanedPosition.x + trimp.x);
@@ -188,7 +188,7 @@ public class BoostFireball : FPBaseObject
             }
             else
             {
-                gwah.x = Mathf.Floor(orphanedPosition.x + xOffset);
+                gwah.x = Mathf.Floor(orphanedPosition.x);
                 gwah.y = Mathf.Floor(orphanedPosition.y + yOffset);
             }
             gwah.z = transform.position.z;
