@@ -49,6 +49,7 @@ public class BubblorbiterOrb : FPBaseObject
 		activationMode = FPActivationMode.ALWAYS_ACTIVE;
 
 		collision = false;
+		decay = 0;
 
 		state = State_Default;
 	}
