@@ -68,9 +68,11 @@ public class DebrisSolid : FPBaseObject {
 			if(explodeTimer < 0){
 				FPStage.CreateStageObject(SmokeBlast.classID, position.x, position.y);
 				FPStage.DestroyStageObject(this);
-				// This needs at least three clips in sfxDebris; the integer Random.Range picks
-				// index 1 or 2, never 0.
-				FPAudio.PlaySfx(sfxDebris[Random.Range(1, 3)]);
+				// Picks any clip in sfxDebris when sound is enabled; the integer Random.Range
+				// excludes the upper bound, so every index can be chosen.
+				if(playSound && sfxDebris.Length > 0){
+					FPAudio.PlaySfx(sfxDebris[Random.Range(0, sfxDebris.Length)]);
+				}
 				return;
 			}
 		}
