@@ -1003,8 +1003,8 @@ public class FPBaseEnemy : FPBaseObject
 						if( !b.firstHit )
 						{
 							health -= b.firstHitPower*receivedDamageMultiplier;
-							lastReceivedDamage += b.attackPower*receivedDamageMultiplier;
-							lastReceivedDamageUnmodified += b.attackPower;
+							lastReceivedDamage += b.firstHitPower*receivedDamageMultiplier;
+							lastReceivedDamageUnmodified += b.firstHitPower;
 						}
 						else
 						{
