@@ -1630,9 +1630,9 @@ public class FPBaseObject : MonoBehaviour
 			{
 				if ( !hits[ i ].collider.gameObject.tag.Equals( "Terrain Platform" ) )
 				{
-					// The horizontal push-outs use halfHeight in the distance, while the casts
-					// themselves use halfWidth.
-					position += (Vector2)transform.right * ( halfHeight - hits[ i ].distance + offset );
+					// The horizontal push-outs use halfWidth in the distance, as the casts
+					// themselves do.
+					position += (Vector2)transform.right * ( halfWidth - hits[ i ].distance + offset );
 					validated02 = false;
 					validated08 = false;
 				}
@@ -1647,7 +1647,7 @@ public class FPBaseObject : MonoBehaviour
 			{
 				if ( !hits[ i ].collider.gameObject.tag.Equals( "Terrain Platform" ) )
 				{
-					position -= (Vector2)transform.right * ( halfHeight - hits[ i ].distance + offset );
+					position -= (Vector2)transform.right * ( halfWidth - hits[ i ].distance + offset );
 					validated02 = false;
 					validated06 = false;
 				}
