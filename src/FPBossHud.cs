@@ -23,7 +23,7 @@ public class FPBossHud : MonoBehaviour
 	public PlayerDialogZone[] dialogKO;
 
 	/// <summary>
-	/// Stays null if targetBoss was unset at Start.
+	/// Filled from targetBoss at Start, or on the first update once targetBoss is set.
 	/// </summary>
 	FPBaseEnemy[] weakpointCheck;
 	GameObject hudBase;
@@ -147,6 +147,10 @@ public class FPBossHud : MonoBehaviour
 		if(targetBoss == null)
 		{
 			return;
+		}
+		if(weakpointCheck == null)
+		{
+			weakpointCheck = targetBoss.GetComponentsInChildren<BossWeakpoint>();
 		}
         bool updatePetals = false;
 
