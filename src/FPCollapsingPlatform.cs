@@ -149,7 +149,7 @@ public class FPCollapsingPlatform : FPBaseObject
                 segments[i].transform.localPosition += new Vector3(0f, segmentSpeed[i] * FPStage.deltaTime, 0f);
                 // A segment below -segmentFallDistance in local y is hidden and leaves a smoke
                 // blast; it keeps moving while inactive until respawn.
-                if (segments[i].transform.localPosition.y < 0f - segmentFallDistance)
+                if (segments[i].activeSelf && segments[i].transform.localPosition.y < 0f - segmentFallDistance)
                 {
                     FPStage.CreateStageObject(SmokeBlast.classID, segments[i].transform.position.x, segments[i].transform.position.y);
                     segments[i].SetActive(value: false);
