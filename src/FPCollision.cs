@@ -162,9 +162,9 @@ public static class FPCollision{
 		}
 
 		// Broadphase quick check
-		float broadLocalCircumcircleA = Mathf.Max(Mathf.Abs(rectA.left), Mathf.Abs(rectA.right)) + Mathf.Max(Mathf.Abs(rectB.left), Mathf.Abs(rectB.right));
-		float broadLocalCircumcircleB = Mathf.Max(Mathf.Abs(rectA.top), Mathf.Abs(rectA.bottom)) + Mathf.Max(Mathf.Abs(rectB.top), Mathf.Abs(rectB.bottom));
-		if ((positionA - positionB).sqrMagnitude > broadLocalCircumcircleA * broadLocalCircumcircleA + broadLocalCircumcircleB * broadLocalCircumcircleB) {
+		float broadLocalCircumcircleA = new Vector2(Mathf.Max(Mathf.Abs(rectA.left), Mathf.Abs(rectA.right)), Mathf.Max(Mathf.Abs(rectA.top), Mathf.Abs(rectA.bottom))).magnitude;
+		float broadLocalCircumcircleB = new Vector2(Mathf.Max(Mathf.Abs(rectB.left), Mathf.Abs(rectB.right)), Mathf.Max(Mathf.Abs(rectB.top), Mathf.Abs(rectB.bottom))).magnitude;
+		if ((positionA - positionB).sqrMagnitude > (broadLocalCircumcircleA + broadLocalCircumcircleB) * (broadLocalCircumcircleA + broadLocalCircumcircleB)) {
 			return false;
 		}
 
@@ -362,8 +362,8 @@ public static class FPCollision{
 		
 		Vector2 boxCenter = new Vector2();
 		Vector2 boxSize = new Vector2();
-		boxCenter.x = objectA.position.x + rectA.left + rectA.right - objectA.velocity.x * FPStage.deltaTime;
-		boxCenter.y = objectA.position.y + rectA.top + rectA.bottom - objectA.velocity.y * FPStage.deltaTime;
+		boxCenter.x = objectA.position.x + (rectA.left + rectA.right) / 2 - objectA.velocity.x * FPStage.deltaTime;
+		boxCenter.y = objectA.position.y + (rectA.top + rectA.bottom) / 2 - objectA.velocity.y * FPStage.deltaTime;
 		boxSize.x = rectA.right - rectA.left;
 		boxSize.y = rectA.top - rectA.bottom;
 		float maxDistance = Mathf.Sqrt(objectA.velocity.x * objectA.velocity.x + objectA.velocity.y * objectA.velocity.y) * FPStage.deltaTime;
@@ -450,8 +450,8 @@ public static class FPCollision{
 		
 		Vector2 boxCenter = new Vector2();
 		Vector2 boxSize = new Vector2();
-		boxCenter.x = objectA.position.x + rectA.left + rectA.right - objectA.velocity.x * FPStage.deltaTime;
-		boxCenter.y = objectA.position.y + rectA.top + rectA.bottom - objectA.velocity.y * FPStage.deltaTime;
+		boxCenter.x = objectA.position.x + (rectA.left + rectA.right) / 2 - objectA.velocity.x * FPStage.deltaTime;
+		boxCenter.y = objectA.position.y + (rectA.top + rectA.bottom) / 2 - objectA.velocity.y * FPStage.deltaTime;
 		boxSize.x = rectA.right - rectA.left;
 		boxSize.y = rectA.top - rectA.bottom;
 		float maxDistance = Mathf.Sqrt (objectA.velocity.x * objectA.velocity.x + objectA.velocity.y * objectA.velocity.y) * FPStage.deltaTime;
