@@ -481,9 +481,8 @@ public class FPPauseMenu : MonoBehaviour
 						// Retry from last checkpoint (only if we have one in progress and the player is alive...)...
 						case MENU_RETURN:
 							// Retry works only with an active checkpoint and a player who is not
-							// knocked out; otherwise confirm does nothing. This assumes a player
-							// instance exists.
-							if(FPStage.checkpointEnabled && FPStage.currentStage.GetPlayerInstance_FPPlayer().state != FPStage.currentStage.GetPlayerInstance_FPPlayer().State_KO)
+							// knocked out; otherwise confirm does nothing.
+							if(FPStage.checkpointEnabled && FPStage.currentStage.GetPlayerInstance_FPPlayer() != null && FPStage.currentStage.GetPlayerInstance_FPPlayer().state != FPStage.currentStage.GetPlayerInstance_FPPlayer().State_KO)
 							{
 								sceneToLoad = SceneManager.GetActiveScene().name;
 								state = STATE_OPTION_CONFIRM;
@@ -601,7 +600,7 @@ public class FPPauseMenu : MonoBehaviour
 				menuButtons[menuSelection].sprite = menuSpritesSelected[menuSelection];
 				
 				// Shows retry as locked under the same conditions that block it above.
-				if(FPStage.checkpointEnabled == false || FPStage.currentStage.GetPlayerInstance_FPPlayer().state == FPStage.currentStage.GetPlayerInstance_FPPlayer().State_KO)
+				if(FPStage.checkpointEnabled == false || FPStage.currentStage.GetPlayerInstance_FPPlayer() == null || FPStage.currentStage.GetPlayerInstance_FPPlayer().state == FPStage.currentStage.GetPlayerInstance_FPPlayer().State_KO)
 				{
 					menuButtons[4].sprite = lockSprite;
 				}
