@@ -185,6 +185,7 @@ public class FPPushBlockBase : FPBaseEnemy {
 			}
 			else if(canSlideOffSlopes && slideOffAngle <= groundAngle && groundAngle <= 360 - slideOffAngle) {
 				groundVel += Mathf.Sin(groundAngle * FPStage.radians) * -slidingVelocity * FPStage.deltaTime;
+				groundVel = Mathf.Clamp(groundVel, -topSlideSpeed, topSlideSpeed);
 			}
 			else {
 				if(groundVel > 0) {
