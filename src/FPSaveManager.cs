@@ -1775,7 +1775,7 @@ public class FPSaveManager : MonoBehaviour
 		// The level is clamped to 0 to 2 before choosing a slot count. Level 0 gives 5 slots.
 		potionCapacityUpgradeLevel = Mathf.Clamp(potionCapacityUpgradeLevel,0,EXPANSION_LIMIT_POTION_SLOTS);
 		if(potionCapacityUpgradeLevel == 1) return DEFAULT_POTION_SLOTS + EXTRA_POTION_SLOTS_LEVEL1;
-		else if (potionCapacityUpgradeLevel >= 2) return DEFAULT_POTION_SLOTS + EXTRA_POTION_SLOTS_LEVEL1;
+		else if (potionCapacityUpgradeLevel >= 2) return DEFAULT_POTION_SLOTS + EXTRA_POTION_SLOTS_LEVEL2;
 		else return DEFAULT_POTION_SLOTS;
 	}
 
@@ -2091,8 +2091,8 @@ public class FPSaveManager : MonoBehaviour
 
 	public static void SaveGlobalData()
 	{
-		// Badges are written to global.json only when not in adventure mode.
-		if (gameMode != FPGameMode.ADVENTURE)
+		// Badges are written to global.json except in cinematic mode.
+		if (gameMode != FPGameMode.CINEMATIC)
 		{
 			try
 			{

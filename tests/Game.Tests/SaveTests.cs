@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class SaveTests : GameTest
@@ -29,6 +30,29 @@ public class SaveTests : GameTest
 		Assert.True(FPSaveManager.demoMode);
 		FPSaveManager.SaveToFile(3);
 		Assert.False(File.Exists(Path.Combine(dataPath, "3.json")));
+	}
+
+	[Fact]
+	public void AdventureSaveKeepsTheBadges()
+	{
+		try
+		{
+			FPSaveManager.demoMode = false;
+			Engine.LoadScene("MainMenu");
+			Engine.Step();
+			FPSaveManager.NewGame(2);
+			FPSaveManager.gameMode = FPGameMode.ADVENTURE;
+			FPSaveManager.badges[FPSaveManager.BADGE_CLASSICUNLOCK] = 1;
+			FPSaveManager.SaveToFile(2);
+			FPSaveManager.badges = null; // a new start reads them back from global.json
+			Engine.LoadScene("MainMenu");
+			Engine.Step();
+			Assert.Equal(1, FPSaveManager.badges[FPSaveManager.BADGE_CLASSICUNLOCK]);
+		}
+		finally
+		{
+			FPSaveManager.demoMode = true;
+		}
 	}
 
 	[Fact]
