@@ -2689,7 +2689,7 @@ public class FPStage : MonoBehaviour {
         float oneOverTwoPi = 0.31830987f;
 
         // Floor(x/pi) mod 2
-        float floorMod = Mathf.Floor(oneOverTwoPi * x) % 2;
+        float floorMod = Mathf.Repeat(Mathf.Floor(oneOverTwoPi * x), 2);
 
         // Offset
         float offset = -2 * floorMod;   // -2*floorMod
@@ -2700,7 +2700,7 @@ public class FPStage : MonoBehaviour {
     }
 
     /// <summary>
-    /// Both branches add one, so dead players are always counted whatever includeDeadPlayers says.
+    /// Dead players are counted only when includeDeadPlayers is true.
     /// The type is not checked first, so it yields 0 when FPPlayer.classID is not registered.
     /// </summary>
     public static int NumberOfPlayers(bool includeDeadPlayers = true)
@@ -2715,7 +2715,7 @@ public class FPStage : MonoBehaviour {
             {
                 result += 1;
             }
-            else
+            else if (includeDeadPlayers)
             {
                 result += 1;
             }
