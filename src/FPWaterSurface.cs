@@ -26,6 +26,7 @@ public class FPWaterSurface : FPBaseObject
     private int surfaceBufferID;
     private int surfaceOffsetL;
     private int surfaceOffsetR;
+    private int surfaceMeshOffset;
 
     //Metrics
     private const int VERTEX_DATA_SIZE = 1920;
@@ -334,6 +335,7 @@ public class FPWaterSurface : FPBaseObject
         // Simulation window in columns: centre/8 minus 160. It is clamped to [1, bufferSize-2]
         // because the update reads i-1 and i+1.
         surfaceOffsetL = (center >> 3) - SURFACE_BUFFER_HALF;
+        surfaceMeshOffset = surfaceOffsetL;
         if (surfaceOffsetL < 1)
             surfaceOffsetL = 1;
         surfaceOffsetR = surfaceOffsetL + SURFACE_BUFFER_SIZE;
@@ -451,16 +453,17 @@ public class FPWaterSurface : FPBaseObject
         }
 
         waterVertices = waterMesh.vertices;
-        int j = surfaceOffsetL;
+        int j = surfaceMeshOffset;
         // Only the four surface-band vertices of each column move; the top vertex and the deep
         // base stay fixed. The window is offset by the camera, so column j maps to the mesh column
         // at the same screen position.
         for (int i = 0; i < VERTEX_DATA_SIZE; i += 6)
         {
-            waterVertices[i + 1].y = dest[j] * 1.25f - surfaceSize;
-            waterVertices[i + 2].y = dest[j] * 1.25f - surfaceSize - 1;
-            waterVertices[i + 3].y = dest[j] * 1.25f - surfaceSize - 2;
-            waterVertices[i + 4].y = dest[j] * 1.25f - surfaceSize - 3;
+            float h = (j >= 0 && j < dest.Length) ? dest[j] : 0f;
+            waterVertices[i + 1].y = h * 1.25f - surfaceSize;
+            waterVertices[i + 2].y = h * 1.25f - surfaceSize - 1;
+            waterVertices[i + 3].y = h * 1.25f - surfaceSize - 2;
+            waterVertices[i + 4].y = h * 1.25f - surfaceSize - 3;
             j++;
         }
         waterMesh.vertices = waterVertices;
