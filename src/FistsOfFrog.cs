@@ -168,7 +168,7 @@ public class FistsOfFrog : MonoBehaviour {
 		input.jumpPress = InputControl.GetButtonDown(Controls.buttons.jump);
 		input.jumpHold = InputControl.GetButton(Controls.buttons.jump);
 		input.confirm = input.jumpPress;
-		input.pause = (Input.GetKey(KeyCode.Escape)) || (InputControl.GetButtonDown(Controls.buttons.pause));
+		input.pause = (Input.GetKeyDown(KeyCode.Escape)) || (InputControl.GetButtonDown(Controls.buttons.pause));
 	}
 	void ProcessRewired() {
 		// Left and Right
@@ -191,7 +191,7 @@ public class FistsOfFrog : MonoBehaviour {
 		input.jumpPress = rewiredInput.GetButtonDown("Jump");
 		input.jumpHold = rewiredInput.GetButton("Jump");
 		input.confirm = input.jumpPress;
-		input.pause = (Input.GetKey(KeyCode.Escape)) || (rewiredInput.GetButtonDown("Pause"));
+		input.pause = (Input.GetKeyDown(KeyCode.Escape)) || (rewiredInput.GetButtonDown("Pause"));
 	}
 
 	/// <summary>

@@ -72,10 +72,18 @@ public class MinigameTests : GameTest
 		}
 	}
 
-	[Fact] // J38: a frog that stays put is caught by a croc: each hit costs a life, the third ends the game and goes back to the title
+	[Fact] // J38: a pause held down stays; a frog that stays put is caught by a croc: each hit costs a life, the third ends the game and goes back to the title
 	public void CrocHitsCostLivesUntilGameOver()
 	{
 		FistsOfFrog game = StartFrog();
+		Engine.Press(KeyCode.Escape); // held, it pauses once, not on and off each frame; a second press resumes
+		RunUntil(() => game.screenPause.activeSelf, 10);
+		Engine.Step();
+		Assert.True(game.screenPause.activeSelf);
+		Engine.Release(KeyCode.Escape);
+		Engine.Step();
+		Tap(KeyCode.Escape);
+		Assert.False(game.screenPause.activeSelf);
 		Assert.NotNull(game.hudLives[1].sprite);
 		RunUntil(() => game.hudLives[1].sprite == null, 2000);
 		Assert.NotNull(game.hudLives[0].sprite);
