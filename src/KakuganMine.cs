@@ -213,6 +213,7 @@ public class KakuganMine : FPBaseObject
             if (FPCollision.CheckOOBB(this, hbTouch, targetPlayer, targetPlayer.hbTouch))
             {
                 Explode();
+                return;
             }
         }
 
