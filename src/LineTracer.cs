@@ -26,12 +26,6 @@ public class LineTracer : FPBaseObject {
         // At most 32 line points are stored; AddSegment ignores any beyond that.
         lineRendererVertices = new Vector3[32];
 
-        // The spawn angle becomes an 8-unit step per iteration and angle is then zeroed, so the
-        // object itself isn't drawn rotated.
-        velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 8f;
-        velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 8f;
-        angle = 0f;
-
         base.Start();
 
         classID = FPStage.RegisterObjectType(this, this.GetType(), 18);
@@ -49,6 +43,7 @@ public class LineTracer : FPBaseObject {
 
         line.startWidth = thickness;
         line.endWidth = thickness;
+        line.positionCount = 0;
 
         offset = new Vector2(0f, 0f);
 
@@ -76,6 +71,12 @@ public class LineTracer : FPBaseObject {
 
     float terrainDelay;
     void Action_DrawLine() {
+        // The spawn angle becomes an 8-unit step per iteration and angle is then zeroed, so the
+        // object itself isn't drawn rotated.
+        velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 8f;
+        velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 8f;
+        angle = 0f;
+
         AddSegment();
         // The step count is length divided by 8; for example, a length of 100 gives 12 steps,
         // about 96 units of path.
