@@ -195,9 +195,8 @@ public class MenuCards : MonoBehaviour
                                 {
                                     // Board cards match the played earth card by id % 9, which
                                     // equals rank + 1 modulo 9. Slots whose card was already taken
-                                    // still hold an object but have id 0, so they match only when
-                                    // id % 9 is 0.
-                                    if (((elementStacks[s].cardID[j] % 9) == (playedCardID % 9)) && (elementStacks[s].cardObj[j] != null))
+                                    // still hold an object but have id 0, so they never match.
+                                    if ((elementStacks[s].cardID[j] > 0) && ((elementStacks[s].cardID[j] % 9) == (playedCardID % 9)) && (elementStacks[s].cardObj[j] != null))
                                     {
                                         // boardCards holds four entries, one per non-earth stack;
                                         // more than four matches would run past the end.
