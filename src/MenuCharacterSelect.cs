@@ -402,7 +402,12 @@ public class MenuCharacterSelect : MonoBehaviour
     {
         // When the spawned menu destroys itself this screen returns to character selection.
         if (targetMenu == null)
+        {
+            genericTimer = 0;
+            rightArrow.GetComponent<SpriteRenderer>().enabled = true;
+            leftArrow.GetComponent<SpriteRenderer>().enabled = true;
             state = new FPObjectState(State_SelectCharacter);
+        }
     }
 
     private void State_Flash()
