@@ -32,7 +32,7 @@ public class MenuCharacterWheel : MonoBehaviour
 
         // Deeper portraits are darkened, down to 0.0 red/green and 0.5 blue at z = 10, so they
         // read as further away.
-        spriteRenderer.color = new Color(1 - z * 0.15f, 1 - z * 0.15f, 1 - z * 0.1f, 1);
+        spriteRenderer.color = new Color(1 - z * 0.1f, 1 - z * 0.1f, 1 - z * 0.05f, 1);
 
         if (parentObject != null)
         {
