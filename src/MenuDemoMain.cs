@@ -123,6 +123,8 @@ public class MenuDemoMain : MonoBehaviour
 
     void State_Go()
     {
+        genericTimer += FPStage.deltaTime;
+
         // Waits 30 time units after a selection before sliding away and handing control to the
         // submenu.
         if (genericTimer > 30)
