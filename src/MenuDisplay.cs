@@ -39,7 +39,7 @@ public class MenuDisplay : MonoBehaviour
         menuSelection = 0;
 
         // With consoleMode set, vsync and frame rate rows are hidden; navigation skips
-        // OPTION_VSYNC to match.
+        // both rows to match.
         if (FPSaveManager.consoleMode != 0)
         {
             menuOptions[OPTION_VSYNC].gameObject.SetActive(false);
@@ -115,11 +115,10 @@ public class MenuDisplay : MonoBehaviour
                 menuSelection += buttonCount;
             }
 
-            // Only the vsync index is skipped here, so the frame rate row that follows it stays
-            // reachable even though it is hidden.
-            if (FPSaveManager.consoleMode != 0 && menuSelection == OPTION_VSYNC)
+            // Both hidden rows are skipped here, landing on the row above vsync.
+            if (FPSaveManager.consoleMode != 0 && (menuSelection == OPTION_VSYNC || menuSelection == OPTION_FRAMERATE))
             {
-                menuSelection--;
+                menuSelection = OPTION_VSYNC - 1;
                 if (menuSelection < 0)
                 {
                     menuSelection += buttonCount;
@@ -136,9 +135,9 @@ public class MenuDisplay : MonoBehaviour
                 menuSelection -= buttonCount;
             }
 
-            if (FPSaveManager.consoleMode != 0 && menuSelection == OPTION_VSYNC)
+            if (FPSaveManager.consoleMode != 0 && (menuSelection == OPTION_VSYNC || menuSelection == OPTION_FRAMERATE))
             {
-                menuSelection++;
+                menuSelection = OPTION_FRAMERATE + 1;
                 if (menuSelection >= buttonCount)
                 {
                     menuSelection -= buttonCount;
