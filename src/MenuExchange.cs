@@ -278,8 +278,17 @@ public class MenuExchange : MonoBehaviour
                     break;
             }
             // At 99 gems or more the trade is cancelled. This runs after the item has already been
-            // subtracted in the cases above.
+            // subtracted in the cases above, so the count from before the trade is put back.
             if (FPSaveManager.totalGoldGems >= 99) {
+                if (continueExchange) {
+                    switch (currentExchangeType) {
+                        case TYPE_CRYSTAL: FPSaveManager.totalCrystals = cr; break;
+                        case TYPE_CORE: FPSaveManager.totalCores = cr; break;
+                        case TYPE_TIK: FPSaveManager.totalTiks = cr; break;
+                        case TYPE_SHADE: FPSaveManager.totalShades = cr; break;
+                        case TYPE_FLOWER: FPSaveManager.totalFlowers = cr; break;
+                    }
+                }
                 continueExchange = false;
             }
 

@@ -258,6 +258,12 @@ public class ArenaTests : MenuTest
 		Engine.Run(60);
 		Assert.Equal(1, FPSaveManager.totalGoldGems);
 		Assert.Equal(500, FPSaveManager.totalCrystals);
+		FPSaveManager.totalGoldGems = 99; // at the cap the trade is refused and the crystals stay
+		FPSaveManager.totalCrystals = 1000;
+		Keys(KeyCode.Z);
+		Engine.Run(60);
+		Assert.Equal(99, FPSaveManager.totalGoldGems);
+		Assert.Equal(1000, FPSaveManager.totalCrystals);
 		Close<MenuExchange>();
 		Close<MenuClassicShopHub>();
 
