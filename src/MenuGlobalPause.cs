@@ -978,14 +978,15 @@ public class MenuGlobalPause : MonoBehaviour
         stageTime.GetComponent<TextMesh>().text = FPStage.TimeToString(FPSaveManager.timeRecord[recordSlotListIndex[currentRecord + recordListOffset]]);
         stageName.GetComponent<TextMesh>().text = FPSaveManager.GetStageName(recordSlotListIndex[currentRecord + recordListOffset]);
         stageParTime.GetComponent<TextMesh>().text = FPStage.TimeToString(FPSaveManager.GetStageParTime(recordSlotListIndex[currentRecord + recordListOffset]));
-        // hudVinylID and hudChestItem are indexed by list position, not by stage ID. A vinyl or
+        // hudVinylID and hudChestItem are indexed by stage ID, not by list position. A vinyl or
         // chest of 0 means the stage has none, so the icon is cleared. Otherwise the sprite pair
         // shows missing at the even index and collected at the odd one.
-        if ((int)hudVinylID[currentRecord + recordListOffset] == 0)
+        int previewStage = recordSlotListIndex[currentRecord + recordListOffset];
+        if ((int)hudVinylID[previewStage] == 0)
         {
             hudCollectibles[0].sprite = null;
         }
-        else if ((int)hudVinylID[currentRecord + recordListOffset] != 0 && FPSaveManager.musicTracks[(int)hudVinylID[currentRecord + recordListOffset]] == true)
+        else if ((int)hudVinylID[previewStage] != 0 && FPSaveManager.musicTracks[(int)hudVinylID[previewStage]] == true)
         {
             hudCollectibles[0].sprite = hudCollectibleSprites[1];
         }
@@ -994,11 +995,11 @@ public class MenuGlobalPause : MonoBehaviour
             hudCollectibles[0].sprite = hudCollectibleSprites[0];
         }
 
-        if ((int)hudChestItem[currentRecord + recordListOffset] == 0)
+        if ((int)hudChestItem[previewStage] == 0)
         {
             hudCollectibles[1].sprite = null;
         }
-        else if ((int)hudChestItem[currentRecord + recordListOffset] != 0 && FPSaveManager.inventory[(int)hudChestItem[currentRecord + recordListOffset]] > 0)
+        else if ((int)hudChestItem[previewStage] != 0 && FPSaveManager.inventory[(int)hudChestItem[previewStage]] > 0)
         {
             hudCollectibles[1].sprite = hudCollectibleSprites[3];
         }
