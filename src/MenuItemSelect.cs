@@ -165,7 +165,7 @@ public class MenuItemSelect : MonoBehaviour
 
 	/// <summary>
 	/// Rebuild happens only when currentList != nextList, and then currentList is overwritten with
-	/// nextList. Callers set currentList to 1 or 2 first to force the rebuild. Index 0 of each list
+	/// nextList. Callers set currentList to 0 or 2 first to force the rebuild. Index 0 of each list
 	/// is taken to be the empty entry, so it never gets a counter.
 	/// </summary>
 	void DrawItemSlots(FPPowerup[] list, bool[] inventory)
@@ -432,11 +432,11 @@ public class MenuItemSelect : MonoBehaviour
 			itemFolder.transform.position = equipSlots[currentFolder].transform.position;
 
 
-			// currentList is set to 1 before DrawItemSlots so that the amulet strip is rebuilt
+			// currentList is set to 0 before DrawItemSlots so that the amulet strip is rebuilt
 			// every time the folder changes.
-			currentSlot = FindItem(powerups[currentFolder]);
-			currentList = 1;
+			currentList = 0;
 			DrawItemSlots(amuletList, amulets);
+			currentSlot = FindItem(powerups[currentFolder]);
 			CenterItemSlots(true);
 
 			if (currentSlot > 0)
@@ -712,14 +712,14 @@ public class MenuItemSelect : MonoBehaviour
 		// Maps the selected strip icon to its index in activePotions. On slot 0 (the clear entry)
 		// this is whatever ID GetPotionID returns for it.
 		int slot = FPSaveManager.GetPotionID((FPPowerup)itemIcons[currentSlot].digitValue);
-		if (FPStage.menuInput.down == true && activePotions[slot] > 0)
+		if (currentSlot > 0 && FPStage.menuInput.down == true && activePotions[slot] > 0)
 		{
 			activePotions[slot]--;
 			itemCounters[currentSlot].SetDigitValue((int)activePotions[slot]);
 			DrawPotion();
 			FPAudio.PlayMenuSfx(sfxPotionSelect);
 		}
-		else if (FPStage.menuInput.up == true && totalPotions < ps)
+		else if (currentSlot > 0 && FPStage.menuInput.up == true && totalPotions < ps)
 		{
 			activePotions[slot]++;
 			itemCounters[currentSlot].SetDigitValue((int)activePotions[slot]);

@@ -129,6 +129,13 @@ public class AdventureTests : MenuTest
 		Key(KeyCode.Z);
 		Open<MenuItemSelect>();
 		Key(KeyCode.DownArrow); // the first item slot
+		Key(KeyCode.RightArrow); // the second slot, then the bottle: Down on its clear vial changes nothing
+		Key(KeyCode.RightArrow);
+		Key(KeyCode.Z);
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Z);
+		Key(KeyCode.LeftArrow); // back to the first slot, whose strip lists items again, not potions
+		Key(KeyCode.LeftArrow);
 		Key(KeyCode.Z);
 		Key(KeyCode.RightArrow); // past "empty" to the owned item
 		Key(KeyCode.Z);
