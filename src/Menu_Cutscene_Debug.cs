@@ -352,8 +352,11 @@ public class MenuCutsceneDebug : MonoBehaviour
 		else
 		{
 			FPSaveManager.activatedDialogZones = new bool[10];
-			FPStage.checkpointEnabled = false;
-			FPStage.checkpointPos = new Vector2(0f, 0f);
+			if (!cutsceneMode)
+			{
+				FPStage.checkpointEnabled = false;
+				FPStage.checkpointPos = new Vector2(0f, 0f);
+			}
 
 			//Helper Class
 			FPScreenTransition transition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
