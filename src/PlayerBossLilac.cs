@@ -1282,6 +1282,7 @@ public class PlayerBossLilac : PlayerBoss
             state = State_DivekickPt2;
             attackStats = AttackStats_Divekick;
             Action_PlaySoundUninterruptable(sfxDivekick2);
+            return;
         }
         attackStats = AttackStats_Idle;
 
