@@ -362,10 +362,11 @@ public class PlayerDialog : MonoBehaviour
 	// Token: 0x0600190A RID: 6410 RVA: 0x00094E30 File Offset: 0x00093030
 	public void UpdateQueue()
 	{
-		// This shifts the queue down by one. The last slot is then cleared field by field; until
-		// then it and the slot before it hold the same object, because Array.Copy copies
-		// references.
+		// This shifts the queue down by one. The last slot then gets a fresh entry and is cleared
+		// field by field, because Array.Copy copies references and would leave it sharing the
+		// object in the slot before it.
 		Array.Copy(this.queue, 1, this.queue, 0, this.queue.Length - 1);
+		this.queue[this.queue.Length - 1] = new DialogQueue();
 		this.queue[this.queue.Length - 1].active = false;
 		this.queue[this.queue.Length - 1].name = string.Empty;
 		this.queue[this.queue.Length - 1].text = string.Empty;

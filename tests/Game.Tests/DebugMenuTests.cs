@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -101,6 +102,9 @@ public class DebugMenuTests : GameTest
 		Key(KeyCode.DownArrow);
 		Key(KeyCode.Return);
 		Assert.False(box.state == box.State_Open);
+		foreach (string line in new[] { "A", "B", "C", "D" }) box.Queue("CAROL", line); // a full queue plays every line once
+		RunUntil(() => box.state == box.State_Open, 60);
+		Assert.Equal(new[] { "B", "C", "D", "" }, box.queue.Select(q => q.text));
 		Assert.Empty(Errors);
 	}
 }
