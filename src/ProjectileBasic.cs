@@ -422,6 +422,7 @@ public class ProjectileBasic : FPBaseObject
 			this.hitstun = 5f;
 			this.hbTouch.enabled = false;
 			this.hitstunDisabledHitbox = true;
+			this.collision = false;
 		}
 		if (this.hitstun > 0f)
 		{
