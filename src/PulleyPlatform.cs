@@ -94,6 +94,7 @@ public class PulleyPlatform : FPBaseObject
 		pivotPos.x = transform.position.x;
 		pivotPos.y = transform.position.y;
 		platformAngle += angleOffset;
+		genericTimer += angleOffset;
 		// A non-zero pulleyYOffset starts the platform partway through a slide instead of on the
 		// arc.
 		pulleyTimer = pulleyYOffset;
