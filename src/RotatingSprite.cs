@@ -30,8 +30,8 @@ public class RotatingSprite : MonoBehaviour
 	
 	void Start () 
 	{
-		// The quaternion component is read here, not an Euler angle.
-		startAngle = yAxis ? transform.localRotation.y : transform.localRotation.z;
+		// The local Euler angle of the chosen axis is read here.
+		startAngle = xAxis ? transform.localEulerAngles.x : (yAxis ? transform.localEulerAngles.y : transform.localEulerAngles.z);
 		angle = angleOffset;
 		
 		if (transform.childCount > 0)
