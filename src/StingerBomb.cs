@@ -67,6 +67,8 @@ public class StingerBomb : FPBaseObject
         explodeTimer = 0f;
         cancelLeft = false;
         cancelRight = false;
+        rightOffset = 0f;
+        leftOffset = 0f;
         type = StingerBombType.SHOCKWAVE;
 
         state = new FPObjectState(State_Default);
@@ -244,9 +246,9 @@ public class StingerBomb : FPBaseObject
                             {
                                 if (adj <= waveMaxCurve)
                                 {
-                                    // When the wave moved up, the offset rises once here and falls
-                                    // by the same amount below, so the total is unchanged. When it
-                                    // moved down, only the subtraction applies.
+                                    // When the wave moved up, the offset rises by the same amount,
+                                    // so later waves start from the higher ground. When it moved
+                                    // down, the offset falls instead.
                                     rightOffset += adj;
                                 }
                             }
@@ -270,11 +272,11 @@ public class StingerBomb : FPBaseObject
                                     }
                                     terrain = FPCollision.CheckTerrainCircle(rocket, 4);
                                 }
-                            }
 
-                            if (adj <= waveMaxCurve)
-                            {
-                                rightOffset -= adj;
+                                if (adj <= waveMaxCurve)
+                                {
+                                    rightOffset -= adj;
+                                }
                             }
                         }
                         
@@ -293,11 +295,11 @@ public class StingerBomb : FPBaseObject
                         float adj = 0f;
                         bool terrain = false;
 
-                        // On this side the upward climb runs even when ignoreTerrain is set; only
-                        // the offset and downward search are skipped.
+                        // When ignoreTerrain is set, the upward climb, the offset and the downward
+                        // search are all skipped, as on the other side.
                         terrain = FPCollision.CheckTerrainCircle(rocket2, 0.1f);
 
-                        while (!cancelLeft && terrain)
+                        while (!ignoreTerrain && !cancelLeft && terrain)
                         {
                             rocket2.position.y += 4f;
                             adj += 4f;
@@ -340,11 +342,11 @@ public class StingerBomb : FPBaseObject
                                     }
                                     terrain = FPCollision.CheckTerrainCircle(rocket2, 4);
                                 }
-                            }
 
-                            if (adj <= waveMaxCurve)
-                            {
-                                leftOffset -= adj;
+                                if (adj <= waveMaxCurve)
+                                {
+                                    leftOffset -= adj;
+                                }
                             }
                         }
                         
