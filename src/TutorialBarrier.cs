@@ -88,9 +88,9 @@ public class TutorialBarrier : FPBaseEnemy
 		// A negative barrierFlag turns the check off; otherwise it indexes tutMan.barrierFlags.
 		if (barrierFlag > -1 && tutMan.barrierFlags[barrierFlag])
 		{
-			// collider.enabled is true only on the first frame of the burst, so the effects fire
-			// once.
-			if (collider.enabled)
+			// collider.enabled (or, with no collider, !soundState) is true only on the first frame
+			// of the burst, so the effects fire once.
+			if (collider != null ? collider.enabled : !soundState)
 			{
 				for (int i = 0; i < 5; i++)
 				{
@@ -104,8 +104,12 @@ public class TutorialBarrier : FPBaseEnemy
 				}
 				FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
 				FPAudio.PlayStaticSfx(sfxDestroy);
+				soundState = true;
 			}
-			collider.enabled = false;
+			if (collider != null)
+			{
+				collider.enabled = false;
+			}
 			spriteRenderer.material = flashMat;
 			// Width shrinks by 0.1 per unit of stage time; from a scale of 1 it takes about 10
 			// units before the object is destroyed.
