@@ -222,7 +222,7 @@ public class TutorialTV : FPBaseObject
         FPPlayer closestPlayer = FPStage.FindNearestPlayer(this);
         // The target is only shown for Milla, and it hides for the last 30 ticks of each 120-tick
         // cycle, so it is gone just before Guard plays.
-        if(closestPlayer.characterID == FPCharacterID.MILLA && genericTimer < guardTime - 30f)
+        if(tutorialObjectAnimator != null && closestPlayer.characterID == FPCharacterID.MILLA && genericTimer < guardTime - 30f)
         {
             //TUTORIAL GUARD TARGET APPEAR
             tutorialObjectAnimator.gameObject.SetActive(true);
@@ -770,10 +770,9 @@ public class TutorialTV : FPBaseObject
         float switchTime = 45f;
         if (hasFinished)
         {
-            // This branch is empty, so in step 0 nothing happens until the clip finishes. With the
-            // timer past 45, step 0 then falls through doing nothing, and with it at 45 or less
-            // the else-if below fires the first shot.
-            if (genericState == 0 && genericTimer > switchTime)
+            // This branch is empty, so step 0 waits until the clip finishes and the timer is past
+            // 45, and then the else-if below fires the first shot.
+            if (genericState == 0 && genericTimer <= switchTime)
 			{
             }
             else if (genericState < maxStates + 1)
