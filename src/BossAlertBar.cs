@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 
-// Token: 0x020002BB RID: 699
 public class BossAlertBar : FPBaseObject
 {
-	// Token: 0x060016CE RID: 5838 RVA: 0x00080E58 File Offset: 0x0007F058
 	private void Start()
 	{
 		// Start caches components before base.Start so Go can play the animation; Go re-fetches
@@ -22,14 +20,12 @@ public class BossAlertBar : FPBaseObject
 		this.objectID = BossAlertBar.classID;
 	}
 
-	// Token: 0x060016CF RID: 5839 RVA: 0x00080EBC File Offset: 0x0007F0BC
 	public override void ResetStaticVars()
 	{
 		base.ResetStaticVars();
 		BossAlertBar.classID = -1;
 	}
 
-	// Token: 0x060016D0 RID: 5840 RVA: 0x00080ECC File Offset: 0x0007F0CC
 	public override void ObjectCreated()
 	{
 		this.genericTimer = 0f;
@@ -41,7 +37,6 @@ public class BossAlertBar : FPBaseObject
 		this.destroy = false;
 	}
 
-	// Token: 0x060016D1 RID: 5841 RVA: 0x00080F44 File Offset: 0x0007F144
 	private void Update()
 	{
 		// Until Go is called the timer does not run, so an inactive bar can only leave through
@@ -76,7 +71,6 @@ public class BossAlertBar : FPBaseObject
 		}
 	}
 
-	// Token: 0x060016D2 RID: 5842 RVA: 0x00080FF8 File Offset: 0x0007F1F8
 	public void Go()
 	{
 		if (this.activated)
@@ -95,13 +89,11 @@ public class BossAlertBar : FPBaseObject
 		}
 	}
 
-	// Token: 0x060016D3 RID: 5843 RVA: 0x00081054 File Offset: 0x0007F254
 	public void RequestDestroy()
 	{
 		this.destroy = true;
 	}
 
-	// Token: 0x060016D4 RID: 5844 RVA: 0x00081060 File Offset: 0x0007F260
 	private void OnEnable()
 	{
 		if (this.spriteRenderer != null)
@@ -110,7 +102,6 @@ public class BossAlertBar : FPBaseObject
 		}
 	}
 
-	// Token: 0x060016D5 RID: 5845 RVA: 0x00081080 File Offset: 0x0007F280
 	private void OnDisable()
 	{
 		if (this.spriteRenderer != null)
@@ -119,33 +110,23 @@ public class BossAlertBar : FPBaseObject
 		}
 	}
 
-	// Token: 0x060016D6 RID: 5846 RVA: 0x000810A0 File Offset: 0x0007F2A0
 	private void OnBossAlertBarExpired_Self(BossAlertBar bossAlertBar)
 	{
 	}
 
-	// Token: 0x14000057 RID: 87
-	// (add) Token: 0x060016D7 RID: 5847 RVA: 0x000810A4 File Offset: 0x0007F2A4
-	// (remove) Token: 0x060016D8 RID: 5848 RVA: 0x000810DC File Offset: 0x0007F2DC
 	[field: HideInInspector]
 	public event Action<BossAlertBar> BossAlertBarExpired;
 
-	// Token: 0x04000CD7 RID: 3287
 	public static int classID = -1;
 
-	// Token: 0x04000CD8 RID: 3288
 	[HideInInspector]
 	private float genericTimer;
 
-	// Token: 0x04000CD9 RID: 3289
 	private bool activated;
 
-	// Token: 0x04000CDA RID: 3290
 	private bool destroy;
 
-	// Token: 0x04000CDB RID: 3291
 	private Animator animator;
 
-	// Token: 0x04000CDC RID: 3292
 	private SpriteRenderer spriteRenderer;
 }

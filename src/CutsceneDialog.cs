@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 
-// Token: 0x020002C0 RID: 704
 public class CutsceneDialog : MonoBehaviour
 {
-	// Token: 0x060016F2 RID: 5874 RVA: 0x00081618 File Offset: 0x0007F818
 	private void Start()
 	{
 		// One dialog box is made per entry in the sequence, including entries the current
@@ -17,13 +15,11 @@ public class CutsceneDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060016F3 RID: 5875 RVA: 0x0008167C File Offset: 0x0007F87C
 	private void Update()
 	{
 		FPStage.UpdateMenuInput(false);
 	}
 
-	// Token: 0x060016F4 RID: 5876 RVA: 0x00081688 File Offset: 0x0007F888
 	private bool DialogCharacterMatch(int i)
 	{
 		// Carol and the bike form of Carol share flag slot 1. Any other character matches no line,
@@ -31,7 +27,6 @@ public class CutsceneDialog : MonoBehaviour
 		return (FPSaveManager.character == FPCharacterID.LILAC && this.dialogSequence[i].characters[0]) || (FPSaveManager.character == FPCharacterID.CAROL && this.dialogSequence[i].characters[1]) || (FPSaveManager.character == FPCharacterID.BIKECAROL && this.dialogSequence[i].characters[1]) || (FPSaveManager.character == FPCharacterID.MILLA && this.dialogSequence[i].characters[2]) || (FPSaveManager.character == FPCharacterID.NEERA && this.dialogSequence[i].characters[3]);
 	}
 
-	// Token: 0x060016F5 RID: 5877 RVA: 0x00081770 File Offset: 0x0007F970
 	private void LateUpdate()
 	{
 		// There is a 30-frame delay before the first line plays; a sequence with no matching line
@@ -139,7 +134,6 @@ public class CutsceneDialog : MonoBehaviour
 		FPAudio.quietTimer = 5f;
 	}
 
-	// Token: 0x060016F6 RID: 5878 RVA: 0x00081B84 File Offset: 0x0007FD84
 	private void UpdateMenu()
 	{
 		// Down and up scroll by one step, clamped between 0 and the furthest scroll.
@@ -166,7 +160,6 @@ public class CutsceneDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060016F7 RID: 5879 RVA: 0x00081C6C File Offset: 0x0007FE6C
 	private void Dialog(int db, int scene, int line)
 	{
 		// Each new box starts at x 400 and eases to 0, one yIncrement below the box before it.
@@ -191,82 +184,57 @@ public class CutsceneDialog : MonoBehaviour
 		this.currentAudioLength = lengthOffset * 60f;
 	}
 
-	// Token: 0x04000CEB RID: 3307
 	[Header("Settings")]
 	public PlayerDialog pfDialogBox;
 
-	// Token: 0x04000CEC RID: 3308
 	public GameObject panel;
 
-	// Token: 0x04000CED RID: 3309
 	public float yOffset;
 
-	// Token: 0x04000CEE RID: 3310
 	public bool playOnStart;
 
-	// Token: 0x04000CEF RID: 3311
 	[Header("Dialog System")]
 	public FPDialog dialogSystem;
 
-	// Token: 0x04000CF0 RID: 3312
 	public DialogCall[] dialogSequence;
 
-	// Token: 0x04000CF1 RID: 3313
 	public int currentScene;
 
-	// Token: 0x04000CF2 RID: 3314
 	[Header("Scrollbar")]
 	public GameObject scrollbarGroup;
 
-	// Token: 0x04000CF3 RID: 3315
 	public GameObject scrollbar;
 
-	// Token: 0x04000CF4 RID: 3316
 	[Header("Menu")]
 	public MenuCursor cursor;
 
-	// Token: 0x04000CF5 RID: 3317
 	public MenuOption optionOkay;
 
-	// Token: 0x04000CF6 RID: 3318
 	private PlayerDialog[] dialogBoxes;
 
-	// Token: 0x04000CF7 RID: 3319
 	private bool playing;
 
-	// Token: 0x04000CF8 RID: 3320
 	private int currentLine;
 
-	// Token: 0x04000CF9 RID: 3321
 	private int currentDialogBox;
 
-	// Token: 0x04000CFA RID: 3322
 	private const int D_LILAC = 0;
 
-	// Token: 0x04000CFB RID: 3323
 	private const int D_CAROL = 1;
 
-	// Token: 0x04000CFC RID: 3324
 	private const int D_MILLA = 2;
 
-	// Token: 0x04000CFD RID: 3325
 	private const int D_NEERA = 3;
 
-	// Token: 0x04000CFE RID: 3326
 	private float startTimer;
 
-	// Token: 0x04000CFF RID: 3327
 	private float dialogTimer;
 
-	// Token: 0x04000D00 RID: 3328
 	private float menuTimer;
 
-	// Token: 0x04000D01 RID: 3329
 	private float currentAudioLength;
 
-	// Token: 0x04000D02 RID: 3330
 	private float panelYOffset;
 
-	// Token: 0x04000D03 RID: 3331
 	public float yIncrement = 100f;
 }

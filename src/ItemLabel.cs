@@ -2,10 +2,8 @@ using System;
 using System.Text;
 using UnityEngine;
 
-// Token: 0x020002D1 RID: 721
 public class ItemLabel : MonoBehaviour
 {
-	// Token: 0x06001735 RID: 5941 RVA: 0x00083C80 File Offset: 0x00081E80
 	private void Start()
 	{
 		this.itemTextObj = UnityEngine.Object.Instantiate<GameObject>(this.itemTextPrefab);
@@ -15,7 +13,6 @@ public class ItemLabel : MonoBehaviour
 		this.ItemLabelExpired += this.OnItemLabelExpired_Self;
 	}
 
-	// Token: 0x06001736 RID: 5942 RVA: 0x00083CE8 File Offset: 0x00081EE8
 	private void Update()
 	{
 		// On expiry the object is destroyed but this frame's update still runs, since Destroy
@@ -64,51 +61,36 @@ public class ItemLabel : MonoBehaviour
 		this.textMesh.text = this.sbText.ToString();
 	}
 
-	// Token: 0x06001737 RID: 5943 RVA: 0x00083EC4 File Offset: 0x000820C4
 	public void RequestDestroy()
 	{
 		this.destroy = true;
 	}
 
-	// Token: 0x06001738 RID: 5944 RVA: 0x00083ED0 File Offset: 0x000820D0
 	private void OnItemLabelExpired_Self(ItemLabel itemLabel)
 	{
 	}
 
-	// Token: 0x140000B6 RID: 182
-	// (add) Token: 0x06001739 RID: 5945 RVA: 0x00083ED4 File Offset: 0x000820D4
-	// (remove) Token: 0x0600173A RID: 5946 RVA: 0x00083F0C File Offset: 0x0008210C
 	[field: HideInInspector]
 	public event Action<ItemLabel> ItemLabelExpired;
 
-	// Token: 0x04000D2F RID: 3375
 	public GameObject itemTextPrefab;
 
-	// Token: 0x04000D30 RID: 3376
 	[HideInInspector]
 	public GameObject itemTextObj;
 
-	// Token: 0x04000D31 RID: 3377
 	private TextMesh textMesh;
 
-	// Token: 0x04000D32 RID: 3378
 	public string itemName;
 
-	// Token: 0x04000D33 RID: 3379
 	public float letterSpawnTime;
 
-	// Token: 0x04000D34 RID: 3380
 	private int currentLetter;
 
-	// Token: 0x04000D35 RID: 3381
 	private string randomText = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
 
-	// Token: 0x04000D36 RID: 3382
 	private StringBuilder sbText;
 
-	// Token: 0x04000D37 RID: 3383
 	private float endTimer;
 
-	// Token: 0x04000D38 RID: 3384
 	private bool destroy;
 }

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x020002F1 RID: 753
 public class PlayerDialog : MonoBehaviour
 {
-	// Token: 0x060018FF RID: 6399 RVA: 0x00094168 File Offset: 0x00092368
 	private void Start()
 	{
 		// GetComponentsInChildren includes this object itself; it is removed so pausing only
@@ -37,7 +35,6 @@ public class PlayerDialog : MonoBehaviour
 		this.state = new FPObjectState(this.State_Default);
 	}
 
-	// Token: 0x06001900 RID: 6400 RVA: 0x00094290 File Offset: 0x00092490
 	private void Update()
 	{
 		if (!this.fastForward)
@@ -136,7 +133,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001901 RID: 6401 RVA: 0x000945C0 File Offset: 0x000927C0
 	public void State_Default()
 	{
 		// The default state parks the box below the screen at zero scale until a queued line
@@ -150,7 +146,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001902 RID: 6402 RVA: 0x00094698 File Offset: 0x00092898
 	public void State_Manual()
 	{
 		// Manual mode is used by the cutscene: the box is shown in place at full scale and never
@@ -163,7 +158,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001903 RID: 6403 RVA: 0x0009477C File Offset: 0x0009297C
 	public void State_Open()
 	{
 		base.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -195,7 +189,6 @@ public class PlayerDialog : MonoBehaviour
 		FPAudio.quietTimer = 5f;
 	}
 
-	// Token: 0x06001904 RID: 6404 RVA: 0x00094924 File Offset: 0x00092B24
 	private void State_Close()
 	{
 		float num = 5f * FPStage.frameScale;
@@ -213,7 +206,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001905 RID: 6405 RVA: 0x000949F4 File Offset: 0x00092BF4
 	public void Open(string name = "", string text = "", Sprite p = null, AudioClip a = null, float lengthOffset = 0f)
 	{
 		// Open keeps the manual state; any other state switches to open so the box slides in.
@@ -286,7 +278,6 @@ public class PlayerDialog : MonoBehaviour
 		this.genericTimer = 0f;
 	}
 
-	// Token: 0x06001906 RID: 6406 RVA: 0x00094C2C File Offset: 0x00092E2C
 	public void Close()
 	{
 		for (int i = 0; i < this.audioChannel.Length; i++)
@@ -309,7 +300,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001907 RID: 6407 RVA: 0x00094CD8 File Offset: 0x00092ED8
 	public void FastForward()
 	{
 		for (int i = 0; i < this.audioChannel.Length; i++)
@@ -330,7 +320,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001908 RID: 6408 RVA: 0x00094D58 File Offset: 0x00092F58
 	public void StopAudio()
 	{
 		for (int i = 0; i < this.audioChannel.Length; i++)
@@ -339,7 +328,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001909 RID: 6409 RVA: 0x00094D84 File Offset: 0x00092F84
 	public void Queue(string name = "", string text = "", Sprite p = null, AudioClip a = null, float lengthOffset = 0f)
 	{
 		// The line goes into the first empty slot; if every slot is full it is dropped without
@@ -359,7 +347,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x0600190A RID: 6410 RVA: 0x00094E30 File Offset: 0x00093030
 	public void UpdateQueue()
 	{
 		// This shifts the queue down by one. The last slot then gets a fresh entry and is cleared
@@ -375,13 +362,11 @@ public class PlayerDialog : MonoBehaviour
 		this.queue[this.queue.Length - 1].lengthOffset = 0f;
 	}
 
-	// Token: 0x0600190B RID: 6411 RVA: 0x00094F1C File Offset: 0x0009311C
 	public AudioSource GetAudioChannel()
 	{
 		return this.GetAudioChannel(0);
 	}
 
-	// Token: 0x0600190C RID: 6412 RVA: 0x00094F28 File Offset: 0x00093128
 	public AudioSource GetAudioChannel(int index)
 	{
 		if (0 > index || index >= this.audioChannel.Length)
@@ -391,7 +376,6 @@ public class PlayerDialog : MonoBehaviour
 		return this.audioChannel[index];
 	}
 
-	// Token: 0x0600190D RID: 6413 RVA: 0x00094F48 File Offset: 0x00093148
 	public AudioSource GetFreeAudioChannel()
 	{
 		if (!this.allowVoiceOverlap)
@@ -416,7 +400,6 @@ public class PlayerDialog : MonoBehaviour
 		return this.audioChannel[0];
 	}
 
-	// Token: 0x0600190E RID: 6414 RVA: 0x00094FE0 File Offset: 0x000931E0
 	public AudioSource GetFreeAudioChannel(out int freeAudioChannelIndex)
 	{
 		freeAudioChannelIndex = 0;
@@ -442,7 +425,6 @@ public class PlayerDialog : MonoBehaviour
 		return this.audioChannel[0];
 	}
 
-	// Token: 0x0600190F RID: 6415 RVA: 0x00095088 File Offset: 0x00093288
 	public int GetFreeAudioChannelIndex()
 	{
 		if (!this.allowVoiceOverlap)
@@ -465,7 +447,6 @@ public class PlayerDialog : MonoBehaviour
 		return 0;
 	}
 
-	// Token: 0x06001910 RID: 6416 RVA: 0x0009510C File Offset: 0x0009330C
 	protected bool IsAudioChannelFree(int index)
 	{
 		if (0 > index || index >= this.audioChannel.Length)
@@ -497,7 +478,6 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001911 RID: 6417 RVA: 0x00095198 File Offset: 0x00093398
 	public void SetAudioSpeed(float s)
 	{
 		for (int i = 0; i < this.audioChannel.Length; i++)
@@ -520,81 +500,57 @@ public class PlayerDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x04000E01 RID: 3585
 	public FPObjectState state;
 
-	// Token: 0x04000E02 RID: 3586
 	[Header("Prefabs")]
 	public MenuText pfName;
 
-	// Token: 0x04000E03 RID: 3587
 	public MenuText pfText;
 
-	// Token: 0x04000E04 RID: 3588
 	public SpriteRenderer portrait;
 
-	// Token: 0x04000E05 RID: 3589
 	public SpriteRenderer background;
 
-	// Token: 0x04000E06 RID: 3590
 	public GameObject talkBubbleTail;
 
-	// Token: 0x04000E07 RID: 3591
 	[Header("Dialog Box")]
 	public Sprite backgroundPlain;
 
-	// Token: 0x04000E08 RID: 3592
 	public Sprite backgroundPortrait;
 
-	// Token: 0x04000E09 RID: 3593
 	public Vector2 textOffsetPlain;
 
-	// Token: 0x04000E0A RID: 3594
 	public Vector2 textOffsetPortrait;
 
-	// Token: 0x04000E0B RID: 3595
 	public int textWidthPlain;
 
-	// Token: 0x04000E0C RID: 3596
 	public int textWidthPortrait;
 
-	// Token: 0x04000E0D RID: 3597
 	[HideInInspector]
 	public float genericTimer;
 
-	// Token: 0x04000E0E RID: 3598
 	[HideInInspector]
 	public float currentAudioLength;
 
-	// Token: 0x04000E0F RID: 3599
 	[HideInInspector]
 	public FPBaseObject targetObject;
 
-	// Token: 0x04000E10 RID: 3600
 	public DialogQueue[] queue;
 
-	// Token: 0x04000E11 RID: 3601
 	private Transform[] childObjects;
 
-	// Token: 0x04000E12 RID: 3602
 	private Dictionary<Transform, bool> dictPausedChildrenActiveFlags;
 
-	// Token: 0x04000E13 RID: 3603
 	private bool hidden;
 
-	// Token: 0x04000E14 RID: 3604
 	private bool fastForward;
 
-	// Token: 0x04000E15 RID: 3605
 	[Header("Settings")]
 	public bool allowVoiceOverlap = true;
 
-	// Token: 0x04000E16 RID: 3606
 	private List<int> listActiveAudioChannels = new List<int>(PlayerDialog.I32_Total_AudioChannels);
 
-	// Token: 0x04000E17 RID: 3607
 	private AudioSource[] audioChannel = new AudioSource[PlayerDialog.I32_Total_AudioChannels];
 
-	// Token: 0x04000E18 RID: 3608
 	private static int I32_Total_AudioChannels = 16;
 }
