@@ -19,7 +19,7 @@ public static partial class Scenes
 		RegisterArenaScenes();
 	}
 
-	/// <summary>The objects every scene has (JOBS.md §5): save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
+	/// <summary>The objects every scene has: save manager, stage, camera, audio, resources, transition, a sparkle.</summary>
 	public static FPStage Scaffold(FPTransitionTypes transition, string stageName = "")
 	{
 		Build.Obj<FPSaveManager>("Save Manager");

@@ -33,7 +33,7 @@ public class AdventureTests : MenuTest
 
 	static string StateOf(MenuGlobalPause pause) => pause.state.Method.Name;
 
-	[Fact] // J25: a joined location is reached and kept when a menu opens; nothing is joined left of the hub; its box plays the
+	[Fact] // a joined location is reached and kept when a menu opens; nothing is joined left of the hub; its box plays the
 	// hub's dialog line for the character; with the game cleared and 13 capsules, the hub shows the new icon
 	public void WalkingReachesJoinedLocationsOnly()
 	{
@@ -57,7 +57,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J25: the demo stage's clear opens the road past the mission and plays the map's cutscene, a box per line, until
+	[Fact] // the demo stage's clear opens the road past the mission and plays the map's cutscene, a box per line, until
 	// the next stage's flag; the stage's box plays its dialog while the flag is at most 1
 	public void StageClearOpensTheRoadAndPlaysTheCutscene()
 	{
@@ -99,7 +99,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J26: Start in the location box wipes to the demo stage through Loading
+	[Fact] // Start in the location box wipes to the demo stage through Loading
 	public void LocationBoxStartsTheDemoStage()
 	{
 		Engine.RegisterScene(Scenes.DemoStage, () => { });
@@ -115,7 +115,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J27: the second set gets the owned item in its first slot and becomes the active set
+	[Fact] // the second set gets the owned item in its first slot and becomes the active set
 	public void ItemSetChangeIsKept()
 	{
 		FPSaveManager.inventory[(int)FPPowerup.ELEMENT_BURST] = 1;
@@ -149,7 +149,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J28: the hub's quick shop refuses an item dearer than the crystals held, then sells a cheaper one; the classic shop hub's music shop sells a vinyl for 300 crystals, then refuses one
+	[Fact] // the hub's quick shop refuses an item dearer than the crystals held, then sells a cheaper one; the classic shop hub's music shop sells a vinyl for 300 crystals, then refuses one
 	public void ShopSpendsCrystalsOnlyWhenEnough()
 	{
 		FPSaveManager.totalCrystals = 150;
@@ -193,7 +193,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J31: each folder opens and cancel comes back; Save & Quit writes the slot and wipes to MainMenu
+	[Fact] // each folder opens and cancel comes back; Save & Quit writes the slot and wipes to MainMenu
 	public void GlobalPauseOpensFoldersAndSavesAndQuits()
 	{
 		FPSaveManager.NewGame(1);
@@ -231,7 +231,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J32: the jukebox plays the chosen track; Done puts the map's song back
+	[Fact] // the jukebox plays the chosen track; Done puts the map's song back
 	public void JukeboxPlaysTheTrackAndRestoresTheSong()
 	{
 		FPSaveManager.musicTracks[1] = true;
@@ -251,7 +251,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J34: the mission location's prompt closes on cancel and on confirm wipes to the mission's scene
+	[Fact] // the mission location's prompt closes on cancel and on confirm wipes to the mission's scene
 	public void MissionPromptLoadsItsScene()
 	{
 		Engine.RegisterScene(Scenes.MissionScene, () => { });
@@ -269,7 +269,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J25: from its story flag 9 on, the mission location's exit leads to the other map, whose exit leads back
+	[Fact] // from its story flag 9 on, the mission location's exit leads to the other map, whose exit leads back
 	public void MissionExitLeadsToTheOtherMapAndBack()
 	{
 		FPSaveManager.storyFlag[Scenes.MissionFlag] = 9;
@@ -286,7 +286,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J34: with the arc started, the map opens on the mission cards; Go marks the card's path and wipes to its scene
+	[Fact] // with the arc started, the map opens on the mission cards; Go marks the card's path and wipes to its scene
 	public void MissionCardLoadsItsScene()
 	{
 		Engine.RegisterScene(Scenes.DemoStage, () => { });
@@ -303,7 +303,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J12: back on the map after a menu, a badge whose condition holds unlocks with its message; the gallery shows it
+	[Fact] // back on the map after a menu, a badge whose condition holds unlocks with its message; the gallery shows it
 	public void BadgeUnlocksAndTheGalleryShowsIt()
 	{
 		for (int i = (int)FPPowerup.WOOD_CHARM; i <= (int)FPPowerup.METAL_CHARM; i++) FPSaveManager.inventory[i] = 1;
@@ -331,7 +331,7 @@ public class AdventureTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J12: the album shows only unlocked pictures, steps and wraps; cancel hands back to the pause
+	[Fact] // the album shows only unlocked pictures, steps and wraps; cancel hands back to the pause
 	public void AlbumStepsThroughUnlockedPictures()
 	{
 		FPSaveManager.galleryUnlock[2] = true;

@@ -23,7 +23,7 @@ public class ArenaTests : MenuTest
 		Engine.Run(10);
 	}
 
-	[Theory] // J19: the alert zone warns and the boss HUD slides in; attacks lower the boss's health; its defeat drops the star card, whose results write the boss record
+	[Theory] // the alert zone warns and the boss HUD slides in; attacks lower the boss's health; its defeat drops the star card, whose results write the boss record
 	[InlineData("BossProtoPincer", 31)]
 	[InlineData("BossLilac", 32)]
 	[InlineData("BossCarol", 33)]
@@ -62,7 +62,7 @@ public class ArenaTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J15/J19: Neera's chained attack fires her shot, which hits a boss out of melee reach
+	[Fact] // Neera's chained attack fires her shot, which hits a boss out of melee reach
 	public void NeeraShotHitsABossFromAfar()
 	{
 		FPSaveManager.character = FPCharacterID.NEERA;
@@ -100,7 +100,7 @@ public class ArenaTests : MenuTest
 		Assert.Equal(scene, scenesLoaded.Last());
 	}
 
-	[Fact] // J35/J33: the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord; the first win finds the challenge's time capsule (its picture shown, placed) and leads back to the arena (the classic file stays classic), whose list checks the capsule off; a second win goes straight back; Back leaves to the main menu
+	[Fact] // the arena's challenge list starts the challenge scene with currentArenaChallenge set; its results write challengeRecord; the first win finds the challenge's time capsule (its picture shown, placed) and leads back to the arena (the classic file stays classic), whose list checks the capsule off; a second win goes straight back; Back leaves to the main menu
 	public void ArenaChallengeStartsWithItsIdAndItsResultWritesTheRecord()
 	{
 		FPSaveManager.gameMode = FPGameMode.CLASSIC;
@@ -147,7 +147,7 @@ public class ArenaTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Theory] // J20: a knock-out in an arena stage pauses it under the retry menu: retry reloads the same scene, the other option leaves to the arena menu
+	[Theory] // a knock-out in an arena stage pauses it under the retry menu: retry reloads the same scene, the other option leaves to the arena menu
 	[InlineData(false, Scenes.ChallengeScene)]
 	[InlineData(true, "ArenaMenu")]
 	public void ArenaRetryMenuRetriesOrLeaves(bool leave, string scene)
@@ -163,7 +163,7 @@ public class ArenaTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Theory] // J20: out of lives after a checkpoint, the continue menu spends its price (at most 500 crystals) and returns to the stage at its checkpoint with two lives; too few crystals: refused
+	[Theory] // out of lives after a checkpoint, the continue menu spends its price (at most 500 crystals) and returns to the stage at its checkpoint with two lives; too few crystals: refused
 	[InlineData(1250, 750, true)] // 600 for 1250 crystals, at most 500
 	[InlineData(50, 50, false)]
 	public void ContinueSpendsCrystalsAndReturnsToTheCheckpoint(int crystals, int left, bool continues)
@@ -197,7 +197,7 @@ public class ArenaTests : MenuTest
 		}
 	}
 
-	[Fact] // J20: on the continue screen, punches at the bag pay crystals
+	[Fact] // on the continue screen, punches at the bag pay crystals
 	public void PunchingBagPaysCrystals()
 	{
 		FPSaveManager.menuToLoad = FPSaveManager.MENU_CONTINUE;
@@ -218,7 +218,7 @@ public class ArenaTests : MenuTest
 		RunUntil(() => Find<T>() == null, 60);
 	}
 
-	[Fact] // J30: the classic map saves, shows a found capsule's reminder, reveals the tiles a cleared stage opens, moves between them; the exchange trades crystals for a gold gem (too few: refused); a stage tile's box equips an item set (J27) and starts its stage
+	[Fact] // the classic map saves, shows a found capsule's reminder, reveals the tiles a cleared stage opens, moves between them; the exchange trades crystals for a gold gem (too few: refused); a stage tile's box equips an item set and starts its stage
 	public void ClassicMapRevealsTilesExchangesCrystalsAndStartsAStage()
 	{
 		FPSaveManager.NewGame(1);

@@ -17,7 +17,7 @@ public class CharacterTests : GameTest
 
 	static T Active<T>() where T : FPBaseObject => Engine.AllComponents<T>().FirstOrDefault(o => o.isActiveAndEnabled && o.transform.position.x > -1000);
 
-	[Fact] // J15 Lilac: Special charges the dragon boost (its flame follows her), the boost breaks a block in its way
+	[Fact] // Lilac: Special charges the dragon boost (its flame follows her), the boost breaks a block in its way
 	public void LilacDragonBoostBreaksABlock()
 	{
 		FPPlayer p = Enter(FPCharacterID.LILAC);
@@ -34,7 +34,7 @@ public class CharacterTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J15 Carol: Special throws the jump disc; Special again while it is in reach warps her to it with an impact
+	[Fact] // Carol: Special throws the jump disc; Special again while it is in reach warps her to it with an impact
 	public void CarolWarpsToHerThrownJumpDisc()
 	{
 		FPPlayer p = Enter(FPCharacterID.CAROL);
@@ -53,7 +53,7 @@ public class CharacterTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J15 Milla: holding Special raises her shield, which sends an enemy shot back
+	[Fact] // Milla: holding Special raises her shield, which sends an enemy shot back
 	public void MillaShieldBlocksAProjectile()
 	{
 		FPPlayer p = Enter(FPCharacterID.MILLA);
@@ -71,7 +71,7 @@ public class CharacterTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J15 Neera: Special throws the freeze ahead, which freezes an enemy it reaches
+	[Fact] // Neera: Special throws the freeze ahead, which freezes an enemy it reaches
 	public void NeeraFreezeFreezesAnEnemy()
 	{
 		FPPlayer p = Enter(FPCharacterID.NEERA);
@@ -86,7 +86,7 @@ public class CharacterTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J15/J20: a knockout launches the player in slow motion (quarter speed), then the game runs at full speed again
+	[Fact] // a knockout launches the player in slow motion (quarter speed), then the game runs at full speed again
 	public void KnockOutPlaysInSlowMotion()
 	{
 		FPPlayer p = Enter(FPCharacterID.LILAC);

@@ -11,7 +11,7 @@ public class DebugMenuTests : GameTest
 		Engine.Run(3);
 	}
 
-	[Fact] // J40: a faked result (time 10 s later, 10 more crystals) is kept as the stage's record and the stage cleared; on to the adventure results
+	[Fact] // a faked result (time 10 s later, 10 more crystals) is kept as the stage's record and the stage cleared; on to the adventure results
 	public void StageDebugSavesAFakedResultAndLeavesToTheAdventureMenu()
 	{
 		Engine.RegisterScene("AdventureMenu", () => { });
@@ -39,7 +39,7 @@ public class DebugMenuTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J40: the hub's first flag (4 for hub 2), one up, applied: raised to 9, and back to the adventure menu's main page
+	[Fact] // the hub's first flag (4 for hub 2), one up, applied: raised to 9, and back to the adventure menu's main page
 	public void HubDebugRaisesAStoryFlag()
 	{
 		Engine.RegisterScene("AdventureMenu", () => { });
@@ -59,7 +59,7 @@ public class DebugMenuTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J40: cutscene 2 chosen with Carol: all story flags cleared, its preset written, its character forced, its start place set
+	[Fact] // cutscene 2 chosen with Carol: all story flags cleared, its preset written, its character forced, its start place set
 	public void CutsceneDebugJumpsToTheSceneWithItsPresetFlags()
 	{
 		Engine.RegisterScene("Cutscene_RoyalPalace_Merga", () => { });
@@ -82,7 +82,7 @@ public class DebugMenuTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J40: the second line of the first scene is chosen and played in the dialog box (speaker's name, text); Close closes it
+	[Fact] // the second line of the first scene is chosen and played in the dialog box (speaker's name, text); Close closes it
 	public void DialogTestStepsThroughLinesAndPlaysThem()
 	{
 		Engine.LoadScene("MenuDialogTest");

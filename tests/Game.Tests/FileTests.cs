@@ -35,7 +35,7 @@ public class FileTests : MenuTest
 		FPSaveManager.NewGame(1);
 	}
 
-	[Fact] // J04, J06: a new game on an empty slot is saved after the difficulty screen and the slot shows it
+	[Fact] // a new game on an empty slot is saved after the difficulty screen and the slot shows it
 	public void NewGameWritesTheSlotFile() => OutsideDemo(() =>
 	{
 		MenuFile menu = OpenFiles();
@@ -56,7 +56,7 @@ public class FileTests : MenuTest
 		Assert.Empty(Errors);
 	});
 
-	[Fact] // J04: loading fills the save manager from the file and wipes to the file's mode menu
+	[Fact] // loading fills the save manager from the file and wipes to the file's mode menu
 	public void LoadingASlotMovesOnToItsMode() => OutsideDemo(() =>
 	{
 		Engine.RegisterScene("ClassicMenu", () => { }); // built elsewhere
@@ -72,7 +72,7 @@ public class FileTests : MenuTest
 		Assert.Empty(Errors);
 	});
 
-	[Fact] // J04: with no time on the first stage the tutorial is offered; back returns to the slots, yes plays it
+	[Fact] // with no time on the first stage the tutorial is offered; back returns to the slots, yes plays it
 	public void LoadingANewFileOffersTheTutorial() => OutsideDemo(() =>
 	{
 		WriteSlot(1, FPGameMode.ADVENTURE, 0);
@@ -93,7 +93,7 @@ public class FileTests : MenuTest
 		Assert.Empty(Errors);
 	});
 
-	[Fact] // J04: a damaged file shows the error panel and cannot be played; delete marks it and Back removes it
+	[Fact] // a damaged file shows the error panel and cannot be played; delete marks it and Back removes it
 	public void DamagedSlotIsShownAndDeleted()
 	{
 		File.WriteAllText(SlotFile(1), "{ damaged");
@@ -114,7 +114,7 @@ public class FileTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J05: with the mode unlocked, Classic asks first; No goes back to the modes, cancel closes them, Yes opens the character menu
+	[Fact] // with the mode unlocked, Classic asks first; No goes back to the modes, cancel closes them, Yes opens the character menu
 	public void ModeMenuSetsClassicThroughItsPrompt()
 	{
 		OpenFiles();
@@ -142,7 +142,7 @@ public class FileTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J04, J05: cancel backs out of character select to the slots (nothing saved), then closes the file screen
+	[Fact] // cancel backs out of character select to the slots (nothing saved), then closes the file screen
 	public void CancelBacksOutOfTheNewGame() => OutsideDemo(() =>
 	{
 		MenuFile menu = OpenFiles();

@@ -15,7 +15,7 @@ public class ItemTests : GameTest
 		FPSaveManager.itemSets = new[] { new FPItemSet { powerups = items, activePotions = units } };
 	}
 
-	[Fact] // J27/J28 in the stage: stock cost, stocks, petals, speed, jump and attack follow the set; Guard with Shadow Guard spawns a shadow
+	[Fact] // Items and potions in the stage: stock cost, stocks, petals, speed, jump and attack follow the set; Guard with Shadow Guard spawns a shadow
 	public void EquippedItemsAndPotionsActOnThePlayer()
 	{
 		Equip(new[] { FPPowerup.MAX_LIFE_UP, FPPowerup.EXPENSIVE_STOCKS, FPPowerup.SHADOW_GUARD, FPPowerup.PAYBACK_RING }, (FPSaveManager.POTION_EXTRA_STOCK, 1),

@@ -46,7 +46,7 @@ public abstract class MenuTest : GameTest
 
 public class MenuTests : MenuTest
 {
-	[Fact] // J01: one press skips the studio logo only, a second one the logo scene
+	[Fact] // one press skips the studio logo only, a second one the logo scene
 	public void SplashSkipsToTitle()
 	{
 		StartAt(FPSaveManager.MENU_BOOTUP);
@@ -61,7 +61,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J02: cancel starts as confirm does
+	[Fact] // cancel starts as confirm does
 	public void TitleOpensMainMenu()
 	{
 		StartAt(FPSaveManager.MENU_TITLE);
@@ -71,7 +71,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J03: the gallery is locked in the demo; cancel jumps to Quit
+	[Fact] // the gallery is locked in the demo; cancel jumps to Quit
 	public void MainMenuQuitEndsTheGame()
 	{
 		StartAt(FPSaveManager.MENU_MAIN);
@@ -87,7 +87,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J05: Left wraps from the first character to the last; No in the confirm box sets nothing
+	[Fact] // Left wraps from the first character to the last; No in the confirm box sets nothing
 	public void CharacterSelectSetsTheCharacter()
 	{
 		FPSaveManager.character = FPCharacterID.LILAC;
@@ -103,7 +103,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J06: Easy sets its items and potions in the item set and turns the assists on
+	[Fact] // Easy sets its items and potions in the item set and turns the assists on
 	public void EasyTurnsAssistsOnAndOpensStageSelect()
 	{
 		FPSaveManager.assistGuard = 0;
@@ -119,7 +119,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J05, J06: cancel moves to Back first, then closes; the menu below takes input again
+	[Fact] // cancel moves to Back first, then closes; the menu below takes input again
 	public void CancelGoesBackThroughTheMenus()
 	{
 		OpenDifficulty();
@@ -137,7 +137,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J07, J13: Start wipes to the stage through the Loading scene
+	[Fact] // Start wipes to the stage through the Loading scene
 	public void StageSelectStartLoadsTheStageThroughLoading()
 	{
 		// A blank stand-in: the stage's own scene is built elsewhere.
@@ -158,7 +158,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J03, J13: cancel on Quit reloads the menu scene at the title
+	[Fact] // cancel on Quit reloads the menu scene at the title
 	public void CancelOnQuitReloadsTheMenuScene()
 	{
 		StartAt(FPSaveManager.MENU_MAIN);
@@ -171,7 +171,7 @@ public class MenuTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J13: a scene not in the build is not loaded; ErrorMenu (not in the build either) is asked for
+	[Fact] // a scene not in the build is not loaded; ErrorMenu (not in the build either) is asked for
 	public void UnknownSceneIsNotLoaded()
 	{
 		StartAt(FPSaveManager.MENU_MAIN);

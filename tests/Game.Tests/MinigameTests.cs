@@ -40,7 +40,7 @@ public class MinigameTests : GameTest
 		Jump();
 	}
 
-	[Fact] // J38: a jump eats a fly for 10 points; eating all clears the level (+100) and raises it; the second clear checks badge 38
+	[Fact] // a jump eats a fly for 10 points; eating all clears the level (+100) and raises it; the second clear checks badge 38
 	public void FrogEatsFliesClearsLevelsAndEarnsItsBadge()
 	{
 		try
@@ -72,7 +72,7 @@ public class MinigameTests : GameTest
 		}
 	}
 
-	[Fact] // J38: a pause held down stays; a frog that stays put is caught by a croc: each hit costs a life, the third ends the game and goes back to the title
+	[Fact] // a pause held down stays; a frog that stays put is caught by a croc: each hit costs a life, the third ends the game and goes back to the title
 	public void CrocHitsCostLivesUntilGameOver()
 	{
 		FistsOfFrog game = StartFrog();
@@ -101,7 +101,7 @@ public class CardAndTileTests : GameTest
 {
 	static readonly Color Marked = new Color(0.8f, 0.8f, 1, 1);
 
-	[Fact] // J38: 44 cards dealt in two hands (card 14 starts the centre pile); a playable card moves to its element's stack
+	[Fact] // 44 cards dealt in two hands (card 14 starts the centre pile); a playable card moves to its element's stack
 	public void CardGameDealsAndAPlayedCardMovesToItsStack()
 	{
 		Engine.LoadScene("MenuCards");
@@ -127,7 +127,7 @@ public class CardAndTileTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J38: mahjong stacks its tiles and marks the free ones; a tile between stacks at least as tall on both sides is not free
+	[Fact] // mahjong stacks its tiles and marks the free ones; a tile between stacks at least as tall on both sides is not free
 	public void MahjongBuildsStacksAndMarksFreeTiles()
 	{
 		Engine.LoadScene("MenuMahjong");

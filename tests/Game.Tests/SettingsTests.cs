@@ -26,7 +26,7 @@ public class SettingsTests : MenuTest
 
 	string Ini(string name) => File.ReadAllText(Path.Combine(dataPath, name + ".ini"));
 
-	[Fact] // J08: a volume at its limit stays there; Back saves and returns to the settings
+	[Fact] // a volume at its limit stays there; Back saves and returns to the settings
 	public void AudioVolumeIsSaved()
 	{
 		OpenSettings<MenuAudio>(1);
@@ -42,7 +42,7 @@ public class SettingsTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J09: screen size 4 is full screen and the largest
+	[Fact] // screen size 4 is full screen and the largest
 	public void DisplayScreenSizeIsAppliedAndSaved()
 	{
 		OpenSettings<MenuDisplay>(2);
@@ -58,7 +58,7 @@ public class SettingsTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J10: an assist is on or off
+	[Fact] // an assist is on or off
 	public void AssistToggles()
 	{
 		FPSaveManager.assistRevive = 0;
@@ -73,7 +73,7 @@ public class SettingsTests : MenuTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J11: Escape while waiting for a key keeps the binding; a clash is swapped on request
+	[Fact] // Escape while waiting for a key keeps the binding; a clash is swapped on request
 	public void RebindSwapsAClashAndSaves()
 	{
 		KeyMapping jump = Controls.buttons.jump, attack = Controls.buttons.attack;
@@ -105,7 +105,7 @@ public class SettingsTests : MenuTest
 		}
 	}
 
-	[Fact] // J39: menu music plays at the music volume, menu moves sound, Quit fades the music out
+	[Fact] // menu music plays at the music volume, menu moves sound, Quit fades the music out
 	public void MenuMusicFollowsTheMusicVolume()
 	{
 		StartAt(FPSaveManager.MENU_MAIN);

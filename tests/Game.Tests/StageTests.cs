@@ -12,7 +12,7 @@ public class StageTests : GameTest
 		Hold(KeyCode.RightArrow, () => Player.state == Player.State_CrushKO);
 	}
 
-	[Fact] // J14: from the menus into the stage; the player spawns locked until the title card ends, then the timer runs
+	[Fact] // from the menus into the stage; the player spawns locked until the title card ends, then the timer runs
 	public void MenusLeadIntoTheStageAndTheTitleCardHandsOverThePlayer()
 	{
 		Engine.LoadScene("MainMenu");
@@ -33,7 +33,7 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J15: run, jump up through the platform onto it, crouch, look up, guard; an attack lowers an enemy's health
+	[Fact] // run, jump up through the platform onto it, crouch, look up, guard; an attack lowers an enemy's health
 	public void PlayerRunsJumpsOntoThePlatformAndAttacks()
 	{
 		FPPlayer p = Enter();
@@ -63,7 +63,7 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J21 (and J18): the HUD shows the timer and lives; an enemy's touch costs a petal, which the HUD shows
+	[Fact] // the HUD shows the timer and lives; an enemy's touch costs a petal, which the HUD shows
 	public void HudShowsTimerLivesAndTheHealthAnEnemyTakes()
 	{
 		FPPlayer p = Enter();
@@ -80,7 +80,7 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J20: a checkpoint passed, a fall out of the view costs a life and the stage restarts at the checkpoint
+	[Fact] // a checkpoint passed, a fall out of the view costs a life and the stage restarts at the checkpoint
 	public void FallCostsALifeAndRespawnsAtTheCheckpoint()
 	{
 		Enter();
@@ -93,7 +93,7 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Theory] // J20: with no life left the game goes back to the menu scene: the title in the demo, the continue menu outside it
+	[Theory] // with no life left the game goes back to the menu scene: the title in the demo, the continue menu outside it
 	[InlineData(true, typeof(MenuTitleScreen))]
 	[InlineData(false, typeof(MenuContinue))]
 	public void LastLifeLeadsBackToTheMenu(bool demo, Type menu)
@@ -112,7 +112,7 @@ public class StageTests : GameTest
 		}
 	}
 
-	[Fact] // J22: pause, resume; the camera option moves the view and comes back; restart reloads; quit goes to the menu
+	[Fact] // pause, resume; the camera option moves the view and comes back; restart reloads; quit goes to the menu
 	public void PauseMenuResumesShowsTheViewRestartsAndQuits()
 	{
 		Enter();
@@ -156,7 +156,7 @@ public class StageTests : GameTest
 
 	static T Nearest<T>(float x) where T : Component => Engine.AllComponents<T>().OrderBy(c => Mathf.Abs(c.transform.position.x - x)).First();
 
-	[Fact] // J16: crystals count on the HUD and toward a life, a petal heals, a box breaks under an attack and gives the stage's gold gem
+	[Fact] // crystals count on the HUD and toward a life, a petal heals, a box breaks under an attack and gives the stage's gold gem
 	public void ItemsAreCollectedCountedAndReleased()
 	{
 		FPPlayer p = Enter();
@@ -182,7 +182,7 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J17: spring, doors, moving platform, push block, water, breakable wall, bumper and the exit zone act on the player
+	[Fact] // spring, doors, moving platform, push block, water, breakable wall, bumper and the exit zone act on the player
 	public void GadgetsMoveThePlayer()
 	{
 		FPPlayer p = Enter();
@@ -224,7 +224,7 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J18: the emitter fires, its shot hurts the player; an enemy hit by attacks loses health and is destroyed, dropping its core
+	[Fact] // the emitter fires, its shot hurts the player; an enemy hit by attacks loses health and is destroyed, dropping its core
 	public void ProjectilesHurtThePlayerAndAttacksDestroyEnemies()
 	{
 		FPPlayer p = Enter();
@@ -251,7 +251,7 @@ public class StageTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Theory] // J23: the star card stops the clock, the player wins, the results tally time and crystals, keep the faster time and lead on:
+	[Theory] // the star card stops the clock, the player wins, the results tally time and crystals, keep the faster time and lead on:
 	// the demo back to the menu, an Adventure first clear (the stage's flag not past 1) to its cutscene, a later one to the map
 	[InlineData(999999, false, FPGameMode.DEMO, 0, "MainMenu")]
 	[InlineData(101, true, FPGameMode.ADVENTURE, 0, Scenes.CutsceneMerga)]

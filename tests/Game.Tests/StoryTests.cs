@@ -32,7 +32,7 @@ public class StoryTests : GameTest
 
 	static string NpcText => NPCController.stage.dialogBox.GetComponentsInChildren<MenuText>()[1].GetComponent<SuperTextMesh>().text;
 
-	[Fact] // J29: Up beside the NPC opens its dialog, Confirm steps through it, topics and options lead on, set flags and open the shop; the zone plays once; the chair
+	[Fact] // Up beside the NPC opens its dialog, Confirm steps through it, topics and options lead on, set flags and open the shop; the zone plays once; the chair
 	public void HubNpcTalksSetsFlagsOpensTheShopAndTheZonePlaysOnce()
 	{
 		FPSaveManager.storyFlag[Scenes.ClearFlag] = 1; // the valley cleared: the flag's dialog comes first and lists the topic
@@ -94,7 +94,7 @@ public class StoryTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J37: the cutscene's events run in order (a walk, a line, a hop); pause opens its menu, Resume goes on, Skip leaves for the next scene
+	[Fact] // the cutscene's events run in order (a walk, a line, a hop); pause opens its menu, Resume goes on, Skip leaves for the next scene
 	public void CutsceneRunsItsEventsPausesResumesAndSkips()
 	{
 		Placeholder("AdventureMenu");
@@ -131,7 +131,7 @@ public class StoryTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J37: an object the events switch on stays off until its event (the globe's zoom), then runs; the end leads on
+	[Fact] // an object the events switch on stays off until its event (the globe's zoom), then runs; the end leads on
 	public void CutsceneObjectWaitsForItsEvent()
 	{
 		Placeholder("AdventureMenu");
@@ -148,7 +148,7 @@ public class StoryTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J33: the capsule found in a stage is placed (2) and saved while the scene's events wait, and its slot appears; its log then plays with subtitles
+	[Fact] // the capsule found in a stage is placed (2) and saved while the scene's events wait, and its slot appears; its log then plays with subtitles
 	public void TimeCapsuleIsRecordedAndItsLogPlaysWithSubtitles()
 	{
 		try
@@ -200,7 +200,7 @@ public class StoryTests : GameTest
 		Assert.Empty(Errors);
 	}
 
-	[Fact] // J36: the credits list the cleared stage, run faster while a button is held, and leave for the next scene
+	[Fact] // the credits list the cleared stage, run faster while a button is held, and leave for the next scene
 	public void CreditsRunAndLeaveForTheNextScene()
 	{
 		FPSaveManager.timeRecord[1] = 12345;

@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>The tutorial stages through the host's builder.</summary>
 public class TutorialTests : GameTest
 {
-	[Theory] // J24: in each character's tutorial, doing the move each zone asks for sets its flag and bursts its barrier; the clear leads to tutorialTarget's scene
+	[Theory] // in each character's tutorial, doing the move each zone asks for sets its flag and bursts its barrier; the clear leads to tutorialTarget's scene
 	[InlineData("Tutorial1", FPCharacterID.LILAC, "1-200:RightArrow")] // the fuel powers Lilac up
 	[InlineData("Tutorial1Carol", FPCharacterID.CAROL, "1-130:RightArrow,140:C,150-220:RightArrow,180:Space")] // the fuel puts Carol on her bike, Special throws it, Guard warps her back onto it
 	[InlineData("Tutorial1Milla", FPCharacterID.MILLA, "1-45:RightArrow,50-250:C")] // Milla's shield sends the shot back
