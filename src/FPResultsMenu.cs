@@ -804,19 +804,19 @@ public class FPResultsMenu : MonoBehaviour {
     void LateUpdate()
     {
         //Always update CORE DISPLAY
-        int tempMask = 0;
+        int tempCrystals = 0;
         int tempCores = 0;
         if (stageHud != null)
         {
-            tempMask = stageHud.targetPlayer.totalCrystals;
+            tempCrystals = stageHud.targetPlayer.totalCrystals;
             tempCores = stageHud.targetPlayer.cores;
         }
         // Splits the value into four digits: 1234 gives 1, 2, 3, 4. The first digit is not taken
         // modulo 10, so values of 10000 or more pass a value above 9.
-        hudCrystals[0].SetDigitValue(tempMask / 1000);
-        hudCrystals[1].SetDigitValue((tempMask / 100) % 10);
-        hudCrystals[2].SetDigitValue((tempMask / 10) % 10);
-        hudCrystals[3].SetDigitValue(tempMask % 10);
+        hudCrystals[0].SetDigitValue(tempCrystals / 1000);
+        hudCrystals[1].SetDigitValue((tempCrystals / 100) % 10);
+        hudCrystals[2].SetDigitValue((tempCrystals / 10) % 10);
+        hudCrystals[3].SetDigitValue(tempCrystals % 10);
         // Cores show three digits, so 1234 cores display as 234.
         hudCores[0].SetDigitValue((tempCores / 100) % 10);
         hudCores[1].SetDigitValue((tempCores / 10) % 10);

@@ -419,20 +419,20 @@ public class FPSaveManager : MonoBehaviour
 	public static void SetTargetFPS()
 	{
 		// Setting 0, or any value outside 1 to 7, caps the frame rate at the monitor refresh rate.
-		int mhz = Screen.currentResolution.refreshRate;
+		int frameRate = Screen.currentResolution.refreshRate;
 
 		switch (targetFPS)
 		{
-		case 1: { mhz = 30; break; }
-		case 2: { mhz = 60; break; }
-		case 3: { mhz = 75; break; }
-		case 4: { mhz = 120; break; }
-		case 5: { mhz = 144; break; }
-		case 6: { mhz = 240; break; }
-		case 7: { mhz = 288; break; }
+		case 1: { frameRate = 30; break; }
+		case 2: { frameRate = 60; break; }
+		case 3: { frameRate = 75; break; }
+		case 4: { frameRate = 120; break; }
+		case 5: { frameRate = 144; break; }
+		case 6: { frameRate = 240; break; }
+		case 7: { frameRate = 288; break; }
 		}
 
-		Application.targetFrameRate = mhz;
+		Application.targetFrameRate = frameRate;
 	}
 
 	public static string GetItemName(FPPowerup item)
@@ -1094,27 +1094,27 @@ public class FPSaveManager : MonoBehaviour
 				if (variable >= 1000) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_BRAVESTONE:
-				int stoneID = 0;
-				if (PowerupEquipped(FPPowerup.STOCK_DRAIN)) { stoneID += 1; }
-				if (PowerupEquipped(FPPowerup.EXPENSIVE_STOCKS)) { stoneID += 1; }
-				if (PowerupEquipped(FPPowerup.DOUBLE_DAMAGE)) { stoneID += 1; }
-				if (PowerupEquipped(FPPowerup.NO_REVIVALS)) { stoneID += 1; }
-				if (PowerupEquipped(FPPowerup.NO_GUARDING)) { stoneID += 1; }
-				if (PowerupEquipped(FPPowerup.NO_PETALS)) { stoneID += 1; }
+				int equippedStones = 0;
+				if (PowerupEquipped(FPPowerup.STOCK_DRAIN)) { equippedStones += 1; }
+				if (PowerupEquipped(FPPowerup.EXPENSIVE_STOCKS)) { equippedStones += 1; }
+				if (PowerupEquipped(FPPowerup.DOUBLE_DAMAGE)) { equippedStones += 1; }
+				if (PowerupEquipped(FPPowerup.NO_REVIVALS)) { equippedStones += 1; }
+				if (PowerupEquipped(FPPowerup.NO_GUARDING)) { equippedStones += 1; }
+				if (PowerupEquipped(FPPowerup.NO_PETALS)) { equippedStones += 1; }
 				if (PowerupEquipped(FPPowerup.TIME_LIMIT))
 				{
 					// Stage time is in hundredths of a second: minutes*6000 + seconds*100 +
 					// milliSeconds. 1:23.45 gives 8345. It uses the same units as GetStageParTime,
 					// where 60000 is ten minutes.
 					int t = FPStage.currentStage.minutes * 6000 + FPStage.currentStage.seconds * 100 + FPStage.currentStage.milliSeconds;
-					if (GetStageParTime(FPStage.currentStage.stageID) >= t) { stoneID += 1; }
+					if (GetStageParTime(FPStage.currentStage.stageID) >= t) { equippedStones += 1; }
 				}
-				if (PowerupEquipped(FPPowerup.ONE_HIT_KO)) { stoneID += 1; }
-				if (PowerupEquipped(FPPowerup.ENEMY_ARMOR)) { stoneID += 1; }
-				if (PowerupEquipped(FPPowerup.ITEMS_TO_BOMBS)) { stoneID += 1; }
+				if (PowerupEquipped(FPPowerup.ONE_HIT_KO)) { equippedStones += 1; }
+				if (PowerupEquipped(FPPowerup.ENEMY_ARMOR)) { equippedStones += 1; }
+				if (PowerupEquipped(FPPowerup.ITEMS_TO_BOMBS)) { equippedStones += 1; }
 				// One active penalty stone is enough here. TIME_LIMIT only counts when the stage
 				// time is at or under par.
-				if (stoneID > 0) { BadgeMessage(badgeID); }
+				if (equippedStones > 0) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_BAKUNAWA:
 				int stones = 0;
@@ -1137,9 +1137,9 @@ public class FPSaveManager : MonoBehaviour
 					if (itemSets[activeItemSet].activePotions[i] > 0) { stones = 0; break; }
 				}
 				int[] jewels = new int[]{ 24, 25, 26, 27, 28, 29, 30 };
-				bool JEWEL = false;
-				for (int i = 0; i < jewels.Length; i++) { if (FPStage.currentStage.stageID == jewels[i]) { JEWEL = true; break; } }
-				if (!JEWEL) { stones = 0; }
+				bool isJewelStage = false;
+				for (int i = 0; i < jewels.Length; i++) { if (FPStage.currentStage.stageID == jewels[i]) { isJewelStage = true; break; } }
+				if (!isJewelStage) { stones = 0; }
 				// Needs at least two active penalty stones, no potion units in the active set, and
 				// a stage ID from the list above. Either of the last two failing zeroes the count.
 				if (stones > 1) { BadgeMessage(badgeID); }
@@ -1161,40 +1161,40 @@ public class FPSaveManager : MonoBehaviour
 				if (buffs >= 5) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ALLCHARMS:
-				int first = 0;
-				if (inventory[13] > 0) { first += 1; }
-				if (inventory[14] > 0) { first += 1; }
-				if (inventory[15] > 0) { first += 1; }
-				if (inventory[16] > 0) { first += 1; }
-				if (inventory[17] > 0) { first += 1; }
-				if (inventory[39] > 0) { first += 1; }
+				int charmCount = 0;
+				if (inventory[13] > 0) { charmCount += 1; }
+				if (inventory[14] > 0) { charmCount += 1; }
+				if (inventory[15] > 0) { charmCount += 1; }
+				if (inventory[16] > 0) { charmCount += 1; }
+				if (inventory[17] > 0) { charmCount += 1; }
+				if (inventory[39] > 0) { charmCount += 1; }
 				// Counts the five elemental charms plus item 39. Any five of those six are enough.
-				if (first >= 5) { BadgeMessage(badgeID); }
+				if (charmCount >= 5) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ALLSTONES:
-				int second = 0;
-				if (inventory[20] > 0) { second += 1; }
-				if (inventory[21] > 0) { second += 1; }
-				if (inventory[22] > 0) { second += 1; }
-				if (inventory[23] > 0) { second += 1; }
-				if (inventory[24] > 0) { second += 1; }
-				if (inventory[25] > 0) { second += 1; }
-				if (inventory[26] > 0) { second += 1; }
-				if (inventory[27] > 0) { second += 1; }
-				if (inventory[28] > 0) { second += 1; }
-				if (inventory[29] > 0) { second += 1; }
-				if (second >= 9) { BadgeMessage(badgeID); }
+				int stoneCount = 0;
+				if (inventory[20] > 0) { stoneCount += 1; }
+				if (inventory[21] > 0) { stoneCount += 1; }
+				if (inventory[22] > 0) { stoneCount += 1; }
+				if (inventory[23] > 0) { stoneCount += 1; }
+				if (inventory[24] > 0) { stoneCount += 1; }
+				if (inventory[25] > 0) { stoneCount += 1; }
+				if (inventory[26] > 0) { stoneCount += 1; }
+				if (inventory[27] > 0) { stoneCount += 1; }
+				if (inventory[28] > 0) { stoneCount += 1; }
+				if (inventory[29] > 0) { stoneCount += 1; }
+				if (stoneCount >= 9) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_REDGEM:
-				int third = 0;
-				if (PowerupEquipped(FPPowerup.NO_PETALS)) { third += 1; }
-				if (PowerupEquipped(FPPowerup.MORE_PETALS)) { third += 1; }
-				if (third >= 2) { BadgeMessage(badgeID); }
+				int petalItemCount = 0;
+				if (PowerupEquipped(FPPowerup.NO_PETALS)) { petalItemCount += 1; }
+				if (PowerupEquipped(FPPowerup.MORE_PETALS)) { petalItemCount += 1; }
+				if (petalItemCount >= 2) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ALLITEMS:
-				int fourth = 0;
-				for (int i = 0; i < inventory.Length; i++) { if (inventory[i] > 0) { fourth += 1; } }
-				if (fourth >= 30) { BadgeMessage(badgeID); }
+				int itemCount = 0;
+				for (int i = 0; i < inventory.Length; i++) { if (inventory[i] > 0) { itemCount += 1; } }
+				if (itemCount >= 30) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_NOGUARD:
 				if (variable > 0) { BadgeMessage(badgeID); }
@@ -1203,67 +1203,67 @@ public class FPSaveManager : MonoBehaviour
 				if (variable > 0) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_NPCMORE:
-				int fifth = 0;
-				for (int i = 0; i < npcFlag.Length; i++) { if (npcFlag[i] > 0) { fifth += 1; } }
-				if (fifth >= 40) { BadgeMessage(badgeID); }
+				int npcMoreCount = 0;
+				for (int i = 0; i < npcFlag.Length; i++) { if (npcFlag[i] > 0) { npcMoreCount += 1; } }
+				if (npcMoreCount >= 40) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_NPCALL:
-				int sixth = 0;
-				for (int i = 0; i < npcFlag.Length; i++) { if (npcFlag[i] > 0) { sixth += 1; } }
-				if (sixth >= 80) { BadgeMessage(badgeID); }
+				int npcAllCount = 0;
+				for (int i = 0; i < npcFlag.Length; i++) { if (npcFlag[i] > 0) { npcAllCount += 1; } }
+				if (npcAllCount >= 80) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_MUSIC:
-				int seventh = 0;
-				for (int i = 0; i < musicTracks.Length; i++) { if (musicTracks[i] == true) { seventh += 1; } }
-				if (seventh >= 88) { BadgeMessage(badgeID); }
+				int trackCount = 0;
+				for (int i = 0; i < musicTracks.Length; i++) { if (musicTracks[i] == true) { trackCount += 1; } }
+				if (trackCount >= 88) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_CORDELIA:
 			case BADGE_TRUE_ENDING:
-				int eighth = 0;
-				for (int i = 0; i < timeCapsules.Length; i++) { if (timeCapsules[i] > 0) { eighth += 1; } }
+				int capsuleCount = 0;
+				for (int i = 0; i < timeCapsules.Length; i++) { if (timeCapsules[i] > 0) { capsuleCount += 1; } }
 				// The true ending also needs a time on record for stage 30. Cordelia needs only
 				// all 13 time capsules.
-				if (badgeID == BADGE_TRUE_ENDING && timeRecord[30] <= 0) { eighth = 0; }
-				if (eighth >= 13) { BadgeMessage(badgeID); }
+				if (badgeID == BADGE_TRUE_ENDING && timeRecord[30] <= 0) { capsuleCount = 0; }
+				if (capsuleCount >= 13) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_MUSEUM:
-				int tenth = 0;
-				for (int i = 0; i < galleryUnlock.Length; i++) { if (galleryUnlock[i] == true) { tenth += 1; } }
-				if (tenth >= 138) { BadgeMessage(badgeID); }
+				int galleryCount = 0;
+				for (int i = 0; i < galleryUnlock.Length; i++) { if (galleryUnlock[i] == true) { galleryCount += 1; } }
+				if (galleryCount >= 138) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ARENABASEBALL:
 				if (variable > 10000) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ARENABASEBALLALL:
-				int twelveth = 0;
+				int baseballMapsCleared = 0;
 				// Indices 81 to 83 are HOMERUN_CHALLENGE_OFFSET plus 1 to MAX_HOMERUN_MAPS. All
 				// three must reach 10000.
 				for (int i = 81; i < 84; i++)
 				{
-					if (challengeRecord[i] >= 10000) { twelveth++; }
+					if (challengeRecord[i] >= 10000) { baseballMapsCleared++; }
 				}
-				if (twelveth >= 3) { BadgeMessage(badgeID); }
+				if (baseballMapsCleared >= 3) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ARENABOSS:
-				int thirteenth = 0;
+				int bossClears = 0;
 				// A stage 30 record costs one point, and playing as Carol or bike Carol adds one.
 				// The total over challenges 37 to 79 must then reach 37.
-				if (timeRecord[30] > 0) { thirteenth -= 1; }
-				if (character == FPCharacterID.CAROL || character == FPCharacterID.BIKECAROL) { thirteenth += 1; }
+				if (timeRecord[30] > 0) { bossClears -= 1; }
+				if (character == FPCharacterID.CAROL || character == FPCharacterID.BIKECAROL) { bossClears += 1; }
 				for (int i = 37; i < 80; i++)
 				{
-					if (challengeRecord[i] > 0) { thirteenth += 1; }
+					if (challengeRecord[i] > 0) { bossClears += 1; }
 				}
-				if (thirteenth >= 37) { BadgeMessage(badgeID); }
+				if (bossClears >= 37) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ARENACHAMPION:
-				int hundredth = 0;
+				int challengesCleared = 0;
 				// BADGE_GALLERY (19) is used here as a count, so challenges 0 to 18 are checked.
 				for (int i = 0; i < BADGE_GALLERY; i++)
 				{
-					if (challengeRecord[i] > 0) { hundredth += 1; }
+					if (challengeRecord[i] > 0) { challengesCleared += 1; }
 				}
-				if (hundredth >= 18) { BadgeMessage(badgeID); }
+				if (challengesCleared >= 18) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ARENALEGEND:
 				int legend = 0;

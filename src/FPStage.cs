@@ -2268,7 +2268,7 @@ public class FPStage : MonoBehaviour {
     {
         List<FPBaseEnemy> activeEnemy = new List<FPBaseEnemy>(128);
 
-        Type me; // management entity
+        Type poolType;
         Type fpBaseEnemyType = typeof(FPBaseEnemy);
         FPBaseEnemy recordedEnemy = null;
 
@@ -2279,8 +2279,8 @@ public class FPStage : MonoBehaviour {
                 continue;
             }
 
-            me = stageObjTypeList[objType].type;
-            if (me != fpBaseEnemyType && !me.IsSubclassOf(fpBaseEnemyType))
+            poolType = stageObjTypeList[objType].type;
+            if (poolType != fpBaseEnemyType && !poolType.IsSubclassOf(fpBaseEnemyType))
             {
                 continue;
             }
@@ -2339,10 +2339,10 @@ public class FPStage : MonoBehaviour {
         float nearestDistance = range * range;
         float result;
 
-        bool flagNumber = false;
+        bool useSquaredDistance = false;
         if (!float.IsInfinity(nearestDistance))
         {
-            flagNumber = true;
+            useSquaredDistance = true;
         }
         else
         {
@@ -2358,7 +2358,7 @@ public class FPStage : MonoBehaviour {
             if (enemy.CanBeTargeted() && enemy.health > 0 &&
                 enemy.GetInstanceID() != parent.GetInstanceID() && enemy.faction != parentFaction)
             {
-                if (flagNumber)
+                if (useSquaredDistance)
                 {
                     result = Vector2.SqrMagnitude(parent.position - enemy.position);
                     if (result < nearestDistance)
@@ -2376,7 +2376,7 @@ public class FPStage : MonoBehaviour {
                         nearestDistance = result * result;
                         if (!float.IsInfinity(nearestDistance))
                         {
-                            flagNumber = true;
+                            useSquaredDistance = true;
                         }
                         else
                         {
@@ -2686,17 +2686,17 @@ public class FPStage : MonoBehaviour {
         // Linear cosine function
 
         // 1/pi
-        float oneOverTwoPi = 0.31830987f;
+        float oneOverPi = 0.31830987f;
 
         // Floor(x/pi) mod 2
-        float floorMod = Mathf.Repeat(Mathf.Floor(oneOverTwoPi * x), 2);
+        float floorMod = Mathf.Repeat(Mathf.Floor(oneOverPi * x), 2);
 
         // Offset
         float offset = -2 * floorMod;   // -2*floorMod
         float slope = 2 * (-1 + 2 * floorMod);  // 2*(-1 + 2*floorMod)
 
         // Return value
-        return (oneOverTwoPi * x - Mathf.Floor(oneOverTwoPi * x)) * slope + offset + 2 / 2;     // 2/2 = 1, just keeping the function invariance
+        return (oneOverPi * x - Mathf.Floor(oneOverPi * x)) * slope + offset + 2 / 2;     // 2/2 = 1, just keeping the function invariance
     }
 
     /// <summary>

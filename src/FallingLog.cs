@@ -19,7 +19,7 @@ public class FallingLog : FPBaseObject {
     public bool treeMode;
     public FPBreakable parentBreakable;
     public float fallDistance;
-    private Collider2D colliderSeesaw;
+    private Collider2D logCollider;
     private float startY;
 
     private void OnDrawGizmosSelected() {
@@ -57,7 +57,7 @@ public class FallingLog : FPBaseObject {
     void Start () {
         // Reference height for the tree-mode drop, taken before any state runs.
         startY = transform.position.y;
-        colliderSeesaw = GetComponent<Collider2D>();
+        logCollider = GetComponent<Collider2D>();
         state = new FPObjectState(State_Default);
         base.Start();
         classID = FPStage.RegisterObjectType(this, this.GetType(), 0);
@@ -81,7 +81,7 @@ public class FallingLog : FPBaseObject {
                 FPPlayer player = (FPPlayer)obj;
 
                 // Also runs after landing, so a player standing on the log keeps rotating with it.
-                if (player.colliderGround == colliderSeesaw) {
+                if (player.colliderGround == logCollider) {
                     player.mustRotate = true;
                 }
 
@@ -130,17 +130,17 @@ public class FallingLog : FPBaseObject {
                     state = new FPObjectState(State_Fall);
                     activationMode = FPActivationMode.ALWAYS_ACTIVE;
 
-                    bool onWireTree = false;
+                    bool onScreen = false;
                     if (parentTree != null) {
                         // Fall sound only plays near the screen, with a margin of 160 on one side
                         // and 1920 (1080+840) on the other, sides swapped by direction.
-                        onWireTree = parentTree.OnScreen(parentTree.hbTouch.bottom + parentTree.detachPointOffsetBottom + 320, -(parentTree.hbTouch.top + parentTree.detachPointOffsetTop) - 320, -parentTree.hbTouch.left + (direction == FPDirection.FACING_RIGHT ? 160 : 1080 + 840), -parentTree.hbTouch.right - (direction == FPDirection.FACING_RIGHT ? 1080 + 840 : 160));
+                        onScreen = parentTree.OnScreen(parentTree.hbTouch.bottom + parentTree.detachPointOffsetBottom + 320, -(parentTree.hbTouch.top + parentTree.detachPointOffsetTop) - 320, -parentTree.hbTouch.left + (direction == FPDirection.FACING_RIGHT ? 160 : 1080 + 840), -parentTree.hbTouch.right - (direction == FPDirection.FACING_RIGHT ? 1080 + 840 : 160));
                     }
                     else {
-                        onWireTree = OnScreen(320, -320, direction == FPDirection.FACING_RIGHT ? 160 : (1080 + 840), direction == FPDirection.FACING_RIGHT ? -160 : -(1080 + 840));
+                        onScreen = OnScreen(320, -320, direction == FPDirection.FACING_RIGHT ? 160 : (1080 + 840), direction == FPDirection.FACING_RIGHT ? -160 : -(1080 + 840));
                     }
 
-                    if (onWireTree) {
+                    if (onScreen) {
                         FPAudio.PlaySfx(sfxFall);
                     }
                     

@@ -411,12 +411,12 @@ public class FistsOfFrog : MonoBehaviour {
 			SetSpriteRotation(player, spritePlayerUnarmed, playerAngle);
 		}
 		player.transform.position = pond.transform.position + new Vector3(Mathf.Cos(Mathf.Deg2Rad * playerAngle) * playerRadius, Mathf.Sin(Mathf.Deg2Rad * playerAngle) * playerRadius, 0);
-		// totalFlies counts down once for each fly still visible. It only stays equal to
+		// eatenFlies counts down once for each fly still visible. It only stays equal to
 		// flies.Length once every fly is eaten, which clears the level.
-		int totalFlies = flies.Length;
+		int eatenFlies = flies.Length;
 		for (int i = 0; i < flies.Length; i++) {
 			if (flies[i].sprite != null) {
-				totalFlies--;
+				eatenFlies--;
 				if (CollisionCheck(player.gameObject, flies[i].gameObject, 12)) {
 					flies[i].sprite = null;
 					playerScore += 10;
@@ -426,7 +426,7 @@ public class FistsOfFrog : MonoBehaviour {
 				}
 			}
 		}
-		if (totalFlies >= flies.Length) {
+		if (eatenFlies >= flies.Length) {
 			playerScore += 100;
 			state = State_Clear;
 			return;

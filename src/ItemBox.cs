@@ -1373,12 +1373,12 @@ public class ItemBox : FPBaseObject {
 
     			// Whether the object was active is read before SetActiveSafe turns it off, so
     			// OnDeactivation runs only on a real active-to-inactive change.
-    			bool tmp = FPStage.GetActiveSelf(gameObject);
+    			bool wasActive = FPStage.GetActiveSelf(gameObject);
 
     			activationMode = FPActivationMode.NEVER_ACTIVE;
     			FPStage.SetActiveSafe(gameObject, false);
 
-    			if(tmp){
+    			if(wasActive){
     				OnDeactivation();
     			}
 

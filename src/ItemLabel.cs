@@ -36,19 +36,19 @@ public class ItemLabel : MonoBehaviour
 		// Real letters trail the opened slots by letterSpawnTime, and the slots in between show
 		// random capital letters. Example: at time 5 with a spawn time of 3 there are 2 real and 3
 		// random letters.
-		int num = Mathf.Min(Mathf.Max(0, (int)Mathf.Floor(this.endTimer - this.letterSpawnTime)), this.itemName.Length);
+		int revealedLetters = Mathf.Min(Mathf.Max(0, (int)Mathf.Floor(this.endTimer - this.letterSpawnTime)), this.itemName.Length);
 		// An empty name takes this branch at once, so the display is simply the empty name.
-		if (num >= this.itemName.Length)
+		if (revealedLetters >= this.itemName.Length)
 		{
 			this.textMesh.text = this.itemName;
 			return;
 		}
 		this.sbText.Remove(0, this.sbText.Length);
-		if (num > 0)
+		if (revealedLetters > 0)
 		{
-			this.sbText.Append(this.itemName.Substring(0, num));
+			this.sbText.Append(this.itemName.Substring(0, revealedLetters));
 		}
-		for (int i = num; i < this.currentLetter; i++)
+		for (int i = revealedLetters; i < this.currentLetter; i++)
 		{
 			this.sbText.Append(this.randomText[UnityEngine.Random.Range(0, this.randomText.Length)]);
 		}

@@ -335,22 +335,22 @@ public class LineCutter : FPBaseEnemy {
 	//
 	private void State_Appear() {
 		//The rate at which the object travels along its path and its timers advance
-		float _rotationSpeed = 6.0f;
+		float _moveSpeed = 6.0f;
 
 		//The rate at which the object turns toward its target angle
-		const float _moveSpeed = 5.0f;
+		const float _rotationSpeed = 5.0f;
 
 		//Turn the current angle toward the target angle
 		if (angle > targetAngle[currentTargetAngle]) {
 			// Max/Min clamp the turn so it never overshoots the target. At 5 per time unit, a 90
 			// degree change takes 18 units.
-			angle = Mathf.Max(angle - _moveSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
+			angle = Mathf.Max(angle - _rotationSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		} else if (angle < targetAngle[currentTargetAngle]) {
-			angle = Mathf.Min(angle + _moveSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
+			angle = Mathf.Min(angle + _rotationSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		}
 
 		//Change our angles if the time has passed and the currentTargetAngle is lower than our max angles in our target angle index.
-		angleChangeTimer += FPStage.deltaTime * _rotationSpeed;
+		angleChangeTimer += FPStage.deltaTime * _moveSpeed;
 		// The index stops at the last entry, so the object keeps turning toward the final angle
 		// once the list runs out. targetAngle needs at least 2 entries, because the path starts at
 		// index 1.
@@ -361,10 +361,10 @@ public class LineCutter : FPBaseEnemy {
 		
 		//Set the object's position to our base position and our newly set offset position.
 		position = new Vector2(origin.x + offset.x, origin.y + offset.y);
-		offset += new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad) * _rotationSpeed * FPStage.deltaTime, Mathf.Sin(angle * Mathf.Deg2Rad) * _rotationSpeed * FPStage.deltaTime);
+		offset += new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad) * _moveSpeed * FPStage.deltaTime, Mathf.Sin(angle * Mathf.Deg2Rad) * _moveSpeed * FPStage.deltaTime);
 
 		//Progress the tail sprite trails if the tail sprite timer goes above our distance set, and the current tail array size is lower than its max array size.
-		tailSpriteTimer += FPStage.deltaTime * _rotationSpeed;
+		tailSpriteTimer += FPStage.deltaTime * _moveSpeed;
 		// Every 26 units of path travel, one more tail segment records the head's current position
 		// and angle. The last segment is never filled on the way out, so with 4 tail sprites only
 		// indices 0 to 2 get a stored position.
@@ -387,7 +387,7 @@ public class LineCutter : FPBaseEnemy {
 		}
 
 		//Spawn dig debris near its tip early in the emergence, whenever the dig timer exceeds its limit.
-		digTimer += FPStage.deltaTime * _rotationSpeed;
+		digTimer += FPStage.deltaTime * _moveSpeed;
 		// genericTimer grows by 6 each time unit here, so debris only spawns during roughly the
 		// first 6.7 time units of emergence. digTimer > 5 gives about one piece per 0.83 time
 		// units.
@@ -406,7 +406,7 @@ public class LineCutter : FPBaseEnemy {
 		}
 
 		//Count up the generic timer, end the emerge state if it exceeds the duration
-		genericTimer += FPStage.deltaTime * _rotationSpeed;
+		genericTimer += FPStage.deltaTime * _moveSpeed;
 		if (genericTimer >= duration) {
 			//Reset the generic timer
 			genericTimer = 0;
@@ -548,10 +548,10 @@ public class LineCutter : FPBaseEnemy {
 	//
 	private void State_Retreat() {
 		//The rate at which the object travels back along its path and its timers advance
-		float _rotationSpeed = 12.0f;
+		float _moveSpeed = 12.0f;
 
 		//The rate at which the object turns toward its target angle
-		float _moveSpeed = 10.0f;
+		float _rotationSpeed = 10.0f;
 
 		
 		//Set the tail sprite stuff backwards back to (0, 0) with an initial sprite check, set the current sprite parameters.
@@ -570,10 +570,10 @@ public class LineCutter : FPBaseEnemy {
 
 
 		//Decrement the sprite timer.
-		tailSpriteTimer -= FPStage.deltaTime * _rotationSpeed;
+		tailSpriteTimer -= FPStage.deltaTime * _moveSpeed;
 
 		//Move the offset back along the path, visually placing the object along its path.
-		offset -= new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad) * _rotationSpeed, Mathf.Sin(angle * Mathf.Deg2Rad) * _rotationSpeed);
+		offset -= new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad) * _moveSpeed, Mathf.Sin(angle * Mathf.Deg2Rad) * _moveSpeed);
 		position = new Vector2(origin.x + offset.x, origin.y + offset.y);
 
 		//Decrease the angle change timer, simulating the object moving backwards, seeking the previous direction in the array.
@@ -581,13 +581,13 @@ public class LineCutter : FPBaseEnemy {
 			angleChangeTimer += timeBeforeAngleChange;
 			--currentTargetAngle;
 		}
-		angleChangeTimer -= FPStage.deltaTime * _rotationSpeed;
+		angleChangeTimer -= FPStage.deltaTime * _moveSpeed;
 
 		//Turn the current angle toward the target angle
 		if (angle > targetAngle[currentTargetAngle]) {
-			angle = Mathf.Max(angle - _moveSpeed, targetAngle[currentTargetAngle]);
+			angle = Mathf.Max(angle - _rotationSpeed, targetAngle[currentTargetAngle]);
 		} else if (angle < targetAngle[currentTargetAngle]) {
-			angle = Mathf.Min(angle + _moveSpeed, targetAngle[currentTargetAngle]);
+			angle = Mathf.Min(angle + _rotationSpeed, targetAngle[currentTargetAngle]);
 		}
 
 		
@@ -604,7 +604,7 @@ public class LineCutter : FPBaseEnemy {
 		transform.rotation = Quaternion.Euler(0, 0, angle);
 
 		//Count up the generic timer, end the retreat state if it exceeds the duration
-		genericTimer += FPStage.deltaTime * _rotationSpeed;
+		genericTimer += FPStage.deltaTime * _moveSpeed;
 		// Both the path out and the path back end when genericTimer reaches the same duration.
 		// Because the retreat advances at double rate (12 against 6), it uses half the frames.
 		if (genericTimer >= duration) {

@@ -43,8 +43,8 @@ public class MenuAlbum : MonoBehaviour
 		if (FPStage.objectsRegistered && state != null) state();
 
 		// Eases the album towards y = 0 by a fifth of the gap per frame at frameScale 1.
-		float frameScale = 5 * FPStage.frameScale;
-		transform.localPosition = new Vector3(0, transform.localPosition.y * (frameScale - 1) / frameScale, 0);
+		float ease = 5 * FPStage.frameScale;
+		transform.localPosition = new Vector3(0, transform.localPosition.y * (ease - 1) / ease, 0);
 	}
 
 	void State_Main()

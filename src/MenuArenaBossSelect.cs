@@ -105,12 +105,12 @@ public class MenuArenaBossSelect : MonoBehaviour
 			if (showSlot) {
 				bossList[totalSlots] = (FPHudDigit)Instantiate(pfBossLabel);
 				bossList[totalSlots].transform.parent = bossListPanel.transform;
-				float wrapX = 0;
+				float staggerY = 0;
 				// The middle column sits 40 units lower, which staggers the grid.
-				if (totalSlots % 3 == 1) { wrapX = -40; } 
+				if (totalSlots % 3 == 1) { staggerY = -40; } 
 				// Three columns, 80 units apart. For example, slot 4 lands at x = 84 + 80 = 164, y
 				// = bossPanelYOffset - 80 - 40.
-				bossList[totalSlots].transform.localPosition = new Vector3(84 + ((totalSlots % 3)*80), bossPanelYOffset  - ((totalSlots / 3) * 80) + wrapX, 0);
+				bossList[totalSlots].transform.localPosition = new Vector3(84 + ((totalSlots % 3)*80), bossPanelYOffset  - ((totalSlots / 3) * 80) + staggerY, 0);
 				
 				bossList[totalSlots].SetDigitValue(i+challengeIDOffset-GLOBAL_BOSS_OFFSET);
 				// For the current character's own branch entry, the label shows digit 0 instead of
@@ -269,8 +269,8 @@ public class MenuArenaBossSelect : MonoBehaviour
 		// Text comes from the label's digit value, so a label set to 0 uses paragraph 0 for its
 		// name.
 		if (bossForeshadowed[bossSelection] == false) {
-			int showSlot = bossList[bossSelection].digitValue;
-			bossNames.textMesh.text = FPStage.WrapText(bossNames.paragraph[showSlot], 26);		
+			int nameIndex = bossList[bossSelection].digitValue;
+			bossNames.textMesh.text = FPStage.WrapText(bossNames.paragraph[nameIndex], 26);		
 			textDescription.textMesh.text = textDescription.paragraph[0] + System.Environment.NewLine + FPSaveManager.GetBossHome(internalSpawnID[bossSelection]);
 			if (FPSaveManager.challengeRecord[slotID[bossSelection]] <= 0) {
 				textReward.textMesh.text = FPSaveManager.GetChallengeReward(slotID[bossSelection]).ToString();

@@ -67,13 +67,13 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 		for (int i = 0; i < challengeList.Length; i++) {
 			bool showSlot = true;
 			
-			bool additionalReq = false;
+			bool isUnlocked = false;
 			// A requirement of -1 means unlocked; otherwise the entry unlocks once the referenced
 			// time record is above zero. Locked entries are still listed, but without a name.
 			if (challengeUnlockRequirement[i] == -1 || debug) { 
-				additionalReq = true;
+				isUnlocked = true;
 			} else if (FPSaveManager.timeRecord[challengeUnlockRequirement[i]] > 0) { 
-				additionalReq = true;
+				isUnlocked = true;
 			}
 			
 			//if disabled, remove the slot
@@ -90,7 +90,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 				SuperTextMesh stm = challengeList[i].GetComponent<SuperTextMesh>();
 				FPHudDigit d = challengeList[i].GetComponentInChildren<FPHudDigit>();
 				
-				if (additionalReq) {
+				if (isUnlocked) {
 					challengeUnlocked[i] = true;
 					if (t != null) {
 						// Names use index i + challengeIDOffset - 1, while records use i +

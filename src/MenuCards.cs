@@ -246,7 +246,7 @@ public class MenuCards : MonoBehaviour
     {
         // The top center card is the earth card just played, since PlayCard already wrote it at
         // centerStackSize.
-        int centerElementID = elementStacks[STACK_EARTH].cardID[centerStackSize];
+        int centerCardID = elementStacks[STACK_EARTH].cardID[centerStackSize];
 
         //handle selected or unselected color
         for (int k = 0; k < elementStacks.Length; k++)
@@ -255,7 +255,7 @@ public class MenuCards : MonoBehaviour
             {
                 for (int h = 0; h < elementStacks[k].cardID.Length; h++)
                 {
-                    if (((elementStacks[k].cardID[h] % 9) == (centerElementID % 9)) && (elementStacks[k].cardObj[h] != null))
+                    if (((elementStacks[k].cardID[h] % 9) == (centerCardID % 9)) && (elementStacks[k].cardObj[h] != null))
                     {
                         elementStacks[k].cardObj[h].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1);
                     }
