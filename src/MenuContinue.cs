@@ -45,7 +45,7 @@ public class MenuContinue : MonoBehaviour {
 	private float		genericTimer;
 	private float 		flashTimer;
 	
-	private int 			cr;
+	private int 			displayedCrystals;
 	private int 			tallyTimer;
 	private int 			moneyPool;
 	private int 			price;
@@ -159,12 +159,12 @@ public class MenuContinue : MonoBehaviour {
 
 		if (pfTotalCrystals != null) {
 			// The shown tally only counts down; a rise in moneyPool snaps it up at once.
-			if (cr < moneyPool) 		cr = moneyPool;
-			else if (cr > moneyPool) 	{
+			if (displayedCrystals < moneyPool) 		displayedCrystals = moneyPool;
+			else if (displayedCrystals > moneyPool) 	{
 				// Counts down by a twentieth of the gap, at least 1, so large spends roll quickly
 				// and end one at a time. Spending 500 moves 25 the first frame.
-				int gap = Mathf.Max((cr - moneyPool)/20, 1);
-				cr = Mathf.Max(cr - gap, moneyPool);
+				int gap = Mathf.Max((displayedCrystals - moneyPool)/20, 1);
+				displayedCrystals = Mathf.Max(displayedCrystals - gap, moneyPool);
 				tallyTimer += gap;
 				// A tick sound plays each time more than 5 crystals have rolled.
 				if (tallyTimer > 5) {
@@ -172,7 +172,7 @@ public class MenuContinue : MonoBehaviour {
 					FPAudio.PlaySfx(13);
 				}
 			}
-			pfTotalCrystals.GetComponent<TextMesh>().text = ""+cr;
+			pfTotalCrystals.GetComponent<TextMesh>().text = ""+displayedCrystals;
 		}
 
 		// While flashTimer runs, the price tag uses the flash material, then returns to the normal
@@ -358,7 +358,7 @@ public class MenuContinue : MonoBehaviour {
 		if (genericTimer < 30) {
 			// The timer only runs once the crystal tally has finished rolling, so the wait starts
 			// after the count settles.
-			if (cr == moneyPool) genericTimer += FPStage.deltaTime;
+			if (displayedCrystals == moneyPool) genericTimer += FPStage.deltaTime;
 		} else if (sceneToLoad != "MainMenu") {
 			FPScreenTransition screenTransition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
 			screenTransition.transitionType = FPTransitionTypes.WIPE;

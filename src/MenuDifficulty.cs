@@ -127,9 +127,9 @@ public class MenuDifficulty : MonoBehaviour
 	// Update menu positions
 	private void UpdateMenuPosition()
 	{
-		// framePow5 sets the easing divisor; each call moves 1/framePow5 of the remaining
+		// ease sets the easing divisor; each call moves 1/ease of the remaining
 		// distance, about a fifth per frame at frameScale 1.
-		float framePow5 = 5 * FPStage.frameScale;
+		float ease = 5 * FPStage.frameScale;
 
 		// Highlight the selected option
 		for (int i = 0; i < buttonCount; i++)
@@ -241,7 +241,7 @@ public class MenuDifficulty : MonoBehaviour
 		}
 
 		// Eases the panel back toward its start, so it slides down after leaving State_ItemPanel.
-		itemPanel.transform.localPosition = new Vector2((itemPanel.transform.localPosition.x * (framePow5 - 1) + itemPanelStart.x) / framePow5, (itemPanel.transform.localPosition.y * (framePow5 - 1) + itemPanelStart.y) / framePow5);
+		itemPanel.transform.localPosition = new Vector2((itemPanel.transform.localPosition.x * (ease - 1) + itemPanelStart.x) / ease, (itemPanel.transform.localPosition.y * (ease - 1) + itemPanelStart.y) / ease);
 	}
 
 	private int GetItemPos(FPPowerup item)
@@ -305,10 +305,10 @@ public class MenuDifficulty : MonoBehaviour
 	// Normal state
 	private void State_Main ()
 	{
-		float framePow5 = 5 * FPStage.frameScale;
+		float ease = 5 * FPStage.frameScale;
 
 		// Shift into position
-		transform.position = new Vector3(transform.position.x, transform.position.y * (framePow5 - 1) / framePow5, transform.position.z);
+		transform.position = new Vector3(transform.position.x, transform.position.y * (ease - 1) / ease, transform.position.z);
 
 		int itemSelectionStart = 0;
 		// The main screen cycles options 0 to 4; 5 and up belong to the item screen.
@@ -456,10 +456,10 @@ public class MenuDifficulty : MonoBehaviour
 
 	private void State_ItemSelect()
 	{
-		float framePow5 = 5 * FPStage.frameScale;
+		float ease = 5 * FPStage.frameScale;
 
 		// Shift into position
-		transform.position = new Vector3(transform.position.x, transform.position.y * (framePow5 - 1) / framePow5, transform.position.z);
+		transform.position = new Vector3(transform.position.x, transform.position.y * (ease - 1) / ease, transform.position.z);
 		
 		// The item screen cycles options 5 to 8.
 		int itemSelectionStart = 5;
@@ -590,10 +590,10 @@ public class MenuDifficulty : MonoBehaviour
 
 	private void State_ItemPanel()
 	{
-		float framePow5 = 5 * FPStage.frameScale;
+		float ease = 5 * FPStage.frameScale;
 
 		// Item panel
-		itemPanel.transform.localPosition = new Vector2((itemPanel.transform.localPosition.x * (framePow5 - 1) + itemPanelEnd.x) / framePow5, (itemPanel.transform.localPosition.y * (framePow5 - 1) + itemPanelEnd.y) / framePow5);
+		itemPanel.transform.localPosition = new Vector2((itemPanel.transform.localPosition.x * (ease - 1) + itemPanelEnd.x) / ease, (itemPanel.transform.localPosition.y * (ease - 1) + itemPanelEnd.y) / ease);
 
 		// Set cursor position
 		pfItemPanelCursor.transform.localPosition = new Vector3(itemSelection * 32 - 216, -32, -1);
@@ -816,10 +816,10 @@ public class MenuDifficulty : MonoBehaviour
 	// Wait for level select to open before disappearing
 	private void State_WaitForMenu ()
 	{
-		float framePow5 = 5 * FPStage.frameScale;
+		float ease = 5 * FPStage.frameScale;
 
 		// Shift down
-		transform.position = new Vector3(transform.position.x, (transform.position.y * (framePow5 - 1) - 360) / framePow5, transform.position.z);
+		transform.position = new Vector3(transform.position.x, (transform.position.y * (ease - 1) - 360) / ease, transform.position.z);
 		
 		// Comes back once the next menu has destroyed itself.
 		if (targetMenu == null)
@@ -841,10 +841,10 @@ public class MenuDifficulty : MonoBehaviour
 	// End menu
 	private void State_Exit()
 	{
-		float framePow5 = 5 * FPStage.frameScale;
+		float ease = 5 * FPStage.frameScale;
 
 		// Shift down
-		transform.position = new Vector3(transform.position.x, (transform.position.y * (framePow5 - 1) - 360) / framePow5, transform.position.z);
+		transform.position = new Vector3(transform.position.x, (transform.position.y * (ease - 1) - 360) / ease, transform.position.z);
 		
 		// This timer advances by frameScale, not deltaTime as in State_Go.
 		genericTimer += FPStage.frameScale;

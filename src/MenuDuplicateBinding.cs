@@ -180,7 +180,7 @@ public class MenuDuplicateBinding : MonoBehaviour
             return;
         }
 
-        StringBuilder debugLog = new StringBuilder();
+        StringBuilder promptText = new StringBuilder();
         // Multiple mode text leaves out the contested command, since there is more than one, and
         // uses paragraph 5 instead of 3 and 4.
         if (duplicationCountMultiple) //hide first option
@@ -198,14 +198,14 @@ public class MenuDuplicateBinding : MonoBehaviour
                 optionButtons[i].start = new Vector2(optionButtons[i].start.x, optionButtonOriginalStartY[i] + SINGLE_MultipleModeOptionsYShift);
                 optionButtons[i].gameObject.transform.localPosition = new Vector3(optionButtons[i].gameObject.transform.localPosition.x, optionButtonOriginalStartY[i] + SINGLE_MultipleModeOptionsYShift, optionButtons[i].gameObject.transform.localPosition.z);
             }
-            debugLog.AppendLine(textAfterInput.paragraph[0]);
-            debugLog.Append(textAfterInput.paragraph[1]);
-            debugLog.AppendLine(targetBindCommand);
-            debugLog.AppendLine(textAfterInput.paragraph[2]);
-            debugLog.AppendLine(textAfterInput.paragraph[5]);
-            debugLog.AppendLine(textAfterInput.paragraph[6]);
-            textAfterInput.textMesh.text = debugLog.ToString();
-            debugLog.Remove(0, debugLog.Length);
+            promptText.AppendLine(textAfterInput.paragraph[0]);
+            promptText.Append(textAfterInput.paragraph[1]);
+            promptText.AppendLine(targetBindCommand);
+            promptText.AppendLine(textAfterInput.paragraph[2]);
+            promptText.AppendLine(textAfterInput.paragraph[5]);
+            promptText.AppendLine(textAfterInput.paragraph[6]);
+            textAfterInput.textMesh.text = promptText.ToString();
+            promptText.Remove(0, promptText.Length);
         }
         else
         {
@@ -215,16 +215,16 @@ public class MenuDuplicateBinding : MonoBehaviour
                 optionButtons[i].start = new Vector2(optionButtons[i].start.x, optionButtonOriginalStartY[i]);
                 optionButtons[i].gameObject.transform.localPosition = new Vector3(optionButtons[i].gameObject.transform.localPosition.x, optionButtonOriginalStartY[i], optionButtons[i].gameObject.transform.localPosition.z);
             }
-            debugLog.AppendLine(textAfterInput.paragraph[0]);
-            debugLog.Append(textAfterInput.paragraph[1]);
-            debugLog.AppendLine(targetBindCommand);
-            debugLog.AppendLine(textAfterInput.paragraph[2]);
-            debugLog.Append(textAfterInput.paragraph[3]);
-            debugLog.Append(contestedCommand);
-            debugLog.AppendLine(textAfterInput.paragraph[4]);
-            debugLog.AppendLine(textAfterInput.paragraph[6]);
-            textAfterInput.textMesh.text = debugLog.ToString();
-            debugLog.Remove(0, debugLog.Length);
+            promptText.AppendLine(textAfterInput.paragraph[0]);
+            promptText.Append(textAfterInput.paragraph[1]);
+            promptText.AppendLine(targetBindCommand);
+            promptText.AppendLine(textAfterInput.paragraph[2]);
+            promptText.Append(textAfterInput.paragraph[3]);
+            promptText.Append(contestedCommand);
+            promptText.AppendLine(textAfterInput.paragraph[4]);
+            promptText.AppendLine(textAfterInput.paragraph[6]);
+            textAfterInput.textMesh.text = promptText.ToString();
+            promptText.Remove(0, promptText.Length);
         }
 
         textOptionDescription.textMesh.text = textOptionDescription.paragraph[selectedOption];

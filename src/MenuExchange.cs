@@ -27,7 +27,7 @@ public class MenuExchange : MonoBehaviour
     private int buttonCount;
     private float genericTimer;
     private float flashTimer;
-    private int cr;
+    private int displayedCount;
     private int tallyTimer;
     private int moneyPool;
     private SpriteRenderer[] particles;
@@ -105,7 +105,7 @@ public class MenuExchange : MonoBehaviour
 
     private void UpdateMenuPosition()
     {
-        float frameScale = 5 * FPStage.frameScale;
+        float ease = 5 * FPStage.frameScale;
         for (int i = 0; i < buttonCount; i++) {
             if (i == menuSelection) {
                 cursor.transform.position = new Vector3(menuOptions[i].transform.position.x - 32, menuOptions[i].transform.position.y, menuOptions[i].transform.position.z);
@@ -116,7 +116,7 @@ public class MenuExchange : MonoBehaviour
             }
         }
         // Eases y toward 0, closing a fifth of the gap per frame at frameScale 1.
-        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y * (frameScale - 1.0f) / frameScale, transform.localPosition.z);
+        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y * (ease - 1.0f) / ease, transform.localPosition.z);
         if (state == State_Main) {
             //Handle money display
             goldGemCounter.textMesh.text = FPSaveManager.totalGoldGems.ToString();
@@ -219,7 +219,7 @@ public class MenuExchange : MonoBehaviour
                 case 0:
                     if (FPSaveManager.totalCrystals >= itemRequirements[menuSelection]) {
                         continueExchange = true;
-                        cr = FPSaveManager.totalCrystals;
+                        displayedCount = FPSaveManager.totalCrystals;
                         FPSaveManager.totalCrystals -= itemRequirements[menuSelection];
                         currentExchangeType = TYPE_CRYSTAL;
                     }
@@ -231,7 +231,7 @@ public class MenuExchange : MonoBehaviour
                 case 1:
                     if (FPSaveManager.totalCores >= itemRequirements[menuSelection]) {
                         continueExchange = true;
-                        cr = FPSaveManager.totalCores;
+                        displayedCount = FPSaveManager.totalCores;
                         FPSaveManager.totalCores -= itemRequirements[menuSelection];
                         currentExchangeType = TYPE_CORE;
                     }
@@ -243,7 +243,7 @@ public class MenuExchange : MonoBehaviour
                 case 2:
                     if (FPSaveManager.totalTiks >= itemRequirements[menuSelection]) {
                         continueExchange = true;
-                        cr = FPSaveManager.totalTiks;
+                        displayedCount = FPSaveManager.totalTiks;
                         FPSaveManager.totalTiks -= itemRequirements[menuSelection];
                         currentExchangeType = TYPE_TIK;
                     }
@@ -255,7 +255,7 @@ public class MenuExchange : MonoBehaviour
                 case 3:
                     if (FPSaveManager.totalShades >= itemRequirements[menuSelection]) {
                         continueExchange = true;
-                        cr = FPSaveManager.totalShades;
+                        displayedCount = FPSaveManager.totalShades;
                         FPSaveManager.totalShades -= itemRequirements[menuSelection];
                         currentExchangeType = TYPE_SHADE;
                     }
@@ -267,7 +267,7 @@ public class MenuExchange : MonoBehaviour
                 case 4:
                     if (FPSaveManager.totalFlowers >= itemRequirements[menuSelection]) {
                         continueExchange = true;
-                        cr = FPSaveManager.totalFlowers;
+                        displayedCount = FPSaveManager.totalFlowers;
                         FPSaveManager.totalFlowers -= itemRequirements[menuSelection];
                         currentExchangeType = TYPE_FLOWER;
                     }
@@ -282,11 +282,11 @@ public class MenuExchange : MonoBehaviour
             if (FPSaveManager.totalGoldGems >= 99) {
                 if (continueExchange) {
                     switch (currentExchangeType) {
-                        case TYPE_CRYSTAL: FPSaveManager.totalCrystals = cr; break;
-                        case TYPE_CORE: FPSaveManager.totalCores = cr; break;
-                        case TYPE_TIK: FPSaveManager.totalTiks = cr; break;
-                        case TYPE_SHADE: FPSaveManager.totalShades = cr; break;
-                        case TYPE_FLOWER: FPSaveManager.totalFlowers = cr; break;
+                        case TYPE_CRYSTAL: FPSaveManager.totalCrystals = displayedCount; break;
+                        case TYPE_CORE: FPSaveManager.totalCores = displayedCount; break;
+                        case TYPE_TIK: FPSaveManager.totalTiks = displayedCount; break;
+                        case TYPE_SHADE: FPSaveManager.totalShades = displayedCount; break;
+                        case TYPE_FLOWER: FPSaveManager.totalFlowers = displayedCount; break;
                     }
                 }
                 continueExchange = false;
@@ -296,9 +296,9 @@ public class MenuExchange : MonoBehaviour
                 // Reusing genericTimer as the particle radius also blocks confirm input until the
                 // animation resets it.
                 genericTimer = PARTICLE_DISTANCE;
-                // cr keeps the count from before the trade, and moneyPool is the count after it.
+                // displayedCount keeps the count from before the trade, and moneyPool is the count after it.
                 // State_Exchange animates the display from one to the other.
-                moneyPool = cr - itemRequirements[menuSelection];
+                moneyPool = displayedCount - itemRequirements[menuSelection];
                 SpawnParticles(menuSelection, itemRequirements[menuSelection]);
                 cursor.optionSelected = true;
                 state = State_Exchange;
@@ -318,16 +318,16 @@ public class MenuExchange : MonoBehaviour
     {
         // Snaps the displayed count up to the new total when it is below it, so the tally only
         // ever counts down.
-        if (cr < moneyPool) {
-            cr = moneyPool;
+        if (displayedCount < moneyPool) {
+            displayedCount = moneyPool;
         }
-        else if (cr > moneyPool) {
+        else if (displayedCount > moneyPool) {
             // Counts down by a twentieth of the gap, at least 1, so large stocks drain quickly but
             // the tally always ends. Example: a gap of 100 drops 5 this frame, a gap of 10 drops
             // 1.
-            int amountWasted = Mathf.Max((cr - moneyPool) / 20, 1);
-            cr = Mathf.Max(cr - amountWasted, moneyPool);
-            tallyTimer += amountWasted;
+            int step = Mathf.Max((displayedCount - moneyPool) / 20, 1);
+            displayedCount = Mathf.Max(displayedCount - step, moneyPool);
+            tallyTimer += step;
 
             // Plays the tick sound once for every six or more items drained, rather than on every
             // frame.
@@ -336,7 +336,7 @@ public class MenuExchange : MonoBehaviour
                 FPAudio.PlaySfx(13);
             }
         }
-        itemCounter[menuSelection].textMesh.text = cr.ToString() + "/" + itemRequirements[menuSelection];
+        itemCounter[menuSelection].textMesh.text = displayedCount.ToString() + "/" + itemRequirements[menuSelection];
         // genericTimer starts at PARTICLE_DISTANCE (200) and drops 3 per unit of deltaTime, so it
         // reaches 0 after about 67 units. It is both the ring radius and the end-of-exchange
         // trigger.
@@ -349,11 +349,11 @@ public class MenuExchange : MonoBehaviour
             // particles are fully opaque from distance 40 on.
             float distance = -genericTimer + (PARTICLE_DISTANCE);
             particles[i].color = new Color(1.0f, 1.0f, 1.0f, distance * 0.025f);
-            float spacing = distance * 0.01f;
+            float spinFactor = distance * 0.01f;
             // Particles are spaced evenly around a circle of radius genericTimer. The spin angle
             // is distance squared times 0.01, so the ring turns faster as it closes in. Example:
             // with 4 particles they sit 90 degrees apart.
-            particles[i].transform.localPosition = new Vector3(Mathf.Sin(Mathf.Deg2Rad * ((distance * spacing) + (i * (360.0f / particleAmount)))) * genericTimer, Mathf.Cos(Mathf.Deg2Rad * ((distance * spacing) + (i * (360.0f / particleAmount)))) * genericTimer, 0);
+            particles[i].transform.localPosition = new Vector3(Mathf.Sin(Mathf.Deg2Rad * ((distance * spinFactor) + (i * (360.0f / particleAmount)))) * genericTimer, Mathf.Cos(Mathf.Deg2Rad * ((distance * spinFactor) + (i * (360.0f / particleAmount)))) * genericTimer, 0);
             if (genericTimer <= 0) {
                 // Moves finished particles far off screen instead of disabling them, so the pool
                 // can be reused by the next trade.
@@ -385,9 +385,9 @@ public class MenuExchange : MonoBehaviour
 
     public void State_Exit()
     {
-        float frameScale = 5 * FPStage.frameScale;
+        float ease = 5 * FPStage.frameScale;
         // Eases y toward -360 to slide the menu out, and destroys it after 30 time units.
-        transform.localPosition = new Vector3(transform.localPosition.x, (transform.localPosition.y * (frameScale - 1) - 360) / frameScale, transform.localPosition.z);
+        transform.localPosition = new Vector3(transform.localPosition.x, (transform.localPosition.y * (ease - 1) - 360) / ease, transform.localPosition.z);
         genericTimer += FPStage.deltaTime;
         if (genericTimer > 30.0f) {
             Destroy(gameObject);

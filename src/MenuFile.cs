@@ -118,22 +118,22 @@ public class MenuFile : MonoBehaviour {
 		int activeItemSet = 0;								// Current item set
 		byte gameClear = 0;
 		
-		// Save file's date modified
-		DateTime lastModified;
-		bool timeHasError;
-		bool timeHasClockError;
+		// Current date and time (used as the file date for debug data)
+		DateTime currentDateTime;
+		bool gotDateTime;
+		bool gotLocalTimeZone;
 		// Both out flags are tested true before the date parts are used; when a flag is false the
 		// matching parts stay -1 and the panel shows "????/??/??" or omits the time.
-		lastModified = FPCommon.GetCurrentDateTime (out timeHasError, out timeHasClockError);
+		currentDateTime = FPCommon.GetCurrentDateTime (out gotDateTime, out gotLocalTimeZone);
 		
 		// Create Y/M/D variables for references in display
-		int int_Y = timeHasError? lastModified.Year : -1;
-		int int_M = timeHasError? lastModified.Month : -1;
-		int int_D = timeHasError? lastModified.Day : -1;
-		// Hour, minute and second need both flags; the date alone needs only timeHasError.
-		int int_H = (timeHasError && timeHasClockError)? lastModified.Hour : -1;
-		int int_m = (timeHasError && timeHasClockError)? lastModified.Minute : -1;
-		int int_s = (timeHasError && timeHasClockError)? lastModified.Second : -1;
+		int int_Y = gotDateTime? currentDateTime.Year : -1;
+		int int_M = gotDateTime? currentDateTime.Month : -1;
+		int int_D = gotDateTime? currentDateTime.Day : -1;
+		// Hour, minute and second need both flags; the date alone needs only gotDateTime.
+		int int_H = (gotDateTime && gotLocalTimeZone)? currentDateTime.Hour : -1;
+		int int_m = (gotDateTime && gotLocalTimeZone)? currentDateTime.Minute : -1;
+		int int_s = (gotDateTime && gotLocalTimeZone)? currentDateTime.Second : -1;
 		
 		// Load method retrievers
 		bool useErrorIndicator = false;
@@ -224,12 +224,12 @@ public class MenuFile : MonoBehaviour {
 			activeItemSet = debugActiveItemSet;
 			// Debug data has no stored file date, so the current date and time are used, under the
 			// same flag rules as above.
-			int_Y = timeHasError? lastModified.Year : -1;
-			int_M = timeHasError? lastModified.Month : -1;
-			int_D = timeHasError? lastModified.Day : -1;
-			int_H = (timeHasError && timeHasClockError)? lastModified.Hour : -1;
-			int_m = (timeHasError && timeHasClockError)? lastModified.Minute : -1;
-			int_s = (timeHasError && timeHasClockError)? lastModified.Second : -1;
+			int_Y = gotDateTime? currentDateTime.Year : -1;
+			int_M = gotDateTime? currentDateTime.Month : -1;
+			int_D = gotDateTime? currentDateTime.Day : -1;
+			int_H = (gotDateTime && gotLocalTimeZone)? currentDateTime.Hour : -1;
+			int_m = (gotDateTime && gotLocalTimeZone)? currentDateTime.Minute : -1;
+			int_s = (gotDateTime && gotLocalTimeZone)? currentDateTime.Second : -1;
 			gameClear = debugGameClear;
 		}
 		

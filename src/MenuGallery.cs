@@ -66,10 +66,10 @@ public class MenuGallery : MonoBehaviour {
         if(FPStage.state != FPStageState.STATE_PAUSED) FPStage.UpdateMenuInput(false);
         if(FPStage.objectsRegistered && state != null) state();
 
-        float frameScale      = 5 * FPStage.frameScale;
+        float ease            = 5 * FPStage.frameScale;
         // Eases the panel towards y = 0 by a fifth of the gap per frame at frameScale 1, e.g. 100
         // becomes 80.
-        float currentPosition = transform.localPosition.y * (frameScale - 1) / frameScale;
+        float currentPosition = transform.localPosition.y * (ease - 1) / ease;
         transform.localPosition = new Vector3(0, currentPosition, 0);
     }
 

@@ -41,7 +41,7 @@ public class MenuGameMode : MonoBehaviour {
     }
 
     void UpdateMenuPosition() {
-        float frameScale = 5 * FPStage.frameScale;
+        float ease = 5 * FPStage.frameScale;
         for(int i = 0; i < buttonCount; i++) {
             if(i == menuSelection) {
                 cursor.transform.position = new Vector3(menuOptions[i].transform.position.x - 32, menuOptions[i].transform.position.y, menuOptions[i].transform.position.z);
@@ -50,7 +50,7 @@ public class MenuGameMode : MonoBehaviour {
             else
                 menuOptions[i].selected = false;
         }
-        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y * (frameScale - 1) / frameScale, transform.localPosition.z);
+        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y * (ease - 1) / ease, transform.localPosition.z);
     }
 	
 	void Update () {
@@ -172,9 +172,9 @@ public class MenuGameMode : MonoBehaviour {
     void State_WaitForMenu() {
 
         // Scroll
-        float frameScale      = 5 * FPStage.frameScale;
+        float ease            = 5 * FPStage.frameScale;
         // Eases the menu towards y = 360 while the child menu is open.
-        float currentPosition = (transform.localPosition.y * (frameScale - 1) + 360) / frameScale;
+        float currentPosition = (transform.localPosition.y * (ease - 1) + 360) / ease;
         transform.localPosition = new Vector3(transform.localPosition.x, currentPosition, transform.localPosition.z);
 
         // Return to main state

@@ -57,7 +57,7 @@ public class MenuMain : MonoBehaviour
 
     void UpdateMenuPosition()
     {
-        float frameScale = 5f * FPStage.frameScale;
+        float ease = 5f * FPStage.frameScale;
         for (int i = 0; i < buttonCount; i++)
         {
             if (i == menuSelection)
@@ -75,10 +75,10 @@ public class MenuMain : MonoBehaviour
 
         for (int i = 0; i < panels.Length; i++)
         {
-            // Each frame moves every panel 1/frameScale of the way back toward local origin. With
-            // frameScale 5 a panel at x=100 goes to 80, then 64, easing in without overshoot.
-            panels[i].transform.localPosition = new Vector3(panels[i].transform.localPosition.x * (frameScale - 1)/ frameScale,
-                 panels[i].transform.localPosition.y * (frameScale - 1) / frameScale, panels[i].transform.localPosition.z);
+            // Each frame moves every panel 1/ease of the way back toward local origin. With
+            // ease 5 a panel at x=100 goes to 80, then 64, easing in without overshoot.
+            panels[i].transform.localPosition = new Vector3(panels[i].transform.localPosition.x * (ease - 1)/ ease,
+                 panels[i].transform.localPosition.y * (ease - 1) / ease, panels[i].transform.localPosition.z);
         }
     }
     
@@ -333,14 +333,14 @@ public class MenuMain : MonoBehaviour
     void State_WaitForMenu()
     {
         //UPDATE THE TRANSITION!
-        float frameScale = 10f * FPStage.frameScale;
+        float ease = 10f * FPStage.frameScale;
         // The top panel eases toward y=360 and the bottom toward y=-240, sliding them off screen
         // while a sub-menu is open. Once this state ends, UpdateMenuPosition pulls them back
         // toward the origin.
-        panels[PANEL_TOP].transform.localPosition = new Vector3(panels[PANEL_TOP].transform.localPosition.x * (frameScale - 1) / frameScale,
-            (panels[PANEL_TOP].transform.localPosition.y * (frameScale - 1) + 360f) / frameScale, panels[PANEL_TOP].transform.localPosition.z);
-        panels[PANEL_BOTTOM].transform.localPosition = new Vector3(panels[PANEL_BOTTOM].transform.localPosition.x * (frameScale - 1) / frameScale,
-             (panels[PANEL_BOTTOM].transform.localPosition.y * (frameScale - 1) - 240f) / frameScale, panels[PANEL_BOTTOM].transform.localPosition.z);
+        panels[PANEL_TOP].transform.localPosition = new Vector3(panels[PANEL_TOP].transform.localPosition.x * (ease - 1) / ease,
+            (panels[PANEL_TOP].transform.localPosition.y * (ease - 1) + 360f) / ease, panels[PANEL_TOP].transform.localPosition.z);
+        panels[PANEL_BOTTOM].transform.localPosition = new Vector3(panels[PANEL_BOTTOM].transform.localPosition.x * (ease - 1) / ease,
+             (panels[PANEL_BOTTOM].transform.localPosition.y * (ease - 1) - 240f) / ease, panels[PANEL_BOTTOM].transform.localPosition.z);
 
         //LEAVE ONCE THE TARGET MENU HAS CLOSED!
         if (targetMenu == null)

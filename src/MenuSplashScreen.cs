@@ -37,7 +37,7 @@ public class MenuSplashScreen : MonoBehaviour
 	float sparkleTimer = 99f;
 	Vector3 logoVelocity;
 	Vector3 characterVelocity;
-	bool flag;
+	bool huhPlayed;
 	
 	const int STATE_WARNING = 0;
 	const int STATE_INIT = 1;
@@ -179,9 +179,9 @@ public class MenuSplashScreen : MonoBehaviour
 				else if (timer > 20f)
 				{
 					characterAnimator.Play("Surprised");
-					if (!flag)
+					if (!huhPlayed)
 					{
-						flag = true;
+						huhPlayed = true;
 						voiceChannel.PlayOneShot(vaHuh);
 					}
 				}
@@ -191,10 +191,10 @@ public class MenuSplashScreen : MonoBehaviour
 			case STATE_LOOK:
 				if (timer > 60)
 				{
-					// flag was set in STATE_GO_TO_CENTER; clearing it here plays the scream once.
-					if (flag)
+					// huhPlayed was set in STATE_GO_TO_CENTER; clearing it here plays the scream once.
+					if (huhPlayed)
 					{
-						flag = false;
+						huhPlayed = false;
 						voiceChannel.PlayOneShot(vaScream);
 					}
 					characterAnimator.Play("Scream");

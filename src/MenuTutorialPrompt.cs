@@ -114,15 +114,15 @@ public class MenuTutorialPrompt : MonoBehaviour {
             state = new FPObjectState(State_Move);
         }
 
-        float frameScale      = 5 * FPStage.frameScale;
-        float currentPosition = transform.position.y * (frameScale - 1) / frameScale;
+        float ease            = 5 * FPStage.frameScale;
+        float currentPosition = transform.position.y * (ease - 1) / ease;
         transform.position = new Vector3(transform.position.x, currentPosition, transform.position.z);
     }
 
     void State_Move() {
-        float frameScale      = 5 * FPStage.frameScale;
+        float ease            = 5 * FPStage.frameScale;
         // Eases the prompt towards y = 360, moving it off screen.
-        float currentPosition = (transform.position.y * (frameScale - 1) + 360) / frameScale;
+        float currentPosition = (transform.position.y * (ease - 1) + 360) / ease;
         transform.position = new Vector3(transform.position.x, currentPosition, transform.position.z);
     }
 }

@@ -838,7 +838,7 @@ public class MenuWorldMap : MonoBehaviour {
 		// frame, so every road takes the same distance-scaled time. Example: speed 4 over a
 		// 200-unit road adds 0.02 per frame, reaching 1 after 50 frames at deltaTime 1. A
 		// zero-length road divides by zero.
-		float duration = playerWalkSpeed / distance;
+		float progressPerFrame = playerWalkSpeed / distance;
 		
 		Vector3 targetPosition = new Vector3(0, 0, 0);
 		
@@ -846,7 +846,7 @@ public class MenuWorldMap : MonoBehaviour {
 		
 		// movementTimer is the 0..1 interpolation factor between startPoint and endPoint; clamping
 		// keeps the icon from overshooting the destination.
-		movementTimer = Mathf.Min(Mathf.Max(movementTimer + duration * FPStage.deltaTime, 0), 1);
+		movementTimer = Mathf.Min(Mathf.Max(movementTimer + progressPerFrame * FPStage.deltaTime, 0), 1);
 		
 		targetPosition.x = startPoint.x * (1 - movementTimer) + endPoint.x * movementTimer;
 		targetPosition.y = startPoint.y * (1 - movementTimer) + endPoint.y * movementTimer;

@@ -193,7 +193,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 	void UpdateMenuPosition()
 	{
 		//Get reference for clip
-		float frameScale = 5f * FPStage.frameScale;
+		float ease = 5f * FPStage.frameScale;
 
 		//Move Cursor
 		for (int i = 0; i < buttonCount; i++)
@@ -210,7 +210,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 		}
 
 		//Slide back into place
-		transform.position = new Vector3(transform.position.x, transform.position.y * (frameScale - 1f) / frameScale, transform.position.z);
+		transform.position = new Vector3(transform.position.x, transform.position.y * (ease - 1f) / ease, transform.position.z);
 	}
 
 	//Update
@@ -647,10 +647,10 @@ public class MenuWorldMapConfirm : MonoBehaviour
 	void State_WaitForMenu()
 	{
 		//Get reference for clip
-		float frameScale = 5f * FPStage.frameScale;
+		float ease = 5f * FPStage.frameScale;
 
 		//Refresh
-		transform.localPosition = new Vector3(transform.localPosition.x, (transform.localPosition.y * (frameScale - 1f) + 360f) / frameScale, transform.localPosition.z);
+		transform.localPosition = new Vector3(transform.localPosition.x, (transform.localPosition.y * (ease - 1f) + 360f) / ease, transform.localPosition.z);
 
 		if(targetMenu == null)
 		{

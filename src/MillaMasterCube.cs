@@ -111,12 +111,12 @@ public class MillaMasterCube : FPBaseObject
             // floatStep wraps at 360 and drives a ±4 vertical bob.
             floatStep = (floatStep + FPStage.deltaTime * 2f) % 360;
 
-            float FRAMERATE = 5f * FPStage.frameScale;
+            float ease = 5f * FPStage.frameScale;
 
-            // Eases 1/FRAMERATE of the way to the target. At frameScale 1 that is 4/5 old plus 1/5
+            // Eases 1/ease of the way to the target. At frameScale 1 that is 4/5 old plus 1/5
             // target, so the cube moves more slowly at a higher frameScale.
-            position.x = ((position.x * ((float)FRAMERATE - 1)) + targetX) / (float)FRAMERATE;
-            position.y = ((position.y * ((float)FRAMERATE - 1)) + targetY) / (float)FRAMERATE;
+            position.x = ((position.x * ((float)ease - 1)) + targetX) / (float)ease;
+            position.y = ((position.y * ((float)ease - 1)) + targetY) / (float)ease;
 
             // A cube over 1000 units from its owner, for example after a teleport, snaps straight
             // to the target.

@@ -127,10 +127,10 @@ public class NeeraIceWall : FPBase360
         {
             sparkleTimer = 0;
 
-            float sparkleAngle = UnityEngine.Random.Range(0.0f, 40.0f);
+            float sparkleDistance = UnityEngine.Random.Range(0.0f, 40.0f);
             // The sparkle is placed up to 40 units along the ground normal (sin, cos of
             // groundAngle), plus up to 10 units of jitter on each axis.
-            Sparkle sparkle = (Sparkle)FPStage.CreateStageObject(Sparkle.classID, transform.position.x + Mathf.Sin(Mathf.Deg2Rad * groundAngle) * sparkleAngle + UnityEngine.Random.Range(-10.0f, 10.0f), transform.position.y + Mathf.Cos(Mathf.Deg2Rad * groundAngle) * sparkleAngle + UnityEngine.Random.Range(-10.0f, 10.0f));
+            Sparkle sparkle = (Sparkle)FPStage.CreateStageObject(Sparkle.classID, transform.position.x + Mathf.Sin(Mathf.Deg2Rad * groundAngle) * sparkleDistance + UnityEngine.Random.Range(-10.0f, 10.0f), transform.position.y + Mathf.Cos(Mathf.Deg2Rad * groundAngle) * sparkleDistance + UnityEngine.Random.Range(-10.0f, 10.0f));
             sparkle.spriteRenderer.sprite = null;
         }
 

@@ -141,23 +141,23 @@ public class FPMovingPlatform : FPBaseObject {
 				from.z = 0;
 				to.z = 0;
 
-				float vel = 0;
+				float peakHeight = 0;
 				// Sums the per-step rises until the upward speed runs out, so the gizmo shows the
 				// peak height. With bounceSpeed 1 and gravity -0.25 that is 1 + 0.75 + 0.5 + 0.25
 				// = 2.5.
-				float yPoint = bounceSpeed;
-				// A gravity of zero or more would never bring yPoint down to zero, so the loop is
+				float riseSpeed = bounceSpeed;
+				// A gravity of zero or more would never bring riseSpeed down to zero, so the loop is
 				// skipped.
 				if(bounceGravity < 0)
-					while(yPoint > 0) {
-						vel += yPoint;
-						yPoint += bounceGravity;
+					while(riseSpeed > 0) {
+						peakHeight += riseSpeed;
+						riseSpeed += bounceGravity;
 					}
 				
 				from.x = pivot.x;
 				from.y = pivot.y;
 				to.x = pivot.x;
-				to.y = pivot.y + vel;
+				to.y = pivot.y + peakHeight;
 				Gizmos.DrawLine(from, to);
 				if(objSprite != null) {
 					Gizmos.DrawWireCube(from, new Vector3(objSprite.rect.width, objSprite.rect.height, 0f));
@@ -309,16 +309,16 @@ public class FPMovingPlatform : FPBaseObject {
 			FPBaseObject targetPlayer = null;
 			while(FPStage.ForEach(FPPlayer.classID, ref targetPlayer)) {
 				FPPlayer targetPlayerScript = (FPPlayer)targetPlayer;
-				bool errored = false;
+				bool isRiding = false;
 				// A player counts as riding if grounded on this collider or holding this
 				// platform's bar.
 				if(targetPlayerScript.colliderGround == colliderPlatform && targetPlayerScript.onGround == true)
-					errored = true;
+					isRiding = true;
 				
 				if(bar != null && targetPlayerScript.targetGimmick == bar)
-					errored = true;
+					isRiding = true;
 
-				if(errored) {
+				if(isRiding) {
 					targetPlayerScript.position.x -= prevPos.x;
 					targetPlayerScript.position.y -= prevPos.y;
 					// The player inherits half this frame's movement, so leaving the platform
