@@ -233,7 +233,6 @@ namespace UnityEngine
 		{
 			h = default;
 			bool any = false;
-			Box O = new Box { cx = ox, cy = oy, ux = 1 };
 			for (int i = 0; i < 2; i++)
 			{
 				Box G = B;
