@@ -158,7 +158,7 @@ public static partial class Scenes
 		guide.sourceMenu = null; // closing hands control back to the pause
 		int stages = FPSaveManager.MAX_STAGES;
 		MenuGlobalPause pause = Build.Prefab<MenuGlobalPause>("MenuGlobalPause", BadgeGrid.Concat(new object[] {
-			"playerSprites", 4, "powerupIcon", ItemIcon(), "detailSlots", 6, "detailName", 6, "timeCapsuleSprites", 13,
+			"playerSprites", 4, "powerupIcon", ItemIcon(), "detailSlots", 6, "detailName", 6, "timeCapsuleSprites", FPSaveManager.MAX_TIME_CAPSULES,
 			"powerupSortingOrder", Enumerable.Range(2, (int)FPPowerup.MUSIC - 2).Select(i => (FPPowerup)i).ToArray(),
 			"recordTabs", 5, "recordTabSprites", 2, "recordNames", 5, "recordTimes", 5, "recordRanks", 5, "recordRankSprites", 6,
 			"stageIconSprites", stages, "hudCollectibles", 2, "hudCollectibleSprites", 4, "hudVinylID", new FPMusicTrack[stages],
@@ -172,7 +172,7 @@ public static partial class Scenes
 			content = Sprites(pause.windows.transform, "Content " + f, tabs).Select(s => s.gameObject).ToArray() }).ToArray();
 		pause.overviewCounters = Enumerable.Range(0, 8).Select(i => Build.Child<TextMesh>(pause, "Overview " + i).gameObject).ToArray();
 		pause.itemCounters = Enumerable.Range(0, 8).Select(i => Build.Child<TextMesh>(pause, "Count " + i).gameObject).ToArray();
-		pause.timeCapsules = Enumerable.Range(0, 13).Select(i => Build.Child<Transform>(pause, "Capsule " + i).gameObject).ToArray();
+		pause.timeCapsules = Enumerable.Range(0, FPSaveManager.MAX_TIME_CAPSULES).Select(i => Build.Child<Transform>(pause, "Capsule " + i).gameObject).ToArray();
 		foreach (GameObject capsule in pause.timeCapsules)
 		{
 			Build.Child<SpriteRenderer>(capsule.transform, "sprite");

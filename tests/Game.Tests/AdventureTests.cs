@@ -38,7 +38,7 @@ public class AdventureTests : MenuTest
 	public void WalkingReachesJoinedLocationsOnly()
 	{
 		FPSaveManager.storyFlag[46] = 1;
-		for (int i = 0; i < 13; i++) FPSaveManager.timeCapsules[i] = 1;
+		for (int i = 0; i < FPSaveManager.MAX_TIME_CAPSULES; i++) FPSaveManager.timeCapsules[i] = 1;
 		MenuWorldMap map = StartMap();
 		Assert.NotNull(map.mapScreens[1].map.locations[Scenes.MapHub].icon.transform.Find(map.newIcon.name + "(Clone)"));
 		Walk(KeyCode.LeftArrow);
@@ -227,7 +227,7 @@ public class AdventureTests : MenuTest
 		}
 		RunUntil(() => scenesLoaded.Count == 3, 300);
 		Assert.Equal(new[] { "AdventureMenu", "Loading", "MainMenu" }, scenesLoaded);
-		Assert.Equal(2, FPSaveManager.menuToLoad);
+		Assert.Equal(FPSaveManager.MENU_MAIN, FPSaveManager.menuToLoad);
 		Assert.Empty(Errors);
 	}
 

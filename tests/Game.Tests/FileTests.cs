@@ -118,7 +118,7 @@ public class FileTests : MenuTest
 	public void ModeMenuSetsClassicThroughItsPrompt()
 	{
 		OpenFiles();
-		FPSaveManager.badges[0x3F] = 1;
+		FPSaveManager.badges[FPSaveManager.BADGE_CLASSICUNLOCK] = 1;
 		Key(KeyCode.Return);
 		Open<MenuGameMode>();
 		Key(KeyCode.DownArrow);
