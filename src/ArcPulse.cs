@@ -112,7 +112,7 @@ public class ArcPulse : FPBaseObject
 		float adj = angle + arcStart;	
 		// The sweep runs from angle+arcStart to angle+arcEnd, clockwise from up: defaults give 40
 		// degrees split into 12 steps of about 3.3.
-		float _arcEnd = arcEnd - arcStart;
+		float arcSweep = arcEnd - arcStart;
 
 		for (int i = 0; i < segments + 1; i++)
 		{
@@ -127,7 +127,7 @@ public class ArcPulse : FPBaseObject
 			y = Mathf.Cos(FPCommon.toRad * adj) * yRadius + wiggleVal;
 			line.SetPosition(i, new Vector3(x, y, z));
 			lineRendererVertices[i] = new Vector3(x, y, z);
-			adj += (_arcEnd / segments);
+			adj += (arcSweep / segments);
 			
 		}
 	}

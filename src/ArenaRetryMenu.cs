@@ -38,7 +38,7 @@ public class ArenaRetryMenu : MonoBehaviour
 	}
 
 	void UpdateMenuPosition() {
-		float frameScale = 5.0f * FPStage.frameScale;
+		float ease = 5.0f * FPStage.frameScale;
 
 		for (int i = 0; i < buttonCount; i++) {
 			if (i == menuSelection) {
@@ -52,7 +52,7 @@ public class ArenaRetryMenu : MonoBehaviour
 
 		// Eases x toward 0 each frame by multiplying by (s-1)/s, with s = 5 * FPStage.frameScale;
 		// at s = 5 an x of 100 becomes 80.
-		transform.position = new Vector3(transform.position.x * (frameScale - 1.0f) / frameScale, transform.position.y, transform.position.z);
+		transform.position = new Vector3(transform.position.x * (ease - 1.0f) / ease, transform.position.y, transform.position.z);
 	}
 
 	void Update() {

@@ -182,10 +182,10 @@ public class BKEyeLaser : FPBaseObject
         }
         else
         {
-            Vector3 cereal = star.transform.eulerAngles;
+            Vector3 starAngles = star.transform.eulerAngles;
             // The star spins at 720 degrees per second.
-            cereal.z += FPStage.deltaTime / 60 * 720;
-            star.transform.eulerAngles = cereal;
+            starAngles.z += FPStage.deltaTime / 60 * 720;
+            star.transform.eulerAngles = starAngles;
 
             // The beam is centred vertically. With beamWidth 166, top is 83 and bottom is -83;
             // left and right keep their configured values.
@@ -251,11 +251,11 @@ public class BKEyeLaser : FPBaseObject
         float x = radius * Mathf.Cos(angle) + pos.x;
         float y = radius * Mathf.Sin(angle) + pos.y;
 
-        ChargeParticle jas = (ChargeParticle)FPStage.CreateStageObject(ChargeParticle.classID, x, y);
+        ChargeParticle particle = (ChargeParticle)FPStage.CreateStageObject(ChargeParticle.classID, x, y);
         // The particle travels from a point on the ring at `radius` in to the eye's centre.
-        jas.toPos = pos;
-        jas.fromPos = new Vector2(x, y);
-        jas.speed = 640;
+        particle.toPos = pos;
+        particle.fromPos = new Vector2(x, y);
+        particle.speed = 640;
     }
     public void ShakeScreen()
     {

@@ -73,13 +73,13 @@ public class BigExplosion : FPBaseObject
 			// Spreads the pieces over about 0 to 180 degrees. Piece i gets i*150/(n-1) degrees
 			// plus up to 30 degrees of jitter. With 6 pieces the steps are 0, 30, ... 150. A
 			// single piece divides by zero.
-			float num = UnityEngine.Random.Range(0f, 30f) + ((float)i * (150f / (float)(this.shrapnel.Length - 1)));
+			float launchDegrees = UnityEngine.Random.Range(0f, 30f) + ((float)i * (150f / (float)(this.shrapnel.Length - 1)));
 			// Converts degrees to radians.
-			float num2 = 0.017453292f * num;
-			float num3 = 16f;
-			this.shrapnelVelocity[i] = new Vector2(Mathf.Cos(num2) * num3, Mathf.Sin(num2) * num3);
+			float launchRadians = 0.017453292f * launchDegrees;
+			float launchSpeed = 16f;
+			this.shrapnelVelocity[i] = new Vector2(Mathf.Cos(launchRadians) * launchSpeed, Mathf.Sin(launchRadians) * launchSpeed);
 			// Starts each piece 20 units out along its launch direction.
-			this.shrapnelPosition[i] = new Vector2(Mathf.Cos(num2) * 20f, Mathf.Sin(num2) * 20f);
+			this.shrapnelPosition[i] = new Vector2(Mathf.Cos(launchRadians) * 20f, Mathf.Sin(launchRadians) * 20f);
 			for (int j = 0; j < this.particleLength; j++)
 			{
 				// Pooled reuse leaves the particles of the last run. They are destroyed here so
@@ -146,9 +146,9 @@ public class BigExplosion : FPBaseObject
 						fpplayer.healthDamage += 1;
 						// Knockback of 12 pushes the player straight away from the explosion
 						// centre.
-						float num2 = Mathf.Atan2(fpplayer.position.y - this.position.y, fpplayer.position.x - this.position.x);
-						fpplayer.hurtKnockbackX = Mathf.Cos(num2) * 12f;
-						fpplayer.hurtKnockbackY = Mathf.Sin(num2) * 12f;
+						float knockbackAngle = Mathf.Atan2(fpplayer.position.y - this.position.y, fpplayer.position.x - this.position.x);
+						fpplayer.hurtKnockbackX = Mathf.Cos(knockbackAngle) * 12f;
+						fpplayer.hurtKnockbackY = Mathf.Sin(knockbackAngle) * 12f;
 					}
 				}
 				// After the trail fills, hits stop and the object waits 50 units before it is

@@ -117,37 +117,37 @@ public class BoostFireball : FPBaseObject
             transform.localScale = new Vector3(1, scale.y, scale.z);
         }
 
-        Vector3 gwah;
+        Vector3 newPosition;
         if (parentObject != null)
         {
             if (parentObject.useRotation && parentObject.angle != 0)
             {
                 Quaternion q = Quaternion.Euler(0, 0, parentObject.angle);
-                Vector2 trimp = new Vector2(0, 0);
-                trimp.x = xOffset;
-                trimp.y = yOffset;
-                trimp = q * trimp;
+                Vector2 rotatedOffset = new Vector2(0, 0);
+                rotatedOffset.x = xOffset;
+                rotatedOffset.y = yOffset;
+                rotatedOffset = q * rotatedOffset;
                 // Positions are floored to whole pixels. orphanedPosition stores the wave-free
                 // point, so the wave continues around the path after release.
-                gwah.x = Mathf.Floor(parentObject.position.x + trimp.x);
-                gwah.y = Mathf.Floor(parentObject.position.y + trimp.y);
-                trimp.x = xOffset;
-                trimp.y = 0;
-                trimp = q * trimp;
-                orphanedPosition.x = Mathf.Floor(parentObject.position.x + trimp.x);
-                orphanedPosition.y = Mathf.Floor(parentObject.position.y + trimp.y);
+                newPosition.x = Mathf.Floor(parentObject.position.x + rotatedOffset.x);
+                newPosition.y = Mathf.Floor(parentObject.position.y + rotatedOffset.y);
+                rotatedOffset.x = xOffset;
+                rotatedOffset.y = 0;
+                rotatedOffset = q * rotatedOffset;
+                orphanedPosition.x = Mathf.Floor(parentObject.position.x + rotatedOffset.x);
+                orphanedPosition.y = Mathf.Floor(parentObject.position.y + rotatedOffset.y);
             }
             else
             {
-                gwah.x = Mathf.Floor(parentObject.position.x + xOffset);
-                gwah.y = Mathf.Floor(parentObject.position.y + yOffset);
+                newPosition.x = Mathf.Floor(parentObject.position.x + xOffset);
+                newPosition.y = Mathf.Floor(parentObject.position.y + yOffset);
                 orphanedPosition.x = Mathf.Floor(parentObject.position.x + xOffset);
                 orphanedPosition.y = Mathf.Floor(parentObject.position.y);
             }
-            gwah.z = parentObject.transform.position.z + zOffset;
-            transform.position = gwah;
-            position.x = gwah.x;
-            position.y = gwah.y;
+            newPosition.z = parentObject.transform.position.z + zOffset;
+            transform.position = newPosition;
+            position.x = newPosition.x;
+            position.y = newPosition.y;
             gameObject.layer = parentObject.gameObject.layer;
 
 
@@ -179,22 +179,22 @@ public class BoostFireball : FPBaseObject
             if (angle != 0)
             {
                 Quaternion q = Quaternion.Euler(0, 0, angle);
-                Vector2 trimp = new Vector2(0, 0);
-                trimp.x = 0;
-                trimp.y = yOffset;
-                trimp = q * trimp;
-                gwah.x = Mathf.Floor(orphanedPosition.x + trimp.x);
-                gwah.y = Mathf.Floor(orphanedPosition.y + trimp.y);
+                Vector2 rotatedOffset = new Vector2(0, 0);
+                rotatedOffset.x = 0;
+                rotatedOffset.y = yOffset;
+                rotatedOffset = q * rotatedOffset;
+                newPosition.x = Mathf.Floor(orphanedPosition.x + rotatedOffset.x);
+                newPosition.y = Mathf.Floor(orphanedPosition.y + rotatedOffset.y);
             }
             else
             {
-                gwah.x = Mathf.Floor(orphanedPosition.x);
-                gwah.y = Mathf.Floor(orphanedPosition.y + yOffset);
+                newPosition.x = Mathf.Floor(orphanedPosition.x);
+                newPosition.y = Mathf.Floor(orphanedPosition.y + yOffset);
             }
-            gwah.z = transform.position.z;
-            transform.position = gwah;
-            position.x = gwah.x;
-            position.y = gwah.y;
+            newPosition.z = transform.position.z;
+            transform.position = newPosition;
+            position.x = newPosition.x;
+            position.y = newPosition.y;
         }
     }
 }

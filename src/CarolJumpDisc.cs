@@ -74,8 +74,8 @@ public class CarolJumpDisc : FPBase360
 				// The same leash applies to every parent type. Once the disc is beyond
 				// maxDistanceFromParent, it records its position and starts the return with the
 				// lerp factor at 0.
-				float magnitude = (parentObject.position - position).magnitude;
-				if (Mathf.Abs(magnitude) > maxDistanceFromParent)
+				float distanceToParent = (parentObject.position - position).magnitude;
+				if (Mathf.Abs(distanceToParent) > maxDistanceFromParent)
 				{
 					startPoint = new Vector2(position.x, position.y);
 					genericTimer = 0f;
@@ -97,8 +97,8 @@ public class CarolJumpDisc : FPBase360
 			}
 			if (state != State_Return)
 			{
-				float magnitude2 = (parentBoss.position - position).magnitude;
-				if (Mathf.Abs(magnitude2) > maxDistanceFromParent)
+				float distanceToParent = (parentBoss.position - position).magnitude;
+				if (Mathf.Abs(distanceToParent) > maxDistanceFromParent)
 				{
 					startPoint = new Vector2(position.x, position.y);
 					genericTimer = 0f;
@@ -151,8 +151,8 @@ public class CarolJumpDisc : FPBase360
 		}
 		else if (parentGeneric != null && state != State_Return)
 		{
-			float magnitude3 = (parentGeneric.position - position).magnitude;
-			if (Mathf.Abs(magnitude3) > maxDistanceFromParent)
+			float distanceToParent = (parentGeneric.position - position).magnitude;
+			if (Mathf.Abs(distanceToParent) > maxDistanceFromParent)
 			{
 				startPoint = new Vector2(position.x, position.y);
 				genericTimer = 0f;
@@ -268,143 +268,143 @@ public class CarolJumpDisc : FPBase360
 		if (fPHitBox.HasValue && fPHitBox.Value.enabled)
 		{
 			FPHitBox value2 = fPHitBox.Value;
-			Vector2 a = new Vector2(targetEnemy.position.x + (value2.left + value2.right) * 0.5f, targetEnemy.position.y + (value2.bottom + value2.top) * 0.5f);
+			Vector2 weakpointCenter = new Vector2(targetEnemy.position.x + (value2.left + value2.right) * 0.5f, targetEnemy.position.y + (value2.bottom + value2.top) * 0.5f);
 			// Steering target: the weak spot's centre plus the current velocity projected two
 			// steps ahead, blended as 0.2 * (4v + (target - pos - 2v)). With v.x = 10, pos.x = 0
 			// and centre.x = 50, that gives 0.2 * (40 + 30) = 14, so velocity eases toward 14
 			// instead of jumping to it.
-			Vector2 vector = new Vector2((velocity.x * 4f + (a.x - position.x - velocity.x * 2f) * 1f) * 0.2f, (velocity.y * 4f + (a.y - position.y - velocity.y * 2f) * 1f) * 0.2f);
-			Vector2 normalized = vector.normalized;
+			Vector2 steerVelocity = new Vector2((velocity.x * 4f + (weakpointCenter.x - position.x - velocity.x * 2f) * 1f) * 0.2f, (velocity.y * 4f + (weakpointCenter.y - position.y - velocity.y * 2f) * 1f) * 0.2f);
+			Vector2 normalized = steerVelocity.normalized;
 			// Each axis moves toward the steering value by at most a capped step per frame. Min
 			// and Max clamp that step so velocity never overshoots the steering value.
-			if (vector.x > velocity.x)
+			if (steerVelocity.x > velocity.x)
 			{
-				if (position.x < a.x)
+				if (position.x < weakpointCenter.x)
 				{
-					if (vector.x >= 0f)
+					if (steerVelocity.x >= 0f)
 					{
 						// The reversal cap is used only when the disc is still moving away from
 						// the target. With the fields at their defaults (5 against 3), it turns
 						// round faster than it can keep accelerating.
 						if (velocity.x < 0f)
 						{
-							velocity.x = Mathf.Min(vector.x, velocity.x + maxReversalHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+							velocity.x = Mathf.Min(steerVelocity.x, velocity.x + maxReversalHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 						}
 						else
 						{
-							velocity.x = Mathf.Min(vector.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+							velocity.x = Mathf.Min(steerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 						}
 					}
 					else
 					{
-						velocity.x = Mathf.Min(vector.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+						velocity.x = Mathf.Min(steerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					if (vector.x >= 0f)
+					if (steerVelocity.x >= 0f)
 					{
-						velocity.x = Mathf.Min(vector.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+						velocity.x = Mathf.Min(steerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.x = Mathf.Min(vector.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+						velocity.x = Mathf.Min(steerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 					}
 				}
 			}
-			else if (vector.x < velocity.x)
+			else if (steerVelocity.x < velocity.x)
 			{
-				if (position.x > a.x)
+				if (position.x > weakpointCenter.x)
 				{
-					if (vector.x <= 0f)
+					if (steerVelocity.x <= 0f)
 					{
 						if (velocity.x > 0f)
 						{
-							velocity.x = Mathf.Max(vector.x, velocity.x + maxReversalHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+							velocity.x = Mathf.Max(steerVelocity.x, velocity.x + maxReversalHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 						}
 						else
 						{
-							velocity.x = Mathf.Max(vector.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+							velocity.x = Mathf.Max(steerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 						}
 					}
 					else
 					{
-						velocity.x = Mathf.Max(vector.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+						velocity.x = Mathf.Max(steerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					if (vector.x <= 0f)
+					if (steerVelocity.x <= 0f)
 					{
-						velocity.x = Mathf.Max(vector.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+						velocity.x = Mathf.Max(steerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.x = Mathf.Max(vector.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
+						velocity.x = Mathf.Max(steerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized.x * FPStage.deltaTime);
 					}
 				}
 			}
-			if (vector.y > velocity.y)
+			if (steerVelocity.y > velocity.y)
 			{
-				if (position.y < a.y)
+				if (position.y < weakpointCenter.y)
 				{
-					if (vector.y >= 0f)
+					if (steerVelocity.y >= 0f)
 					{
 						if (velocity.y < 0f)
 						{
-							velocity.y = Mathf.Min(vector.y, velocity.y + maxReversalHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+							velocity.y = Mathf.Min(steerVelocity.y, velocity.y + maxReversalHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 						}
 						else
 						{
-							velocity.y = Mathf.Min(vector.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+							velocity.y = Mathf.Min(steerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 						}
 					}
 					else
 					{
-						velocity.y = Mathf.Min(vector.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+						velocity.y = Mathf.Min(steerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					if (vector.y >= 0f)
+					if (steerVelocity.y >= 0f)
 					{
-						velocity.y = Mathf.Min(vector.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+						velocity.y = Mathf.Min(steerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.y = Mathf.Min(vector.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+						velocity.y = Mathf.Min(steerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 					}
 				}
 			}
-			else if (vector.y < velocity.y)
+			else if (steerVelocity.y < velocity.y)
 			{
-				if (position.y > a.y)
+				if (position.y > weakpointCenter.y)
 				{
-					if (vector.y <= 0f)
+					if (steerVelocity.y <= 0f)
 					{
 						if (velocity.y > 0f)
 						{
-							velocity.y = Mathf.Max(vector.y, velocity.y + maxReversalHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+							velocity.y = Mathf.Max(steerVelocity.y, velocity.y + maxReversalHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 						}
 						else
 						{
-							velocity.y = Mathf.Max(vector.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+							velocity.y = Mathf.Max(steerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 						}
 					}
 					else
 					{
-						velocity.y = Mathf.Max(vector.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+						velocity.y = Mathf.Max(steerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					if (vector.y <= 0f)
+					if (steerVelocity.y <= 0f)
 					{
-						velocity.y = Mathf.Max(vector.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+						velocity.y = Mathf.Max(steerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.y = Mathf.Max(vector.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
+						velocity.y = Mathf.Max(steerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized.y * FPStage.deltaTime);
 					}
 				}
 			}
@@ -421,133 +421,133 @@ public class CarolJumpDisc : FPBase360
 			targetEnemy = null;
 			return;
 		}
-		Vector2 vector2 = new Vector2((velocity.x * 4f + (targetEnemy.position.x - position.x - velocity.x * 2f) * 1f) * 0.2f, (velocity.y * 4f + (targetEnemy.position.y - position.y - velocity.y * 2f) * 1f) * 0.2f);
-		Vector2 normalized2 = vector2.normalized;
-		if (vector2.x > velocity.x)
+		Vector2 originSteerVelocity = new Vector2((velocity.x * 4f + (targetEnemy.position.x - position.x - velocity.x * 2f) * 1f) * 0.2f, (velocity.y * 4f + (targetEnemy.position.y - position.y - velocity.y * 2f) * 1f) * 0.2f);
+		Vector2 normalized2 = originSteerVelocity.normalized;
+		if (originSteerVelocity.x > velocity.x)
 		{
 			if (position.x < targetEnemy.position.x)
 			{
-				if (vector2.x >= 0f)
+				if (originSteerVelocity.x >= 0f)
 				{
 					if (velocity.x < 0f)
 					{
-						velocity.x = Mathf.Min(vector2.x, velocity.x + maxReversalHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+						velocity.x = Mathf.Min(originSteerVelocity.x, velocity.x + maxReversalHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.x = Mathf.Min(vector2.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+						velocity.x = Mathf.Min(originSteerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					velocity.x = Mathf.Min(vector2.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+					velocity.x = Mathf.Min(originSteerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 				}
 			}
 			else
 			{
-				if (vector2.x >= 0f)
+				if (originSteerVelocity.x >= 0f)
 				{
-					velocity.x = Mathf.Min(vector2.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+					velocity.x = Mathf.Min(originSteerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 				}
 				else
 				{
-					velocity.x = Mathf.Min(vector2.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+					velocity.x = Mathf.Min(originSteerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 				}
 			}
 		}
-		else if (vector2.x < velocity.x)
+		else if (originSteerVelocity.x < velocity.x)
 		{
 			if (position.x > targetEnemy.position.x)
 			{
-				if (vector2.x <= 0f)
+				if (originSteerVelocity.x <= 0f)
 				{
 					if (velocity.x > 0f)
 					{
-						velocity.x = Mathf.Max(vector2.x, velocity.x + maxReversalHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+						velocity.x = Mathf.Max(originSteerVelocity.x, velocity.x + maxReversalHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.x = Mathf.Max(vector2.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+						velocity.x = Mathf.Max(originSteerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					velocity.x = Mathf.Max(vector2.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+					velocity.x = Mathf.Max(originSteerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 				}
 			}
 			else
 			{
-				if (vector2.x <= 0f)
+				if (originSteerVelocity.x <= 0f)
 				{
-					velocity.x = Mathf.Max(vector2.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+					velocity.x = Mathf.Max(originSteerVelocity.x, velocity.x + maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 				}
 				else
 				{
-					velocity.x = Mathf.Max(vector2.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
+					velocity.x = Mathf.Max(originSteerVelocity.x, velocity.x - maxHomingVelocityDelta * normalized2.x * FPStage.deltaTime);
 				}
 			}
 		}
-		if (vector2.y > velocity.y)
+		if (originSteerVelocity.y > velocity.y)
 		{
 			if (position.y < targetEnemy.position.y)
 			{
-				if (vector2.y >= 0f)
+				if (originSteerVelocity.y >= 0f)
 				{
 					if (velocity.y < 0f)
 					{
-						velocity.y = Mathf.Min(vector2.y, velocity.y + maxReversalHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+						velocity.y = Mathf.Min(originSteerVelocity.y, velocity.y + maxReversalHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.y = Mathf.Min(vector2.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+						velocity.y = Mathf.Min(originSteerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					velocity.y = Mathf.Min(vector2.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+					velocity.y = Mathf.Min(originSteerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 				}
 			}
 			else
 			{
-				if (vector2.y >= 0f)
+				if (originSteerVelocity.y >= 0f)
 				{
-					velocity.y = Mathf.Min(vector2.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+					velocity.y = Mathf.Min(originSteerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 				}
 				else
 				{
-					velocity.y = Mathf.Min(vector2.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+					velocity.y = Mathf.Min(originSteerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 				}
 			}
 		}
-		else if (vector2.y < velocity.y)
+		else if (originSteerVelocity.y < velocity.y)
 		{
 			if (position.y > targetEnemy.position.y)
 			{
-				if (vector2.y <= 0f)
+				if (originSteerVelocity.y <= 0f)
 				{
 					if (velocity.y > 0f)
 					{
-						velocity.y = Mathf.Max(vector2.y, velocity.y + maxReversalHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+						velocity.y = Mathf.Max(originSteerVelocity.y, velocity.y + maxReversalHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 					}
 					else
 					{
-						velocity.y = Mathf.Max(vector2.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+						velocity.y = Mathf.Max(originSteerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 					}
 				}
 				else
 				{
-					velocity.y = Mathf.Max(vector2.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+					velocity.y = Mathf.Max(originSteerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 				}
 			}
 			else
 			{
-				if (vector2.y <= 0f)
+				if (originSteerVelocity.y <= 0f)
 				{
-					velocity.y = Mathf.Max(vector2.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+					velocity.y = Mathf.Max(originSteerVelocity.y, velocity.y + maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 				}
 				else
 				{
-					velocity.y = Mathf.Max(vector2.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
+					velocity.y = Mathf.Max(originSteerVelocity.y, velocity.y - maxHomingVelocityDelta * normalized2.y * FPStage.deltaTime);
 				}
 			}
 		}
@@ -561,10 +561,10 @@ public class CarolJumpDisc : FPBase360
 			// The return speed depends on how far the parent was when the return began. A nearer
 			// parent makes the lerp faster. At the full leash distance the rate is 0.04 per time
 			// unit. At distance 0 it is 0.04 + 1/8 = 0.165.
-			float num = Mathf.Min(maxDistanceFromParent, (parentObject.position - startPoint).magnitude);
+			float returnDistance = Mathf.Min(maxDistanceFromParent, (parentObject.position - startPoint).magnitude);
 			if (hitStun <= attackHitStun * 0.5f)
 			{
-				genericTimer += FPStage.deltaTime * (0.04f + (maxDistanceFromParent - num) / (maxDistanceFromParent * 8f));
+				genericTimer += FPStage.deltaTime * (0.04f + (maxDistanceFromParent - returnDistance) / (maxDistanceFromParent * 8f));
 			}
 			// If maxDistanceFromParent is 0, the rate divides by zero and can give NaN. Setting
 			// genericTimer to 1 makes the disc finish at once instead of getting stuck.
@@ -582,10 +582,10 @@ public class CarolJumpDisc : FPBase360
 		}
 		else if (parentBoss != null)
 		{
-			float num2 = Mathf.Min(maxDistanceFromParent, (parentBoss.position - startPoint).magnitude);
+			float returnDistance = Mathf.Min(maxDistanceFromParent, (parentBoss.position - startPoint).magnitude);
 			if (hitStun <= attackHitStun * 0.5f)
 			{
-				genericTimer += FPStage.deltaTime * (0.04f + (maxDistanceFromParent - num2) / (maxDistanceFromParent * 8f));
+				genericTimer += FPStage.deltaTime * (0.04f + (maxDistanceFromParent - returnDistance) / (maxDistanceFromParent * 8f));
 			}
 			if (float.IsNaN(genericTimer))
 			{
@@ -599,10 +599,10 @@ public class CarolJumpDisc : FPBase360
 		}
 		else if (parentGeneric != null)
 		{
-			float num3 = Mathf.Min(maxDistanceFromParent, (parentGeneric.position - startPoint).magnitude);
+			float returnDistance = Mathf.Min(maxDistanceFromParent, (parentGeneric.position - startPoint).magnitude);
 			if (hitStun <= attackHitStun * 0.5f)
 			{
-				genericTimer += FPStage.deltaTime * (0.04f + (maxDistanceFromParent - num3) / (maxDistanceFromParent * 8f));
+				genericTimer += FPStage.deltaTime * (0.04f + (maxDistanceFromParent - returnDistance) / (maxDistanceFromParent * 8f));
 			}
 			if (float.IsNaN(genericTimer))
 			{
@@ -644,11 +644,11 @@ public class CarolJumpDisc : FPBase360
 	{
 		if (onGround)
 		{
-			Vector2 lhs = Quaternion.Euler(0f, 0f, groundAngle) * Vector2.down;
-			float num = Vector2.Dot(lhs, velocity);
+			Vector2 groundDown = Quaternion.Euler(0f, 0f, groundAngle) * Vector2.down;
+			float speedIntoGround = Vector2.Dot(groundDown, velocity);
 			// A small negative tolerance keeps the disc from lifting off because of rounding while
 			// it slides along a slope.
-			if (num < -0.001f)
+			if (speedIntoGround < -0.001f)
 			{
 				onGround = false;
 			}
@@ -701,9 +701,9 @@ public class CarolJumpDisc : FPBase360
 			{
 				continue;
 			}
-			Vector2 vector = fPPusher.pushVelocity;
-			vector *= fPPusher.GetPushMultiplier();
-			if (vector.x > 0f)
+			Vector2 pushVelocity = fPPusher.pushVelocity;
+			pushVelocity *= fPPusher.GetPushMultiplier();
+			if (pushVelocity.x > 0f)
 			{
 				if (fPPusher.instantEjection)
 				{
@@ -716,10 +716,10 @@ public class CarolJumpDisc : FPBase360
 				}
 				else
 				{
-					position.x = Mathf.Max(position.x, Mathf.Min(position.x + vector.x * FPStage.deltaTime, fPPusher.position.x + fPPusher.hbTouch.right + halfWidth));
+					position.x = Mathf.Max(position.x, Mathf.Min(position.x + pushVelocity.x * FPStage.deltaTime, fPPusher.position.x + fPPusher.hbTouch.right + halfWidth));
 				}
 			}
-			else if (vector.x < 0f)
+			else if (pushVelocity.x < 0f)
 			{
 				if (fPPusher.instantEjection)
 				{
@@ -728,10 +728,10 @@ public class CarolJumpDisc : FPBase360
 				}
 				else
 				{
-					position.x = Mathf.Min(position.x, Mathf.Max(position.x + vector.x * FPStage.deltaTime, fPPusher.position.x + fPPusher.hbTouch.left - halfWidth));
+					position.x = Mathf.Min(position.x, Mathf.Max(position.x + pushVelocity.x * FPStage.deltaTime, fPPusher.position.x + fPPusher.hbTouch.left - halfWidth));
 				}
 			}
-			if (vector.y > 0f)
+			if (pushVelocity.y > 0f)
 			{
 				if (fPPusher.instantEjection)
 				{
@@ -740,11 +740,11 @@ public class CarolJumpDisc : FPBase360
 				}
 				else
 				{
-					position.y = Mathf.Max(position.y, Mathf.Min(position.y + vector.y * FPStage.deltaTime, fPPusher.position.y + fPPusher.hbTouch.top + halfHeight));
+					position.y = Mathf.Max(position.y, Mathf.Min(position.y + pushVelocity.y * FPStage.deltaTime, fPPusher.position.y + fPPusher.hbTouch.top + halfHeight));
 					velocity.y = Mathf.Max(velocity.y, 0f);
 				}
 			}
-			else if (vector.y < 0f)
+			else if (pushVelocity.y < 0f)
 			{
 				if (fPPusher.instantEjection)
 				{
@@ -753,7 +753,7 @@ public class CarolJumpDisc : FPBase360
 				}
 				else
 				{
-					position.y = Mathf.Min(position.y, Mathf.Max(position.y + vector.y * FPStage.deltaTime, fPPusher.position.y + fPPusher.hbTouch.bottom - halfHeight));
+					position.y = Mathf.Min(position.y, Mathf.Max(position.y + pushVelocity.y * FPStage.deltaTime, fPPusher.position.y + fPPusher.hbTouch.bottom - halfHeight));
 					velocity.y = Mathf.Min(velocity.y, 0f);
 				}
 			}

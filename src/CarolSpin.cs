@@ -74,7 +74,7 @@ public class CarolSpin : FPBaseObject
 		{
 			return;
 		}
-		Vector3 lhs;
+		Vector3 newPosition;
 		if (this.parentObject != null)
 		{
 			if (this.parentObject.state == new FPObjectState(this.parentObject.State_CrushKO))
@@ -104,17 +104,17 @@ public class CarolSpin : FPBaseObject
 				Quaternion rotation = Quaternion.Euler(0f, 0f, this.parentObject.angle);
 				Vector2 v = new Vector2(this.relativeX, this.yOffset);
 				v = rotation * v;
-				lhs.x = Mathf.Floor(this.parentObject.position.x + v.x);
-				lhs.y = Mathf.Floor(this.parentObject.position.y + v.y);
+				newPosition.x = Mathf.Floor(this.parentObject.position.x + v.x);
+				newPosition.y = Mathf.Floor(this.parentObject.position.y + v.y);
 			}
 			else
 			{
-				lhs.x = Mathf.Floor(this.parentObject.position.x + this.relativeX);
-				lhs.y = Mathf.Floor(this.parentObject.position.y + this.yOffset);
+				newPosition.x = Mathf.Floor(this.parentObject.position.x + this.relativeX);
+				newPosition.y = Mathf.Floor(this.parentObject.position.y + this.yOffset);
 			}
-			lhs.z = this.parentObject.transform.position.z + this.zOffset;
-			this.position = lhs;
-			base.transform.position = lhs;
+			newPosition.z = this.parentObject.transform.position.z + this.zOffset;
+			this.position = newPosition;
+			base.transform.position = newPosition;
 			base.gameObject.layer = this.parentObject.gameObject.layer;
 			if (this.spriteRenderer != null)
 			{
@@ -149,17 +149,17 @@ public class CarolSpin : FPBaseObject
 				Quaternion rotation2 = Quaternion.Euler(0f, 0f, this.parentBoss.angle);
 				Vector2 v2 = new Vector2(this.relativeX, this.yOffset);
 				v2 = rotation2 * v2;
-				lhs.x = Mathf.Floor(this.parentBoss.position.x + v2.x);
-				lhs.y = Mathf.Floor(this.parentBoss.position.y + v2.y);
+				newPosition.x = Mathf.Floor(this.parentBoss.position.x + v2.x);
+				newPosition.y = Mathf.Floor(this.parentBoss.position.y + v2.y);
 			}
 			else
 			{
-				lhs.x = Mathf.Floor(this.parentBoss.position.x + this.relativeX);
-				lhs.y = Mathf.Floor(this.parentBoss.position.y + this.yOffset);
+				newPosition.x = Mathf.Floor(this.parentBoss.position.x + this.relativeX);
+				newPosition.y = Mathf.Floor(this.parentBoss.position.y + this.yOffset);
 			}
-			lhs.z = this.parentBoss.transform.position.z + this.zOffset;
-			this.position = lhs;
-			base.transform.position = lhs;
+			newPosition.z = this.parentBoss.transform.position.z + this.zOffset;
+			this.position = newPosition;
+			base.transform.position = newPosition;
 			base.gameObject.layer = this.parentBoss.gameObject.layer;
 			if (this.spriteRenderer != null)
 			{
@@ -192,17 +192,17 @@ public class CarolSpin : FPBaseObject
 				Quaternion rotation3 = Quaternion.Euler(0f, 0f, this.parent.angle);
 				Vector2 v3 = new Vector2(this.relativeX, this.yOffset);
 				v3 = rotation3 * v3;
-				lhs.x = Mathf.Floor(this.parent.position.x + v3.x);
-				lhs.y = Mathf.Floor(this.parent.position.y + v3.y);
+				newPosition.x = Mathf.Floor(this.parent.position.x + v3.x);
+				newPosition.y = Mathf.Floor(this.parent.position.y + v3.y);
 			}
 			else
 			{
-				lhs.x = Mathf.Floor(this.parent.position.x + this.relativeX);
-				lhs.y = Mathf.Floor(this.parent.position.y + this.yOffset);
+				newPosition.x = Mathf.Floor(this.parent.position.x + this.relativeX);
+				newPosition.y = Mathf.Floor(this.parent.position.y + this.yOffset);
 			}
-			lhs.z = this.parent.transform.position.z + this.zOffset;
-			this.position = lhs;
-			base.transform.position = lhs;
+			newPosition.z = this.parent.transform.position.z + this.zOffset;
+			this.position = newPosition;
+			base.transform.position = newPosition;
 			base.gameObject.layer = this.parent.gameObject.layer;
 			if (this.spriteRenderer != null)
 			{
@@ -235,17 +235,17 @@ public class CarolSpin : FPBaseObject
 				Quaternion rotation4 = Quaternion.Euler(0f, 0f, this.parentGeneric.angle);
 				Vector2 v4 = new Vector2(this.relativeX, this.yOffset);
 				v4 = rotation4 * v4;
-				lhs.x = Mathf.Floor(this.parentGeneric.position.x + v4.x);
-				lhs.y = Mathf.Floor(this.parentGeneric.position.y + v4.y);
+				newPosition.x = Mathf.Floor(this.parentGeneric.position.x + v4.x);
+				newPosition.y = Mathf.Floor(this.parentGeneric.position.y + v4.y);
 			}
 			else
 			{
-				lhs.x = Mathf.Floor(this.parentGeneric.position.x + this.relativeX);
-				lhs.y = Mathf.Floor(this.parentGeneric.position.y + this.yOffset);
+				newPosition.x = Mathf.Floor(this.parentGeneric.position.x + this.relativeX);
+				newPosition.y = Mathf.Floor(this.parentGeneric.position.y + this.yOffset);
 			}
-			lhs.z = this.parentGeneric.transform.position.z + this.zOffset;
-			this.position = lhs;
-			base.transform.position = lhs;
+			newPosition.z = this.parentGeneric.transform.position.z + this.zOffset;
+			this.position = newPosition;
+			base.transform.position = newPosition;
 			base.gameObject.layer = this.parentGeneric.gameObject.layer;
 			if (this.spriteRenderer != null)
 			{

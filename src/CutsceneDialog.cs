@@ -109,7 +109,7 @@ public class CutsceneDialog : MonoBehaviour
 			}
 		}
 		// Positions ease a fifth of the way toward their targets per frame-scaled step.
-		float num = 5f * FPStage.frame;
+		float ease = 5f * FPStage.frame;
 		if (this.dialogBoxes.Length > 0)
 		{
 			for (int k = 0; k < this.dialogBoxes.Length; k++)
@@ -117,17 +117,17 @@ public class CutsceneDialog : MonoBehaviour
 				if (this.dialogBoxes[k] != null)
 				{
 					float x = 0f;
-					this.dialogBoxes[k].transform.localPosition = new Vector3((this.dialogBoxes[k].transform.localPosition.x * (num - 1f) + x) / num, this.dialogBoxes[k].transform.localPosition.y, 0f);
+					this.dialogBoxes[k].transform.localPosition = new Vector3((this.dialogBoxes[k].transform.localPosition.x * (ease - 1f) + x) / ease, this.dialogBoxes[k].transform.localPosition.y, 0f);
 				}
 			}
 		}
-		this.panel.transform.localPosition = new Vector3(0f, (this.panel.transform.localPosition.y * (num - 1f) + this.panelYOffset) / num, 0f);
+		this.panel.transform.localPosition = new Vector3(0f, (this.panel.transform.localPosition.y * (ease - 1f) + this.panelYOffset) / ease, 0f);
 		// This is the furthest scroll, one step less than the stack height; below zero the
 		// scrollbar is left in place to avoid dividing by zero or a negative range.
-		float num2 = (float)this.currentDialogBox * Mathf.Abs(this.yIncrement) - Mathf.Abs(this.yIncrement);
-		if (num2 > 0f)
+		float maxScroll = (float)this.currentDialogBox * Mathf.Abs(this.yIncrement) - Mathf.Abs(this.yIncrement);
+		if (maxScroll > 0f)
 		{
-			this.scrollbar.transform.localPosition = new Vector3(this.scrollbar.transform.localPosition.x, -56f + this.panelYOffset / num2 * -256f, -2f);
+			this.scrollbar.transform.localPosition = new Vector3(this.scrollbar.transform.localPosition.x, -56f + this.panelYOffset / maxScroll * -256f, -2f);
 		}
 		// Holding FPAudio.quietTimer at 5 every frame keeps other audio quieted for the whole
 		// cutscene.
@@ -137,10 +137,10 @@ public class CutsceneDialog : MonoBehaviour
 	private void UpdateMenu()
 	{
 		// Down and up scroll by one step, clamped between 0 and the furthest scroll.
-		float num = (float)this.currentDialogBox * Mathf.Abs(this.yIncrement) - Mathf.Abs(this.yIncrement);
+		float maxScroll = (float)this.currentDialogBox * Mathf.Abs(this.yIncrement) - Mathf.Abs(this.yIncrement);
 		if (FPStage.menuInput.down)
 		{
-			this.panelYOffset = Mathf.Min(this.panelYOffset + Mathf.Abs(this.yIncrement), num);
+			this.panelYOffset = Mathf.Min(this.panelYOffset + Mathf.Abs(this.yIncrement), maxScroll);
 		}
 		else if (FPStage.menuInput.up)
 		{
