@@ -123,31 +123,31 @@ public class FPResultsMenu : MonoBehaviour {
         // Core digits sit at -14, 0 and +14 from the gems panel, and the crystal digits at
         // +66..+108 in 14-unit steps. Step 1 repeats these same offsets every frame to keep the
         // digits on the sliding panel.
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x - 14.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_GEMSPANEL].transform.position.x - 14.0f, objectList[PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudCores[0] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x, objectList[(int)PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_GEMSPANEL].transform.position.x, objectList[PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudCores[1] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 14.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 14.0f, objectList[PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudCores[2] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 66.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 66.0f, objectList[PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudCrystals[0] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 80.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 80.0f, objectList[PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudCrystals[1] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 94.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 94.0f, objectList[PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudCrystals[2] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 108.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 108.0f, objectList[PF_GEMSPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudCrystals[3] = temp.GetComponent<FPHudDigit>();
 
@@ -156,19 +156,19 @@ public class FPResultsMenu : MonoBehaviour {
             // Slots run leftward from 80 units left of the item bonus panel, 40 apart. With 3
             // slots they sit at -80, -120 and -160. They are parented to the panel, so they slide
             // with it and need no per-frame sync.
-            temp = Instantiate<GameObject>(itemSlot, new Vector3(objectList[(int)PF_ITEMBONUS].transform.position.x - 80.0f - (i * 40.0f), objectList[(int)PF_ITEMBONUS].transform.position.y, 0.0f), new Quaternion());
-            temp.transform.parent = objectList[(int)PF_ITEMBONUS].transform;
+            temp = Instantiate<GameObject>(itemSlot, new Vector3(objectList[PF_ITEMBONUS].transform.position.x - 80.0f - (i * 40.0f), objectList[PF_ITEMBONUS].transform.position.y, 0.0f), new Quaternion());
+            temp.transform.parent = objectList[PF_ITEMBONUS].transform;
             hudItemSlot[i] = temp;
 
-            temp = Instantiate<GameObject>(pfHudPowerup, new Vector3(objectList[(int)PF_ITEMBONUS].transform.position.x - 80.0f - (i * 40.0f), objectList[(int)PF_ITEMBONUS].transform.position.y, 0.0f), new Quaternion());
-            temp.transform.parent = objectList[(int)PF_ITEMBONUS].transform;
+            temp = Instantiate<GameObject>(pfHudPowerup, new Vector3(objectList[PF_ITEMBONUS].transform.position.x - 80.0f - (i * 40.0f), objectList[PF_ITEMBONUS].transform.position.y, 0.0f), new Quaternion());
+            temp.transform.parent = objectList[PF_ITEMBONUS].transform;
             hudItemIcon[i] = temp.GetComponent<FPHudDigit>();
         }
 
         // The potion bottle goes one step past the last item slot. With 3 slots that is -64 - 120
         // = -184.
-        temp = Instantiate<GameObject>(potionSlot, new Vector3(objectList[(int)PF_ITEMBONUS].transform.position.x - 64.0f - (hudItemSlot.Length * 40.0f), objectList[(int)PF_ITEMBONUS].transform.position.y, 0.0f), new Quaternion());
-        temp.transform.parent = objectList[(int)PF_ITEMBONUS].transform;
+        temp = Instantiate<GameObject>(potionSlot, new Vector3(objectList[PF_ITEMBONUS].transform.position.x - 64.0f - (hudItemSlot.Length * 40.0f), objectList[PF_ITEMBONUS].transform.position.y, 0.0f), new Quaternion());
+        temp.transform.parent = objectList[PF_ITEMBONUS].transform;
         hudBottle = temp.GetComponent<FPHudDigit>();
         hudBottleSlot = new FPHudDigit[10];
         for (int i = 0; i < hudBottleSlot.Length; i++)
@@ -184,19 +184,19 @@ public class FPResultsMenu : MonoBehaviour {
 
         // Total digits use the same +66..+108 offsets as the crystal digits, but relative to the
         // total panel.
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 66.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 66.0f, objectList[PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudTotalCrystals[0] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 80.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 80.0f, objectList[PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudTotalCrystals[1] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 94.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 94.0f, objectList[PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudTotalCrystals[2] = temp.GetComponent<FPHudDigit>();
 
-        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 108.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
+        temp = Instantiate<GameObject>(pfHudDigit, new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 108.0f, objectList[PF_TOTALPANEL].transform.position.y, 0.0f), new Quaternion());
         temp.transform.parent = transform;
         hudTotalCrystals[3] = temp.GetComponent<FPHudDigit>();
         
@@ -437,9 +437,9 @@ public class FPResultsMenu : MonoBehaviour {
 
                     if (genericTimer > 80) //Time panel
                     {
-                        isActive[(int)PF_TIMETEXT] = true;
-                        isActive[(int)PF_TIMEPANEL] = true;
-                        isActive[(int)PF_NEWTIMERECORD] = true;
+                        isActive[PF_TIMETEXT] = true;
+                        isActive[PF_TIMEPANEL] = true;
+                        isActive[PF_NEWTIMERECORD] = true;
 
                         //Sync existing icons
                         if (stageHud != null)
@@ -447,12 +447,12 @@ public class FPResultsMenu : MonoBehaviour {
                             // The stage HUD's time digits are moved onto the time panel each frame
                             // so they travel with it. The offsets pair the digits as minutes,
                             // seconds and hundredths.
-                            stageHud.hudTime[0].transform.position = new Vector3(objectList[(int)PF_TIMEPANEL].transform.position.x + 15, objectList[(int)PF_TIMEPANEL].transform.position.y, objectList[(int)PF_TIMEPANEL].transform.position.z - 1);
-                            stageHud.hudTime[1].transform.position = new Vector3(objectList[(int)PF_TIMEPANEL].transform.position.x + 29, objectList[(int)PF_TIMEPANEL].transform.position.y, objectList[(int)PF_TIMEPANEL].transform.position.z - 1);
-                            stageHud.hudTime[2].transform.position = new Vector3(objectList[(int)PF_TIMEPANEL].transform.position.x + 55, objectList[(int)PF_TIMEPANEL].transform.position.y, objectList[(int)PF_TIMEPANEL].transform.position.z - 1);
-                            stageHud.hudTime[3].transform.position = new Vector3(objectList[(int)PF_TIMEPANEL].transform.position.x + 69, objectList[(int)PF_TIMEPANEL].transform.position.y, objectList[(int)PF_TIMEPANEL].transform.position.z - 1);
-                            stageHud.hudTime[4].transform.position = new Vector3(objectList[(int)PF_TIMEPANEL].transform.position.x + 95, objectList[(int)PF_TIMEPANEL].transform.position.y, objectList[(int)PF_TIMEPANEL].transform.position.z - 1);
-                            stageHud.hudTime[5].transform.position = new Vector3(objectList[(int)PF_TIMEPANEL].transform.position.x + 109, objectList[(int)PF_TIMEPANEL].transform.position.y, objectList[(int)PF_TIMEPANEL].transform.position.z - 1);
+                            stageHud.hudTime[0].transform.position = new Vector3(objectList[PF_TIMEPANEL].transform.position.x + 15, objectList[PF_TIMEPANEL].transform.position.y, objectList[PF_TIMEPANEL].transform.position.z - 1);
+                            stageHud.hudTime[1].transform.position = new Vector3(objectList[PF_TIMEPANEL].transform.position.x + 29, objectList[PF_TIMEPANEL].transform.position.y, objectList[PF_TIMEPANEL].transform.position.z - 1);
+                            stageHud.hudTime[2].transform.position = new Vector3(objectList[PF_TIMEPANEL].transform.position.x + 55, objectList[PF_TIMEPANEL].transform.position.y, objectList[PF_TIMEPANEL].transform.position.z - 1);
+                            stageHud.hudTime[3].transform.position = new Vector3(objectList[PF_TIMEPANEL].transform.position.x + 69, objectList[PF_TIMEPANEL].transform.position.y, objectList[PF_TIMEPANEL].transform.position.z - 1);
+                            stageHud.hudTime[4].transform.position = new Vector3(objectList[PF_TIMEPANEL].transform.position.x + 95, objectList[PF_TIMEPANEL].transform.position.y, objectList[PF_TIMEPANEL].transform.position.z - 1);
+                            stageHud.hudTime[5].transform.position = new Vector3(objectList[PF_TIMEPANEL].transform.position.x + 109, objectList[PF_TIMEPANEL].transform.position.y, objectList[PF_TIMEPANEL].transform.position.z - 1);
                         }
                     }
 
@@ -460,45 +460,45 @@ public class FPResultsMenu : MonoBehaviour {
                     // cascade.
                     if (genericTimer > 90f) //Gems item
                     {
-                        isActive[(int)PF_GEMSTEXT] = true;
-                        isActive[(int)PF_GEMSPANEL] = true;
+                        isActive[PF_GEMSTEXT] = true;
+                        isActive[PF_GEMSPANEL] = true;
 
                         //Sync existing icons
-                        hudCores[0].transform.position = new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x - 14.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, objectList[(int)PF_GEMSPANEL].transform.position.z - 1.0f);
-                        hudCores[1].transform.position = new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x, objectList[(int)PF_GEMSPANEL].transform.position.y, objectList[(int)PF_GEMSPANEL].transform.position.z - 1.0f);
-                        hudCores[2].transform.position = new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 14.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, objectList[(int)PF_GEMSPANEL].transform.position.z - 1.0f);
-                        hudCrystals[0].transform.position = new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 66.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, objectList[(int)PF_GEMSPANEL].transform.position.z - 1.0f);
-                        hudCrystals[1].transform.position = new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 80.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, objectList[(int)PF_GEMSPANEL].transform.position.z - 1.0f);
-                        hudCrystals[2].transform.position = new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 94.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, objectList[(int)PF_GEMSPANEL].transform.position.z - 1.0f);
-                        hudCrystals[3].transform.position = new Vector3(objectList[(int)PF_GEMSPANEL].transform.position.x + 108.0f, objectList[(int)PF_GEMSPANEL].transform.position.y, objectList[(int)PF_GEMSPANEL].transform.position.z - 1.0f);
+                        hudCores[0].transform.position = new Vector3(objectList[PF_GEMSPANEL].transform.position.x - 14.0f, objectList[PF_GEMSPANEL].transform.position.y, objectList[PF_GEMSPANEL].transform.position.z - 1.0f);
+                        hudCores[1].transform.position = new Vector3(objectList[PF_GEMSPANEL].transform.position.x, objectList[PF_GEMSPANEL].transform.position.y, objectList[PF_GEMSPANEL].transform.position.z - 1.0f);
+                        hudCores[2].transform.position = new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 14.0f, objectList[PF_GEMSPANEL].transform.position.y, objectList[PF_GEMSPANEL].transform.position.z - 1.0f);
+                        hudCrystals[0].transform.position = new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 66.0f, objectList[PF_GEMSPANEL].transform.position.y, objectList[PF_GEMSPANEL].transform.position.z - 1.0f);
+                        hudCrystals[1].transform.position = new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 80.0f, objectList[PF_GEMSPANEL].transform.position.y, objectList[PF_GEMSPANEL].transform.position.z - 1.0f);
+                        hudCrystals[2].transform.position = new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 94.0f, objectList[PF_GEMSPANEL].transform.position.y, objectList[PF_GEMSPANEL].transform.position.z - 1.0f);
+                        hudCrystals[3].transform.position = new Vector3(objectList[PF_GEMSPANEL].transform.position.x + 108.0f, objectList[PF_GEMSPANEL].transform.position.y, objectList[PF_GEMSPANEL].transform.position.z - 1.0f);
                     }
                     if (genericTimer > 100f)//Lives item
                     {
-                        isActive[(int)PF_LIVESPANEL] = true;
-                        isActive[(int)PF_LIVESBONUS] = true;
+                        isActive[PF_LIVESPANEL] = true;
+                        isActive[PF_LIVESBONUS] = true;
 
                         //Sync existing icons
                         if (stageHud != null)
                         {
-                            stageHud.hudLifeIcon[0].transform.position = new Vector3(objectList[(int)PF_LIVESPANEL].transform.position.x - 50.0f, objectList[(int)PF_LIVESPANEL].transform.position.y - 1.0f, objectList[(int)PF_LIVESPANEL].transform.position.z - 1.0f);
+                            stageHud.hudLifeIcon[0].transform.position = new Vector3(objectList[PF_LIVESPANEL].transform.position.x - 50.0f, objectList[PF_LIVESPANEL].transform.position.y - 1.0f, objectList[PF_LIVESPANEL].transform.position.z - 1.0f);
                         }
                     }
 
                     if (genericTimer > 110f)//Items item
                     {
-                        isActive[(int)PF_ITEMBONUS] = true;
+                        isActive[PF_ITEMBONUS] = true;
                     }
 
                     if (genericTimer > 120f)//Total item
                     {
-                        isActive[(int)PF_TOTALTEXT] = true;
-                        isActive[(int)PF_TOTALPANEL] = true;
+                        isActive[PF_TOTALTEXT] = true;
+                        isActive[PF_TOTALPANEL] = true;
 
                         //Sync existing icons
-                        hudTotalCrystals[0].transform.position = new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 66.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, objectList[(int)PF_TOTALPANEL].transform.position.z - 1.0f);
-                        hudTotalCrystals[1].transform.position = new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 80.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, objectList[(int)PF_TOTALPANEL].transform.position.z - 1.0f);
-                        hudTotalCrystals[2].transform.position = new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 94.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, objectList[(int)PF_TOTALPANEL].transform.position.z - 1.0f);
-                        hudTotalCrystals[3].transform.position = new Vector3(objectList[(int)PF_TOTALPANEL].transform.position.x + 108.0f, objectList[(int)PF_TOTALPANEL].transform.position.y, objectList[(int)PF_TOTALPANEL].transform.position.z - 1.0f);
+                        hudTotalCrystals[0].transform.position = new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 66.0f, objectList[PF_TOTALPANEL].transform.position.y, objectList[PF_TOTALPANEL].transform.position.z - 1.0f);
+                        hudTotalCrystals[1].transform.position = new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 80.0f, objectList[PF_TOTALPANEL].transform.position.y, objectList[PF_TOTALPANEL].transform.position.z - 1.0f);
+                        hudTotalCrystals[2].transform.position = new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 94.0f, objectList[PF_TOTALPANEL].transform.position.y, objectList[PF_TOTALPANEL].transform.position.z - 1.0f);
+                        hudTotalCrystals[3].transform.position = new Vector3(objectList[PF_TOTALPANEL].transform.position.x + 108.0f, objectList[PF_TOTALPANEL].transform.position.y, objectList[PF_TOTALPANEL].transform.position.z - 1.0f);
 
                         if (challengeMode)
                         {

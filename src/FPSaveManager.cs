@@ -2162,14 +2162,14 @@ public class FPSaveManager : MonoBehaviour
 		volumeSfx = o.Get("Volume SFX", 0.50f);
 		volumeMusic = o.Get("Volume Music", 0.50f);
 		volumeVoices = o.Get("Volume Voices", 1.00f);
-		screenSize = (byte)o.Get("Screen Size", (int)2);
-		screenFiltering = (byte)o.Get("Screen Filtering", (int)0);
-		autoZoom = (byte)o.Get("Auto Zoom", (int)1);
-		textAnimation = (byte)o.Get("Text Animation", (int)1);
-		vSync = (byte)o.Get("VSync", (int)1);
+		screenSize = (byte)o.Get("Screen Size", 2);
+		screenFiltering = (byte)o.Get("Screen Filtering", 0);
+		autoZoom = (byte)o.Get("Auto Zoom", 1);
+		textAnimation = (byte)o.Get("Text Animation", 1);
+		vSync = (byte)o.Get("VSync", 1);
 		// Read as an int and cast through byte, so stored values above 255 wrap.
-		targetFPS = (byte)o.Get("Target FPS", (int)0);
-		showGuide = (byte)o.Get("Show Guide", (int)1);
-		buttonType = (byte)o.Get("Button Type", (int)0);
+		targetFPS = (byte)o.Get("Target FPS", 0);
+		showGuide = (byte)o.Get("Show Guide", 1);
+		buttonType = (byte)o.Get("Button Type", 0);
 	}
 }

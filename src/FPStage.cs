@@ -670,12 +670,6 @@ public class FPStage : MonoBehaviour {
     /// </summary>
     public static void SetGameSpeed (float speed)
     {
-        // refreshRate is read and defaulted but not used below.
-        int refreshRate = res.refreshRate;
-        if (refreshRate == 0) {
-            refreshRate = 60;
-        }
-
         float s = speed;
 
 
@@ -1466,7 +1460,7 @@ public class FPStage : MonoBehaviour {
             FPBaseObject poolObj;
             for(int i = 0; i < tempBufferSize; i++)
             {
-                poolObj = (Instantiate(objectRef.gameObject) as GameObject).GetComponent(objType) as FPBaseObject;
+                poolObj = Instantiate(objectRef.gameObject).GetComponent(objType) as FPBaseObject;
                 if (poolObj != null) {
                     poolObj.name = objType.Name + " <pool instance " + i + ">";
                 }

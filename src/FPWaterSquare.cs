@@ -121,7 +121,7 @@ public class FPWaterSquare : FPBaseObject
             {
                 // Only the zone the player entered may take them out, so overlapping zones do not
                 // fight over one player.
-                if (player.targetWaterSurface == (FPBaseObject)this)
+                if (player.targetWaterSurface == this)
                 {
                     if (isInside == false)
                     {
@@ -174,7 +174,7 @@ public class FPWaterSquare : FPBaseObject
             {
                 // Same ownership rules as PlayerCheck, but projectiles only get their target
                 // changed: no splash or sound.
-                if (proj.targetWaterSurface == (FPBaseObject)this)
+                if (proj.targetWaterSurface == this)
                 {
                     if (isInside == false)
                     {

@@ -216,7 +216,7 @@ public class FPWaterSurface : FPBaseObject
                 }
             }
 
-            if (player.targetWaterSurface == (FPBaseObject)this)
+            if (player.targetWaterSurface == this)
             {
                 // The player only leaves when above the surface; a splash plays only when moving
                 // upward faster than 2.
@@ -286,7 +286,7 @@ public class FPWaterSurface : FPBaseObject
         {
             ProjectileBasic proj = (ProjectileBasic)curObject;
 
-            if (proj.targetWaterSurface == (FPBaseObject)this)
+            if (proj.targetWaterSurface == this)
             {
                 if (proj.position.y > transform.position.y)
                 {

@@ -98,8 +98,6 @@ public class FieldOfView : MonoBehaviour
 		vertices[0] = Vector2.zero;
 		for (int i = 0; i < vertexCount - 1; i++)
 		{
-			Vector2 dir = (viewPoints[i] - (Vector2)transform.position);
-			dir.Normalize();
 			vertices[i + 1] = viewPoints[i] - (Vector2)transform.position + normals[i] * cutDistance;
 			if (i < vertexCount - 2)
 			{

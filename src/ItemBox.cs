@@ -563,8 +563,6 @@ public class ItemBox : FPBaseObject {
 			// Later players must not go on to change the item.
 			if(this.state == State_Idle){ //Check if commands weren't executed
 
-				otherClass = (FPPlayer)otherObject;
-				
 				// A bomb box goes off when a player only touches it, not when it is attacked.
 				// State_Countdown then opens it after a delay.
 				if(itemType == FPItemBoxTypes.BOX_BOMB){

@@ -88,7 +88,7 @@ public class ItemFakeStarCard : FPBaseObject {
 			}
 			// A delegate compared with == matches by target and method, so this is true only while
 			// the card is still in State_Idle.
-			if(state == new FPObjectState(State_Idle) && FPCollision.CheckOOBB(this, hbItem, (FPBaseObject)player, player.hbTouch, false, false, false) && player.state != new FPObjectState(player.State_KO)){
+			if(state == new FPObjectState(State_Idle) && FPCollision.CheckOOBB(this, hbItem, player, player.hbTouch, false, false, false) && player.state != new FPObjectState(player.State_KO)){
 				FPStage.timeEnabled = false;
 				// The HUD goes to state 2 for the fake clear and back to 1 when the alarm ends.
 				stageHud.state = 2;

@@ -116,7 +116,7 @@ public class KakuganMine : FPBaseObject
         GameObject tempAudioObj = new GameObject("KakuganMineAudioSource");
         tempAudioObj.transform.parent = gameObject.transform;
 
-        audioChannel = tempAudioObj.AddComponent<AudioSource>() as AudioSource;
+        audioChannel = tempAudioObj.AddComponent<AudioSource>();
         audioChannel.clip = sfxBeep;
         audioChannel.playOnAwake = false;
 

@@ -526,14 +526,14 @@ public class Keon : FPBaseEnemy {
 		// Ice sprites are created once, on the first frozen frame with time left on freezeTimer;
 		// the frozen flag prevents creating duplicates each frame.
 		if (!this.frozen && this.freezeTimer > 0f) {
-            this.iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+            this.iceBlockBack = Instantiate(FPResources.childSprite[1]);
             this.iceBlockBack.parentObject = this;
             this.iceBlockBack.yOffset = 6f;
             // The back ice sprite is drawn at sorting order -2 so it sits behind the keon while
             // the front block covers it.
             this.iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
 
-            this.iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+            this.iceBlock = Instantiate(FPResources.childSprite[0]);
             this.iceBlock.parentObject = this;
             this.iceBlock.yOffset = 6f;
 
@@ -598,7 +598,7 @@ public class Keon : FPBaseEnemy {
 		Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID, this.position.x, this.position.y);
 		// The base term spreads the pieces evenly: with 4 sprites, indices 0 to 3 give -6, -2, 2
 		// and 6 before the random ±8 jitter.
-		debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + ((sprite + 0.5f) * (16f / (float)this.debrisSprites.Length));
+		debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + ((sprite + 0.5f) * (16f / this.debrisSprites.Length));
 		// Pieces thrown further sideways rise less, by three quarters of their horizontal speed.
 		debris.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x) * 0.75f;
 		debris.gravityStrength = -0.7f;

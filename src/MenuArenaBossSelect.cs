@@ -103,7 +103,7 @@ public class MenuArenaBossSelect : MonoBehaviour
 			}
 			
 			if (showSlot) {
-				bossList[totalSlots] = (FPHudDigit)Instantiate(pfBossLabel);
+				bossList[totalSlots] = Instantiate(pfBossLabel);
 				bossList[totalSlots].transform.parent = bossListPanel.transform;
 				float staggerY = 0;
 				// The middle column sits 40 units lower, which staggers the grid.
@@ -139,7 +139,7 @@ public class MenuArenaBossSelect : MonoBehaviour
 				// clears are done. The current character's own entry is excluded, matching
 				// CheckAdditionalBossRequirements.
 				if (i+challengeIDOffset == 36 && !CheckAdditionalBossRequirements(36) && pfAdditionalText != null) {
-					MenuText countdown = (MenuText)Instantiate(pfAdditionalText);
+					MenuText countdown = Instantiate(pfAdditionalText);
 					countdown.transform.parent = bossList[totalSlots].transform;
 					countdown.transform.localPosition = new Vector3(16, -18, 0);
 					int cleared = 0;
@@ -151,7 +151,7 @@ public class MenuArenaBossSelect : MonoBehaviour
 					countdown.textMesh.text = (cleared.ToString())+"/4";
 				}
 				
-				GameObject check = (GameObject)Instantiate(pfCheckmark);
+				GameObject check = Instantiate(pfCheckmark);
 				check.transform.parent = bossList[totalSlots].transform;
 				check.transform.localPosition = new Vector3(12, -12, 0);
 				int recordID = i+challengeIDOffset;

@@ -82,7 +82,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 			}
 			
 			if (showSlot) {
-				challengeList[i] = (MenuText)Instantiate(pfChallengeLabel);
+				challengeList[i] = Instantiate(pfChallengeLabel);
 				challengeList[i].transform.parent = challengeListPanel.transform;
 				challengeList[i].transform.localPosition = new Vector3(highlight.transform.localPosition.x, highlight.transform.localPosition.y + (totalSlots*-challengeSpacing) + 10, 0);
 					
@@ -105,7 +105,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour
 					}
 				}
 				
-				GameObject check = (GameObject)Instantiate(pfCheckmark);
+				GameObject check = Instantiate(pfCheckmark);
 				check.transform.parent = challengeList[i].transform;
 				check.transform.localPosition = new Vector3(106, 0, 0);
 				if (FPSaveManager.challengeRecord[i+challengeIDOffset] > 0) {

@@ -35,7 +35,6 @@ public class MenuClassicPrompt : MonoBehaviour {
     }
 
     void UpdateMenuPosition() {
-        float frameScale = 5 * FPStage.frameScale;
         for(int i = 0; i < buttonCount; i++) {
             if(i == menuSelection) {
                 cursor.transform.position = new Vector3(menuOptions[i].transform.position.x - 32, menuOptions[i].transform.position.y, menuOptions[i].transform.position.z);
