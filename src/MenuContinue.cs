@@ -101,7 +101,6 @@ public class MenuContinue : MonoBehaviour {
 	
 	// State Update Functions
 	void UpdateMenuPosition () {
-		float transitionSpeed = 5f * FPStage.frameScale;
 		for (int i = 0; i < buttonCount; i++) {
 			if (i == menuSelection) {
 				cursor.transform.position = new Vector3 (menuOptions[i].transform.position.x - 32.0f, menuOptions[i].transform.position.y, menuOptions[i].transform.position.z);

@@ -91,7 +91,6 @@ public class MenuCredits : MonoBehaviour {
 			FPSaveManager.timeCapsules = debugTimeCapsules;
 		}
 
-		int castCount = 0;
 		bgStartY = bgScroll.transform.position.y;
 
 		castAnimator = new Animator[cast.Length];
@@ -124,8 +123,6 @@ public class MenuCredits : MonoBehaviour {
 				time.text = FPStage.TimeToString(FPSaveManager.timeRecord[stageOrder[i]]);
 				// Ranks are stored one above the digit shown; zero and one both display as 0.
 				rank.SetDigitValue(Mathf.Max(FPSaveManager.timeRank[stageOrder[i]] - 1, 0));
-
-				castCount++;
 
 				currentY += stageSpacing;
 				transform.position += (Vector3.up * stageSpacing);

@@ -83,7 +83,7 @@ public class MenuDifficulty : MonoBehaviour
 		// Build item panel
 		for (int i = 0; i < customItemList.Length; i++)
 		{
-			GameObject slot = Instantiate(itemPanelSlot) as GameObject;
+			GameObject slot = Instantiate(itemPanelSlot);
 			slot.transform.parent = itemPanel.transform;
 			// Slots are 32 units apart starting at x = -216, so slot 3 sits at -120; the panel
 			// cursor uses the same formula.
@@ -686,7 +686,7 @@ public class MenuDifficulty : MonoBehaviour
 			if (FPSaveManager.demoMode)
 			{
 				// In demo mode nothing is saved; this menu waits for the next menu to close.
-				targetMenu = Instantiate(nextMenu) as GameObject;
+				targetMenu = Instantiate(nextMenu);
 				
 				// Shift to waiting until demo is started
 				state = State_WaitForMenu;

@@ -335,7 +335,6 @@ public class MenuGlobalPause : MonoBehaviour
     //Update pause menu buttons
     void UpdateMenuPosition()
 	{
-        float menu_speed = FPStage.frameScale * 5f;
         for (int i = 0; i < buttonCount; i++)
         {
             if (i == menuSelection)

@@ -125,13 +125,13 @@ public class MenuItemSelect : MonoBehaviour
 		//Draw Equip Slots
 		for (int i = 0; i < equipSlots.Length; i++)
 		{
-			equipSlots[i] = (GameObject)Instantiate(pfEquipSlot);
+			equipSlots[i] = Instantiate(pfEquipSlot);
 			equipSlots[i].transform.parent = itemWindow.transform;
 			// The bottle transform doubles as a layout cursor: each slot takes its current
 			// position, then it advances by itemSlotSpacing, so after the loop it sits just past
 			// the last slot.
 			equipSlots[i].transform.localPosition = bottle.transform.localPosition;
-			equipIcons[i] = (FPHudDigit)Instantiate(pfPowerupIcon);
+			equipIcons[i] = Instantiate(pfPowerupIcon);
 			equipIcons[i].SetDigitValue((int)powerups[i]);
 			equipIcons[i].transform.parent = equipSlots[i].transform;
 			equipIcons[i].transform.localPosition = new Vector3(0, 0, -1);
@@ -179,9 +179,9 @@ public class MenuItemSelect : MonoBehaviour
 			{
 				if (inventory[i] == true)
 				{
-					itemSlots[maxSlots] = (GameObject)Instantiate(pfItemSlot);
+					itemSlots[maxSlots] = Instantiate(pfItemSlot);
 					itemSlots[maxSlots].transform.parent = itemWindow.transform;
-					itemIcons[maxSlots] = (FPHudDigit)Instantiate(pfPowerupIcon);
+					itemIcons[maxSlots] = Instantiate(pfPowerupIcon);
 					itemIcons[maxSlots].SetDigitValue((int)list[i]);
 					itemIcons[maxSlots].transform.parent = itemSlots[maxSlots].transform;
 					itemIcons[maxSlots].transform.localPosition = new Vector3(0, 0, -1);
@@ -191,7 +191,7 @@ public class MenuItemSelect : MonoBehaviour
 					{
 						if (list == potionList)
 						{
-							itemCounters[maxSlots] = (FPHudDigit)Instantiate(pfHudDigit);
+							itemCounters[maxSlots] = Instantiate(pfHudDigit);
 							// The counter reads the count stored for this ingredient in
 							// activePotions, indexed by potion ID, not by strip position.
 							itemCounters[maxSlots].SetDigitValue((int)activePotions[FPSaveManager.GetPotionID((FPPowerup)itemIcons[maxSlots].digitValue)]);

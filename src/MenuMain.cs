@@ -282,9 +282,9 @@ public class MenuMain : MonoBehaviour
                 case 0:
                     // Demo builds skip file selection and go straight to character select.
                     if (FPSaveManager.demoMode)
-                        targetMenu = (GameObject)Instantiate(characterMenu.gameObject);
+                        targetMenu = Instantiate(characterMenu.gameObject);
                     else
-                        targetMenu = (GameObject)Instantiate(fileMenu.gameObject);
+                        targetMenu = Instantiate(fileMenu.gameObject);
 
                     genericTimer = 0f;
                     state = State_WaitForMenu;
@@ -292,7 +292,7 @@ public class MenuMain : MonoBehaviour
 
                 //SETTINGS!
                 case 2:
-                    targetMenu = (GameObject)Instantiate(settingsMenu.gameObject);
+                    targetMenu = Instantiate(settingsMenu.gameObject);
                     genericTimer = 0f;
                     state = State_WaitForMenu;
                     break;
@@ -313,14 +313,14 @@ public class MenuMain : MonoBehaviour
 
                 //BADGES
                 case 4:
-                    targetMenu = (GameObject)Instantiate(badgesMenu.gameObject);
+                    targetMenu = Instantiate(badgesMenu.gameObject);
                     genericTimer = 0f;
                     state = State_WaitForMenu;
                     break;
 
                 //GALLERY
                 case 5:
-                    targetMenu = (GameObject)Instantiate(albumMenu.gameObject);
+                    targetMenu = Instantiate(albumMenu.gameObject);
                     genericTimer = 0f;
                     state = State_WaitForMenu;
                     break;

@@ -286,7 +286,6 @@ public class MenuMission : MonoBehaviour {
 	private void State_Go () {
 		genericTimer += FPStage.deltaTime;
 
-		float menuSpeed = 10f * FPStage.frameScale;
 		if (genericTimer > 40f) {
 			state = State_Transition;
 		}else{

@@ -156,12 +156,12 @@ public class MenuStageDebug : MonoBehaviour
             if (menuSelection == 0)
             {
                 //Time
-                FPStage.currentStage.seconds += (byte)10;
+                FPStage.currentStage.seconds += 10;
                 // Seconds move in steps of 10 and carry into minutes; 55 + 10 gives 65, stored as
                 // 5 with one more minute.
                 if (FPStage.currentStage.seconds >= 60)
                 {
-                    FPStage.currentStage.seconds -= (byte)60;
+                    FPStage.currentStage.seconds -= 60;
                     FPStage.currentStage.minutes += 1;
                 }
             }
@@ -178,7 +178,7 @@ public class MenuStageDebug : MonoBehaviour
             {
                 if (FPStage.currentStage.seconds >= 10)
                 {
-                    FPStage.currentStage.seconds -= (byte)10;
+                    FPStage.currentStage.seconds -= 10;
                 }
                 else
                 {

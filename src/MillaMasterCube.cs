@@ -115,8 +115,8 @@ public class MillaMasterCube : FPBaseObject
 
             // Eases 1/ease of the way to the target. At frameScale 1 that is 4/5 old plus 1/5
             // target, so the cube moves more slowly at a higher frameScale.
-            position.x = ((position.x * ((float)ease - 1)) + targetX) / (float)ease;
-            position.y = ((position.y * ((float)ease - 1)) + targetY) / (float)ease;
+            position.x = ((position.x * (ease - 1)) + targetX) / ease;
+            position.y = ((position.y * (ease - 1)) + targetY) / ease;
 
             // A cube over 1000 units from its owner, for example after a teleport, snaps straight
             // to the target.

@@ -68,28 +68,28 @@ public class MillaShield : FPBaseObject
 		{
 			Gizmos.color = new Color(0.75f, 0.0f, 0.0f, 1.0f); 
 
-			vecSt.x = (float)(transform.position.x + hbAttack.left);
-			vecEd.x = (float)(transform.position.x + hbAttack.right);
-			vecSt.y = (float)(transform.position.y + hbAttack.top);
-			vecEd.y = (float)(transform.position.y + hbAttack.top);
+			vecSt.x = transform.position.x + hbAttack.left;
+			vecEd.x = transform.position.x + hbAttack.right;
+			vecSt.y = transform.position.y + hbAttack.top;
+			vecEd.y = transform.position.y + hbAttack.top;
 			Gizmos.DrawLine(vecSt, vecEd);
 
-			vecSt.x = (float)(transform.position.x + hbAttack.left);
-			vecEd.x = (float)(transform.position.x + hbAttack.right);
-			vecSt.y = (float)(transform.position.y + hbAttack.bottom);
-			vecEd.y = (float)(transform.position.y + hbAttack.bottom);
+			vecSt.x = transform.position.x + hbAttack.left;
+			vecEd.x = transform.position.x + hbAttack.right;
+			vecSt.y = transform.position.y + hbAttack.bottom;
+			vecEd.y = transform.position.y + hbAttack.bottom;
 			Gizmos.DrawLine(vecSt, vecEd);
 
-			vecSt.x = (float)(transform.position.x + hbAttack.left);
-			vecEd.x = (float)(transform.position.x + hbAttack.left);
-			vecSt.y = (float)(transform.position.y + hbAttack.top);
-			vecEd.y = (float)(transform.position.y + hbAttack.bottom);
+			vecSt.x = transform.position.x + hbAttack.left;
+			vecEd.x = transform.position.x + hbAttack.left;
+			vecSt.y = transform.position.y + hbAttack.top;
+			vecEd.y = transform.position.y + hbAttack.bottom;
 			Gizmos.DrawLine(vecSt, vecEd);
 
-			vecSt.x = (float)(transform.position.x + hbAttack.right);
-			vecEd.x = (float)(transform.position.x + hbAttack.right);
-			vecSt.y = (float)(transform.position.y + hbAttack.top);
-			vecEd.y = (float)(transform.position.y + hbAttack.bottom);
+			vecSt.x = transform.position.x + hbAttack.right;
+			vecEd.x = transform.position.x + hbAttack.right;
+			vecSt.y = transform.position.y + hbAttack.top;
+			vecEd.y = transform.position.y + hbAttack.bottom;
 			Gizmos.DrawLine(vecSt, vecEd);
 		}
 
@@ -97,28 +97,28 @@ public class MillaShield : FPBaseObject
 		{
 			Gizmos.color = new Color(0.75f, 0.0f, 0.0f, 1.0f);
 
-			vecSt.x = (float)(transform.position.x + hbBlock.left);
-			vecEd.x = (float)(transform.position.x + hbBlock.right);
-			vecSt.y = (float)(transform.position.y + hbBlock.top);
-			vecEd.y = (float)(transform.position.y + hbBlock.top);
+			vecSt.x = transform.position.x + hbBlock.left;
+			vecEd.x = transform.position.x + hbBlock.right;
+			vecSt.y = transform.position.y + hbBlock.top;
+			vecEd.y = transform.position.y + hbBlock.top;
 			Gizmos.DrawLine(vecSt, vecEd);
 
-			vecSt.x = (float)(transform.position.x + hbBlock.left);
-			vecEd.x = (float)(transform.position.x + hbBlock.right);
-			vecSt.y = (float)(transform.position.y + hbBlock.bottom);
-			vecEd.y = (float)(transform.position.y + hbBlock.bottom);
+			vecSt.x = transform.position.x + hbBlock.left;
+			vecEd.x = transform.position.x + hbBlock.right;
+			vecSt.y = transform.position.y + hbBlock.bottom;
+			vecEd.y = transform.position.y + hbBlock.bottom;
 			Gizmos.DrawLine(vecSt, vecEd);
 
-			vecSt.x = (float)(transform.position.x + hbBlock.left);
-			vecEd.x = (float)(transform.position.x + hbBlock.left);
-			vecSt.y = (float)(transform.position.y + hbBlock.top);
-			vecEd.y = (float)(transform.position.y + hbBlock.bottom);
+			vecSt.x = transform.position.x + hbBlock.left;
+			vecEd.x = transform.position.x + hbBlock.left;
+			vecSt.y = transform.position.y + hbBlock.top;
+			vecEd.y = transform.position.y + hbBlock.bottom;
 			Gizmos.DrawLine(vecSt, vecEd);
 
-			vecSt.x = (float)(transform.position.x + hbBlock.right);
-			vecEd.x = (float)(transform.position.x + hbBlock.right);
-			vecSt.y = (float)(transform.position.y + hbBlock.top);
-			vecEd.y = (float)(transform.position.y + hbBlock.bottom);
+			vecSt.x = transform.position.x + hbBlock.right;
+			vecEd.x = transform.position.x + hbBlock.right;
+			vecSt.y = transform.position.y + hbBlock.top;
+			vecEd.y = transform.position.y + hbBlock.bottom;
 			Gizmos.DrawLine(vecSt, vecEd);
 		}
 	}

@@ -112,17 +112,16 @@ public class Pangu : FPBaseEnemy{
 		float amp = 12 * Mathf.Sin (Mathf.Deg2Rad * stepTimer [HEAD]) + 32;
 		headObject.transform.localPosition = new Vector3 (Mathf.Sin (Mathf.Deg2Rad * angle) * amp, Mathf.Cos(Mathf.Deg2Rad * angle) * amp, 0);
 		for (int i = 0; i < leftArm.Length; i++) {
-			float tempConvert = Mathf.Deg2Rad;
 			// Each arm segment sits 10 units further along a curve that sways ±intensity degrees
 			// around the arm's offset angle; the i * 15 lag makes outer segments trail the inner
 			// ones.
-			leftArm [i].xOffset = headObject.transform.localPosition.x - 14 + (Mathf.Cos (tempConvert * (Mathf.Sin (tempConvert * (stepTimer [LEFT_ARM] - i * 15)) * leftArmIntensity + leftArmOffset))) * i * 10;
-			leftArm [i].yOffset = headObject.transform.localPosition.y - 20 + (Mathf.Sin (tempConvert * (Mathf.Sin (tempConvert * (stepTimer [LEFT_ARM] - i * 15)) * leftArmIntensity + leftArmOffset))) * i * -10;
-			leftArm [i].angle = Mathf.Sin (tempConvert * (stepTimer [LEFT_ARM] - (i + 1) * 20)) * (-leftArmIntensity - i * 4) - leftArmOffset + 90;
+			leftArm [i].xOffset = headObject.transform.localPosition.x - 14 + (Mathf.Cos (Mathf.Deg2Rad * (Mathf.Sin (Mathf.Deg2Rad * (stepTimer [LEFT_ARM] - i * 15)) * leftArmIntensity + leftArmOffset))) * i * 10;
+			leftArm [i].yOffset = headObject.transform.localPosition.y - 20 + (Mathf.Sin (Mathf.Deg2Rad * (Mathf.Sin (Mathf.Deg2Rad * (stepTimer [LEFT_ARM] - i * 15)) * leftArmIntensity + leftArmOffset))) * i * -10;
+			leftArm [i].angle = Mathf.Sin (Mathf.Deg2Rad * (stepTimer [LEFT_ARM] - (i + 1) * 20)) * (-leftArmIntensity - i * 4) - leftArmOffset + 90;
 
-			rightArm [i].xOffset = headObject.transform.localPosition.x + 14 + (Mathf.Cos (tempConvert * (Mathf.Sin (tempConvert * (stepTimer [RIGHT_ARM] - i * 15)) * rightArmIntensity + rightArmOffset))) * i * 10;
-			rightArm [i].yOffset = headObject.transform.localPosition.y - 20 + (Mathf.Sin (tempConvert * (Mathf.Sin (tempConvert * (stepTimer [RIGHT_ARM] - i * 15)) * rightArmIntensity + rightArmOffset))) * i * -10;
-			rightArm [i].angle = Mathf.Sin (tempConvert * (stepTimer [RIGHT_ARM] - (i + 1) * 20)) * (-rightArmIntensity - i * 4) - rightArmOffset + 90;
+			rightArm [i].xOffset = headObject.transform.localPosition.x + 14 + (Mathf.Cos (Mathf.Deg2Rad * (Mathf.Sin (Mathf.Deg2Rad * (stepTimer [RIGHT_ARM] - i * 15)) * rightArmIntensity + rightArmOffset))) * i * 10;
+			rightArm [i].yOffset = headObject.transform.localPosition.y - 20 + (Mathf.Sin (Mathf.Deg2Rad * (Mathf.Sin (Mathf.Deg2Rad * (stepTimer [RIGHT_ARM] - i * 15)) * rightArmIntensity + rightArmOffset))) * i * -10;
+			rightArm [i].angle = Mathf.Sin (Mathf.Deg2Rad * (stepTimer [RIGHT_ARM] - (i + 1) * 20)) * (-rightArmIntensity - i * 4) - rightArmOffset + 90;
 		}
 	}
 
