@@ -45,7 +45,7 @@ public class AnimatedTerrain : MonoBehaviour
 				}
 				
 				currentFrame++;
-				if (currentFrame >= (int)frames.Length)
+				if (currentFrame >= frames.Length)
 					currentFrame = 0;
 			}
 			

@@ -107,16 +107,14 @@ public class BigExplosion : FPBaseObject
 			{
 				this.shrapnelPosition[i].x += this.shrapnelVelocity[i].x * FPStage.deltaTime;
 				this.shrapnelPosition[i].y += this.shrapnelVelocity[i].y * FPStage.deltaTime;
-				Vector2[] array = this.shrapnelVelocity;
-				int num = i;
 				// Gravity of 0.3 per time unit pulls the shrapnel into a falling arc.
-				array[num].y -= 0.3f * FPStage.deltaTime;
+				this.shrapnelVelocity[i].y -= 0.3f * FPStage.deltaTime;
 				this.shrapnel[i].xOffset = this.shrapnelPosition[i].x;
 				this.shrapnel[i].yOffset = this.shrapnelPosition[i].y;
 				this.shrapnel[i].zOffset = 1f;
 				// One particle per piece is spawned at its current offset each time a full unit
 				// has passed.
-				if ((double)this.particleTimer >= 1.0)
+				if (this.particleTimer >= 1f)
 				{
 					this.particle[i * this.particleLength + this.currentParticle] = 
 						UnityEngine.Object.Instantiate<FPChildSprite>(this.pfParticle);
@@ -127,7 +125,7 @@ public class BigExplosion : FPBaseObject
 					this.particle[i * this.particleLength + this.currentParticle].zOffset = this.shrapnel[i].zOffset;
 				}
 			}
-			if ((double)this.particleTimer >= 1.0)
+			if (this.particleTimer >= 1f)
 			{
 				// Subtracting keeps any leftover time, rather than resetting to zero.
 				this.particleTimer -= 1f;

@@ -361,7 +361,7 @@ public class BlankBoss : FPBaseEnemy
 
 				// Replaces the prefab reference with the spawned instance, so this field no longer
 				// points at the prefab afterwards.
-				deathExplosion = GameObject.Instantiate(deathExplosion) as GameObject;
+				deathExplosion = GameObject.Instantiate(deathExplosion);
 				deathExplosion.transform.position = this.transform.position;
 				
 				FPStage.DismantleBoss(gameObject, animator, new Type[]{GetType()});

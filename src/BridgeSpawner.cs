@@ -24,10 +24,6 @@ public class BridgeSpawner : FPBaseObject
 
     private void OnDrawGizmos()
     {
-        Vector3 pointA;
-        pointA.z = 0f;
-        Vector3 pointB;
-        pointB.z = 0f;
         Gizmos.color = new Color(1f, 1f, 1f, 1f);
         Vector3 pos;
         pos.z = 0f;
