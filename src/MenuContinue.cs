@@ -168,7 +168,7 @@ public class MenuContinue : MonoBehaviour {
 				// A tick sound plays each time more than 5 crystals have rolled.
 				if (tallyTimer > 5) {
 					tallyTimer = 0;
-					FPAudio.PlaySfx(13);
+					FPAudio.PlaySfx(FPAudio.SFX_TALLY);
 				}
 			}
 			pfTotalCrystals.GetComponent<TextMesh>().text = ""+displayedCrystals;
@@ -194,11 +194,11 @@ public class MenuContinue : MonoBehaviour {
 		if (FPStage.menuInput.up) {
 			menuSelection--;
 			if (menuSelection < menuScrollMin) menuSelection += menuScrollLength;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection > menuScrollMax) menuSelection -= menuScrollLength;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		if (moneyPool < price) {
 			menuOptions[1].locked = true;
@@ -256,11 +256,11 @@ public class MenuContinue : MonoBehaviour {
 				sceneToLoad = FPSaveManager.previousStage;
 				state = new FPObjectState(State_Transition);
 				cursor.optionSelected = true;
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				FPAudio.FadeMusic(0.05f);			
 			} else {
 				flashTimer = 15f;
-				FPAudio.PlaySfx(20);
+				FPAudio.PlaySfx(FPAudio.SFX_INVALID);
 			}
 		} else if (FPStage.menuInput.confirm && menuSelection == 2 && FPSaveManager.previousStage != string.Empty) {
 			// Restart clears the checkpoint, door flags, boss rush progress and triggered dialog
@@ -274,7 +274,7 @@ public class MenuContinue : MonoBehaviour {
 			sceneToLoad = FPSaveManager.previousStage;
 			state = new FPObjectState(State_Transition);
 			cursor.optionSelected = true;
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			FPAudio.FadeMusic(0.03f);
 		} else if (FPStage.menuInput.confirm && menuSelection == 3) {
 			FPStage.checkpointEnabled = false;
@@ -297,7 +297,7 @@ public class MenuContinue : MonoBehaviour {
 			}
 			state = new FPObjectState(State_Transition);
 			cursor.optionSelected = true;
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 
 		UpdateMenuPosition();
@@ -336,7 +336,7 @@ public class MenuContinue : MonoBehaviour {
 					crystal.Action_Get();
 				}
 
-				FPAudio.PlaySfx(7);
+				FPAudio.PlaySfx(FPAudio.SFX_HIT_DEEP);
 			
 			}
 		} else if (punchGloveState == 1) {
@@ -365,7 +365,7 @@ public class MenuContinue : MonoBehaviour {
 			screenTransition.sceneToLoad = sceneToLoad;
 			screenTransition.SetTransitionColor (0f, 0f, 0f);
 			screenTransition.BeginTransition();
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			enabled = false;
 		} else {
 			genericTimer += FPStage.deltaTime;

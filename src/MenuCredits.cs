@@ -258,7 +258,7 @@ public class MenuCredits : MonoBehaviour {
 		if (option.selected && FPStage.menuInput.confirm) {
 			cursor.optionSelected = true;
 			state = new FPObjectState (State_Exit);
-			FPAudio.PlayMenuSfx (2);
+			FPAudio.PlayMenuSfx (FPAudio.SFX_SELECT);
 		}
 	}
 
@@ -282,7 +282,7 @@ public class MenuCredits : MonoBehaviour {
 			FPSaveManager.menuToLoad = 4;
 			screenTransition.SetTransitionColor (0f, 0f, 0f);
 			screenTransition.BeginTransition();
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			state = new FPObjectState(State_Wait);
 		}
 	}

@@ -92,7 +92,7 @@ public class MenuCutscenePause : MonoBehaviour {
 		if (pauseButtonPressed) {
 			// The stage is stopped and all audio paused before the menu is shown.
 			FPStage.SetStageRunning(false, true);
-			FPAudio.PlayMenuSfx(0);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_PAUSE);
 
 			FPAudio.PauseSfx();
 			FPAudio.PauseMusic();
@@ -112,11 +112,11 @@ public class MenuCutscenePause : MonoBehaviour {
 		if (FPStage.menuInput.up) {
 			menuSelection--;
 			if (menuSelection < menuScrollMin) menuSelection += menuScrollLength;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection > menuScrollMax) menuSelection -= menuScrollLength;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		// Confirm is ignored for the first 30 frames after the menu starts, so the press that
 		// opened it cannot close it.

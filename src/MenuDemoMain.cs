@@ -53,14 +53,14 @@ public class MenuDemoMain : MonoBehaviour
         if (FPStage.menuInput.down)
         {
             selectedOption = (selectedOption + 1) % labels.Length;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.up)
         {
             // Adding labels.Length before the modulo keeps the index from going negative when
             // wrapping up from 0.
             selectedOption = (selectedOption + labels.Length - 1) % labels.Length;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         // Turns "<br>" markers into line breaks; writing the result back makes later calls find
@@ -76,7 +76,7 @@ public class MenuDemoMain : MonoBehaviour
             }
             cursor.optionSelected = true;
             state = State_ModeSelected;
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
         }
 
         UpdateMenuPosition();
@@ -105,7 +105,7 @@ public class MenuDemoMain : MonoBehaviour
                     transition.sceneToLoad = "Quit";
                     transition.SetTransitionColor(0, 0, 0);
                     transition.BeginTransition();
-                    FPAudio.PlayMenuSfx(3);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
                     break;
             }
 

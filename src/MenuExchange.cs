@@ -182,7 +182,7 @@ public class MenuExchange : MonoBehaviour
                     }
                 }
             }
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down) {
             menuSelection++;
@@ -199,7 +199,7 @@ public class MenuExchange : MonoBehaviour
                     }
                 }
             }
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel) {
             // Cancel jumps to the exit option. genericTimer blocks confirm for 10 so the same
@@ -207,7 +207,7 @@ public class MenuExchange : MonoBehaviour
             if (menuSelection < buttonCount - 1) {
                 menuSelection = buttonCount - 1;
                 genericTimer = 10;
-                FPAudio.PlayMenuSfx(1);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
             }
         }
         if (genericTimer > 0) {
@@ -225,7 +225,7 @@ public class MenuExchange : MonoBehaviour
                     }
                     else {
                         flashTimer = 15;
-                        FPAudio.PlaySfx(20);
+                        FPAudio.PlaySfx(FPAudio.SFX_INVALID);
                     }
                     break;
                 case 1:
@@ -237,7 +237,7 @@ public class MenuExchange : MonoBehaviour
                     }
                     else {
                         flashTimer = 15;
-                        FPAudio.PlaySfx(20);
+                        FPAudio.PlaySfx(FPAudio.SFX_INVALID);
                     }
                     break;
                 case 2:
@@ -249,7 +249,7 @@ public class MenuExchange : MonoBehaviour
                     }
                     else {
                         flashTimer = 15;
-                        FPAudio.PlaySfx(20);
+                        FPAudio.PlaySfx(FPAudio.SFX_INVALID);
                     }
                     break;
                 case 3:
@@ -261,7 +261,7 @@ public class MenuExchange : MonoBehaviour
                     }
                     else {
                         flashTimer = 15;
-                        FPAudio.PlaySfx(20);
+                        FPAudio.PlaySfx(FPAudio.SFX_INVALID);
                     }
                     break;
                 case 4:
@@ -273,7 +273,7 @@ public class MenuExchange : MonoBehaviour
                     }
                     else {
                         flashTimer = 15;
-                        FPAudio.PlaySfx(20);
+                        FPAudio.PlaySfx(FPAudio.SFX_INVALID);
                     }
                     break;
             }
@@ -307,7 +307,7 @@ public class MenuExchange : MonoBehaviour
         }
         else if (menuSelection == buttonCount - 1) {
             if (FPStage.menuInput.confirm || FPStage.menuInput.cancel) {
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 state = State_Exit;
             }
         }
@@ -333,7 +333,7 @@ public class MenuExchange : MonoBehaviour
             // frame.
             if (tallyTimer > 5) {
                 tallyTimer = 0;
-                FPAudio.PlaySfx(13);
+                FPAudio.PlaySfx(FPAudio.SFX_TALLY);
             }
         }
         itemCounter[menuSelection].textMesh.text = displayedCount.ToString() + "/" + itemRequirements[menuSelection];

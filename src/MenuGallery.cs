@@ -97,7 +97,7 @@ public class MenuGallery : MonoBehaviour {
 
         // Exit the gallery
         if(FPStage.menuInput.confirm || FPStage.menuInput.cancel) {
-            FPAudio.PlaySfx(2);
+            FPAudio.PlaySfx(FPAudio.SFX_SELECT);
             Destroy(this.gameObject);
         }
 
@@ -107,7 +107,7 @@ public class MenuGallery : MonoBehaviour {
             if(FPStage.menuInput.right) {
                 if(currentBadgeColumn < BADGE_COLUMNS - 1) {
                     currentBadgeColumn++;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else {
                     // Wrapping right past the last column moves to the next row by faking a down
@@ -121,7 +121,7 @@ public class MenuGallery : MonoBehaviour {
             else if(FPStage.menuInput.left) {
                 if(currentBadgeColumn > 0) {
                     currentBadgeColumn--;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else {
                     // Wrapping left from column 0 goes to the end of the previous row through a
@@ -137,26 +137,26 @@ public class MenuGallery : MonoBehaviour {
             if(FPStage.menuInput.down) {
                 if(currentBadgeRow < BADGE_ROWS - 1) {
                     currentBadgeRow++;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else {
                     // Scroll the window only while rows remain below it; with 60 badges that is 9
                     // rows, so the offset stops at 6.
                     if(currentBadgeRowOffset < Mathf.Ceil((float) badgeOrder.Length/(float) BADGE_COLUMNS) - BADGE_ROWS) {
                         currentBadgeRowOffset++;
-                        FPAudio.PlaySfx(11);
+                        FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                     }
                 }
             }
             else if(FPStage.menuInput.up) {
                 if(currentBadgeRow > 0) {
                     currentBadgeRow--;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else {
                     if(currentBadgeRowOffset > 0) {
                         currentBadgeRowOffset--;
-                        FPAudio.PlaySfx(11);
+                        FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                     }
                 }
             }

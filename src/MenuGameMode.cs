@@ -97,7 +97,7 @@ public class MenuGameMode : MonoBehaviour {
                 if(FPStage.menuInput.left) debugStep = 0;
                 if(FPStage.menuInput.right) {
                     debugStep++;
-                    FPAudio.PlaySfx(19);
+                    FPAudio.PlaySfx(FPAudio.SFX_CHECKPOINT);
                 }
                 break;
         }
@@ -106,17 +106,17 @@ public class MenuGameMode : MonoBehaviour {
         if(FPStage.menuInput.up) {
             menuSelection--;
             if(menuSelection < 0) menuSelection += buttonCount;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if(FPStage.menuInput.down) {
             menuSelection++;
             if(menuSelection >= buttonCount) menuSelection -= buttonCount;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if(FPStage.menuInput.cancel && menuSelection < buttonCount - 1) {
             menuSelection = buttonCount - 1;
             genericTimer = 10;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         // Once the secret mode is on, both play options share paragraph 4 as their description.
@@ -144,7 +144,7 @@ public class MenuGameMode : MonoBehaviour {
                 if(FPStage.menuInput.rightHold && debugStep == 6)
                     secretGameMode = true;
 
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 // Classic asks first; its prompt hands the character menu on to this menu.
                 if(menuSelection == 1) {
                     MenuClassicPrompt prompt = Instantiate(warningMenu);
@@ -159,7 +159,7 @@ public class MenuGameMode : MonoBehaviour {
             // Back
             else if(menuSelection == buttonCount - 1){
                 if(FPStage.menuInput.confirm || FPStage.menuInput.cancel) {
-                    FPAudio.PlayMenuSfx(2);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                     Destroy(this.gameObject);
                 }
             }

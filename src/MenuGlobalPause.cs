@@ -363,13 +363,13 @@ public class MenuGlobalPause : MonoBehaviour
         if (FPStage.menuInput.down && currentWindow < folder.Length - 1)
         {
             currentWindow += 1;
-            FPAudio.PlaySfx(1);
+            FPAudio.PlaySfx(FPAudio.SFX_MOVE);
         }
 
         if (FPStage.menuInput.up && currentWindow > 0)
         {
             currentWindow -= 1;
-            FPAudio.PlaySfx(1);
+            FPAudio.PlaySfx(FPAudio.SFX_MOVE);
         }
 
         for (int i = 0; i < folder.Length; i++)
@@ -388,7 +388,7 @@ public class MenuGlobalPause : MonoBehaviour
         if (currentWindow == 4 && FPStage.menuInput.confirm)
         {
             Destroy(gameObject);
-            FPAudio.PlaySfx(2);
+            FPAudio.PlaySfx(FPAudio.SFX_SELECT);
         }
         else if (FPStage.menuInput.cancel || FPStage.menuInput.pause)
         {
@@ -411,7 +411,7 @@ public class MenuGlobalPause : MonoBehaviour
                     state = State_Inventory;
                     UpdateItemList(true);
                     cursor.gameObject.SetActive(true);
-                    FPAudio.PlaySfx(2);
+                    FPAudio.PlaySfx(FPAudio.SFX_SELECT);
                     break;
                 case 1:
                     folder[currentWindow].icon.sprite = folder[currentWindow].iconOff;
@@ -423,7 +423,7 @@ public class MenuGlobalPause : MonoBehaviour
 
                     state = State_Log;
 
-                    FPAudio.PlaySfx(2);
+                    FPAudio.PlaySfx(FPAudio.SFX_SELECT);
                     break;
                 case 2:
                     folder[currentWindow].icon.sprite = folder[currentWindow].iconOff;
@@ -436,7 +436,7 @@ public class MenuGlobalPause : MonoBehaviour
                     state = State_Badges;
                     badgeCursor.SetActive(true);
 
-                    FPAudio.PlaySfx(2);
+                    FPAudio.PlaySfx(FPAudio.SFX_SELECT);
                     break;
                 case 3:
                     folder[currentWindow].icon.sprite = folder[currentWindow].iconOff;
@@ -450,7 +450,7 @@ public class MenuGlobalPause : MonoBehaviour
                     cursor.gameObject.SetActive(true);
                     menuSelection = 0;
 
-                    FPAudio.PlaySfx(2);
+                    FPAudio.PlaySfx(FPAudio.SFX_SELECT);
                     break;
             }
         }
@@ -491,12 +491,12 @@ public class MenuGlobalPause : MonoBehaviour
         if (FPStage.menuInput.left)
         {
             folder[currentWindow].currentFolder -= 1;
-            FPAudio.PlaySfx(1);
+            FPAudio.PlaySfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.right && folder[currentWindow].currentFolder < folder[currentWindow].folderTabs.Length)
         {
             folder[currentWindow].currentFolder += 1;
-            FPAudio.PlaySfx(1);
+            FPAudio.PlaySfx(FPAudio.SFX_MOVE);
         }
 
         EnhanceScrolling();
@@ -551,13 +551,13 @@ public class MenuGlobalPause : MonoBehaviour
                 {
                     currentDetail++;
                     UpdateItemList(true);
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else if (currentDetail + detailListOffset < detailListLength - 1)
                 {
                     detailListOffset++;
                     UpdateItemList(true);
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
             }
             if (FPStage.menuInput.up)
@@ -566,13 +566,13 @@ public class MenuGlobalPause : MonoBehaviour
                 {
                     currentDetail--;
                     UpdateItemList(true);
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else if (detailListOffset > 0)
                 {
                     detailListOffset--;
                     UpdateItemList(true);
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
             }
         }
@@ -808,12 +808,12 @@ public class MenuGlobalPause : MonoBehaviour
         if (FPStage.menuInput.left)
         {
             folder[currentWindow].currentFolder -= 1;
-            FPAudio.PlaySfx(1);
+            FPAudio.PlaySfx(FPAudio.SFX_MOVE);
         }
         else if (FPSaveManager.gameMode == FPGameMode.ADVENTURE && FPStage.menuInput.right && folder[currentWindow].currentFolder < folder[currentWindow].folderTabs.Length)
         {
             folder[currentWindow].currentFolder += 1;
-            FPAudio.PlaySfx(1);
+            FPAudio.PlaySfx(FPAudio.SFX_MOVE);
         }
 
         EnhanceScrolling();
@@ -854,12 +854,12 @@ public class MenuGlobalPause : MonoBehaviour
                 if (currentRecord < recordNames.Length - 1)
                 {
                     currentRecord++;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else if (currentRecord + recordListOffset < recordListLength - 1)
                 {
                     recordListOffset++;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
             }
             if (FPStage.menuInput.up)
@@ -867,12 +867,12 @@ public class MenuGlobalPause : MonoBehaviour
                 if (currentRecord > 0)
                 {
                     currentRecord--;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else if (recordListOffset > 0)
                 {
                     recordListOffset--;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
             }
 
@@ -886,12 +886,12 @@ public class MenuGlobalPause : MonoBehaviour
                 if (currentNPC < npcNames.Length - 1)
                 {
                     currentNPC++;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else if (currentNPC + npcListOffset < npcListLength - 1)
                 {
                     npcListOffset++;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
             }
             if (FPStage.menuInput.up)
@@ -899,12 +899,12 @@ public class MenuGlobalPause : MonoBehaviour
                 if (currentNPC > 0)
                 {
                     currentNPC--;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
                 else if (npcListOffset > 0)
                 {
                     npcListOffset--;
-                    FPAudio.PlaySfx(11);
+                    FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
                 }
             }
 
@@ -1134,7 +1134,7 @@ public class MenuGlobalPause : MonoBehaviour
             if (currentBadgeColumn < 6)
             {
                 currentBadgeColumn += 1;
-                FPAudio.PlaySfx(11);
+                FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
             }
             else if (currentBadgeRow + currentBadgeRowOffset < (int)Mathf.Ceil(badgeOrder.Length / 7f) - 1)
             {
@@ -1145,7 +1145,7 @@ public class MenuGlobalPause : MonoBehaviour
         else if (FPStage.menuInput.left && currentBadgeColumn > 0)
         {
             currentBadgeColumn -= 1;
-            FPAudio.PlaySfx(11);
+            FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
         }
         
         if (FPStage.menuInput.down)
@@ -1153,12 +1153,12 @@ public class MenuGlobalPause : MonoBehaviour
             if (currentBadgeRow < 2)
             {
                 currentBadgeRow += 1;
-                FPAudio.PlaySfx(11);
+                FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
             }
             else if (currentBadgeRowOffset < (int)Mathf.Ceil(badgeOrder.Length / 7f) - 3)
             {
                 currentBadgeRowOffset += 1;
-                FPAudio.PlaySfx(11);
+                FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
             }
         }
         else if (FPStage.menuInput.up)
@@ -1166,12 +1166,12 @@ public class MenuGlobalPause : MonoBehaviour
             if (currentBadgeRow > 0)
             {
                 currentBadgeRow -= 1;
-                FPAudio.PlaySfx(11);
+                FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
             }
             else if (currentBadgeRowOffset > 0)
             {
                 currentBadgeRowOffset -= 1;
-                FPAudio.PlaySfx(11);
+                FPAudio.PlaySfx(FPAudio.SFX_SLIDER);
             }
         }
         
@@ -1269,7 +1269,7 @@ public class MenuGlobalPause : MonoBehaviour
             {
                 menuSelection += buttonCount;
             }
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down)
         {
@@ -1278,14 +1278,14 @@ public class MenuGlobalPause : MonoBehaviour
             {
                 menuSelection -= buttonCount;
             }
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel && menuSelection < buttonCount - 1)
         {
             menuSelection = buttonCount - 1;
             genericTimer  = 10;
             
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         if (FPStage.menuInput.confirm)
@@ -1297,28 +1297,28 @@ public class MenuGlobalPause : MonoBehaviour
                 // The pause menu is moved off screen rather than disabled, so that Update keeps
                 // running State_WaitForMenu.
                 this.transform.localPosition = new Vector3(0, -9999, 0);
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
             }
 	        else if (menuSelection == 1)
 	        {
                 targetMenu = Instantiate(menuAlbum.gameObject);
                 state = new FPObjectState(State_WaitForMenu);
                 this.transform.localPosition = new Vector3(0, -9999, 0);
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 	        }
 	        else if (menuSelection == 2)
 	        {
                 targetMenu = Instantiate(menuGuide.gameObject);
                 state = new FPObjectState(State_WaitForMenu);
                 this.transform.localPosition = new Vector3(0, -9999, 0);
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 	        }
 	        else if (menuSelection == 3)
 	        {
                 targetMenu = Instantiate(menuSettings.gameObject);
                 state = new FPObjectState(State_WaitForMenu);
                 this.transform.localPosition = new Vector3(0, -9999, 0);
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 	        }
 	        else
 	        {
@@ -1328,7 +1328,7 @@ public class MenuGlobalPause : MonoBehaviour
                 genericTimer = 0;
                 state = new FPObjectState(State_Transition);
                 cursor.optionSelected = true;
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 FPAudio.FadeMusic(0.03f);
 	        }
         }
@@ -1364,7 +1364,7 @@ public class MenuGlobalPause : MonoBehaviour
             
             screenFade.SetTransitionColor(0, 0, 0);
             screenFade.BeginTransition();
-            FPAudio.PlayMenuSfx(3);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
             
             // The script is disabled so that the transition starts only once.
             this.enabled = false;

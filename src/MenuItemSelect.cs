@@ -355,7 +355,7 @@ public class MenuItemSelect : MonoBehaviour
 	{
 		if (FPStage.menuInput.up == true || FPStage.menuInput.cancel == true)
 		{
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			if (FPStage.menuInput.cancel == true)
 			{
 				menuSelection = buttonCount - 1;
@@ -372,12 +372,12 @@ public class MenuItemSelect : MonoBehaviour
 			if (FPStage.menuInput.right == true)
 			{
 				currentFolder++;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 			else if (FPStage.menuInput.left == true)
 			{
 				currentFolder--;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -411,13 +411,13 @@ public class MenuItemSelect : MonoBehaviour
 				if (itemSlots[0] != null)
 				{
 					state = State_PotionSelect;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 			else
 			{
 				state = State_ItemSelect;
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}
@@ -820,14 +820,14 @@ public class MenuItemSelect : MonoBehaviour
 			state = State_FolderSelect;
 			cursor.gameObject.SetActive(false);
 			itemCursor.SetActive(true);
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else
 		{
 			if (FPStage.menuInput.left == true)
 			{
 				menuSelection--;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				if (menuSelection < 0)
 				{
 					//Leave to the Rings
@@ -844,7 +844,7 @@ public class MenuItemSelect : MonoBehaviour
 			else if (FPStage.menuInput.right == true)
 			{
 				menuSelection++;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				if (menuSelection >= buttonCount)
 				{
 					//Leave to the Amulet
@@ -866,7 +866,7 @@ public class MenuItemSelect : MonoBehaviour
 				{
 					menuSelection = buttonCount - 1;
 					genericTimer = 10;
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 			}
 		}
@@ -896,7 +896,7 @@ public class MenuItemSelect : MonoBehaviour
 					}
 				}
 				state = State_Exit;
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}

@@ -180,7 +180,7 @@ public class MenuItemSet : MonoBehaviour
 
             state = State_Exit;
             
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
         }
         
         // UP/DOWN inputs
@@ -189,13 +189,13 @@ public class MenuItemSet : MonoBehaviour
             menuSelection--;
             if (menuSelection < 0) menuSelection += buttonCount;
 
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down)
         {
             menuSelection++;
             if (menuSelection >= buttonCount) menuSelection -= buttonCount;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         // cancel jumps to last option
@@ -205,7 +205,7 @@ public class MenuItemSet : MonoBehaviour
             // Cancel only moves to the last option here; a second cancel there exits through the
             // branch above.
             genericTimer = 10;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
     }
 

@@ -275,7 +275,7 @@ public class MenuJukebox : MonoBehaviour
                 optionDone.selected = true;
 
                 state = State_Options;
-                FPAudio.PlayMenuSfx(1);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
             }
         }
         else if (FPStage.menuInput.up)
@@ -353,7 +353,7 @@ public class MenuJukebox : MonoBehaviour
             FPAudio.PlayMusic(previousSong, 0);
 
             state = State_Exit;
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
         }
     }
 

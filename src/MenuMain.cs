@@ -126,7 +126,7 @@ public class MenuMain : MonoBehaviour
             // This value is set only after the transition is started. It tells the reloaded
             // MainMenu scene which menu to show.
             FPSaveManager.menuToLoad = 4;
-            FPAudio.PlayMenuSfx(3);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
             genericTimer = 0f;
             state = State_Quit;
             return;
@@ -139,7 +139,7 @@ public class MenuMain : MonoBehaviour
                 menuSelection += BUTTONS_MAINMENU;
 
             description.GetComponent<SuperTextMesh>().text = description.paragraph[menuSelection];
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down)
         {
@@ -148,7 +148,7 @@ public class MenuMain : MonoBehaviour
                 menuSelection -= BUTTONS_MAINMENU;
 
             description.GetComponent<SuperTextMesh>().text = description.paragraph[menuSelection];
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if(FPStage.menuInput.cancel)
         {
@@ -159,7 +159,7 @@ public class MenuMain : MonoBehaviour
                 menuSelection = BUTTONS_MAINMENU - 1;
                 genericTimer = 10f;
                 description.GetComponent<SuperTextMesh>().text = description.paragraph[menuSelection];
-                FPAudio.PlayMenuSfx(1);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
             }
         }
 
@@ -197,7 +197,7 @@ public class MenuMain : MonoBehaviour
                 state = State_ModeSelected;
             }
             
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
         }
 
         UpdateMenuPosition();
@@ -213,7 +213,7 @@ public class MenuMain : MonoBehaviour
                 menuSelection += BUTTONS_GALLERY;
 
             description.GetComponent<SuperTextMesh>().text = description.paragraph[menuSelection];
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.down)
         {
@@ -222,7 +222,7 @@ public class MenuMain : MonoBehaviour
                 menuSelection -= BUTTONS_GALLERY;
 
             description.GetComponent<SuperTextMesh>().text = description.paragraph[menuSelection];
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.cancel)
         {
@@ -231,7 +231,7 @@ public class MenuMain : MonoBehaviour
                 menuSelection = BUTTONS_MAINMENU + BUTTONS_GALLERY - 1;
                 genericTimer = 10f;
                 description.GetComponent<SuperTextMesh>().text = description.paragraph[menuSelection];
-                FPAudio.PlayMenuSfx(1);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
             }
         }
 
@@ -263,7 +263,7 @@ public class MenuMain : MonoBehaviour
                 state = State_ModeSelected;
             }
 
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
         }
 
         UpdateMenuPosition();
@@ -306,7 +306,7 @@ public class MenuMain : MonoBehaviour
                     transition.SetTransitionColor(0f, 0f, 0f);
                     transition.BeginTransition();
 
-                    FPAudio.PlayMenuSfx(3);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
                     genericTimer = 0f;
                     state = State_Quit;
                     break;

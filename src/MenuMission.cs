@@ -183,7 +183,7 @@ public class MenuMission : MonoBehaviour {
 					cardRotation[t] -= 360;
 				}
 			}
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}else if (FPStage.menuInput.left == true) {
 			leftArrow.transform.position = new Vector3(leftArrowOrigin.x - 32, leftArrowOrigin.y, leftArrowOrigin.z);
 			mission--;
@@ -193,7 +193,7 @@ public class MenuMission : MonoBehaviour {
 					cardRotation[t] += 360;
 				}
 			}
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		// Only missions whose ending flag is still clear can be opened.
@@ -225,7 +225,7 @@ public class MenuMission : MonoBehaviour {
 				
 				selectedOption = 0;
 				state = State_MissionConfirm;
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}
@@ -243,7 +243,7 @@ public class MenuMission : MonoBehaviour {
 		}else{
 			if (FPStage.menuInput.up == true || FPStage.menuInput.down == true) {
 				selectedOption = (selectedOption + 1) % 2;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -261,7 +261,7 @@ public class MenuMission : MonoBehaviour {
 					FPSaveManager.storyFlag[missionStoryFlag[mission]] = (byte)(Mathf.Max(1, (int)FPSaveManager.storyFlag[missionStoryFlag[mission]]));
 					
 					state = State_Go;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					FPAudio.FadeMusic();
 					break;
 				case 1: //Return
@@ -310,7 +310,7 @@ public class MenuMission : MonoBehaviour {
 			transitionController.SetTransitionColor(0f, 0f, 0f);
 			transitionController.BeginTransition();
 			
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			
 			state = State_Move;
 		}

@@ -50,7 +50,7 @@ public class MenuReminder : MonoBehaviour
 			genericTimer = 0f;
 			menuPosition.y -= 360f;
 			state = State_Exit;
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 	}
 

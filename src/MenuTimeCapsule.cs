@@ -241,7 +241,7 @@ public class MenuTimeCapsule : MonoBehaviour
 				state = State_Exit;
 			}
 			
-			FPAudio.PlayMenuSfx(0x02);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 	}
 	
@@ -261,7 +261,7 @@ public class MenuTimeCapsule : MonoBehaviour
 				genericTimer = 0f;
 				state = State_Exit;
 				
-				FPAudio.PlayMenuSfx(0x02);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}
@@ -301,7 +301,7 @@ public class MenuTimeCapsule : MonoBehaviour
 				s.sceneToLoad =  nextScene;
 				s.SetTransitionColor(0f,0f,0f);
 				s.BeginTransition();
-				FPAudio.PlayMenuSfx(0x03);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			}
 			
 			if (destroyOnExit)

@@ -308,7 +308,7 @@ public class MenuTitleScreen : MonoBehaviour
 				if (FPStage.menuInput.right)
 				{
 					debugStep++;
-					FPAudio.PlaySfx(19);
+					FPAudio.PlaySfx(FPAudio.SFX_CHECKPOINT);
 				}
 
 				break;

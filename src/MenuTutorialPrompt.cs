@@ -49,17 +49,17 @@ public class MenuTutorialPrompt : MonoBehaviour {
         if(FPStage.menuInput.up) {
             menuSelection--;
             if(menuSelection < 0) menuSelection += buttonCount;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if(FPStage.menuInput.down) {
             menuSelection++;
             if(menuSelection >= buttonCount) menuSelection -= buttonCount;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if(FPStage.menuInput.cancel && menuSelection < buttonCount - 1) {
             menuSelection = buttonCount - 1;
             genericTimer = 10;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         if(genericTimer > 0)
@@ -67,7 +67,7 @@ public class MenuTutorialPrompt : MonoBehaviour {
         // Back
         else if(menuSelection == buttonCount - 1) {
             if(FPStage.menuInput.confirm || FPStage.menuInput.cancel) {
-                FPAudio.PlayMenuSfx(2);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 Destroy(this.gameObject);
             }
         }
@@ -109,7 +109,7 @@ public class MenuTutorialPrompt : MonoBehaviour {
             transition.SetTransitionColor(0f, 0f, 0f);
             transition.BeginTransition();
             cursor.optionSelected = true;
-            FPAudio.PlayMenuSfx(3);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
             // Stays open until the scene changes, so the file menu keeps waiting.
             state = new FPObjectState(State_Move);
         }

@@ -577,7 +577,7 @@ public class MenuWorldMap : MonoBehaviour {
 			
 			state = State_WaitForMenu;
 			
-			FPAudio.PlayMenuSfx(0);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_PAUSE);
 		//Confirm selection
 		}else if(FPStage.menuInput.confirm) {
 			switch(current.type) {
@@ -603,7 +603,7 @@ public class MenuWorldMap : MonoBehaviour {
 					
 					state = State_WaitForMenu;
 					
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				
 					if(current.type == FPMapLocationType.HUB) {
 						SearchForDialog(current, hubDialog);
@@ -627,7 +627,7 @@ public class MenuWorldMap : MonoBehaviour {
 						
 						state = State_WaitForMenu;
 						
-						FPAudio.PlayMenuSfx(2);
+						FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					}else{
 						FPScreenTransition transition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
 						transition.transitionType = FPTransitionTypes.LOCAL_WIPE;
@@ -635,7 +635,7 @@ public class MenuWorldMap : MonoBehaviour {
 						transition.SetTransitionColor(0, 0, 0);
 						transition.BeginTransition();
 						
-						FPAudio.PlayMenuSfx(3);
+						FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 						
 						int targetMap = renderedMap[currentMap].locations[currentLocation].pointers.mapID;
 						
@@ -663,7 +663,7 @@ public class MenuWorldMap : MonoBehaviour {
 			state = State_Camera;
 			movementTimer = 0;
 			
-			FPAudio.PlaySfx(19);
+			FPAudio.PlaySfx(FPAudio.SFX_CHECKPOINT);
 		}
 	}
 	

@@ -331,14 +331,14 @@ public class MenuWorldMapConfirm : MonoBehaviour
 				// Remembered so that pressing left returns to the same option.
 				lastOption = menuSelection;
 				menuSelection = OPTION_QUICKSHOP;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 
 			//Scroll left again to go back
 			else if (FPStage.menuInput.left && (selectedStageType == FPMapLocationType.HUB) && (menuSelection == OPTION_QUICKSHOP))
 			{
 				menuSelection = lastOption;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 
 			//Scroll up
@@ -351,7 +351,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 					menuSelection = OptionBottomLimit;
 				}
 
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 
 			///Scroll down
@@ -363,7 +363,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 					menuSelection = OptionTopLimit;
 				}
 
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 
 			//Want to cancel
@@ -373,7 +373,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 				// Cancel jumps to the last option and blocks confirm for 10 time units, so the
 				// same press cannot close the menu straight away.
 				genericTimer = 10f;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 
 			if (genericTimer > 0)
@@ -395,7 +395,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 						{
 							targetMenu = Instantiate(shopMenus[selectedStageID]);
 							state = State_WaitForMenu;
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 						}
 						
 						else if(shopkeepers[selectedStageID] != null)
@@ -411,7 +411,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 							targetMenu = mn.gameObject;
 
 							state = State_WaitForMenu;
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 						}
 					}
 				}
@@ -431,7 +431,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 					debugStages = false;
 					state = State_Transition;
 					cursor.optionSelected = true;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 					FPAudio.FadeMusic(0.03f);
 
@@ -453,7 +453,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 					//Set For Later
 					targetMenu = mn.gameObject;
 					state = State_WaitForMenu;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 				
 				///Close
@@ -466,7 +466,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 					Destroy(gameObject);
 
 					//Play sound
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 		}
@@ -632,7 +632,7 @@ public class MenuWorldMapConfirm : MonoBehaviour
 			transition.SetTransitionColor(0f, 0f, 0f);
 
 			transition.BeginTransition();
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 
 			// Disabling stops Update, so the transition begins only once.
 			this.enabled = false;

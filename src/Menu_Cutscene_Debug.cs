@@ -138,7 +138,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 				// Wraps to the last button, e.g. -1 becomes buttonCount - 1.
 				menuSelection += buttonCount;
 			}
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		else if (FPStage.menuInput.down)
@@ -148,7 +148,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 			{
 				menuSelection -= buttonCount;
 			}
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		//Want to cancel
@@ -158,7 +158,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 			// close the menu.
 			menuSelection = buttonCount - 1;
 			genericTimer = 10f;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		//I want to see...
@@ -200,7 +200,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 			}
 
 
-			FPAudio.PlayMenuSfx(11);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 		}
 
 		else if (FPStage.menuInput.left)
@@ -235,7 +235,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 					break;
 			}			
 
-			FPAudio.PlayMenuSfx(11);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 		}
 		
 
@@ -320,7 +320,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 					genericTimer = 0;
 					state = State_Transition;
 					cursor.optionSelected = true;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 			
@@ -328,7 +328,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 			else if (FPStage.menuInput.confirm && (menuSelection == 4))
 			{
 				//Set music back
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				FPAudio.PlayMusic(bgmMenu, 0f);
 
 				//Blast Away
@@ -370,7 +370,7 @@ public class MenuCutsceneDebug : MonoBehaviour
 			transition.SetTransitionColor(0f, 0f, 0f);
 
 			transition.BeginTransition();
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 
 			//Disable menu
 			this.enabled = false;

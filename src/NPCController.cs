@@ -204,12 +204,12 @@ public class NPCController : MonoBehaviour
 			if (FPStage.menuInput.up && selectedOption > 0)
 			{
 				selectedOption -= 1;
-				FPAudio.PlaySfx(1);
+				FPAudio.PlaySfx(FPAudio.SFX_MOVE);
 			}
 			else if (FPStage.menuInput.down && selectedOption < currentOptions.Length - 1)
 			{
 				selectedOption += 1;
-				FPAudio.PlaySfx(1);
+				FPAudio.PlaySfx(FPAudio.SFX_MOVE);
 			}
 			else if (FPStage.menuInput.cancel && selectedOption != currentOptions.Length - 1)
 			{
@@ -223,7 +223,7 @@ public class NPCController : MonoBehaviour
 					Destroy(currentOptions[i].gameObject);
 				
 				cursor.transform.position = new Vector3(-999.0f, 0.0f, 0.0f);
-				FPAudio.PlaySfx(2);
+				FPAudio.PlaySfx(FPAudio.SFX_SELECT);
 				
 				state = State_WaitForCommand;
 			}
