@@ -149,16 +149,14 @@ public class BladeBomb : FPBaseEnemy
 
         switch (DamageCheck())
         {
-            case 1:
+            case DAMAGED:
                 //Hit by player
                 Action_Bomb();
                 break;
-            case 2:
-                //Hit by shield;
+            case KILLED:
                 Action_Bomb();
                 break;
-            case 4:
-                //Touched hurt zone
+            case FROZEN:
                 Action_Bomb();
                 break;
 

@@ -90,20 +90,20 @@ public class BossWeakpoint : FPBaseEnemy
 			// Hitbox detection
 			switch (DamageCheck())
 			{
-				case 1:
+				case DAMAGED:
 					flashTime = 2.0f;
 					foreach (FPObjectState damageAction in damageActions)
 						damageAction.Invoke();
 					break;
-				case 3:
+				case BLOCKED:
 					FPAudio.PlaySfx(sfxBlock);
 					break;
-				case 2:
+				case KILLED:
 					flashTime = 2.0f;
 					FPAudio.PlaySfx(sfxKO);
 					KO = true;
 					break;
-				case 4:
+				case FROZEN:
 					// This result costs a fixed 10 health and can KO the weakpoint here.
 					health -= 10.0f;
 					if (health <= 0)
@@ -157,10 +157,10 @@ public class BossWeakpoint : FPBaseEnemy
 				hasHitSparkDamageSourcePosition, hitSparkDamageSourcePosition, hitSparkFractionFromThisEnemyToSource, hitSparkRandomRange, nullifyFinishBadges);
 			switch (tempResult)
 			{
-				case 1:
+				case DAMAGED:
 					flashTime = 2.0f;
 					break;
-				case 2:
+				case KILLED:
 					flashTime = 2.0f;
 					FPAudio.PlaySfx(sfxKO);
 					KO = true;
@@ -171,13 +171,13 @@ public class BossWeakpoint : FPBaseEnemy
 				health = 0.0f;
 			
 			// A zero result means nothing landed, so nothing is passed on.
-			if (tempResult != 0)
+			if (tempResult != NO_DAMAGE)
 				TransferDamageToParentObject();
 			
 			return tempResult;
 		}
 
-		return 0;
+		return NO_DAMAGE;
 	}
 
 	private void TransferDamageToParentObject()

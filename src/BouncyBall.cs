@@ -78,10 +78,10 @@ public class BouncyBall : FPBaseEnemy {
 
     void InteractWithObjects() {
         switch (DamageCheck()) {
-            case 1://blocked
+            case DAMAGED:
                 break;
 
-            case 2://damaged
+            case KILLED:
                 FPAudio.PlaySfx(sfxHit);
                 // Health is put back to 1, so hits never destroy the ball; instead it throws off
                 // its rider and switches to range-based activation.
@@ -93,7 +93,7 @@ public class BouncyBall : FPBaseEnemy {
                     dismount = true;
                 }
                 break;
-            case 4://frozen
+            case FROZEN:
                 break;
         }
     }
@@ -121,7 +121,7 @@ public class BouncyBall : FPBaseEnemy {
             velocity.y = -24;
         }
         // In the air the ball is always treated as upright.
-        quadrant = 0;
+        quadrant = QUADRANT_FLOOR;
     }
 
     void State_Default()
