@@ -15,33 +15,33 @@ public class PlantBlock : FPBaseEnemy
     // Methods
     private void OnDrawGizmosSelected()
     {
-        Vector3 vector = default(Vector3);
-        vector.z = 0f;
-        Vector3 vector2 = default(Vector3);
-        vector2.z = 0f;
+        Vector3 lineStart = default(Vector3);
+        lineStart.z = 0f;
+        Vector3 lineEnd = default(Vector3);
+        lineEnd.z = 0f;
         if (this.hbWeakpoint.visible)
         {
             Gizmos.color = new Color(0.75f, 0f, 0f, 1f);
-            vector.x = base.transform.position.x + this.hbWeakpoint.left;
-            vector2.x = base.transform.position.x + this.hbWeakpoint.right;
-            vector.y = base.transform.position.y + this.hbWeakpoint.top;
-            vector2.y = base.transform.position.y + this.hbWeakpoint.top;
-            Gizmos.DrawLine(vector, vector2);
-            vector.x = base.transform.position.x + this.hbWeakpoint.left;
-            vector2.x = base.transform.position.x + this.hbWeakpoint.right;
-            vector.y = base.transform.position.y + this.hbWeakpoint.bottom;
-            vector2.y = base.transform.position.y + this.hbWeakpoint.bottom;
-            Gizmos.DrawLine(vector, vector2);
-            vector.x = base.transform.position.x + this.hbWeakpoint.left;
-            vector2.x = base.transform.position.x + this.hbWeakpoint.left;
-            vector.y = base.transform.position.y + this.hbWeakpoint.top;
-            vector2.y = base.transform.position.y + this.hbWeakpoint.bottom;
-            Gizmos.DrawLine(vector, vector2);
-            vector.x = base.transform.position.x + this.hbWeakpoint.right;
-            vector2.x = base.transform.position.x + this.hbWeakpoint.right;
-            vector.y = base.transform.position.y + this.hbWeakpoint.top;
-            vector2.y = base.transform.position.y + this.hbWeakpoint.bottom;
-            Gizmos.DrawLine(vector, vector2);
+            lineStart.x = base.transform.position.x + this.hbWeakpoint.left;
+            lineEnd.x = base.transform.position.x + this.hbWeakpoint.right;
+            lineStart.y = base.transform.position.y + this.hbWeakpoint.top;
+            lineEnd.y = base.transform.position.y + this.hbWeakpoint.top;
+            Gizmos.DrawLine(lineStart, lineEnd);
+            lineStart.x = base.transform.position.x + this.hbWeakpoint.left;
+            lineEnd.x = base.transform.position.x + this.hbWeakpoint.right;
+            lineStart.y = base.transform.position.y + this.hbWeakpoint.bottom;
+            lineEnd.y = base.transform.position.y + this.hbWeakpoint.bottom;
+            Gizmos.DrawLine(lineStart, lineEnd);
+            lineStart.x = base.transform.position.x + this.hbWeakpoint.left;
+            lineEnd.x = base.transform.position.x + this.hbWeakpoint.left;
+            lineStart.y = base.transform.position.y + this.hbWeakpoint.top;
+            lineEnd.y = base.transform.position.y + this.hbWeakpoint.bottom;
+            Gizmos.DrawLine(lineStart, lineEnd);
+            lineStart.x = base.transform.position.x + this.hbWeakpoint.right;
+            lineEnd.x = base.transform.position.x + this.hbWeakpoint.right;
+            lineStart.y = base.transform.position.y + this.hbWeakpoint.top;
+            lineEnd.y = base.transform.position.y + this.hbWeakpoint.bottom;
+            Gizmos.DrawLine(lineStart, lineEnd);
         }
     }
 
@@ -49,9 +49,9 @@ public class PlantBlock : FPBaseEnemy
     {
         if (this.fallDistance != 0f)
         {
-            BoxCollider2D component = base.GetComponent<BoxCollider2D>();
+            BoxCollider2D boxCollider = base.GetComponent<BoxCollider2D>();
             Gizmos.color = new Color(0.75f, 0.5f, 0f, 1f);
-            Gizmos.DrawWireCube(base.transform.position + new Vector3(0f, this.fallDistance, 0f), new Vector3(component.size.x, component.size.y, 0f));
+            Gizmos.DrawWireCube(base.transform.position + new Vector3(0f, this.fallDistance, 0f), new Vector3(boxCollider.size.x, boxCollider.size.y, 0f));
         }
     }
     private void Start()
@@ -134,9 +134,9 @@ public class PlantBlock : FPBaseEnemy
         for (int i = 0; i < this.debrisSprites.Length; i++)
         {
             Sprite sprite = this.debrisSprites[i];
-            int num = UnityEngine.Random.Range(i, this.debrisSprites.Length);
-            this.debrisSprites[i] = this.debrisSprites[num];
-            this.debrisSprites[num] = sprite;
+            int swapIndex = UnityEngine.Random.Range(i, this.debrisSprites.Length);
+            this.debrisSprites[i] = this.debrisSprites[swapIndex];
+            this.debrisSprites[swapIndex] = sprite;
         }
         for (int j = 0; j < this.debrisSprites.Length; j++)
         {
@@ -189,16 +189,16 @@ public class PlantBlock : FPBaseEnemy
         }
     }
 
-    private void Action_Debris(int sprite)
+    private void Action_Debris(int debrisIndex)
     {
         Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, this.position.x, this.position.y);
         // The base x speed spreads the pieces evenly across -8..8 by index. Example with 4
         // sprites: index 0 gives -6 and index 3 gives +6, and each gets jitter of ±8 on top.
-        glass.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + ((float)sprite + 0.5f) * (16f / (float)this.debrisSprites.Length);
+        glass.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + ((float)debrisIndex + 0.5f) * (16f / (float)this.debrisSprites.Length);
         // Faster sideways pieces get a lower upward speed.
         glass.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(glass.velocity.x) * 0.75f;
         glass.gravityStrength = -0.7f;
-        glass.debrisSprite = this.debrisSprites[sprite];
+        glass.debrisSprite = this.debrisSprites[debrisIndex];
     }
 
     private void FallCheck()
@@ -231,10 +231,10 @@ public class PlantBlock : FPBaseEnemy
                 FallingLeaf fallingLeaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, this.position.x, this.position.y - 12f);
                 // A random float angle picks any direction, not just the 45° steps used in the
                 // burst.
-                float num = UnityEngine.Random.Range(0f, 16f);
+                float leafStep = UnityEngine.Random.Range(0f, 16f);
                 fallingLeaf.leafSprite = this.leafSprite;
                 fallingLeaf.GetComponent<SpriteRenderer>().sprite = this.leafSprite;
-                fallingLeaf.floatingSpeed = new Vector2(Mathf.Cos(0.0174532924f * (num * 45f + 22.5f)) * (2f + num * 0.25f), Mathf.Sin(0.0174532924f * (num * 45f + 22.5f)) * (2f + num * 0.25f));
+                fallingLeaf.floatingSpeed = new Vector2(Mathf.Cos(0.0174532924f * (leafStep * 45f + 22.5f)) * (2f + leafStep * 0.25f), Mathf.Sin(0.0174532924f * (leafStep * 45f + 22.5f)) * (2f + leafStep * 0.25f));
                 fallingLeaf.duration = UnityEngine.Random.Range(50f, 100f);
                 this.isFalling = false;
                 // Keeps the collider off if the block was destroyed during the fall.

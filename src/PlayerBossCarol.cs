@@ -436,10 +436,10 @@ public class PlayerBossCarol : PlayerBoss
 			this.isTalking = true;
 			this.voiceTimer = 240;
 			this.bossActivated = true;
-			FPBossHud fPBossHud = base.GetComponent<FPBossHud>();
-			if (fPBossHud != null)
+			FPBossHud bossHud = base.GetComponent<FPBossHud>();
+			if (bossHud != null)
 			{
-				fPBossHud.MoveIn();
+				bossHud.MoveIn();
 			}
 			this.state = State_Running;
 		}
@@ -447,10 +447,10 @@ public class PlayerBossCarol : PlayerBoss
 		if (FPStage.ConfirmClassWithPoolTypeID(typeof(FPPlayer), FPPlayer.classID) == false)
 		{
 			this.bossActivated = true;
-			FPBossHud fPBossHud2 = base.GetComponent<FPBossHud>();
-			if (fPBossHud2 != null)
+			FPBossHud bossHud = base.GetComponent<FPBossHud>();
+			if (bossHud != null)
 			{
-				fPBossHud2.MoveIn();
+				bossHud.MoveIn();
 			}
 			this.state = State_Running;
 		}

@@ -54,31 +54,31 @@ public class PlayerBossMilla : PlayerBoss
 		// two can be told apart. The tail gets the body's material and tint as well.
 		if (FPSaveManager.character == FPCharacterID.MILLA)
 		{
-			SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-			if (component != null)
+			SpriteRenderer bodyRenderer = base.GetComponent<SpriteRenderer>();
+			if (bodyRenderer != null)
 			{
-				component.color = new Color(0f, 1f, 1f);
+				bodyRenderer.color = new Color(0f, 1f, 1f);
 			}
-			SpriteOutline component2 = base.GetComponent<SpriteOutline>();
-			if (component2 != null)
+			SpriteOutline bodyOutline = base.GetComponent<SpriteOutline>();
+			if (bodyOutline != null)
 			{
-				component2.enabled = true;
+				bodyOutline.enabled = true;
 			}
 			if (this.tail != null)
 			{
-				SpriteRenderer component3 = this.tail.GetComponent<SpriteRenderer>();
-				if (component3 != null)
+				SpriteRenderer tailRenderer = this.tail.GetComponent<SpriteRenderer>();
+				if (tailRenderer != null)
 				{
-					if (component != null)
+					if (bodyRenderer != null)
 					{
-						component3.material = component.material;
+						tailRenderer.material = bodyRenderer.material;
 					}
-					component3.color = new Color(0f, 1f, 1f);
+					tailRenderer.color = new Color(0f, 1f, 1f);
 				}
-				SpriteOutline component4 = this.tail.GetComponent<SpriteOutline>();
-				if (component4 != null)
+				SpriteOutline tailOutline = this.tail.GetComponent<SpriteOutline>();
+				if (tailOutline != null)
 				{
-					component4.enabled = true;
+					tailOutline.enabled = true;
 				}
 			}
 		}
@@ -143,15 +143,15 @@ public class PlayerBossMilla : PlayerBoss
 			this.hitStun = 0f;
 			this.state = new FPObjectState(this.State_KO);
 		}
-		int num = base.DamageCheck();
+		int damageResult = base.DamageCheck();
 		// DamageCheck result codes: 1 flashes the sprite, 2 lifts the boss with vertical speed 4.5
 		// and keeps it always active, and 4 moves it to State_Frozen. Any other value does nothing
 		// here.
-		if (num != 1)
+		if (damageResult != 1)
 		{
-			if (num != 2)
+			if (damageResult != 2)
 			{
-				if (num == 4)
+				if (damageResult == 4)
 				{
 					this.state = new FPObjectState(this.State_Frozen);
 				}
@@ -480,10 +480,10 @@ public class PlayerBossMilla : PlayerBoss
 			this.isTalking = true;
 			this.voiceTimer = 240f;
 			this.bossActivated = true;
-			FPBossHud component = base.GetComponent<FPBossHud>();
-			if (component != null)
+			FPBossHud bossHud = base.GetComponent<FPBossHud>();
+			if (bossHud != null)
 			{
-				component.MoveIn();
+				bossHud.MoveIn();
 			}
 			this.state = new FPObjectState(this.State_Running);
 		}
@@ -491,10 +491,10 @@ public class PlayerBossMilla : PlayerBoss
 		if (!FPStage.ConfirmClassWithPoolTypeID(typeof(FPPlayer), FPPlayer.classID))
 		{
 			this.bossActivated = true;
-			FPBossHud component2 = base.GetComponent<FPBossHud>();
-			if (component2 != null)
+			FPBossHud bossHud = base.GetComponent<FPBossHud>();
+			if (bossHud != null)
 			{
-				component2.MoveIn();
+				bossHud.MoveIn();
 			}
 			this.state = new FPObjectState(this.State_Running);
 		}
@@ -850,10 +850,10 @@ public class PlayerBossMilla : PlayerBoss
 			{
 				// currentAnimation is cleared first so SetPlayerAnimation treats the same name as
 				// a new animation, and the ground shield pose restarts from frame 0.
-				string text = this.currentAnimation;
+				string animationName = this.currentAnimation;
 				this.currentAnimation = string.Empty;
-				this.animator.Play(text, -1, 0f);
-				this.SetPlayerAnimation(text, 0f, 0f);
+				this.animator.Play(animationName, -1, 0f);
+				this.SetPlayerAnimation(animationName, 0f, 0f);
 			}
 			this.genericTimer = 0f;
 			this.directionLock = true;

@@ -235,25 +235,25 @@ public class PlayerBossNeera : PlayerBoss
                 FPBaseObject player = null;
                 while (FPStage.ForEach(FPPlayer.classID, ref player))
                 {
-                    FPPlayer clss = (FPPlayer)player;
+                    FPPlayer hitPlayer = (FPPlayer)player;
                     
                     // Hits need an opposing faction and no invincibility on the player; the boss's
                     // attack hitbox is tested against the player's touch hitbox.
-                    if (clss.invincibilityTime <= 0f && this.faction != clss.faction && FPCollision.CheckOOBB(this, this.hbAttack, player, clss.hbTouch) == true)
+                    if (hitPlayer.invincibilityTime <= 0f && this.faction != hitPlayer.faction && FPCollision.CheckOOBB(this, this.hbAttack, player, hitPlayer.hbTouch) == true)
                     {
 						// set hitstun
-						if (clss.guardTime <= 15f)
-	                        clss.hitStun = 4f;
+						if (hitPlayer.guardTime <= 15f)
+	                        hitPlayer.hitStun = 4f;
 
                         // set knockback
-						clss.hurtKnockbackX = this.attackKnockback.x;
-						clss.hurtKnockbackY = this.attackKnockback.y;
+						hitPlayer.hurtKnockbackX = this.attackKnockback.x;
+						hitPlayer.hurtKnockbackY = this.attackKnockback.y;
 
 						// damage player
-						clss.healthDamage += 0.5f;
+						hitPlayer.healthDamage += 0.5f;
 
                         // hitspark
-                        clss.Action_HitSpark(this);
+                        hitPlayer.Action_HitSpark(this);
 
 						// stop bosses movement
 						this.hitStun = 4f;

@@ -26,9 +26,9 @@ public class PlayerDialog : MonoBehaviour
 		// gathered, so pausing never toggles them.
 		for (int j = 0; j < this.audioChannel.Length; j++)
 		{
-			GameObject gameObject = new GameObject(base.gameObject.name + " AudioSource" + j.ToString());
-			gameObject.transform.parent = base.gameObject.transform;
-			this.audioChannel[j] = gameObject.AddComponent<AudioSource>();
+			GameObject channelObject = new GameObject(base.gameObject.name + " AudioSource" + j.ToString());
+			channelObject.transform.parent = base.gameObject.transform;
+			this.audioChannel[j] = channelObject.AddComponent<AudioSource>();
 			this.audioChannel[j].clip = null;
 			this.audioChannel[j].playOnAwake = false;
 		}
@@ -54,10 +54,10 @@ public class PlayerDialog : MonoBehaviour
 		if (!this.hidden && FPStage.state == FPStageState.STATE_PAUSED)
 		{
 			this.hidden = true;
-			SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-			if (component != null)
+			SpriteRenderer spriteRenderer = base.GetComponent<SpriteRenderer>();
+			if (spriteRenderer != null)
 			{
-				component.enabled = false;
+				spriteRenderer.enabled = false;
 			}
 			// Each child's own active flag is saved so that children that were already hidden stay
 			// hidden on resume.
@@ -86,10 +86,10 @@ public class PlayerDialog : MonoBehaviour
 		if (this.hidden && FPStage.state != FPStageState.STATE_PAUSED)
 		{
 			this.hidden = false;
-			SpriteRenderer component2 = base.GetComponent<SpriteRenderer>();
-			if (component2 != null)
+			SpriteRenderer spriteRenderer = base.GetComponent<SpriteRenderer>();
+			if (spriteRenderer != null)
 			{
-				component2.enabled = true;
+				spriteRenderer.enabled = true;
 			}
 			for (int l = 0; l < this.childObjects.Length; l++)
 			{
@@ -128,8 +128,8 @@ public class PlayerDialog : MonoBehaviour
 		{
 			// The bubble tail follows the target's screen x plus 16, clamped to 40 to 580 and
 			// divided by the camera zoom.
-			float num = this.targetObject.position.x - FPCamera.stageCamera.left + 16f;
-			this.talkBubbleTail.transform.localPosition = new Vector3(Mathf.Max(40f, Mathf.Min(num, 580f)) / FPCamera.stageCamera.GetZoom(), this.talkBubbleTail.transform.localPosition.y, this.talkBubbleTail.transform.localPosition.z);
+			float tailX = this.targetObject.position.x - FPCamera.stageCamera.left + 16f;
+			this.talkBubbleTail.transform.localPosition = new Vector3(Mathf.Max(40f, Mathf.Min(tailX, 580f)) / FPCamera.stageCamera.GetZoom(), this.talkBubbleTail.transform.localPosition.y, this.talkBubbleTail.transform.localPosition.z);
 		}
 	}
 
@@ -161,9 +161,9 @@ public class PlayerDialog : MonoBehaviour
 	public void State_Open()
 	{
 		base.transform.localScale = new Vector3(1f, 1f, 1f);
-		float num = 5f * FPStage.frameScale;
-		float num2 = -FPCamera.stageCamera.ySize;
-		base.transform.position = new Vector3(0f, (base.transform.position.y * (num - 1f) + num2) / num, 0f);
+		float ease = 5f * FPStage.frameScale;
+		float targetY = -FPCamera.stageCamera.ySize;
+		base.transform.position = new Vector3(0f, (base.transform.position.y * (ease - 1f) + targetY) / ease, 0f);
 		this.genericTimer += FPStage.deltaTime;
 		// currentAudioLength is in seconds here while genericTimer advances by deltaTime, hence
 		// the factor of 60.
@@ -191,9 +191,9 @@ public class PlayerDialog : MonoBehaviour
 
 	private void State_Close()
 	{
-		float num = 5f * FPStage.frameScale;
-		float num2 = -FPCamera.stageCamera.ySize - 160f;
-		base.transform.position = new Vector3(0f, (base.transform.position.y * (num - 1f) + num2) / num, 0f);
+		float ease = 5f * FPStage.frameScale;
+		float targetY = -FPCamera.stageCamera.ySize - 160f;
+		base.transform.position = new Vector3(0f, (base.transform.position.y * (ease - 1f) + targetY) / ease, 0f);
 		this.genericTimer += FPStage.deltaTime;
 		if (this.genericTimer > 30f)
 		{
@@ -257,12 +257,12 @@ public class PlayerDialog : MonoBehaviour
 			{
 				// With overlap on, the channel just used is moved to the end of the list, so the
 				// oldest voice is the first taken when all channels are busy.
-				int num;
-				AudioSource freeAudioChannel = this.GetFreeAudioChannel(out num);
+				int channelIndex;
+				AudioSource freeAudioChannel = this.GetFreeAudioChannel(out channelIndex);
 				freeAudioChannel.clip = a;
 				freeAudioChannel.Play();
-				this.listActiveAudioChannels.Remove(num);
-				this.listActiveAudioChannels.Add(num);
+				this.listActiveAudioChannels.Remove(channelIndex);
+				this.listActiveAudioChannels.Add(channelIndex);
 			}
 			else
 			{
@@ -290,10 +290,10 @@ public class PlayerDialog : MonoBehaviour
 		{
 			this.state = new FPObjectState(this.State_Close);
 		}
-		int num = this.queue.Length;
+		int queueLength = this.queue.Length;
 		// The queue is replaced with fresh entries of the same length, dropping any lines still
 		// waiting.
-		this.queue = new DialogQueue[num];
+		this.queue = new DialogQueue[queueLength];
 		for (int j = 0; j < this.queue.Length; j++)
 		{
 			this.queue[j] = new DialogQueue();
@@ -387,14 +387,14 @@ public class PlayerDialog : MonoBehaviour
 		{
 			return this.audioChannel[this.listActiveAudioChannels[0]];
 		}
-		int num = 0;
-		while (num < this.audioChannel.Length && !this.IsAudioChannelFree(num))
+		int channelIndex = 0;
+		while (channelIndex < this.audioChannel.Length && !this.IsAudioChannelFree(channelIndex))
 		{
-			num++;
+			channelIndex++;
 		}
-		if (num < this.audioChannel.Length)
+		if (channelIndex < this.audioChannel.Length)
 		{
-			return this.audioChannel[num];
+			return this.audioChannel[channelIndex];
 		}
 		// If no channel is free, channel 0 is returned.
 		return this.audioChannel[0];
@@ -412,15 +412,15 @@ public class PlayerDialog : MonoBehaviour
 			freeAudioChannelIndex = this.listActiveAudioChannels[0];
 			return this.audioChannel[this.listActiveAudioChannels[0]];
 		}
-		int num = 0;
-		while (num < this.audioChannel.Length && !this.IsAudioChannelFree(num))
+		int channelIndex = 0;
+		while (channelIndex < this.audioChannel.Length && !this.IsAudioChannelFree(channelIndex))
 		{
-			num++;
+			channelIndex++;
 		}
-		if (num < this.audioChannel.Length)
+		if (channelIndex < this.audioChannel.Length)
 		{
-			freeAudioChannelIndex = num;
-			return this.audioChannel[num];
+			freeAudioChannelIndex = channelIndex;
+			return this.audioChannel[channelIndex];
 		}
 		return this.audioChannel[0];
 	}
@@ -435,14 +435,14 @@ public class PlayerDialog : MonoBehaviour
 		{
 			return this.listActiveAudioChannels[0];
 		}
-		int num = 0;
-		while (num < this.audioChannel.Length && !this.IsAudioChannelFree(num))
+		int channelIndex = 0;
+		while (channelIndex < this.audioChannel.Length && !this.IsAudioChannelFree(channelIndex))
 		{
-			num++;
+			channelIndex++;
 		}
-		if (num < this.audioChannel.Length)
+		if (channelIndex < this.audioChannel.Length)
 		{
-			return num;
+			return channelIndex;
 		}
 		return 0;
 	}

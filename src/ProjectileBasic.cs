@@ -6,27 +6,27 @@ public class ProjectileBasic : FPBaseObject
 
 	private void OnDrawGizmosSelected()
 	{
-		Vector3 zero = Vector3.zero;
-		Vector3 zero2 = Vector3.zero;
+		Vector3 lineStart = Vector3.zero;
+		Vector3 lineEnd = Vector3.zero;
 		if (this.hbTouch.visible)
 		{
 			Gizmos.color = new Color(0.75f, 0f, 0f, 1f);
-			zero.x = base.transform.position.x + this.hbTouch.left;
-			zero2.x = base.transform.position.x + this.hbTouch.right;
-			zero.y = (zero2.y = base.transform.position.y + this.hbTouch.top);
-			Gizmos.DrawLine(zero, zero2);
-			zero.x = base.transform.position.x + this.hbTouch.left;
-			zero2.x = base.transform.position.x + this.hbTouch.right;
-			zero.y = (zero2.y = base.transform.position.y + this.hbTouch.bottom);
-			Gizmos.DrawLine(zero, zero2);
-			zero.x = (zero2.x = base.transform.position.x + this.hbTouch.left);
-			zero.y = base.transform.position.y + this.hbTouch.top;
-			zero2.y = base.transform.position.y + this.hbTouch.bottom;
-			Gizmos.DrawLine(zero, zero2);
-			zero.x = (zero2.x = base.transform.position.x + this.hbTouch.right);
-			zero.y = base.transform.position.y + this.hbTouch.top;
-			zero2.y = base.transform.position.y + this.hbTouch.bottom;
-			Gizmos.DrawLine(zero, zero2);
+			lineStart.x = base.transform.position.x + this.hbTouch.left;
+			lineEnd.x = base.transform.position.x + this.hbTouch.right;
+			lineStart.y = (lineEnd.y = base.transform.position.y + this.hbTouch.top);
+			Gizmos.DrawLine(lineStart, lineEnd);
+			lineStart.x = base.transform.position.x + this.hbTouch.left;
+			lineEnd.x = base.transform.position.x + this.hbTouch.right;
+			lineStart.y = (lineEnd.y = base.transform.position.y + this.hbTouch.bottom);
+			Gizmos.DrawLine(lineStart, lineEnd);
+			lineStart.x = (lineEnd.x = base.transform.position.x + this.hbTouch.left);
+			lineStart.y = base.transform.position.y + this.hbTouch.top;
+			lineEnd.y = base.transform.position.y + this.hbTouch.bottom;
+			Gizmos.DrawLine(lineStart, lineEnd);
+			lineStart.x = (lineEnd.x = base.transform.position.x + this.hbTouch.right);
+			lineStart.y = base.transform.position.y + this.hbTouch.top;
+			lineEnd.y = base.transform.position.y + this.hbTouch.bottom;
+			Gizmos.DrawLine(lineStart, lineEnd);
 		}
 	}
 
@@ -202,44 +202,44 @@ public class ProjectileBasic : FPBaseObject
 			// frame while it is still touching the same wall.
 			if (this.terrainDelay >= 0f)
 			{
-				float num = this.angle;
+				float savedAngle = this.angle;
 				this.angle = 0f;
 				// FPHitBox is assigned by value here, so changing left, right, bottom and top
 				// shapes only this tall, thin probe and leaves hbTouch as it was. The angle is
 				// zeroed so the probe stays axis-aligned.
-				FPHitBox fphitBox = this.hbTouch;
-				fphitBox.enabled = true;
-				fphitBox.left = -1f;
-				fphitBox.right = 1f;
-				fphitBox.bottom = -12f;
-				fphitBox.top = 12f;
+				FPHitBox tallProbe = this.hbTouch;
+				tallProbe.enabled = true;
+				tallProbe.left = -1f;
+				tallProbe.right = 1f;
+				tallProbe.bottom = -12f;
+				tallProbe.top = 12f;
 				// A hit on the vertical probe means a floor or ceiling, so vertical speed is
 				// reversed. The -6 cooldown then counts back toward zero by deltaTime.
-				if (FPCollision.CheckTerrainOOBB(this, fphitBox, false))
+				if (FPCollision.CheckTerrainOOBB(this, tallProbe, false))
 				{
 					this.velocity.y = this.velocity.y * -1f;
 					this.terrainDelay = -6f;
 				}
-				this.angle = num;
+				this.angle = savedAngle;
 			}
 			if (this.terrainDelay >= 0f)
 			{
-				float num3 = this.angle;
+				float savedAngle = this.angle;
 				this.angle = 0f;
-				FPHitBox fphitBox2 = this.hbTouch;
-				fphitBox2.enabled = true;
-				fphitBox2.left = -12f;
-				fphitBox2.right = 12f;
-				fphitBox2.bottom = -1f;
-				fphitBox2.top = 1f;
+				FPHitBox flatProbe = this.hbTouch;
+				flatProbe.enabled = true;
+				flatProbe.left = -12f;
+				flatProbe.right = 12f;
+				flatProbe.bottom = -1f;
+				flatProbe.top = 1f;
 				// A hit on the wide, flat probe means a wall, so horizontal speed is reversed
 				// instead.
-				if (FPCollision.CheckTerrainOOBB(this, fphitBox2, false))
+				if (FPCollision.CheckTerrainOOBB(this, flatProbe, false))
 				{
 					this.velocity.x = this.velocity.x * -1f;
 					this.terrainDelay = -6f;
 				}
-				this.angle = num3;
+				this.angle = savedAngle;
 			}
 			if (this.terrainDelay < 0f)
 			{
@@ -338,9 +338,9 @@ public class ProjectileBasic : FPBaseObject
 		while (FPStage.ForEach(MillaShield.classID, ref fpbaseObject))
 		{
 			MillaShield millaShield = (MillaShield)fpbaseObject;
-			FPBaseObject fpbaseObject2 = null;
-			string text = string.Empty;
-			bool flag = false;
+			FPBaseObject newOwner = null;
+			string newFaction = string.Empty;
+			bool deflected = false;
 			// Only one of parentObject, parentBoss or parentShadow is checked, in that order. The
 			// parentGeneric check that follows is independent and can override the owner and
 			// faction chosen here.
@@ -348,41 +348,41 @@ public class ProjectileBasic : FPBaseObject
 			{
 				if (FPCollision.CheckOOBB(this, this.hbTouch, fpbaseObject, millaShield.hbBlock, false, false, false))
 				{
-					fpbaseObject2 = millaShield.parentObject;
-					text = millaShield.parentObject.faction;
-					flag = true;
+					newOwner = millaShield.parentObject;
+					newFaction = millaShield.parentObject.faction;
+					deflected = true;
 				}
 			}
 			else if (millaShield.parentBoss != null && this.faction != millaShield.parentBoss.faction)
 			{
 				if (FPCollision.CheckOOBB(this, this.hbTouch, fpbaseObject, millaShield.hbBlock, false, false, false))
 				{
-					fpbaseObject2 = millaShield.parentBoss;
-					text = millaShield.parentBoss.faction;
-					flag = true;
+					newOwner = millaShield.parentBoss;
+					newFaction = millaShield.parentBoss.faction;
+					deflected = true;
 				}
 			}
 			else if (millaShield.parentShadow != null && this.faction != millaShield.parentShadow.faction && FPCollision.CheckOOBB(this, this.hbTouch, fpbaseObject, millaShield.hbBlock, false, false, false))
 			{
-				fpbaseObject2 = millaShield.parentShadow;
-				text = millaShield.parentShadow.faction;
-				flag = true;
+				newOwner = millaShield.parentShadow;
+				newFaction = millaShield.parentShadow.faction;
+				deflected = true;
 			}
 			if (millaShield.parentGeneric != null && this.faction != millaShield.faction && FPCollision.CheckOOBB(this, this.hbTouch, fpbaseObject, millaShield.hbBlock, false, false, false))
 			{
-				fpbaseObject2 = millaShield.parentGeneric;
-				text = millaShield.faction;
-				flag = true;
+				newOwner = millaShield.parentGeneric;
+				newFaction = millaShield.faction;
+				deflected = true;
 			}
 			// A deflected projectile reverses direction and takes the shield owner's faction, so
 			// it can now hit the side that fired it.
-			if (flag)
+			if (deflected)
 			{
 				FPAudio.PlaySfx(millaShield.sfxBlock);
 				this.velocity.x = 0f - this.velocity.x;
 				this.velocity.y = 0f - this.velocity.y;
-				this.parentObject = fpbaseObject2;
-				this.faction = text;
+				this.parentObject = newOwner;
+				this.faction = newFaction;
 				// A block spark appears at the midpoint between the shield and the projectile,
 				// offset by up to 10 units on each axis.
 				FPStage.CreateStageObject(HitBlock.classID, (millaShield.position.x + this.position.x) * 0.5f + UnityEngine.Random.Range(-10f, 10f), (millaShield.position.y + this.position.y) * 0.5f + UnityEngine.Random.Range(-10f, 10f));

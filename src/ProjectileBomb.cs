@@ -553,7 +553,7 @@ public class ProjectileBomb : FPBaseObject
 		state = State_Fall;
 	}
 
-	private void Action_Debris(int sprite)
+	private void Action_Debris(int debrisIndex)
 	{
 		FPCamera.stageCamera.screenShake = Mathf.Max(FPCamera.stageCamera.screenShake, 10f);
 
@@ -561,11 +561,11 @@ public class ProjectileBomb : FPBaseObject
 		// Pieces spread evenly across -8..8 by their index, plus up to 8 units of jitter either
 		// way. Example: with 4 sprites, index 0 is centred at -6 and index 3 at 6. An empty array
 		// spawns no debris at all.
-		debris.velocity.x = Random.Range(-8f, 8f) - 8 + (sprite + 0.5f) * (16 / (float)parachuteDebrisSprites.Length);
+		debris.velocity.x = Random.Range(-8f, 8f) - 8 + (debrisIndex + 0.5f) * (16 / (float)parachuteDebrisSprites.Length);
 		// Pieces thrown further sideways get less upward speed, so the burst forms an arch.
 		debris.velocity.y = Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x) * 0.75f;
 		debris.gravityStrength = -0.7f;
-		debris.debrisSprite = parachuteDebrisSprites[sprite];
+		debris.debrisSprite = parachuteDebrisSprites[debrisIndex];
 		debris.playSound = true;
 	}
 }

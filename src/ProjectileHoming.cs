@@ -89,10 +89,10 @@ public class ProjectileHoming : FPBaseObject
 
 	public void State_Fall()
 	{
-		Vector2 moveTo = start + offset;
+		Vector2 hoverPoint = start + offset;
 		Vector2 origin = start;
 		
-		float distance = Vector2.Distance(moveTo, origin);
+		float distance = Vector2.Distance(hoverPoint, origin);
 		// This is the fraction of the path covered per unit time, so travel takes distance /
 		// moveSpeed. Example: a distance of 80 at speed 4 takes 20. A zero offset gives a distance
 		// of 0 and an infinite fraction, which clamps the timer to 1 and explodes at once.
@@ -100,8 +100,8 @@ public class ProjectileHoming : FPBaseObject
 		movementTimer = Mathf.Min(Mathf.Max(movementTimer + interpolation * FPStage.deltaTime, 0f), 1f);
 		Vector2 oldPos = position;
 		// The motion runs from the hover point (start + offset) back toward start.
-		position.x = moveTo.x * (1 - movementTimer) + origin.x * movementTimer;
-		position.y = moveTo.y * (1 - movementTimer) + origin.y * movementTimer;
+		position.x = hoverPoint.x * (1 - movementTimer) + origin.x * movementTimer;
+		position.y = hoverPoint.y * (1 - movementTimer) + origin.y * movementTimer;
 
 		bool doExplosion = false;
 

@@ -859,16 +859,16 @@ public class ProtoPincer : FPBaseEnemy {
 		bomb.faction = faction;
 	}
 
-	void Action_Debris (int sprite) {
+	void Action_Debris (int debrisIndex) {
 		Debris debris = (Debris)FPStage.CreateStageObject (Debris.classID, position.x, position.y);
 		FPCamera.stageCamera.screenShake = Mathf.Max(FPCamera.stageCamera.screenShake, 10);
 		// Spreads debris by sprite index across 16 units of horizontal speed plus noise. With 4
 		// sprites, index 0 centres near -6 and index 3 near +6. Faster sideways pieces get less
 		// lift.
-		debris.velocity.x = Random.Range(-8f, 8f) - 8 + ((sprite + 0.5f) * (16f / debrisSprites.Length));
+		debris.velocity.x = Random.Range(-8f, 8f) - 8 + ((debrisIndex + 0.5f) * (16f / debrisSprites.Length));
 		debris.velocity.y = Random.Range(8f, 20f) - (Mathf.Abs(debris.velocity.x) * 0.75f);
 		debris.gravityStrength = -0.7f;
-		debris.debrisSprite = debrisSprites[sprite];
+		debris.debrisSprite = debrisSprites[debrisIndex];
 		debris.playSound = true;
 	}
 }

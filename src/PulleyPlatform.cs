@@ -256,16 +256,16 @@ public class PulleyPlatform : FPBaseObject
 				{
 					// During this one dragon boost state, collision pushes the player out but does
 					// not change the player's velocity.
-					bool preserveVelocity = (player.state != player.State_Lilac_DragonBoostPt2);
+					bool alterVelocity = (player.state != player.State_Lilac_DragonBoostPt2);
 
-					int resolution = FPCollision.SolidAABB(this, hbSolid, player, player.hbTouch, true, preserveVelocity);
+					int resolution = FPCollision.SolidAABB(this, hbSolid, player, player.hbTouch, true, alterVelocity);
 
 					// Results 1 to 4 are treated as landing on top, hitting the right wall,
 					// hitting the left wall and hitting the underside; each one only cancels
 					// velocity that points into the platform.
 					if (resolution == 1)
 					{
-						if (preserveVelocity)
+						if (alterVelocity)
 						{
 							if (player.velocity.y <= 0)
 							{
@@ -279,7 +279,7 @@ public class PulleyPlatform : FPBaseObject
 					}
 					else if (resolution == 2)
 					{
-						if (preserveVelocity)
+						if (alterVelocity)
 						{
 							if (player.velocity.x > 0)
 							{
@@ -294,7 +294,7 @@ public class PulleyPlatform : FPBaseObject
 					}
 					else if (resolution == 3)
 					{
-						if (preserveVelocity)
+						if (alterVelocity)
 						{
 							if (player.velocity.x < 0)
 							{
@@ -309,7 +309,7 @@ public class PulleyPlatform : FPBaseObject
 					}
 					else if (resolution == 4)
 					{
-						if (preserveVelocity)
+						if (alterVelocity)
 						{
 							if (player.velocity.y > 0)
 							{

@@ -306,7 +306,7 @@ public class Spring : FPBaseObject
 		// launched again so they cannot rest inside the spring.
 		if (state == STATE_IDLE && colliderSpring.enabled == false)
 		{
-			bool enablePhysics = false;
+			bool playerInside = false;
 			playerGenericObjectRef = null;
 			while (FPStage.ForEach(FPPlayer.classID, ref playerGenericObjectRef))
 			{
@@ -331,12 +331,12 @@ public class Spring : FPBaseObject
 								break;
 						}
 					}
-					enablePhysics = true;
+					playerInside = true;
 				}
 			}
 
 			// The collider comes back only when no player touches the solid box.
-			if (enablePhysics == false) {
+			if (playerInside == false) {
 				colliderSpring.enabled = true;
 			}
 		}

@@ -210,11 +210,11 @@ public class StingerBomb : FPBaseObject
                     {
                         // Each wave sits explodeTimer*5 along the bomb's angle and 13 units along
                         // its normal, plus the height this side has accumulated.
-                        SmallShockwave rocket = (SmallShockwave)FPStage.CreateStageObject(SmallShockwave.classID,
+                        SmallShockwave rightWave = (SmallShockwave)FPStage.CreateStageObject(SmallShockwave.classID,
                         position.x + Mathf.Cos(Mathf.Deg2Rad * angle) * explodeTimer * 5f + Mathf.Sin(Mathf.Deg2Rad * angle) * -13f, position.y + rightOffset - Mathf.Cos(Mathf.Deg2Rad * angle) * 13f + Mathf.Sin(Mathf.Deg2Rad * angle) * explodeTimer * 5f);
-                        rocket.angle = angle;
-                        rocket.scale = new Vector2(1, 1);
-                        rocket.faction = faction;
+                        rightWave.angle = angle;
+                        rightWave.scale = new Vector2(1, 1);
+                        rightWave.faction = faction;
 
                         if (!ignoreTerrain)
                         {
@@ -223,23 +223,23 @@ public class StingerBomb : FPBaseObject
                             float adj = 0f;
                             bool terrain = false;
 
-                            terrain = FPCollision.CheckTerrainCircle(rocket, 0.1f);
+                            terrain = FPCollision.CheckTerrainCircle(rightWave, 0.1f);
 
                             // Moves up in steps of 4 while inside terrain, so the wave rides up
                             // slopes.
                             while (!cancelRight && terrain)
                             {
-                                rocket.position.y += 4f;
+                                rightWave.position.y += 4f;
                                 adj += 4f;
 
                                 //Cancel if too curved
                                 if (adj > waveMaxCurve)
                                 {
-                                    FPStage.DestroyStageObject(rocket);
+                                    FPStage.DestroyStageObject(rightWave);
                                     cancelRight = true;
                                     break;
                                 }
-                                terrain = FPCollision.CheckTerrainCircle(rocket, 0.1f);
+                                terrain = FPCollision.CheckTerrainCircle(rightWave, 0.1f);
                             }
 
                             if (adj > 0f)
@@ -255,22 +255,22 @@ public class StingerBomb : FPBaseObject
                             else
                             {
                                 //water check
-                                terrain = FPCollision.CheckTerrainCircle(rocket, 4);
+                                terrain = FPCollision.CheckTerrainCircle(rightWave, 4);
                                 // Over a gap, moves down until ground is found. A drop steeper
                                 // than waveMaxCurve stops this side for good.
                                 while (!cancelRight && !terrain)
                                 {
-                                    rocket.position.y -= 4f;
+                                    rightWave.position.y -= 4f;
                                     adj += 4f;
 
                                     //Cancel if too curved
                                     if (adj > waveMaxCurve)
                                     {
-                                        FPStage.DestroyStageObject(rocket);
+                                        FPStage.DestroyStageObject(rightWave);
                                         cancelRight = true;
                                         break;
                                     }
-                                    terrain = FPCollision.CheckTerrainCircle(rocket, 4);
+                                    terrain = FPCollision.CheckTerrainCircle(rightWave, 4);
                                 }
 
                                 if (adj <= waveMaxCurve)
@@ -285,11 +285,11 @@ public class StingerBomb : FPBaseObject
 
                     if (!cancelLeft)
                     {
-                        SmallShockwave rocket2 = (SmallShockwave)FPStage.CreateStageObject(SmallShockwave.classID,
+                        SmallShockwave leftWave = (SmallShockwave)FPStage.CreateStageObject(SmallShockwave.classID,
                             position.x + Mathf.Cos(Mathf.Deg2Rad * angle) * explodeTimer * -5f + Mathf.Sin(Mathf.Deg2Rad * angle) * -13f, position.y + leftOffset - Mathf.Cos(Mathf.Deg2Rad * angle) * 13f + Mathf.Sin(Mathf.Deg2Rad * angle) * explodeTimer * -5f);
-                        rocket2.angle = angle;
-                        rocket2.scale = new Vector2(-1, 1);
-                        rocket2.faction = faction;
+                        leftWave.angle = angle;
+                        leftWave.scale = new Vector2(-1, 1);
+                        leftWave.faction = faction;
 
                         //Terrain for other side
                         float adj = 0f;
@@ -297,21 +297,21 @@ public class StingerBomb : FPBaseObject
 
                         // When ignoreTerrain is set, the upward climb, the offset and the downward
                         // search are all skipped, as on the other side.
-                        terrain = FPCollision.CheckTerrainCircle(rocket2, 0.1f);
+                        terrain = FPCollision.CheckTerrainCircle(leftWave, 0.1f);
 
                         while (!ignoreTerrain && !cancelLeft && terrain)
                         {
-                            rocket2.position.y += 4f;
+                            leftWave.position.y += 4f;
                             adj += 4f;
 
                             if (adj > waveMaxCurve)
                             {
-                                FPStage.DestroyStageObject(rocket2);
+                                FPStage.DestroyStageObject(leftWave);
                                 cancelLeft = true;
                                 break;
                             }
 
-                            terrain = FPCollision.CheckTerrainCircle(rocket2, 0.1f);
+                            terrain = FPCollision.CheckTerrainCircle(leftWave, 0.1f);
                         }
 
                         if (!ignoreTerrain)
@@ -327,20 +327,20 @@ public class StingerBomb : FPBaseObject
                             else
                             {
                                 //water check
-                                terrain = FPCollision.CheckTerrainCircle(rocket2, 4);
+                                terrain = FPCollision.CheckTerrainCircle(leftWave, 4);
                                 while (!cancelLeft && !terrain)
                                 {
-                                    rocket2.position.y -= 4f;
+                                    leftWave.position.y -= 4f;
                                     adj += 4f;
 
                                     //Cancel if too curved
                                     if (adj > waveMaxCurve)
                                     {
-                                        FPStage.DestroyStageObject(rocket2);
+                                        FPStage.DestroyStageObject(leftWave);
                                         cancelLeft = true;
                                         break;
                                     }
-                                    terrain = FPCollision.CheckTerrainCircle(rocket2, 4);
+                                    terrain = FPCollision.CheckTerrainCircle(leftWave, 4);
                                 }
 
                                 if (adj <= waveMaxCurve)

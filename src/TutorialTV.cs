@@ -240,14 +240,14 @@ public class TutorialTV : FPBaseObject
             {
                 targetDestination = new Vector3(-32, 0) + tutChildStart;
             }
-            float frameCount = 5f * FPStage.frameScale;
+            float ease = 5f * FPStage.frameScale;
             // Interpolate position
             float newTargetX = tutorialObjectAnimator.transform.position.x;
             float newTargetY = tutorialObjectAnimator.transform.position.y;
-            // This is an exponential ease that moves 1/frameCount of the remaining distance each
-            // frame. With frameScale 1, frameCount is 5, so from x=0 toward 32 the next x is 6.4.
-            newTargetX = (newTargetX * (frameCount - 1) + targetDestination.x) / frameCount;
-            newTargetY = (newTargetY * (frameCount - 1) + targetDestination.y) / frameCount;
+            // This is an exponential ease that moves 1/ease of the remaining distance each
+            // frame. With frameScale 1, ease is 5, so from x=0 toward 32 the next x is 6.4.
+            newTargetX = (newTargetX * (ease - 1) + targetDestination.x) / ease;
+            newTargetY = (newTargetY * (ease - 1) + targetDestination.y) / ease;
             // The Z value is forced to 0 here, and the Z of tutChildStart is dropped.
             tutorialObjectAnimator.transform.position = new Vector3(newTargetX, newTargetY, 0);
         }

@@ -76,11 +76,11 @@ public class WhiteBurst : FPBaseObject {
         // Rotation uses the stored originAngle, but only while the parent still has rotation on
         // and a nonzero angle. Example: offset (10, 0) with originAngle 90 lands at about (0, 10).
         if (parentObject.useRotation && parentObject.angle != 0) {
-            Quaternion quadrant = Quaternion.Euler(0, 0, originAngle);
+            Quaternion rotation = Quaternion.Euler(0, 0, originAngle);
             Vector2 pos = new Vector2();
             pos.x = xOffset;
             pos.y = yOffset;
-            pos = (Vector2)(quadrant * pos);
+            pos = (Vector2)(rotation * pos);
             Vector3 p;
             // Floor snaps the effect to whole pixels. The depth offset is not rounded.
             p.x = Mathf.Floor(origin.x + pos.x);
