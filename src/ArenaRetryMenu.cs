@@ -75,17 +75,17 @@ public class ArenaRetryMenu : MonoBehaviour
 		if (FPStage.menuInput.up) {
 			menuSelection--;
 			if (menuSelection < optionMin) { menuSelection += optionCount; }
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection > optionMax) { menuSelection -= optionCount; }
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel && menuSelection < optionMax) {
 			menuSelection = optionMax;
 			genericTimer = 10.0f;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		// Select an option
@@ -100,7 +100,7 @@ public class ArenaRetryMenu : MonoBehaviour
 			genericTimer = 0.0f;
 			state = State_Transition;
 			cursor.optionSelected = true;
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 
 		UpdateMenuPosition();
@@ -146,7 +146,7 @@ public class ArenaRetryMenu : MonoBehaviour
 
 			trans.SetTransitionColor(0.0f, 0.0f, 0.0f);
 			trans.BeginTransition();
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			// Disabling stops Update, so the transition is begun only once.
 			enabled = false;
 		}

@@ -170,7 +170,7 @@ public class BlankBoss : FPBaseEnemy
 				// 60 ticks is treated as one second.
 				childWeakpoint.invincibility = 60;//1 second
 
-				FPAudio.PlaySfx(23);
+				FPAudio.PlaySfx(FPAudio.SFX_HIT_BOSS);
 			}
 		}
 		
@@ -249,7 +249,7 @@ public class BlankBoss : FPBaseEnemy
 				{
 					for (int i = 0; i < parts.Length; i++)
 					{
-						parts[i].material = FPResources.material[4];
+						parts[i].material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
 					}
 					
 					flashing = true;
@@ -261,7 +261,7 @@ public class BlankBoss : FPBaseEnemy
 				{
 					for (int i = 0; i < parts.Length; i++)
 					{
-						parts[i].material = FPResources.material[0];
+						parts[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					}
 					
 					flashing = false;

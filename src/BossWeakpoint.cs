@@ -113,7 +113,7 @@ public class BossWeakpoint : FPBaseEnemy
 						FPAudio.PlaySfx(sfxKO);
 						KO = true;
 					}
-					FPAudio.PlaySfx(7);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_DEEP);
 					break;
 			}
 
@@ -134,13 +134,13 @@ public class BossWeakpoint : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (!flashing)
 				{
-					render.material = FPResources.material[4];
+					render.material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

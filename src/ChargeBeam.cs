@@ -130,7 +130,7 @@ public class ChargeBeam : FPBaseObject
         // Renderer may not be found yet if ObjectCreated runs before Start.
         if (render == null)
         { render = GetComponentInParent<Renderer>(); }
-        // Additive material while charging; State_Default swaps to FPResources.material[0] when
+        // Additive material while charging; State_Default swaps to MATERIAL_DEFAULT when
         // the beam fires.
         if (render != null)
         { render.material = Resources.Load<Material>("MatAdd"); }
@@ -234,7 +234,7 @@ public class ChargeBeam : FPBaseObject
             // State_Fire.
             chargeTime = 0;
 
-            render.material = FPResources.material[0];
+            render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 
             // Spawn coordinates do not matter because snapToParent keeps the warning on this beam.
             Warning warning = FPStage.CreateStageObject(Warning.classID, -200f, 200f) as Warning;

@@ -156,7 +156,7 @@ public class CutsceneDialog : MonoBehaviour
 		{
 			this.cursor.optionSelected = true;
 			UnityEngine.Object.Destroy(base.gameObject);
-			FPAudio.PlaySfx(2);
+			FPAudio.PlaySfx(FPAudio.SFX_SELECT);
 		}
 	}
 
