@@ -75,7 +75,7 @@ public class BigExplosion : FPBaseObject
 			// single piece divides by zero.
 			float launchDegrees = UnityEngine.Random.Range(0f, 30f) + ((float)i * (150f / (float)(this.shrapnel.Length - 1)));
 			// Converts degrees to radians.
-			float launchRadians = 0.017453292f * launchDegrees;
+			float launchRadians = Mathf.Deg2Rad * launchDegrees;
 			float launchSpeed = 16f;
 			this.shrapnelVelocity[i] = new Vector2(Mathf.Cos(launchRadians) * launchSpeed, Mathf.Sin(launchRadians) * launchSpeed);
 			// Starts each piece 20 units out along its launch direction.

@@ -76,7 +76,7 @@ public class Bubble : FPBaseObject
 		this.position.y = this.position.y + this.ySpeed * FPStage.deltaTime;
 		// The sway is absolute around the spawn x, not cumulative. It swings ±width along one
 		// 360-degree cycle of offset.
-		this.position.x = this.initialX + Mathf.Sin(0.017453292f * this.offset) * this.width;
+		this.position.x = this.initialX + Mathf.Sin(Mathf.Deg2Rad * this.offset) * this.width;
 		if (this.position.y >= this.waterSurfaceY)
 		{
 			FPStage.DestroyStageObject(this);

@@ -24,7 +24,7 @@ public class CutsceneDialog : MonoBehaviour
 	{
 		// Carol and the bike form of Carol share flag slot 1. Any other character matches no line,
 		// so nothing would play.
-		return (FPSaveManager.character == FPCharacterID.LILAC && this.dialogSequence[i].characters[0]) || (FPSaveManager.character == FPCharacterID.CAROL && this.dialogSequence[i].characters[1]) || (FPSaveManager.character == FPCharacterID.BIKECAROL && this.dialogSequence[i].characters[1]) || (FPSaveManager.character == FPCharacterID.MILLA && this.dialogSequence[i].characters[2]) || (FPSaveManager.character == FPCharacterID.NEERA && this.dialogSequence[i].characters[3]);
+		return (FPSaveManager.character == FPCharacterID.LILAC && this.dialogSequence[i].characters[D_LILAC]) || (FPSaveManager.character == FPCharacterID.CAROL && this.dialogSequence[i].characters[D_CAROL]) || (FPSaveManager.character == FPCharacterID.BIKECAROL && this.dialogSequence[i].characters[D_CAROL]) || (FPSaveManager.character == FPCharacterID.MILLA && this.dialogSequence[i].characters[D_MILLA]) || (FPSaveManager.character == FPCharacterID.NEERA && this.dialogSequence[i].characters[D_NEERA]);
 	}
 
 	private void LateUpdate()
