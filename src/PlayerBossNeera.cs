@@ -470,7 +470,7 @@ public class PlayerBossNeera : PlayerBoss
 			this.bossActivated = true;
 
 			// LOAD BOSS HUD
-			FPBossHud bossHud = (FPBossHud)base.GetComponent<FPBossHud>();
+			FPBossHud bossHud = base.GetComponent<FPBossHud>();
 			if (bossHud != null)
 				bossHud.MoveIn();
 
@@ -485,7 +485,7 @@ public class PlayerBossNeera : PlayerBoss
 			this.bossActivated = true;
 
 			// LOAD BOSS HUD
-			FPBossHud bossHud = (FPBossHud)base.GetComponent<FPBossHud>();
+			FPBossHud bossHud = base.GetComponent<FPBossHud>();
             if (bossHud != null)
                 bossHud.MoveIn();
 

@@ -134,7 +134,7 @@ public class PlayerDialogZone : MonoBehaviour {
 			// The cutscene takes the whole sequence; currentLine past the end stops LateUpdate
 			// queuing.
 			if ( menuCutscene != null ) {
-				CutsceneDialog c = (CutsceneDialog)Instantiate( menuCutscene );
+				CutsceneDialog c = Instantiate( menuCutscene );
 				c.currentScene = 0;
 				c.dialogSystem = dialogSystem;
 				c.dialogSequence = dialogSequence;

@@ -260,9 +260,8 @@ public class ProjectileBasic : FPBaseObject
 		{
 			return;
 		}
-		Type typeFromHandle = typeof(FPPlayer);
 		FPBaseObject fpbaseObject = null;
-		if (FPStage.ConfirmClassWithPoolTypeID(typeFromHandle, FPPlayer.classID))
+		if (FPStage.ConfirmClassWithPoolTypeID(typeof(FPPlayer), FPPlayer.classID))
 		{
 			while (FPStage.ForEach(FPPlayer.classID, ref fpbaseObject))
 			{
@@ -522,7 +521,7 @@ public class ProjectileBasic : FPBaseObject
 		}
 		case FPExplodeType.SPLASHBOMB:
 		{
-			WhiteBurst whiteBurst3 = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, this.position.x, this.position.y);
+			FPStage.CreateStageObject(WhiteBurst.classID, this.position.x, this.position.y);
 			FPCamera.stageCamera.screenShake = Mathf.Max(FPCamera.stageCamera.screenShake, 12f);
 			for (int j = 0; j < 8; j++)
 			{

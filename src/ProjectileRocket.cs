@@ -287,11 +287,10 @@ public class ProjectileRocket : FPBaseObject
             if (targetObject != null)
             {
                 float targetAngle = Mathf.Atan2(targetObject.transform.position.y - position.y, targetObject.transform.position.x - position.x) * Mathf.Rad2Deg;
-                float dif = targetTrackSpeed;
                 // The turn is the shortest signed angle to the target, wrapped into -180..180 and
                 // limited to plus or minus targetTrackSpeed per unit of time. Example: angle 170
                 // and target at -170 gives +20, not -340.
-                angle += Mathf.Max(Mathf.Min((targetAngle - angle + 540f) % 360f - 180f, dif), dif * -1f) * FPStage.deltaTime;
+                angle += Mathf.Max(Mathf.Min((targetAngle - angle + 540f) % 360f - 180f, targetTrackSpeed), targetTrackSpeed * -1f) * FPStage.deltaTime;
             }
             float drawAngle = angle;
             // Facing left turns the heading by 180, so the same angle mirrors the rocket's flight.

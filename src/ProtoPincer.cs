@@ -758,7 +758,7 @@ public class ProtoPincer : FPBaseEnemy {
 				genericFlag = false;
 				// The prefab field is overwritten with the instance, so this must only run once,
 				// which the genericFlag guard ensures.
-				deathExplosion = (GameObject)Instantiate(deathExplosion);
+				deathExplosion = Instantiate(deathExplosion);
 				deathExplosion.transform.position = transform.position;
 				FPStage.DismantleBoss(body.gameObject, animator, new System.Type[] {GetType()});
 				FPAudio.PlaySfx(sfxBossExplode);

@@ -665,14 +665,14 @@ public class Spring : FPBaseObject
 
 		angle = 22.5f;
 		while (angle <= 157.5f) {
-			Glass fragment = (Glass)FPStage.CreateStageObject(Glass.classID, (float)(position.x + Mathf.Cos((angle + transform.eulerAngles.z) * FPCommon.toRad) * 4), (float)(position.y + Mathf.Sin((angle + transform.eulerAngles.z) * FPCommon.toRad) * 4));
+			Glass fragment = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + Mathf.Cos((angle + transform.eulerAngles.z) * FPCommon.toRad) * 4, position.y + Mathf.Sin((angle + transform.eulerAngles.z) * FPCommon.toRad) * 4);
 			fragment.velocity.x = Mathf.Cos((angle + transform.eulerAngles.z) * FPCommon.toRad) * angleforce * 2.0f / 3.0f + UnityEngine.Random.Range(-3.0f, 3.0f);
 			fragment.velocity.y = Mathf.Sin((angle + transform.eulerAngles.z) * FPCommon.toRad) * angleforce * 2.0f / 3.0f + UnityEngine.Random.Range(-3.0f, 3.0f);
 			// A negative gravity value is passed to the shards as-is.
 			fragment.gravityStrength = -0.7f;
 			fragment.debrisSprite = debrisSprites;
 
-			Glass fragment2 = (Glass)FPStage.CreateStageObject(Glass.classID, (float)(position.x + Mathf.Cos((angle + transform.eulerAngles.z) * FPCommon.toRad) * 8), (float)(position.y + Mathf.Sin((angle + transform.eulerAngles.z) * FPCommon.toRad) * 8));
+			Glass fragment2 = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + Mathf.Cos((angle + transform.eulerAngles.z) * FPCommon.toRad) * 8, position.y + Mathf.Sin((angle + transform.eulerAngles.z) * FPCommon.toRad) * 8);
 			fragment2.velocity.x = Mathf.Cos((angle + transform.eulerAngles.z) * FPCommon.toRad) * angleforce * 4.0f / 3.0f + UnityEngine.Random.Range(-3.0f, 3.0f);
 			fragment2.velocity.y = Mathf.Sin((angle + transform.eulerAngles.z) * FPCommon.toRad) * angleforce * 4.0f / 3.0f + UnityEngine.Random.Range(-3.0f, 3.0f);
 			fragment2.gravityStrength = -0.7f;

@@ -68,8 +68,7 @@ public class TutorialManager : MonoBehaviour
 			// is kept.
 			while(FPStage.ForEach(FPPlayer.classID, ref activeObject))
 			{
-				FPPlayer activePlayer = (FPPlayer)activeObject;
-				targetPlayer = activePlayer;
+				targetPlayer = (FPPlayer)activeObject;
 			}
 		}
 		

@@ -119,7 +119,7 @@ public class WireTree : FPBaseObject
 
 	private void Update()
 	{
-		if ((bool)FPStage.objectsRegistered && state != null)
+		if (FPStage.objectsRegistered && state != null)
 		{
 			state();
 		}
