@@ -207,7 +207,7 @@ public class FPResultsMenu : MonoBehaviour {
         if (challengeMode)
         {
             // Index 1 of headerSprite is the challenge variant of the header.
-            objectList[0].GetComponent<SpriteRenderer>().sprite = headerSprite[1];
+            objectList[PF_HEADER].GetComponent<SpriteRenderer>().sprite = headerSprite[1];
         }
 
         int storyFlagID = FPSaveManager.GetStoryFlag(FPStage.currentStage.stageID);
@@ -236,43 +236,42 @@ public class FPResultsMenu : MonoBehaviour {
                     // These first-argument values are badge IDs passed straight to the save
                     // manager. The second argument is the value checked, here the full total
                     // before tallying.
-                    FPSaveManager.BadgeCheck(6, stageHud.targetPlayer.totalCrystals + livesBonus + itemBonus);
-                    FPSaveManager.BadgeCheck(7, 0);
-                    FPSaveManager.BadgeCheck(8, stageHud.targetPlayer.totalCrystals);
-                    // PF_TOTALPANEL equals 10, so this is badge 10.
-                    FPSaveManager.BadgeCheck(FPResultsMenu.PF_TOTALPANEL, 0);
-                    FPSaveManager.BadgeCheck(14, 0);
-                    FPSaveManager.BadgeCheck(15, 0);
-                    FPSaveManager.BadgeCheck(22, FPSaveManager.guardlessRun ? 1 : 0);
-                    FPSaveManager.BadgeCheck(23, FPSaveManager.perfectRun ? 1 : 0);
-                    FPSaveManager.BadgeCheck(11, 0);
-                    FPSaveManager.BadgeCheck(16, 0);
-                    FPSaveManager.BadgeCheck(12, 0);
-                    FPSaveManager.BadgeCheck(39, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_GEMS, stageHud.targetPlayer.totalCrystals + livesBonus + itemBonus);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_BRAVESTONE, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_TIMELIMIT, stageHud.targetPlayer.totalCrystals);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLPOTIONS, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_REDGEM, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_BAKUNAWA, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NOGUARD, FPSaveManager.guardlessRun ? 1 : 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NOHURT, FPSaveManager.perfectRun ? 1 : 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLCHARMS, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLITEMS, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLSTONES, 0);
+                    FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MUSIC, 0);
 
                     // Each character gets its own three badge checks. Bike Carol shares Carol's.
                     switch (stageHud.targetPlayer.characterID)
                     {
                         case FPCharacterID.LILAC:
-                            FPSaveManager.BadgeCheck(47, 0);
-                            FPSaveManager.BadgeCheck(48, 0);
-                            FPSaveManager.BadgeCheck(49, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_LILACADEPT, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_LILACSPEEDRUNNER, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_LILACMASTER, 0);
                             break;
                         case FPCharacterID.CAROL:
                         case FPCharacterID.BIKECAROL:
-                            FPSaveManager.BadgeCheck(50, 0);
-                            FPSaveManager.BadgeCheck(51, 0);
-                            FPSaveManager.BadgeCheck(52, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CAROLADEPT, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CAROLSPEEDRUNNER, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CAROLMASTER, 0);
                             break;
                         case FPCharacterID.MILLA:
-                            FPSaveManager.BadgeCheck(53, 0);
-                            FPSaveManager.BadgeCheck(54, 0);
-                            FPSaveManager.BadgeCheck(55, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLAADEPT, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLASPEEDRUNNER, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLAMASTER, 0);
                             break;
                         case FPCharacterID.NEERA:
-                            FPSaveManager.BadgeCheck(56, 0);
-                            FPSaveManager.BadgeCheck(57, 0);
-                            FPSaveManager.BadgeCheck(58, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NEERAADEPT, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NEERASPEEDRUNNER, 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NEERAMASTER, 0);
                             break;
                     }
                 }
@@ -288,12 +287,12 @@ public class FPResultsMenu : MonoBehaviour {
 
                     if (genericTimer > 30f)
                     {
-                        float targetX = startX[0] - FPCamera.stageCamera.xSize;
-                        Vector3 tempPos = objectList[0].transform.position;
+                        float targetX = startX[PF_HEADER] - FPCamera.stageCamera.xSize;
+                        Vector3 tempPos = objectList[PF_HEADER].transform.position;
                         // Eases the header 20% of the remaining distance per frame. For example, x
                         // = 100 with a target of 0 gives 80, then 64, and so on.
                         tempPos.x = (tempPos.x * 4f + targetX) * 0.20f;
-                        objectList[0].transform.position = tempPos;
+                        objectList[PF_HEADER].transform.position = tempPos;
                     }
                     // Records are read and written once here, before the panels appear, and rank
                     // was already fixed in Start via SetBonuses.
@@ -355,7 +354,7 @@ public class FPResultsMenu : MonoBehaviour {
                             }
                         }
                         timeText = "TIME\n\nRecord:     " + recordM + "'" + recordS + "\"" + recordMS;
-                        objectList[1].GetComponent<TextMesh>().text = timeText;
+                        objectList[PF_TIMETEXT].GetComponent<TextMesh>().text = timeText;
 
                         if (challengeMode)
                         {
@@ -364,7 +363,7 @@ public class FPResultsMenu : MonoBehaviour {
                             // that case.
                             if ((matchTime <= 100) || ((matchTime >= recordTime) && (recordTime > 0)))
                             {
-                                objectList[3].GetComponent<SpriteRenderer>().enabled = false;
+                                objectList[PF_NEWTIMERECORD].GetComponent<SpriteRenderer>().enabled = false;
                             }
                             else
                             {
@@ -388,7 +387,7 @@ public class FPResultsMenu : MonoBehaviour {
                         {
                             if ((matchTime <= 100) || ((matchTime >= recordTime) && (recordTime > 0)))
                             {
-                                objectList[3].GetComponent<SpriteRenderer>().enabled = false;
+                                objectList[PF_NEWTIMERECORD].GetComponent<SpriteRenderer>().enabled = false;
                             }
                             else
                             {
@@ -406,15 +405,15 @@ public class FPResultsMenu : MonoBehaviour {
                         if (challengeMode)
                         {
                             timeText = "REWARD";
-                            objectList[4].GetComponent<TextMesh>().text = timeText;
+                            objectList[PF_GEMSTEXT].GetComponent<TextMesh>().text = timeText;
                         }
 
-                        FPSaveManager.BadgeCheck(21, 0);
-                        FPSaveManager.BadgeCheck(13, 0);
-                        FPSaveManager.BadgeCheck(42, 0);
-                        FPSaveManager.BadgeCheck(43, 0);
-                        FPSaveManager.BadgeCheck(44, 0);
-                        FPSaveManager.BadgeCheck(4, 0);
+                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_DOJO, 0);
+                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_SPARRING, 0);
+                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENABOSS, 0);
+                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENACHAMPION, 0);
+                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENALEGEND, 0);
+                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_PERFECTION, 0);
 
                         // Advances immediately without resetting genericTimer, so step 1 starts
                         // with the timer already past 80 and the time panel moves at once.
@@ -537,14 +536,14 @@ public class FPResultsMenu : MonoBehaviour {
                         if (tallyTimer > 5)
                         {
                             tallyTimer = 0;
-                            FPAudio.PlaySfx(13);
+                            FPAudio.PlaySfx(FPAudio.SFX_TALLY);
                         }
 
                         //Rank display
                         if (totalCrystals == targetTotal)
                         {
                             rankIcon.SetDigitValue(rank);
-                            FPAudio.PlaySfx(22);
+                            FPAudio.PlaySfx(FPAudio.SFX_TALLYEND);
                         }
                     }
 
@@ -604,12 +603,12 @@ public class FPResultsMenu : MonoBehaviour {
                     if ((buttonCount > 1) && (menuSelection < buttonCount - 1) && FPStage.menuInput.up)
                     {
                         menuSelection += 1;
-                        FPAudio.PlayMenuSfx(1);
+                        FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                     }
                     else if ((buttonCount > 1) && (menuSelection > 0) && FPStage.menuInput.down)
                     {
                         menuSelection -= 1;
-                        FPAudio.PlayMenuSfx(1);
+                        FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                     }
                     else
                     {
@@ -622,7 +621,7 @@ public class FPResultsMenu : MonoBehaviour {
                             cursor.optionSelected = true;
                             genericTimer = 0.0f;
                             animationStep += 1;
-                            FPAudio.PlayMenuSfx(2);
+                            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                         }
                     }
 
@@ -652,11 +651,11 @@ public class FPResultsMenu : MonoBehaviour {
                         }
                         else
                         {
-                            // Game mode 0 goes back to the main menu with menu 4 selected.
-                            if (FPSaveManager.gameMode == 0)
+                            // Demo mode goes back to the main menu scene, opening the title screen.
+                            if (FPSaveManager.gameMode == FPGameMode.DEMO)
                             {
                                 transition.sceneToLoad = "MainMenu";
-                                FPSaveManager.menuToLoad = 4;
+                                FPSaveManager.menuToLoad = FPSaveManager.MENU_TITLE;
                             }
                             else if (FPSaveManager.gameMode == FPGameMode.ADVENTURE || FPStage.currentStage.alwaysForceCutscene == true)
                             {
@@ -749,7 +748,7 @@ public class FPResultsMenu : MonoBehaviour {
                         FPSaveManager.SaveToFile(FPSaveManager.fileSlot);
 
 
-                        FPAudio.PlayMenuSfx(3);
+                        FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
                         // Moves to the default step, so the transition starts only once.
                         animationStep += 1;
                     }

@@ -1162,27 +1162,27 @@ public class FPSaveManager : MonoBehaviour
 				break;
 			case BADGE_ALLCHARMS:
 				int charmCount = 0;
-				if (inventory[13] > 0) { charmCount += 1; }
-				if (inventory[14] > 0) { charmCount += 1; }
-				if (inventory[15] > 0) { charmCount += 1; }
-				if (inventory[16] > 0) { charmCount += 1; }
-				if (inventory[17] > 0) { charmCount += 1; }
-				if (inventory[39] > 0) { charmCount += 1; }
-				// Counts the five elemental charms plus item 39. Any five of those six are enough.
+				if (inventory[(int)FPPowerup.WOOD_CHARM] > 0) { charmCount += 1; }
+				if (inventory[(int)FPPowerup.EARTH_CHARM] > 0) { charmCount += 1; }
+				if (inventory[(int)FPPowerup.WATER_CHARM] > 0) { charmCount += 1; }
+				if (inventory[(int)FPPowerup.FIRE_CHARM] > 0) { charmCount += 1; }
+				if (inventory[(int)FPPowerup.METAL_CHARM] > 0) { charmCount += 1; }
+				if (inventory[(int)FPPowerup.RAINBOW_CHARM] > 0) { charmCount += 1; }
+				// Counts the five elemental charms plus the rainbow charm. Any five of the six are enough.
 				if (charmCount >= 5) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_ALLSTONES:
 				int stoneCount = 0;
-				if (inventory[20] > 0) { stoneCount += 1; }
-				if (inventory[21] > 0) { stoneCount += 1; }
-				if (inventory[22] > 0) { stoneCount += 1; }
-				if (inventory[23] > 0) { stoneCount += 1; }
-				if (inventory[24] > 0) { stoneCount += 1; }
-				if (inventory[25] > 0) { stoneCount += 1; }
-				if (inventory[26] > 0) { stoneCount += 1; }
-				if (inventory[27] > 0) { stoneCount += 1; }
-				if (inventory[28] > 0) { stoneCount += 1; }
-				if (inventory[29] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.STOCK_DRAIN] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.EXPENSIVE_STOCKS] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.DOUBLE_DAMAGE] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.NO_REVIVALS] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.NO_GUARDING] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.NO_PETALS] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.TIME_LIMIT] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.ONE_HIT_KO] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.ENEMY_ARMOR] > 0) { stoneCount += 1; }
+				if (inventory[(int)FPPowerup.ITEMS_TO_BOMBS] > 0) { stoneCount += 1; }
 				if (stoneCount >= 9) { BadgeMessage(badgeID); }
 				break;
 			case BADGE_REDGEM:
@@ -1358,7 +1358,7 @@ public class FPSaveManager : MonoBehaviour
 				// five are needed.
 				for (int i = BADGE_NEERASKILL; i <= BADGE_NPCMORE; i++)
 				{
-					if (i == BADGE_PHOTO && (int)character == 0) { continue; }
+					if (i == BADGE_PHOTO && character == FPCharacterID.LILAC) { continue; }
 					if (i == BADGE_GROUPHOTO && (character == FPCharacterID.CAROL || character == FPCharacterID.BIKECAROL)) { continue; }
 					if (i == BADGE_ARENABASEBALLALL && character == FPCharacterID.MILLA) { continue; }
 					if (i == BADGE_NPC && character == FPCharacterID.NEERA) { continue; }
@@ -1576,7 +1576,7 @@ public class FPSaveManager : MonoBehaviour
 			star2.distance = 320;
 			star2.descend = true;
 
-			FPAudio.PlayJingle(3);
+			FPAudio.PlayJingle(FPAudio.JINGLE_1UP);
 		}
 	}
 
@@ -1794,7 +1794,7 @@ public class FPSaveManager : MonoBehaviour
 				{
 					// Clears items that are not owned or that sit in slots beyond the current
 					// capacity. The enum value is used directly as the inventory index.
-					if ((int)itemSets[a].powerups[i] != 0)
+					if (itemSets[a].powerups[i] != FPPowerup.NONE)
 					{
 						if (inventory[(int)itemSets[a].powerups[i]] <= 0 || i >= itemSlots)
 						{
@@ -1806,7 +1806,7 @@ public class FPSaveManager : MonoBehaviour
 				// Where an item repeats, the earlier slot keeps it.
 				for (int i = 0; i < Mathf.Min(itemSets[a].powerups.Length, itemSlots) - 1; i++)
 				{
-					if ((int)itemSets[a].powerups[i] == 0) { continue; }
+					if (itemSets[a].powerups[i] == FPPowerup.NONE) { continue; }
 					for (int j = i + 1; j < Mathf.Min(itemSets[a].powerups.Length, itemSlots); j++)
 					{
 						if (itemSets[a].powerups[i] == itemSets[a].powerups[j]) { itemSets[a].powerups[j] = FPPowerup.NONE; }
@@ -1821,7 +1821,7 @@ public class FPSaveManager : MonoBehaviour
 					// Potions with no inventory mapping or none owned are cleared. The rest fill
 					// capacity in ID order, so later potions are trimmed first. With 5 slots and
 					// counts [3,4], the second becomes 2.
-					if ((int)GetPotionInventoryID(i) == 0 || inventory[(int)GetPotionInventoryID(i)] <= 0)
+					if (GetPotionInventoryID(i) == FPPowerup.NONE || inventory[(int)GetPotionInventoryID(i)] <= 0)
 					{
 						itemSets[a].activePotions[i] = 0;
 					}

@@ -92,7 +92,7 @@ public class FPVictoryMenu : UnityEngine.MonoBehaviour
 					if (menuSelection < 0)
 						menuSelection += buttonCount;
 
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				else if (buttonCount > 1 && FPStage.menuInput.down)
 				{
@@ -100,7 +100,7 @@ public class FPVictoryMenu : UnityEngine.MonoBehaviour
 					if (menuSelection >= buttonCount)
 						menuSelection -= buttonCount;
 
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				else if (FPStage.menuInput.confirm)
 				{
@@ -108,7 +108,7 @@ public class FPVictoryMenu : UnityEngine.MonoBehaviour
 					cursor.optionSelected = true;
 					genericTimer = 0;
 					animationStep++;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 
 				for (int i = 0; i < buttonCount; i++)
@@ -136,12 +136,12 @@ public class FPVictoryMenu : UnityEngine.MonoBehaviour
 						screenTransition.sceneToLoad = "ArenaMenu";
 						// menuToLoad is read by the menu scene being loaded to pick which submenu
 						// opens.
-						FPSaveManager.menuToLoad = 0;
+						FPSaveManager.menuToLoad = FPSaveManager.MENU_ARENA;
 					}
 					else
 					{
 						screenTransition.sceneToLoad = "MainMenu";
-						FPSaveManager.menuToLoad = 2;
+						FPSaveManager.menuToLoad = FPSaveManager.MENU_MAIN;
 					}
 
 					screenTransition.SetTransitionColor(0, 0, 0);
@@ -155,7 +155,7 @@ public class FPVictoryMenu : UnityEngine.MonoBehaviour
 					//Reset dialog zones
 					FPSaveManager.activatedDialogZones = new bool[10];
 
-					FPAudio.PlayMenuSfx(3);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 
 					// No case handles step 3, so the transition and its sound start only once.
 					animationStep++;

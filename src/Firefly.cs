@@ -40,8 +40,8 @@ public class Firefly : FPBaseObject
         if (FPStage.objectsRegistered && FPStage.state != FPStageState.STATE_PAUSED)
         {
             // Offsets are in degrees, and the constant converts them to radians.
-            this.position.x = this.start.x + Mathf.Cos(0.0174532924f * this.offset.x) * this.range.x;
-            this.position.y = this.start.y + Mathf.Sin(0.0174532924f * this.offset.y) * this.range.y;
+            this.position.x = this.start.x + Mathf.Cos(Mathf.Deg2Rad * this.offset.x) * this.range.x;
+            this.position.y = this.start.y + Mathf.Sin(Mathf.Deg2Rad * this.offset.y) * this.range.y;
             this.offset.x = this.offset.x + FPStage.deltaTime;
             // Vertical phase advances at half speed, so the path traces a figure rather than a
             // plain ellipse.

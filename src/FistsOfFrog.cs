@@ -545,7 +545,7 @@ public class FistsOfFrog : MonoBehaviour {
 			// speed 1 and 2 crocs, the fifth clear gives speed 1.0 with 3 crocs.
 			gameSpeed = Mathf.Min(gameSpeed + 0.1f, 2);
 			if (level >= 2) {
-				FPSaveManager.BadgeCheck(38, 0);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_FROG, 0);
 			}
 			if ((gameSpeed >= 1.5f && maxCrocs < 3) || (gameSpeed >= 1.5f && maxCrocs < 4)) {
 				gameSpeed -= 0.5f;

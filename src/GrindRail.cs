@@ -138,23 +138,23 @@ public class GrindRail : MonoBehaviour
                         if(isWater == false)
                         {
                             // Spawn point is 28 units below the player's centre along the rotated
-                            // body axis, offset 8 to 12 sideways; 0.017453292 converts degrees to
+                            // body axis, offset 8 to 12 sideways; Mathf.Deg2Rad converts degrees to
                             // radians.
-                            Spark spawn = (Spark)FPStage.CreateStageObject(Spark.classID, play.position.x + Mathf.Cos(0.017453292f * play.angle) * xOff + Mathf.Sin(0.017453292f * play.angle) * 28, play.position.y + Mathf.Sin(0.017453292f * play.angle) * xOff + Mathf.Cos(0.017453292f * play.angle) * -28);
-                            spawn.velocity.x = Mathf.Cos(0.017453292f * sparkAngle) * vel;
-                            spawn.velocity.y = Mathf.Sin(0.017453292f * sparkAngle) * vel;
+                            Spark spawn = (Spark)FPStage.CreateStageObject(Spark.classID, play.position.x + Mathf.Cos(Mathf.Deg2Rad * play.angle) * xOff + Mathf.Sin(Mathf.Deg2Rad * play.angle) * 28, play.position.y + Mathf.Sin(Mathf.Deg2Rad * play.angle) * xOff + Mathf.Cos(Mathf.Deg2Rad * play.angle) * -28);
+                            spawn.velocity.x = Mathf.Cos(Mathf.Deg2Rad * sparkAngle) * vel;
+                            spawn.velocity.y = Mathf.Sin(Mathf.Deg2Rad * sparkAngle) * vel;
                             spawn.SetSprite(1);
                         }
                         else 
                         {
-                            TinySplash spawn = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, play.position.x + Mathf.Cos(0.017453292f * play.angle) * xOff + Mathf.Sin(0.017453292f * play.angle) * 28, play.position.y + Mathf.Sin(0.017453292f * play.angle) * xOff + Mathf.Cos(0.017453292f * play.angle) * -28);
+                            TinySplash spawn = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, play.position.x + Mathf.Cos(Mathf.Deg2Rad * play.angle) * xOff + Mathf.Sin(Mathf.Deg2Rad * play.angle) * 28, play.position.y + Mathf.Sin(Mathf.Deg2Rad * play.angle) * xOff + Mathf.Cos(Mathf.Deg2Rad * play.angle) * -28);
                             // Splashes are parented with the same offset so they follow the
                             // player.
                             spawn.parentObject = play;
-                            spawn.velocity.x = Mathf.Cos(0.017453292f * sparkAngle) * vel;
-                            spawn.velocity.y = Mathf.Sin(0.017453292f * sparkAngle) * vel;
-                            spawn.xOffset = Mathf.Cos(0.017453292f * play.angle) * xOff + Mathf.Sin(0.017453292f * play.angle) * 28;
-                            spawn.yOffset = Mathf.Sin(0.017453292f * play.angle) * xOff + Mathf.Cos(0.017453292f * play.angle) * -28;
+                            spawn.velocity.x = Mathf.Cos(Mathf.Deg2Rad * sparkAngle) * vel;
+                            spawn.velocity.y = Mathf.Sin(Mathf.Deg2Rad * sparkAngle) * vel;
+                            spawn.xOffset = Mathf.Cos(Mathf.Deg2Rad * play.angle) * xOff + Mathf.Sin(Mathf.Deg2Rad * play.angle) * 28;
+                            spawn.yOffset = Mathf.Sin(Mathf.Deg2Rad * play.angle) * xOff + Mathf.Cos(Mathf.Deg2Rad * play.angle) * -28;
                         }
                     }
                 }

@@ -50,7 +50,7 @@ public class GuardFlash : FPBaseObject {
         parentObject = null;
 
         if (render != null) {
-            render.material = FPResources.material[5];
+            render.material = FPResources.material[FPResources.MATERIAL_ADD];
         }
     }
 

@@ -73,12 +73,12 @@ public class InvincibilityStar : FPBaseObject {
                 }
 
 
-                // When invincibility ends, a non-descending star stops jingle 0 and removes
-                // itself.
+                // When invincibility ends, a non-descending star stops the invincibility jingle and
+                // removes itself.
                 if (parentObject.invincibilityTime <= 0f) {
                     // Mute invincibility music
-                    if (FPAudio.currentJingle == 0) {
-                        FPAudio.currentJingle = 0;
+                    if (FPAudio.currentJingle == FPAudio.JINGLE_INVINCIBILITY) {
+                        FPAudio.currentJingle = FPAudio.JINGLE_INVINCIBILITY;
                         FPAudio.StopJingle();
                     }
 

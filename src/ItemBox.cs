@@ -490,7 +490,7 @@ public class ItemBox : FPBaseObject {
 						animator.Play("BoxGoldGem_Open", 0, 0);
 						FPAudio.PlaySfx(sfxGlass);
 						// The gold gem plays a sound by number, not by clip.
-						FPAudio.PlaySfx(10);
+						FPAudio.PlaySfx(FPAudio.SFX_ITEMGET);
 						
 						break;
 						
@@ -867,7 +867,7 @@ public class ItemBox : FPBaseObject {
 				// Shield recovery is 2 plus potion slot 5, plus 3 more with STRONG_SHIELDS. It is
 				// capped at twice healthMax. For example, with healthMax 7 and shieldHealth 12, a
 				// recovery of 5 gives min(17, 14) = 14.
-				int shieldRecovery = (2 + player.potions[5]);
+				int shieldRecovery = (2 + player.potions[FPSaveManager.POTION_STRONG_SHIELDS]);
 
 				if(player.IsPowerupActive(FPPowerup.STRONG_SHIELDS)){
 					shieldRecovery += 3;

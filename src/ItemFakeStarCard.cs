@@ -90,8 +90,8 @@ public class ItemFakeStarCard : FPBaseObject {
 			// the card is still in State_Idle.
 			if(state == new FPObjectState(State_Idle) && FPCollision.CheckOOBB(this, hbItem, player, player.hbTouch, false, false, false) && player.state != new FPObjectState(player.State_KO)){
 				FPStage.timeEnabled = false;
-				// The HUD goes to state 2 for the fake clear and back to 1 when the alarm ends.
-				stageHud.state = 2;
+				// The HUD moves out for the fake clear and back in when the alarm ends.
+				stageHud.state = FPHudMaster.STATE_MOVE_OUT;
 				// Upward speed is cut so the victory pose starts without rising further.
 				player.velocity.y = Mathf.Min (player.velocity.y, 0);
 				player.state = new FPObjectState(player.State_Victory);
@@ -102,8 +102,8 @@ public class ItemFakeStarCard : FPBaseObject {
 				//Play SFX
 				FPAudio.PlaySfx(sfxCardGet);
 				FPAudio.PlayMusic(player.bgmResults, 0f);
-				FPAudio.PlayJingle(1);
-				FPAudio.currentJingle = 1;
+				FPAudio.PlayJingle(FPAudio.JINGLE_STAGE_COMPLETE);
+				FPAudio.currentJingle = FPAudio.JINGLE_STAGE_COMPLETE;
 				//Change state.
 				state = new FPObjectState(State_Collected);
 				targetPlayer = player;
@@ -167,7 +167,7 @@ public class ItemFakeStarCard : FPBaseObject {
 					targetPlayer.state = new FPObjectState(targetPlayer.State_Ground);
 					genericTimer = 0f;
 					FPStage.timeEnabled = true;
-					stageHud.state = 1;
+					stageHud.state = FPHudMaster.STATE_MOVE_IN;
 					// State_Faked does nothing, so the decoy stays idle off-screen for good.
 					state = new FPObjectState(State_Faked);
 					activationMode = FPActivationMode.XY_RANGE;

@@ -115,7 +115,7 @@ public class ItemFloatingBox : FPBaseObject {
 					//Solid check.
 					bool enableEffects = player.state != new FPObjectState(player.State_Lilac_DragonBoostPt2);
 					switch(FPCollision.SolidAABB(this, hbTouch, player, player.hbTouch, true, enableEffects, false, false)){
-						case 1: //Top.
+						case FPCollision.SIDE_TOP:
 							// Landing only counts while falling or still, so a rising player
 							// passes up through the top edge.
 							if(enableEffects && player.velocity.y <= 0f){
@@ -125,7 +125,7 @@ public class ItemFloatingBox : FPBaseObject {
 								player.velocity.y = 0f;
 							}
 						break;
-						case 2: //Left.
+						case FPCollision.SIDE_LEFT:
 							if(enableEffects && player.velocity.x > 0f){
 								player.velocity.x = 0f;
 								if(player.onGround){
@@ -133,7 +133,7 @@ public class ItemFloatingBox : FPBaseObject {
 								}
 							}
 						break;
-						case 3: //Right.
+						case FPCollision.SIDE_RIGHT:
 							if(enableEffects && player.velocity.x < 0f){
 								player.velocity.x = 0f;
 								if(player.onGround){
@@ -141,7 +141,7 @@ public class ItemFloatingBox : FPBaseObject {
 								}
 							}
 						break;
-						case 4: //Bottom.
+						case FPCollision.SIDE_BOTTOM:
 							if(enableEffects && player.velocity.y > 0f){
 								player.velocity.y = 0f;
 							}

@@ -92,8 +92,8 @@ public class ItemStarCard : FPBaseObject {
 				//Play SFX
 				FPAudio.PlaySfx(sfxCardGet);
 				FPAudio.PlayMusic(player.bgmResults, 0f);
-				FPAudio.PlayJingle(1);
-				FPAudio.currentJingle = 1;
+				FPAudio.PlayJingle(FPAudio.JINGLE_STAGE_COMPLETE);
+				FPAudio.currentJingle = FPAudio.JINGLE_STAGE_COMPLETE;
 				//Change state.
 				genericTimer = 0f;
 				targetPlayer = player;

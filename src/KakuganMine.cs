@@ -262,7 +262,7 @@ public class KakuganMine : FPBaseObject
                 if (flashing == false)
                 {
 
-                    GetComponentInChildren<Renderer>().material = FPResources.material[4];
+                    GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
                     flashing = true;
                 }
             }
@@ -271,7 +271,7 @@ public class KakuganMine : FPBaseObject
                 if (flashing == true)
                 {
 
-                    GetComponentInChildren<Renderer>().material = FPResources.material[0];
+                    GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                     flashing = false;
                 }
             }

@@ -229,12 +229,12 @@ public class Keon : FPBaseEnemy {
 	private void InteractWithObjects() {
 		int damageResult = DamageCheck ();
 		
-		// DamageCheck results handled here: 1 is a hit with flash, 2 is a knockout, 4 is freezing;
+		// DamageCheck results handled here: DAMAGED flashes, KILLED knocks out, FROZEN freezes;
 		// any other result is ignored.
-		if (damageResult == 1) {
+		if (damageResult == DAMAGED) {
 			this.flashTime = 2f;
 			
-		} else if (damageResult == 2) {
+		} else if (damageResult == KILLED) {
 			this.flashTime = 2f;
 			this.animator.Play ("Default");
 			FPAudio.PlaySfx (this.sfxKO);
@@ -246,7 +246,7 @@ public class Keon : FPBaseEnemy {
 			// Large invincibility keeps AttackUpdate from hurting players with the knocked-out
 			// body.
 			this.invincibility = 20f;
-		} else if (damageResult == 4) {
+		} else if (damageResult == FROZEN) {
 			// Health is set to 1 while frozen so the keon survives to be hit again.
 			this.health = 1f;
 			this.state = this.State_Frozen;
@@ -263,12 +263,12 @@ public class Keon : FPBaseEnemy {
 					// Material slot 1 is the flash material used while flashTime runs; slot 0 is
 					// restored afterwards, and the flashing flag avoids reassigning it every
 					// frame.
-					this.GetComponentInChildren<Renderer>().material = FPResources.material[1];
+					this.GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					this.flashing = true;
 				}
 			} else {
 				if (this.flashing) {
-					this.GetComponentInChildren<Renderer>().material = FPResources.material[0];
+					this.GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					this.flashing = false;
 				}
 			}
@@ -526,14 +526,14 @@ public class Keon : FPBaseEnemy {
 		// Ice sprites are created once, on the first frozen frame with time left on freezeTimer;
 		// the frozen flag prevents creating duplicates each frame.
 		if (!this.frozen && this.freezeTimer > 0f) {
-            this.iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            this.iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             this.iceBlockBack.parentObject = this;
             this.iceBlockBack.yOffset = 6f;
             // The back ice sprite is drawn at sorting order -2 so it sits behind the keon while
             // the front block covers it.
             this.iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
 
-            this.iceBlock = Instantiate(FPResources.childSprite[0]);
+            this.iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             this.iceBlock.parentObject = this;
             this.iceBlock.yOffset = 6f;
 
@@ -552,12 +552,12 @@ public class Keon : FPBaseEnemy {
 		
 		int damageResult = DamageCheck ();
 		
-		if (damageResult == 2) {
+		if (damageResult == KILLED) {
 			this.flashTime = 2f;
 			FPAudio.PlaySfx (this.sfxKO);
 			
 			this.frozen = false;
-		} else if (damageResult == 4) {
+		} else if (damageResult == FROZEN) {
 			this.health = 1f;
 			this.state = this.State_Frozen;
 			this.animator.SetSpeed (0f);

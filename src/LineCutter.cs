@@ -270,14 +270,14 @@ public class LineCutter : FPBaseEnemy {
 				if (flashing == false) {
 					// material[1] is treated as the flash overlay and material[0] as the default.
 					// Both the body and the face are swapped together.
-					GetComponentInParent<Renderer>().material = FPResources.material[1];
-					faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[1];
+					GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
+					faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			} else if (flashing == true && GetComponentInParent<Renderer>() != null) {
 				//If the flash timer ended (or got interrupted), set the overlay back to the default material
-				GetComponentInParent<Renderer>().material = FPResources.material[0];
-				faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[0];
+				GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+				faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 
@@ -641,12 +641,12 @@ public class LineCutter : FPBaseEnemy {
 		//If frozen is false and the freeze timer is above 0, freeze the object.
 		if (frozen == false && freezeTimer > 0) {
 			//Assign the back of the ice block to be behind all objects
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -3;
 
 			//Assign the ice block itself in front of all objects
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			frozen = true;
 		}

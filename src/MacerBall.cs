@@ -86,8 +86,8 @@ public class MacerBall : FPBaseEnemy
 
         int dmgCheck = DamageCheck();
 
-        // A result of 3 from DamageCheck gets the block sound.
-        if (dmgCheck == 3)
+        // A BLOCKED result from DamageCheck gets the block sound.
+        if (dmgCheck == BLOCKED)
         {
             FPAudio.PlaySfx(sfxBlock);
         }

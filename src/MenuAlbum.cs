@@ -51,7 +51,7 @@ public class MenuAlbum : MonoBehaviour
 	{
 		if (FPStage.menuInput.cancel)
 		{
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			Destroy(gameObject);
 		}
 		else if (unlockedPictures.Length > 1 && (FPStage.menuInput.right || FPStage.menuInput.left))
@@ -59,7 +59,7 @@ public class MenuAlbum : MonoBehaviour
 			currentPicture += FPStage.menuInput.right ? 1 : unlockedPictures.Length - 1;
 			currentPicture %= unlockedPictures.Length;
 			ShowPicture();
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 	}
 

@@ -80,22 +80,22 @@ public class MenuArena : MonoBehaviour
 		{
 			menuSelection--;
 			if (menuSelection < 0) menuSelection += buttonCount;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down)
 		{
 			menuSelection++;
 			if (menuSelection >= buttonCount) menuSelection -= buttonCount;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel && menuSelection != buttonCount - 1)
 		{
 			menuSelection = buttonCount - 1;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.confirm)
 		{
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			switch (menuSelection)
 			{
 				case 0: OpenMenu(challengeMenu.gameObject); break;
@@ -133,7 +133,7 @@ public class MenuArena : MonoBehaviour
 			FPSaveManager.menuToLoad = FPSaveManager.MENU_MAIN;
 			transition.SetTransitionColor(0, 0, 0);
 			transition.BeginTransition();
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			// Disabling stops Update, so the transition is begun only once.
 			enabled = false;
 		}

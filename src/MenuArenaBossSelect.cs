@@ -129,7 +129,7 @@ public class MenuArenaBossSelect : MonoBehaviour
 				// while the slot is selected.
 				if (bossForeshadowed[totalSlots] == true) {
 					bossList[totalSlots].GetRenderer().color = new Color(0,0,0);
-					bossList[totalSlots].GetRenderer().material = FPResources.material[6];		
+					bossList[totalSlots].GetRenderer().material = FPResources.material[FPResources.MATERIAL_OUTLINE];		
 					SpriteOutline s = bossList[totalSlots].gameObject.AddComponent<SpriteOutline>();
 					s.color = new Color(0/255f, 139/255f, 255/255f);
 					s.outlineSize = 0;

@@ -76,17 +76,17 @@ public class MenuAssist : MonoBehaviour
 			menuSelection--;
 			// Wraps around, so pressing up on the first entry selects the last one.
 			if (menuSelection < 0) { menuSelection += buttonCount; }
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection >= buttonCount) { menuSelection -= buttonCount; }
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel && menuSelection < buttonCount - 1) {
 			menuSelection = buttonCount - 1;
 			genericTimer = 10.0f;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		// Changing values
@@ -96,25 +96,25 @@ public class MenuAssist : MonoBehaviour
 					// Each assist value is clamped to 0..1, which keeps it a valid index into the
 					// two-entry paragraph array used below.
 					FPSaveManager.assistGuard = (byte)Mathf.Min(FPSaveManager.assistGuard + 1, 1);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case OPTION_KNOCKBACK: { // Knockback
 					FPSaveManager.assistKnockback = (byte)Mathf.Min(FPSaveManager.assistKnockback + 1, 1);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case OPTION_REVIVALS: { // Revivals
 					FPSaveManager.assistRevive = (byte)Mathf.Min(FPSaveManager.assistRevive + 1, 1);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case OPTION_CONTINUE: { // Continue
 					FPSaveManager.assistContinue = (byte)Mathf.Min(FPSaveManager.assistContinue + 1, 1);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
@@ -124,25 +124,25 @@ public class MenuAssist : MonoBehaviour
 			switch (menuSelection) {
 				case OPTION_GUARD: { // Guard
 					FPSaveManager.assistGuard = (byte)Mathf.Max(FPSaveManager.assistGuard - 1, 0);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case OPTION_KNOCKBACK: { // Knockback
 					FPSaveManager.assistKnockback = (byte)Mathf.Max(FPSaveManager.assistKnockback - 1, 0);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case OPTION_REVIVALS: { // Revivals
 					FPSaveManager.assistRevive = (byte)Mathf.Max(FPSaveManager.assistRevive - 1, 0);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case OPTION_CONTINUE: { // Continue
 					FPSaveManager.assistContinue = (byte)Mathf.Max(FPSaveManager.assistContinue - 1, 0);
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
@@ -150,17 +150,17 @@ public class MenuAssist : MonoBehaviour
 		}
 
 		// Bar x is 224 when off and 320 when on.
-		pfSliderBar[0].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistGuard * 96.0f, 0, -1.0f);
-		pfSliderBar[1].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistKnockback * 96.0f, 0, -1.0f);
-		pfSliderBar[2].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistRevive * 96.0f, 0, -1.0f);
-		pfSliderBar[3].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistContinue * 96.0f, 0, -1.0f);
+		pfSliderBar[OPTION_GUARD].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistGuard * 96.0f, 0, -1.0f);
+		pfSliderBar[OPTION_KNOCKBACK].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistKnockback * 96.0f, 0, -1.0f);
+		pfSliderBar[OPTION_REVIVALS].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistRevive * 96.0f, 0, -1.0f);
+		pfSliderBar[OPTION_CONTINUE].transform.localPosition = new Vector3(224.0f + FPSaveManager.assistContinue * 96.0f, 0, -1.0f);
 
 		// The value is used directly as an index, so a stored value above 1 would be out of range
 		// for a two-entry paragraph.
-		pfSliderText[0].textMesh.text = pfSliderText[0].paragraph[FPSaveManager.assistGuard];
-		pfSliderText[1].textMesh.text = pfSliderText[1].paragraph[FPSaveManager.assistKnockback];
-		pfSliderText[2].textMesh.text = pfSliderText[2].paragraph[FPSaveManager.assistRevive];
-		pfSliderText[3].textMesh.text = pfSliderText[3].paragraph[FPSaveManager.assistContinue];
+		pfSliderText[OPTION_GUARD].textMesh.text = pfSliderText[OPTION_GUARD].paragraph[FPSaveManager.assistGuard];
+		pfSliderText[OPTION_KNOCKBACK].textMesh.text = pfSliderText[OPTION_KNOCKBACK].paragraph[FPSaveManager.assistKnockback];
+		pfSliderText[OPTION_REVIVALS].textMesh.text = pfSliderText[OPTION_REVIVALS].paragraph[FPSaveManager.assistRevive];
+		pfSliderText[OPTION_CONTINUE].textMesh.text = pfSliderText[OPTION_CONTINUE].paragraph[FPSaveManager.assistContinue];
 
 		// Close the menu
 		if (genericTimer > 0.0f) { // Pause slightly before starting
@@ -178,7 +178,7 @@ public class MenuAssist : MonoBehaviour
 				}
 
 				Destroy(gameObject);
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 

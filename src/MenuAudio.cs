@@ -65,17 +65,17 @@ public class MenuAudio : MonoBehaviour
 		if (FPStage.menuInput.up) {
 			menuSelection--;
 			if (menuSelection < 0) { menuSelection += buttonCount; }
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection >= buttonCount) { menuSelection -= buttonCount; }
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel && menuSelection < buttonCount - 1) {
 			menuSelection = buttonCount - 1;
 			genericTimer = 10.0f;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		// Changing values
@@ -85,19 +85,19 @@ public class MenuAudio : MonoBehaviour
 					// Sound and music run from 0 to 0.5 in steps of 0.05, giving ten steps; voice
 					// runs from 0 to 1 in steps of 0.1.
 					FPSaveManager.SetVolumeSfx(Mathf.Min(FPSaveManager.volumeSfx + 0.05f, 0.5f));
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case 1: { // Music volume
 					FPSaveManager.SetVolumeMusic(Mathf.Min(FPSaveManager.volumeMusic + 0.05f, 0.5f));
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case 2: { // Voice volume
 					FPSaveManager.SetVolumeVoices(Mathf.Min(FPSaveManager.volumeVoices + 0.1f, 1.0f));
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
@@ -107,19 +107,19 @@ public class MenuAudio : MonoBehaviour
 			switch (menuSelection) {
 				case 0: { // Sound volume
 					FPSaveManager.SetVolumeSfx(Mathf.Max(FPSaveManager.volumeSfx - 0.05f, 0.0f));
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case 1: { // Music volume
 					FPSaveManager.SetVolumeMusic(Mathf.Max(FPSaveManager.volumeMusic - 0.05f, 0.0f));
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
 				case 2: { // Voice volume
 					FPSaveManager.SetVolumeVoices(Mathf.Max(FPSaveManager.volumeVoices - 0.1f, 0.0f));
-					FPAudio.PlayMenuSfx(11);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh(20.0f);
 					break;
 				}
@@ -152,7 +152,7 @@ public class MenuAudio : MonoBehaviour
 				}
 
 				Destroy(gameObject);
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 

@@ -39,7 +39,7 @@ public class MenuBasic : MonoBehaviour
 		}
 		else if (FPStage.menuInput.cancel)
 		{
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			Destroy(gameObject);
 		}
 	}

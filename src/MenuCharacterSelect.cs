@@ -184,7 +184,7 @@ public class MenuCharacterSelect : MonoBehaviour
                 }
             }
 
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if (FPStage.menuInput.left)
         {
@@ -200,7 +200,7 @@ public class MenuCharacterSelect : MonoBehaviour
                 }
             }
 
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         nameLabel.GetComponent<SpriteRenderer>().sprite = nameLabelSprites[character];
@@ -217,11 +217,11 @@ public class MenuCharacterSelect : MonoBehaviour
             selectedOption = 0;
             state = new FPObjectState(State_CharacterConfirm);
 
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
         }
         else if (genericTimer > 15 && FPStage.menuInput.cancel)
         {
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
             // Cancel removes this menu object entirely.
             Destroy(gameObject);
         }
@@ -301,7 +301,7 @@ public class MenuCharacterSelect : MonoBehaviour
         {
             // Two options, so up and down both just toggle between them.
             selectedOption = (selectedOption + 1) % 2;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         cursor.transform.position = new Vector3(cursor.transform.position.x, confirmationLabels[selectedOption].transform.position.y, cursor.transform.position.z);
@@ -333,7 +333,7 @@ public class MenuCharacterSelect : MonoBehaviour
                     }
 
                     state = new FPObjectState(State_Go);
-                    FPAudio.PlayMenuSfx(2);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                     break;
                 case (1):
                     genericTimer = 0;
@@ -418,18 +418,18 @@ public class MenuCharacterSelect : MonoBehaviour
         // four; afterwards only the switch back to material 0 happens.
         if (genericTimer < 30 && Mathf.Repeat(genericTimer, 4) < 1)
         {
-            nameLabelRenderer.material = FPResources.material[1];
+            nameLabelRenderer.material = FPResources.material[FPResources.MATERIAL_FLASH];
             for (int r = 0; r < ring.Length; r++)
             {
-                ringRenderer[r].material = FPResources.material[1];
+                ringRenderer[r].material = FPResources.material[FPResources.MATERIAL_FLASH];
             }
         }
         else if (Mathf.Repeat(genericTimer, 4) >= 2)
         {
-            nameLabelRenderer.material = FPResources.material[0];
+            nameLabelRenderer.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             for (int r = 0; r < ring.Length; r++)
             {
-                ringRenderer[r].material = FPResources.material[0];
+                ringRenderer[r].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             }
         }
     }

@@ -278,35 +278,35 @@ public class MenuClassic : MonoBehaviour
 			if (badgeCheckTimer >= 25)
 			{
 				//Unusual
-				FPSaveManager.BadgeCheck(63);
-				FPSaveManager.BadgeCheck(11);
-				FPSaveManager.BadgeCheck(16);
-				FPSaveManager.BadgeCheck(12);
-				FPSaveManager.BadgeCheck(39);
-				FPSaveManager.BadgeCheck(40);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CLASSICUNLOCK);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLCHARMS);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLITEMS);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLSTONES);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MUSIC);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CORDELIA);
 
 				//Character
 				switch(FPSaveManager.character)
 				{
 					case FPCharacterID.LILAC:
-						FPSaveManager.BadgeCheck(49);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_LILACMASTER);
 						break;
 					case FPCharacterID.CAROL:
 					case FPCharacterID.BIKECAROL:
-						FPSaveManager.BadgeCheck(52);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CAROLMASTER);
 						break;
 					case FPCharacterID.MILLA:
-						FPSaveManager.BadgeCheck(55);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLAMASTER);
 						break;
 					case FPCharacterID.NEERA:
-						FPSaveManager.BadgeCheck(58);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NEERAMASTER);
 						break;
 				}
 
-				FPSaveManager.BadgeCheck(4);
-				FPSaveManager.BadgeCheck(42);
-				FPSaveManager.BadgeCheck(43);
-				FPSaveManager.BadgeCheck(44);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_PERFECTION);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENABOSS);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENACHAMPION);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENALEGEND);
 
 				if (FPSaveManager.storyFlag[46] > 0)
 				{
@@ -513,7 +513,7 @@ public class MenuClassic : MonoBehaviour
 		{
 			startPosition = playerIcon.transform.position;
 			endPosition = stages[currentTile].icon.transform.position;
-			FPAudio.PlaySfx(1);
+			FPAudio.PlaySfx(FPAudio.SFX_MOVE);
 			// This delays the music and background swap in Update by 40.
 			swapTimer = 40f;
 			state = State_Move;
@@ -541,7 +541,7 @@ public class MenuClassic : MonoBehaviour
 			textHeader.SetActive(false);
 			resetMusic = false;
 			state = State_WaitForMenu;
-			FPAudio.PlayMenuSfx(0);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_PAUSE);
 		}
 		else if (FPStage.menuInput.guardPress)
 		{
@@ -555,7 +555,7 @@ public class MenuClassic : MonoBehaviour
 			// stops Update from fading out the shop music.
 			resetMusic = true;
 			state = State_WaitForMenu;
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			// Clearing musicFading lets the shop track start at once instead of waiting for a
 			// fade.
 			FPAudio.musicFading = false;
@@ -581,7 +581,7 @@ public class MenuClassic : MonoBehaviour
 			resetMusic = false;
 			state = State_WaitForMenu;
 
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 
 		UpdateIcons();

@@ -54,19 +54,19 @@ public class MenuClassicPrompt : MonoBehaviour {
             if(menuSelection < 0) {
                 menuSelection = menuOptions.Length - 1;
             }
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if(FPStage.menuInput.down) {
             menuSelection++;
             if(menuSelection > menuOptions.Length - 1) {
                 menuSelection = 0;
             }
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
         else if(FPStage.menuInput.cancel && menuSelection < buttonCount - 1) {
             menuSelection = buttonCount - 1;
             genericTimer = 10;
-            FPAudio.PlayMenuSfx(1);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
         }
 
         if(genericTimer > 0)
@@ -79,7 +79,7 @@ public class MenuClassicPrompt : MonoBehaviour {
                     // Handing the new menu to previousMenu lets it wait in State_WaitForMenu until
                     // that menu is destroyed.
                     previousMenu.targetMenu = Instantiate(nextMenu.gameObject);
-                    FPAudio.PlaySfx(2);
+                    FPAudio.PlaySfx(FPAudio.SFX_SELECT);
                 }
 
                 // Any option other than 0 just closes the prompt.
