@@ -146,10 +146,10 @@ public class PlantBlock : FPBaseEnemy
         // differ only in faster speed.
         for (int k = 0; k < 16; k++)
         {
-            FallingLeaf fallingLeaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, this.position.x + Mathf.Cos(0.0174532924f * ((float)k * 45f + 22.5f)) * 12f, this.position.y + Mathf.Sin(0.0174532924f * ((float)k * 45f + 22.5f)) * 12f);
+            FallingLeaf fallingLeaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, this.position.x + Mathf.Cos(Mathf.Deg2Rad * ((float)k * 45f + 22.5f)) * 12f, this.position.y + Mathf.Sin(Mathf.Deg2Rad * ((float)k * 45f + 22.5f)) * 12f);
             fallingLeaf.leafSprite = this.leafSprite;
             fallingLeaf.GetComponent<SpriteRenderer>().sprite = this.leafSprite;
-            fallingLeaf.floatingSpeed = new Vector2(Mathf.Cos(0.0174532924f * ((float)k * 45f + 22.5f)) * (2f + (float)k * 0.25f), Mathf.Sin(0.0174532924f * ((float)k * 45f + 22.5f)) * (2f + (float)k * 0.25f));
+            fallingLeaf.floatingSpeed = new Vector2(Mathf.Cos(Mathf.Deg2Rad * ((float)k * 45f + 22.5f)) * (2f + (float)k * 0.25f), Mathf.Sin(Mathf.Deg2Rad * ((float)k * 45f + 22.5f)) * (2f + (float)k * 0.25f));
             fallingLeaf.duration = UnityEngine.Random.Range(50f, 100f);
         }
         FPStage.CreateStageObject(SmokeBlast.classID, this.position.x, this.position.y);
@@ -234,7 +234,7 @@ public class PlantBlock : FPBaseEnemy
                 float leafStep = UnityEngine.Random.Range(0f, 16f);
                 fallingLeaf.leafSprite = this.leafSprite;
                 fallingLeaf.GetComponent<SpriteRenderer>().sprite = this.leafSprite;
-                fallingLeaf.floatingSpeed = new Vector2(Mathf.Cos(0.0174532924f * (leafStep * 45f + 22.5f)) * (2f + leafStep * 0.25f), Mathf.Sin(0.0174532924f * (leafStep * 45f + 22.5f)) * (2f + leafStep * 0.25f));
+                fallingLeaf.floatingSpeed = new Vector2(Mathf.Cos(Mathf.Deg2Rad * (leafStep * 45f + 22.5f)) * (2f + leafStep * 0.25f), Mathf.Sin(Mathf.Deg2Rad * (leafStep * 45f + 22.5f)) * (2f + leafStep * 0.25f));
                 fallingLeaf.duration = UnityEngine.Random.Range(50f, 100f);
                 this.isFalling = false;
                 // Keeps the collider off if the block was destroyed during the fall.

@@ -847,16 +847,15 @@ public class PlayerBossCarol : PlayerBoss
 					}
 					if (this.direction == FPDirection.FACING_LEFT)
 					{
-						// 0.017453292 converts degrees to radians. With specialAttackDirection at
-						// 0 the disc flies level at travelSpeed, plus the boss's own horizontal
-						// speed.
-						this.carolJumpDisc.velocity.x = Mathf.Cos(0.017453292f * this.specialAttackDirection) * this.carolJumpDisc.travelSpeed * -1 + storedCarolVelocity.x;
+						// With specialAttackDirection at 0 the disc flies level at travelSpeed, plus
+						// the boss's own horizontal speed.
+						this.carolJumpDisc.velocity.x = Mathf.Cos(Mathf.Deg2Rad * this.specialAttackDirection) * this.carolJumpDisc.travelSpeed * -1 + storedCarolVelocity.x;
 					}
 					else
 					{
-						this.carolJumpDisc.velocity.x = Mathf.Cos(0.017453292f * this.specialAttackDirection) * this.carolJumpDisc.travelSpeed + storedCarolVelocity.x;
+						this.carolJumpDisc.velocity.x = Mathf.Cos(Mathf.Deg2Rad * this.specialAttackDirection) * this.carolJumpDisc.travelSpeed + storedCarolVelocity.x;
 					}
-					this.carolJumpDisc.velocity.y = Mathf.Sin(0.017453292f * this.specialAttackDirection) * this.carolJumpDisc.travelSpeed + storedCarolVelocity.y;
+					this.carolJumpDisc.velocity.y = Mathf.Sin(Mathf.Deg2Rad * this.specialAttackDirection) * this.carolJumpDisc.travelSpeed + storedCarolVelocity.y;
 					// Spending all energy here means the throw cannot repeat until LateUpdate
 					// refills it. At 0.6 per frame that takes about 167 frames.
 					this.energy = 0.0f;
@@ -1094,8 +1093,8 @@ public class PlayerBossCarol : PlayerBoss
 			for (int i = 0; i < 4; ++i)
 			{
 				Spark sparkInstance = (Spark)FPStage.CreateStageObject(Spark.classID, this.position.x, this.position.y);
-				sparkInstance.velocity.x = Mathf.Cos(0.017453292f * ((i * 90) + 45)) * 20.0f;
-				sparkInstance.velocity.y = Mathf.Sin(0.017453292f * ((i * 90) + 45)) * 20.0f;
+				sparkInstance.velocity.x = Mathf.Cos(Mathf.Deg2Rad * ((i * 90) + 45)) * 20.0f;
+				sparkInstance.velocity.y = Mathf.Sin(Mathf.Deg2Rad * ((i * 90) + 45)) * 20.0f;
 				sparkInstance.SetAngle();
 			}
 			this.animator.SetSpeed(2f);

@@ -1078,15 +1078,14 @@ public class PlayerBossLilac : PlayerBoss
                 {
                     if (direction == FPDirection.FACING_RIGHT)
                     {
-                        // The angle follows the velocity in degrees, using 57.29578 as the
-                        // radians-to-degrees factor. Facing left adds 180 and the result is
-                        // wrapped to 0..360. For example, velocity (-18, 0) facing left gives 180
-                        // + 180, which wraps to 0.
-                        angle = Mathf.Atan2(velocity.y, velocity.x) * 57.29578f;
+                        // The angle follows the velocity in degrees. Facing left adds 180 and the
+                        // result is wrapped to 0..360. For example, velocity (-18, 0) facing left
+                        // gives 180 + 180, which wraps to 0.
+                        angle = Mathf.Atan2(velocity.y, velocity.x) * Mathf.Rad2Deg;
                     }
                     else
                     {
-                        angle = Mathf.Atan2(velocity.y, velocity.x) * 57.29578f + 180;
+                        angle = Mathf.Atan2(velocity.y, velocity.x) * Mathf.Rad2Deg + 180;
                     }
                     angle = Mathf.Repeat(angle + 360, 360);
                 }

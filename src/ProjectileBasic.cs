@@ -119,7 +119,7 @@ public class ProjectileBasic : FPBaseObject
 			// In wave mode, gravity and vertical velocity move the center line held in start.y,
 			// and the wave is added on top. sineWaveOffset is in degrees and advances by
 			// sineWaveSpeed each unit of deltaTime.
-			this.position.y = this.start.y + Mathf.Sin(0.017453292f * this.sineWaveOffset) * this.sineWaveLength;
+			this.position.y = this.start.y + Mathf.Sin(Mathf.Deg2Rad * this.sineWaveOffset) * this.sineWaveLength;
 			this.sineWaveOffset += this.sineWaveSpeed * FPStage.deltaTime;
 		}
 		if (this.moveWithParent)
@@ -482,10 +482,10 @@ public class ProjectileBasic : FPBaseObject
 				// Each of the 20 bombs gets an angle of (i*33 % 150) + 15 degrees, which falls in
 				// the range 15 to 164. Bombs 0 to 14 use speed 3 and bombs 15 to 19 use speed 6.
 				// For example, i=1 gives 48 degrees at speed 3.
-				pellerBomb.velocity.x = Mathf.Cos(0.017453292f * ((float)(i * 33 % 150) + 15f)) * ((float)(i / 15) + 1f) * 3f;
-				pellerBomb.velocity.y = Mathf.Sin(0.017453292f * ((float)(i * 33 % 150) + 15f)) * ((float)(i / 15) + 1f) * 3f + UnityEngine.Random.Range(0f, 3f);
+				pellerBomb.velocity.x = Mathf.Cos(Mathf.Deg2Rad * ((float)(i * 33 % 150) + 15f)) * ((float)(i / 15) + 1f) * 3f;
+				pellerBomb.velocity.y = Mathf.Sin(Mathf.Deg2Rad * ((float)(i * 33 % 150) + 15f)) * ((float)(i / 15) + 1f) * 3f + UnityEngine.Random.Range(0f, 3f);
 				// Fuse times vary between 60 and 120 so the cluster does not go off all at once.
-				pellerBomb.explodeTimer = 90f + Mathf.Sin(0.017453292f * (float)i * 38f) * 30f;
+				pellerBomb.explodeTimer = 90f + Mathf.Sin(Mathf.Deg2Rad * (float)i * 38f) * 30f;
 				pellerBomb.parentObject = this.parentObject;
 				pellerBomb.faction = this.faction;
 			}
@@ -560,7 +560,7 @@ public class ProjectileBasic : FPBaseObject
 
 	private void UpdateAngle(float offset)
 	{
-		this.angle = Mathf.Atan2(this.velocity.y, this.velocity.x) * 57.29578f;
+		this.angle = Mathf.Atan2(this.velocity.y, this.velocity.x) * Mathf.Rad2Deg;
 		if (this.direction == FPDirection.FACING_LEFT)
 		{
 			this.angle += 180f + offset;

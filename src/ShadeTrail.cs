@@ -56,7 +56,7 @@ public class ShadeTrail : FPBaseObject
 		scale = new Vector3(tempScale, tempScale, 1);
 		// 4 degrees per frame, about two thirds of a turn over its 60-frame life.
 		float tempAngle = (genericTimer * 4) + angleOffset;
-		position = new Vector2(start.x + (Mathf.Cos(0.017453292f * tempAngle) * 12), start.y + (Mathf.Sin(0.017453292f * tempAngle) * 12));
+		position = new Vector2(start.x + (Mathf.Cos(Mathf.Deg2Rad * tempAngle) * 12), start.y + (Mathf.Sin(Mathf.Deg2Rad * tempAngle) * 12));
 
 		if (genericTimer > 60)
 		{

@@ -126,8 +126,8 @@ public class ShieldHit : FPBaseObject
 		{
 			// The point 8 units along the player's local up direction, so the flash turns with the
 			// player's angle.
-			position.x = parentObject.position.x + Mathf.Sin(0.017453292f * parentObject.angle) * -8;
-			position.y = parentObject.position.y + Mathf.Cos(0.017453292f * parentObject.angle) * 8;
+			position.x = parentObject.position.x + Mathf.Sin(Mathf.Deg2Rad * parentObject.angle) * -8;
+			position.y = parentObject.position.y + Mathf.Cos(Mathf.Deg2Rad * parentObject.angle) * 8;
 			spriteRenderer.color = new Color(1.0f, 1.0f, 1.0f, 1 - fadeTime);
 
 			// Alpha drops from 1 by 0.05 per frame and stops at 0.5 after 10 frames.
