@@ -96,9 +96,9 @@ public class PlantBlock : FPBaseEnemy
     {
         switch (this.DamageCheck())
         {
-            case 1:
+            case DAMAGED:
                 break;
-            case 2:
+            case KILLED:
                 FPAudio.PlayStaticSfx(this.sfxHit);
                 // Nudges z back so the dead block draws behind other sprites; State_Inactive
                 // undoes this on respawn.

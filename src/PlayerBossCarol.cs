@@ -169,14 +169,14 @@ public class PlayerBossCarol : PlayerBoss
 		}
 		switch (this.DamageCheck())
 		{
-			case 1:
+			case DAMAGED:
 				this.flashTime = 2;
 				break;
-			case 2:
+			case KILLED:
 				this.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				this.velocity.y = 4.5f;
 				break;
-			case 4:
+			case FROZEN:
 				this.state = State_Frozen;
 				break;
 		}

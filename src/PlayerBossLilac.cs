@@ -173,16 +173,16 @@ public class PlayerBossLilac : PlayerBoss
         //Interact with objects
         switch (DamageCheck())
         {
-            // DamageCheck result 1 only flashes the sprite. Result 2 pops the boss upward and
-            // keeps it always active. Result 4 switches to the frozen state.
-            case 1:
+            // DAMAGED only flashes the sprite. KILLED pops the boss upward and keeps it always
+            // active. FROZEN switches to the frozen state.
+            case DAMAGED:
                 this.flashTime = 2f;
                 break;
-            case 2:
+            case KILLED:
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 velocity.y = 4.5f;
                 break;
-            case 4:
+            case FROZEN:
                 state = State_Frozen;
                 break;
         }

@@ -144,14 +144,14 @@ public class PlayerBossMilla : PlayerBoss
 			this.state = new FPObjectState(this.State_KO);
 		}
 		int damageResult = base.DamageCheck();
-		// DamageCheck result codes: 1 flashes the sprite, 2 lifts the boss with vertical speed 4.5
-		// and keeps it always active, and 4 moves it to State_Frozen. Any other value does nothing
-		// here.
-		if (damageResult != 1)
+		// DamageCheck results: DAMAGED flashes the sprite, KILLED lifts the boss with vertical
+		// speed 4.5 and keeps it always active, and FROZEN moves it to State_Frozen. Any other
+		// value does nothing here.
+		if (damageResult != DAMAGED)
 		{
-			if (damageResult != 2)
+			if (damageResult != KILLED)
 			{
-				if (damageResult == 4)
+				if (damageResult == FROZEN)
 				{
 					this.state = new FPObjectState(this.State_Frozen);
 				}

@@ -198,13 +198,13 @@ public class ProtoPincer : FPBaseEnemy {
 
 	void InteractWithObjects () {
 		switch (DamageCheck()) {
-			case 1:
+			case DAMAGED:
 				flashTime = 2;
 				break;
-			case 3:
+			case BLOCKED:
 				FPAudio.PlaySfx(sfxBlock);
 				break;
-			case 2:
+			case KILLED:
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				state = new FPObjectState (State_Death);

@@ -43,14 +43,14 @@ public class Turretus : FPBaseEnemy {
 	private void InteractWithObjects() {
 		int damageResult = DamageCheck();
 
-		// DamageCheck results: 2 is a knockout, 4 is freezing; hits that only damage need no
-		// reaction from a turret.
-		if (damageResult == 2) {
+		// DamageCheck results: KILLED is a knockout, FROZEN is freezing; hits that only damage
+		// need no reaction from a turret.
+		if (damageResult == KILLED) {
 			this.DestroyIceBlock();
 			FPStage.CreateStageObject(Explosion.classID, this.position.x, this.position.y);
 			FPStage.DestroyStageObject(this);
 			FPAudio.PlaySfx(this.sfxExplode);
-		} else if (damageResult == 4) {
+		} else if (damageResult == FROZEN) {
 			// Health is set to 1 while frozen so the turret survives to be hit again.
 			this.health = 1f;
 			this.state = this.State_Frozen;

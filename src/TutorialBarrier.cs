@@ -71,14 +71,14 @@ public class TutorialBarrier : FPBaseEnemy
 	{
 		switch (DamageCheck())
 		{
-		case 1:
+		case DAMAGED:
 			break;
-		case 2:
+		case KILLED:
 			break;
-		case 3:
+		case BLOCKED:
 			FPAudio.PlaySfx(sfxBlock);
 			break;
-		case 4:
+		case FROZEN:
 			break;
 		}
 	}
