@@ -115,9 +115,9 @@ public class MenuDemoMain : MonoBehaviour
         }
         else
         {
-            // Highlight pulses between blue and white; 0.0174532925 converts degrees to radians,
+            // Highlight pulses between blue and white, turning 120 degrees per time unit,
             // so one cycle takes 3 time units.
-            highlight.GetComponent<SpriteRenderer>().color = new Color(0.5f + Mathf.Sin(0.0174532925f * genericTimer * 120.0f) * 0.5f, 0.5f + Mathf.Sin(0.0174532925f * genericTimer * 120.0f) * 0.5f, 1, 1);
+            highlight.GetComponent<SpriteRenderer>().color = new Color(0.5f + Mathf.Sin(Mathf.Deg2Rad * genericTimer * 120.0f) * 0.5f, 0.5f + Mathf.Sin(Mathf.Deg2Rad * genericTimer * 120.0f) * 0.5f, 1, 1);
         }
     }
 

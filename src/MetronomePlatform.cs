@@ -52,8 +52,8 @@ public class MetronomePlatform : FPBaseObject
         pointB.y = 0;
         pointB.z = 0;
 
-        pointA.x = Mathf.Cos(angle * 0.017453292f) * amplitude + pivot.x;
-        pointA.y = Mathf.Sin(angle * 0.017453292f) * amplitude + pivot.y;
+        pointA.x = Mathf.Cos(angle * Mathf.Deg2Rad) * amplitude + pivot.x;
+        pointA.y = Mathf.Sin(angle * Mathf.Deg2Rad) * amplitude + pivot.y;
 
         if (sprite != null)
         {
@@ -64,11 +64,11 @@ public class MetronomePlatform : FPBaseObject
         {
             for (int j = 0; j < 4; j++)
             {
-                pointA.x = Mathf.Cos(angle * 0.017453292f) * amplitude + pivot.x;
-                pointA.y = Mathf.Sin(angle * 0.017453292f) * amplitude + pivot.y;
+                pointA.x = Mathf.Cos(angle * Mathf.Deg2Rad) * amplitude + pivot.x;
+                pointA.y = Mathf.Sin(angle * Mathf.Deg2Rad) * amplitude + pivot.y;
                 angle += (swingAngle * 0.25f);
-                pointB.x = Mathf.Cos(angle * 0.017453292f) * amplitude + pivot.x;
-                pointB.y = Mathf.Sin(angle * 0.017453292f) * amplitude + pivot.y;
+                pointB.x = Mathf.Cos(angle * Mathf.Deg2Rad) * amplitude + pivot.x;
+                pointB.y = Mathf.Sin(angle * Mathf.Deg2Rad) * amplitude + pivot.y;
                 Gizmos.DrawLine(pointA, pointB);
             }
             if (sprite != null)
@@ -115,12 +115,12 @@ public class MetronomePlatform : FPBaseObject
         // lopsided swing; the sound plays once on entering that half.
         if ((type == MetronomeTypes.LEFT && platformAngle % 360 < 180) || (type == MetronomeTypes.RIGHT && platformAngle % 360 > 180))
         {
-            relAngle = Mathf.Sin(platformAngle * 0.017453292f) * swingAngle * 0.25f;
+            relAngle = Mathf.Sin(platformAngle * Mathf.Deg2Rad) * swingAngle * 0.25f;
             playSound = true;
         }
         else
         {
-            relAngle = Mathf.Sin(platformAngle * 0.017453292f) * swingAngle;
+            relAngle = Mathf.Sin(platformAngle * Mathf.Deg2Rad) * swingAngle;
             playSound = false;
             hasSoundPlayed = false;
         }
@@ -143,10 +143,10 @@ public class MetronomePlatform : FPBaseObject
         }
 
         // Floored to whole units so the platform and riders stay pixel-aligned.
-        position.x = Mathf.Floor(Mathf.Sin(relAngle * 0.017453292f) * amplitude);
+        position.x = Mathf.Floor(Mathf.Sin(relAngle * Mathf.Deg2Rad) * amplitude);
         position.x += pivotPos.x;
 
-        position.y = Mathf.Floor(Mathf.Cos(relAngle * 0.017453292f) * -amplitude);
+        position.y = Mathf.Floor(Mathf.Cos(relAngle * Mathf.Deg2Rad) * -amplitude);
         position.y += pivotPos.y;
         
         // prevPos now holds old minus new position, the negative of this frame's motion.

@@ -55,14 +55,14 @@ public class MillaMasterCube : FPBaseObject
 
                 if(parentObject.direction == FPDirection.FACING_RIGHT)
                 {
-                    // 0.017453292 converts degrees to radians. At returnTimer 30 the angle is
+                    // At returnTimer 30 the angle is
                     // 300-90=210°, giving x offset -20; the offset settles at 0 once returnTimer
                     // is 9 or less.
-                    targetX = parentObject.position.x + Mathf.Sin(0.017453292f * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
+                    targetX = parentObject.position.x + Mathf.Sin(Mathf.Deg2Rad * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
                 }
                 else
                 {
-                    targetX = parentObject.position.x - Mathf.Sin(0.017453292f * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
+                    targetX = parentObject.position.x - Mathf.Sin(Mathf.Deg2Rad * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
                 }
 
                 // Moves 1/5 of the way to the target each frame, and the general easing below then
@@ -90,7 +90,7 @@ public class MillaMasterCube : FPBaseObject
                         targetX = parentObject.position.x + 32f;
                     }
                     
-                    targetY = parentObject.position.y + (Mathf.Sin(0.017453292f * floatStep) * 4f) + (cubeSpawnID * 24);
+                    targetY = parentObject.position.y + (Mathf.Sin(Mathf.Deg2Rad * floatStep) * 4f) + (cubeSpawnID * 24);
                     transform.position = new Vector3(transform.position.x, transform.position.y, 10 - cubeSpawnID);
                 }
                 else
@@ -104,7 +104,7 @@ public class MillaMasterCube : FPBaseObject
                         targetX = parentObject.position.x - 32f;
                     }
 
-                    targetY = parentObject.position.y + (Mathf.Sin(0.017453292f * floatStep) * 4f) + (cubeSpawnID * 24);
+                    targetY = parentObject.position.y + (Mathf.Sin(Mathf.Deg2Rad * floatStep) * 4f) + (cubeSpawnID * 24);
                     transform.position = new Vector3(transform.position.x, transform.position.y, 10 - cubeSpawnID);
                 }
             }
@@ -190,11 +190,11 @@ public class MillaMasterCube : FPBaseObject
 
                 if (parentBoss.direction == FPDirection.FACING_RIGHT)
                 {
-                    targetX = parentBoss.position.x + Mathf.Sin(0.017453292f * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
+                    targetX = parentBoss.position.x + Mathf.Sin(Mathf.Deg2Rad * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
                 }
                 else
                 {
-                    targetX = parentBoss.position.x - Mathf.Sin(0.017453292f * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
+                    targetX = parentBoss.position.x - Mathf.Sin(Mathf.Deg2Rad * Mathf.Max((returnTimer * 10f) - 90f, 0f)) * 40;
                 }
 
                 position.x = ((position.x * 4) + targetX) * 0.2f;
@@ -214,7 +214,7 @@ public class MillaMasterCube : FPBaseObject
                         targetX = parentBoss.position.x + 32f;
                     }
 
-                    targetY = parentBoss.position.y + (Mathf.Sin(0.017453292f * floatStep) * 4f);
+                    targetY = parentBoss.position.y + (Mathf.Sin(Mathf.Deg2Rad * floatStep) * 4f);
                 }
                 else
                 {
@@ -227,7 +227,7 @@ public class MillaMasterCube : FPBaseObject
                         targetX = parentBoss.position.x - 32f;
                     }
 
-                    targetY = parentBoss.position.y + (Mathf.Sin(0.017453292f * floatStep) * 4f);
+                    targetY = parentBoss.position.y + (Mathf.Sin(Mathf.Deg2Rad * floatStep) * 4f);
                 }
             }
 

@@ -251,10 +251,10 @@ public class MillaShield : FPBaseObject
 				if (parentObject.millaCubeEnergy <= 25) { scaleY = 0.5f; }
 				else if (parentObject.millaCubeEnergy <= 50) { scaleY = 0.75f; }
 
-				// 0.017453292 converts degrees to radians. At angle 0 the knockback is (8, 0); at
+				// At angle 0 the knockback is (8, 0); at
 				// 90 it is about (0, 8).
-				attackKnockback.x = Mathf.Cos(0.017453292f * angle) * 8;
-				attackKnockback.y = Mathf.Sin(0.017453292f * angle) * 8;
+				attackKnockback.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 8;
+				attackKnockback.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 8;
 
 				// Also fires when another object sets burst; burst is cleared so it fires only
 				// once.
@@ -348,8 +348,8 @@ public class MillaShield : FPBaseObject
 					scale.y = -1;
 				}
 
-				attackKnockback.x = Mathf.Cos(0.017453292f * angle) * 8;
-				attackKnockback.y = Mathf.Sin(0.017453292f * angle) * 8;
+				attackKnockback.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 8;
+				attackKnockback.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 8;
 
 				if (parentBoss.state == parentBoss.State_ShieldRelease || parentBoss.state == parentBoss.State_Combo)
 				{
@@ -452,8 +452,8 @@ public class MillaShield : FPBaseObject
 					scale.y = -1;
 				}
 
-				attackKnockback.x = Mathf.Cos(0.017453292f * angle) * 8;
-				attackKnockback.y = Mathf.Sin(0.017453292f * angle) * 8;
+				attackKnockback.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 8;
+				attackKnockback.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 8;
 
 				if (parentShadow.parentObject.state == parentShadow.parentObject.State_Milla_ShieldRelease || parentShadow.parentObject.state == parentShadow.parentObject.State_Milla_Attack)
 				{
@@ -486,8 +486,8 @@ public class MillaShield : FPBaseObject
 		{
 			// Uses the angle from the previous frame, then fixes the aim straight up at 90
 			// degrees.
-			attackKnockback.x = Mathf.Cos(0.017453292f * angle) * 8;
-			attackKnockback.y = Mathf.Sin(0.017453292f * angle) * 8;
+			attackKnockback.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 8;
+			attackKnockback.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 8;
 			origin = new Vector2(parentGeneric.position.x, parentGeneric.position.y + 8);
 			originAngle = 90;
 			angle = 90;
@@ -525,8 +525,8 @@ public class MillaShield : FPBaseObject
         }
         shot.angle = angle;
         shot.faction = faction;
-        shot.velocity.x = Mathf.Cos(0.017453292f * angle) * shotVelocity;
-        shot.velocity.y = Mathf.Sin(0.017453292f * angle) * shotVelocity;
+        shot.velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * shotVelocity;
+        shot.velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * shotVelocity;
         if (cube)
         {
             // A cube hits for its own damage value with no falloff; a laser takes the shield's

@@ -198,7 +198,7 @@ public class ParticleTerrain : FPBaseObject
                     velOffset = play.velocity.x;
                 }
                 // Spawn point is 8 units inside the player's feet along the rotated axis.
-                spawnPos = play.position + new Vector2(Mathf.Sin(0.017453292f * play.angle) * (-play.halfHeight + 8), Mathf.Cos(0.017453292f * play.angle) * (-play.halfHeight + 8));
+                spawnPos = play.position + new Vector2(Mathf.Sin(Mathf.Deg2Rad * play.angle) * (-play.halfHeight + 8), Mathf.Cos(Mathf.Deg2Rad * play.angle) * (-play.halfHeight + 8));
             
             }
         }

@@ -99,7 +99,7 @@ public class PellerBomb : FPBase360
             onGround = false;
             float sin;
             float cos;
-            FPCommon.GetCleanSinCos(0.017453292f * groundAngle, out sin, out cos);
+            FPCommon.GetCleanSinCos(Mathf.Deg2Rad * groundAngle, out sin, out cos);
             velocity.y = 5 * cos;
             velocity.x += 5 * -sin;
 
