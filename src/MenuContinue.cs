@@ -177,9 +177,9 @@ public class MenuContinue : MonoBehaviour {
 		// While flashTimer runs, the price tag uses the flash material, then returns to the normal
 		// one.
 		if (pfPriceTag != null && flashTimer > 0) {
-			pfPriceTag.GetComponent<Renderer>().material = FPResources.material[3];
+			pfPriceTag.GetComponent<Renderer>().material = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
 			flashTimer-=FPStage.deltaTime;
-			if (flashTimer <= 0) pfPriceTag.GetComponent<Renderer>().material = FPResources.material[0];
+			if (flashTimer <= 0) pfPriceTag.GetComponent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 		}
 	}
 	
@@ -281,10 +281,10 @@ public class MenuContinue : MonoBehaviour {
 			genericTimer = 0f;
 			switch (FPSaveManager.gameMode) {
 				case FPGameMode.DEMO:
-					// Demo mode returns to the main menu screen chosen by menuToLoad 2 and keeps
+					// Demo mode returns to the main menu screen chosen by MENU_MAIN and keeps
 					// its music.
 					sceneToLoad = "MainMenu";
-					FPSaveManager.menuToLoad = 2;
+					FPSaveManager.menuToLoad = FPSaveManager.MENU_MAIN;
 					break;
 				case FPGameMode.ADVENTURE:
 					sceneToLoad = "AdventureMenu";

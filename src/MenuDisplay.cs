@@ -280,23 +280,23 @@ public class MenuDisplay : MonoBehaviour
         // Each slider runs 96 units from x = 224; multi-step values are scaled to their range,
         // e.g. screen size 3 gives 224 + 2 * 0.333 * 96 = 288, target FPS 7 gives 224 + 7 * 0.1428
         // * 96 = 320.
-        pfSliderBar[0].transform.localPosition = new Vector3(224 + FPSaveManager.screenFiltering * 96, 0, -1);
-        pfSliderBar[1].transform.localPosition = new Vector3(224 + (FPSaveManager.screenSize - 1) * 0.33333333f * 96, 0, -1);
-        pfSliderBar[2].transform.localPosition = new Vector3(224 + FPSaveManager.autoZoom * 0.33333333f * 96, 0, -1);
-        pfSliderBar[3].transform.localPosition = new Vector3(224 + FPSaveManager.showGuide * 96, 0, -1);
-        pfSliderBar[4].transform.localPosition = new Vector3(224 + FPSaveManager.textAnimation * 96, 0, -1);
-        pfSliderBar[5].transform.localPosition = new Vector3(224 + FPSaveManager.vSync * 96, 0, -1);
-        pfSliderBar[6].transform.localPosition = new Vector3(224 + FPSaveManager.targetFPS * 0.14285715f * 96, 0, -1);
+        pfSliderBar[OPTION_FILTER].transform.localPosition = new Vector3(224 + FPSaveManager.screenFiltering * 96, 0, -1);
+        pfSliderBar[OPTION_SCREENSIZE].transform.localPosition = new Vector3(224 + (FPSaveManager.screenSize - 1) * 0.33333333f * 96, 0, -1);
+        pfSliderBar[OPTION_AUTOZOOM].transform.localPosition = new Vector3(224 + FPSaveManager.autoZoom * 0.33333333f * 96, 0, -1);
+        pfSliderBar[OPTION_GUIDE].transform.localPosition = new Vector3(224 + FPSaveManager.showGuide * 96, 0, -1);
+        pfSliderBar[OPTION_TEXT].transform.localPosition = new Vector3(224 + FPSaveManager.textAnimation * 96, 0, -1);
+        pfSliderBar[OPTION_VSYNC].transform.localPosition = new Vector3(224 + FPSaveManager.vSync * 96, 0, -1);
+        pfSliderBar[OPTION_FRAMERATE].transform.localPosition = new Vector3(224 + FPSaveManager.targetFPS * 0.14285715f * 96, 0, -1);
 
         // Each paragraph array needs one entry per value of its setting; screen size is offset by
         // one because its range starts at 1.
-        pfSliderText[0].textMesh.text = pfSliderText[0].paragraph[FPSaveManager.screenFiltering];
-        pfSliderText[1].textMesh.text = pfSliderText[1].paragraph[FPSaveManager.screenSize - 1];
-        pfSliderText[2].textMesh.text = pfSliderText[2].paragraph[FPSaveManager.autoZoom];
-        pfSliderText[3].textMesh.text = pfSliderText[3].paragraph[FPSaveManager.showGuide];
-        pfSliderText[4].textMesh.text = pfSliderText[4].paragraph[FPSaveManager.textAnimation];
-        pfSliderText[5].textMesh.text = pfSliderText[5].paragraph[FPSaveManager.vSync];
-        pfSliderText[6].textMesh.text = pfSliderText[6].paragraph[FPSaveManager.targetFPS];
+        pfSliderText[OPTION_FILTER].textMesh.text = pfSliderText[OPTION_FILTER].paragraph[FPSaveManager.screenFiltering];
+        pfSliderText[OPTION_SCREENSIZE].textMesh.text = pfSliderText[OPTION_SCREENSIZE].paragraph[FPSaveManager.screenSize - 1];
+        pfSliderText[OPTION_AUTOZOOM].textMesh.text = pfSliderText[OPTION_AUTOZOOM].paragraph[FPSaveManager.autoZoom];
+        pfSliderText[OPTION_GUIDE].textMesh.text = pfSliderText[OPTION_GUIDE].paragraph[FPSaveManager.showGuide];
+        pfSliderText[OPTION_TEXT].textMesh.text = pfSliderText[OPTION_TEXT].paragraph[FPSaveManager.textAnimation];
+        pfSliderText[OPTION_VSYNC].textMesh.text = pfSliderText[OPTION_VSYNC].paragraph[FPSaveManager.vSync];
+        pfSliderText[OPTION_FRAMERATE].textMesh.text = pfSliderText[OPTION_FRAMERATE].paragraph[FPSaveManager.targetFPS];
 
         // While the cancel delay counts down, exit is ignored for the frames it lasts.
         if (genericTimer > 0)

@@ -153,7 +153,7 @@ public class MenuExchange : MonoBehaviour
             Renderer[] renderers = itemCounter[menuSelection].GetComponentsInChildren<Renderer>();
             if (renderers != null) {
                 for (int i = 1; i < renderers.Length; i++) {
-                    renderers[i].material = FPResources.material[3];
+                    renderers[i].material = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
                 }
             }
             flashTimer -= FPStage.deltaTime;
@@ -161,7 +161,7 @@ public class MenuExchange : MonoBehaviour
             // again on every frame it runs.
             if (flashTimer <= 0 && renderers != null) {
                 for (int i = 1; i < renderers.Length; i++) {
-                    renderers[i].material = FPResources.material[0];
+                    renderers[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 }
             }
         }

@@ -516,7 +516,7 @@ public class MenuFile : MonoBehaviour {
 				
 				// Show game mode window if the badge is unlocked, otherwise go straight to character select
 				genericTimer = 0.0f;
-				if (FPSaveManager.badges [0x3F] > 0) {
+				if (FPSaveManager.badges [FPSaveManager.BADGE_CLASSICUNLOCK] > 0) {
 					targetMenu = Instantiate (gameModeMenu.gameObject);
 				} else {
 					targetMenu = Instantiate (characterMenu.gameObject);

@@ -694,24 +694,24 @@ public class MenuGlobalPause : MonoBehaviour
 
         int counter_index = 0;
         visibleCounter[counter_index] = itemCounters[COUNTER_CRYSTALS];
-        collectibleIndex[counter_index] = 0;
+        collectibleIndex[counter_index] = COUNTER_CRYSTALS;
         detailListLength++;
         counter_index++;
         
         visibleCounter[counter_index] = itemCounters[COUNTER_GOLDGEMS];
-        collectibleIndex[counter_index] = 1;
+        collectibleIndex[counter_index] = COUNTER_GOLDGEMS;
         detailListLength++;
         counter_index++;
         
         visibleCounter[counter_index] = itemCounters[COUNTER_STARCARDS];
-        collectibleIndex[counter_index] = 2;
+        collectibleIndex[counter_index] = COUNTER_STARCARDS;
         detailListLength++;
         counter_index++;
         
         if (logsFound)
         {
             visibleCounter[counter_index]   = itemCounters[COUNTER_LOGS];
-            collectibleIndex[counter_index] = 7;
+            collectibleIndex[counter_index] = COUNTER_LOGS;
             detailListLength++;
             counter_index++;
         }
@@ -1360,7 +1360,7 @@ public class MenuGlobalPause : MonoBehaviour
             screenFade.sceneToLoad      = "MainMenu";
             
             // This tells the main menu which menu to open on load.
-            FPSaveManager.menuToLoad   = 2;
+            FPSaveManager.menuToLoad   = FPSaveManager.MENU_MAIN;
             
             screenFade.SetTransitionColor(0, 0, 0);
             screenFade.BeginTransition();

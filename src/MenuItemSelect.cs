@@ -612,7 +612,7 @@ public class MenuItemSelect : MonoBehaviour
 						equipIcons[i].SetDigitValue((int)FPPowerup.NONE);
 					}
 					//Equipping a charm unequips any other charm
-					if (itemIcons[currentSlot].digitValue == 13 || itemIcons[currentSlot].digitValue == 14 || itemIcons[currentSlot].digitValue == 15 || itemIcons[currentSlot].digitValue == 16 || itemIcons[currentSlot].digitValue == 17)
+					if (itemIcons[currentSlot].digitValue == (int)FPPowerup.WOOD_CHARM || itemIcons[currentSlot].digitValue == (int)FPPowerup.EARTH_CHARM || itemIcons[currentSlot].digitValue == (int)FPPowerup.WATER_CHARM || itemIcons[currentSlot].digitValue == (int)FPPowerup.FIRE_CHARM || itemIcons[currentSlot].digitValue == (int)FPPowerup.METAL_CHARM)
 					{
 						if (powerups[i] == FPPowerup.WOOD_CHARM || powerups[i] == FPPowerup.EARTH_CHARM || powerups[i] == FPPowerup.WATER_CHARM || powerups[i] == FPPowerup.FIRE_CHARM || powerups[i] == FPPowerup.METAL_CHARM)
 						{

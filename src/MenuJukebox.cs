@@ -119,16 +119,16 @@ public class MenuJukebox : MonoBehaviour
 
         itemCursor.transform.localPosition = new Vector3(currentColumn * 48, currentRow * -48, 0);
 
-        Vector3 end = new Vector3(10 * 48 - 48, 0, 0);
+        Vector3 end = new Vector3(TRACK_COLUMNS * 48 - 48, 0, 0);
         // Scrollbar position is the current absolute column over the last column index, with three
         // tracks per column.
-        scrollbar.transform.localPosition = Vector3.Lerp(Vector3.zero, end, (currentColumn + columnOffset) / (float)((FPSaveManager.musicTracks.Length / 3) - 1));
+        scrollbar.transform.localPosition = Vector3.Lerp(Vector3.zero, end, (currentColumn + columnOffset) / (float)((FPSaveManager.musicTracks.Length / TRACK_ROWS) - 1));
 
         for (int i = 0; i < trackIcon.Length; i++)
         {
             // columnOffset counts whole columns scrolled past, so each one shifts the shown tracks
             // by three.
-            int settrack = i + (columnOffset * 3);
+            int settrack = i + (columnOffset * TRACK_ROWS);
             trackIcon[i].GetComponentInChildren<TextMesh>().text = (settrack + 1).ToString();
 
             if (settrack >= FPSaveManager.musicTracks.Length - 1)
@@ -223,7 +223,7 @@ public class MenuJukebox : MonoBehaviour
                 currentColumn++;
                 FPAudio.PlayMenuSfx(sfxItemScroll);
             }
-            else if (((30 + (columnOffset * 3)) < FPSaveManager.musicTracks.Length))
+            else if (((30 + (columnOffset * TRACK_ROWS)) < FPSaveManager.musicTracks.Length))
             {
                 columnOffset++;
                 FPAudio.PlayMenuSfx(sfxItemScroll);
@@ -252,7 +252,7 @@ public class MenuJukebox : MonoBehaviour
                 currentColumn = 9;
                 // Wrapping left jumps to the last page by scrolling until no tracks remain past
                 // the 30 visible.
-                while ((30 + (columnOffset * 3)) < FPSaveManager.musicTracks.Length)
+                while ((30 + (columnOffset * TRACK_ROWS)) < FPSaveManager.musicTracks.Length)
                 {
                     columnOffset++;
                 }
@@ -288,7 +288,7 @@ public class MenuJukebox : MonoBehaviour
         }
 
         // Display the song your cursor is hovering over
-        int trackDisplayed = ((currentColumn + columnOffset) * 3) + currentRow;
+        int trackDisplayed = ((currentColumn + columnOffset) * TRACK_ROWS) + currentRow;
         if (trackDisplayed < FPSaveManager.musicTracks.Length - 1)
         {
             if (FPSaveManager.musicTracks[soundtrackOrder[trackDisplayed + 1]])

@@ -35,7 +35,7 @@ public class MenuMain : MonoBehaviour
     void Start()
     {
         buttonCount = menuOptions.Length;
-        FPSaveManager.BadgeCheck(63, 0);
+        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CLASSICUNLOCK, 0);
 
         state = State_Main;
         // Only the paragraph at the starting selection gets "<br>" turned into newlines. Other
@@ -125,7 +125,7 @@ public class MenuMain : MonoBehaviour
 
             // This value is set only after the transition is started. It tells the reloaded
             // MainMenu scene which menu to show.
-            FPSaveManager.menuToLoad = 4;
+            FPSaveManager.menuToLoad = FPSaveManager.MENU_TITLE;
             FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
             genericTimer = 0f;
             state = State_Quit;

@@ -327,11 +327,11 @@ public class MenuMission : MonoBehaviour {
 		genericTimer += FPStage.deltaTime;
 		if (genericTimer < 30f && Mathf.Repeat(genericTimer, 4f) < 1) {
 			for (int t = 0; t < ring.Length; t++) {
-				ringRenderer[t].material = FPResources.material[1];
+				ringRenderer[t].material = FPResources.material[FPResources.MATERIAL_FLASH];
 			}
 		}else if (Mathf.Repeat(genericTimer, 4f) >= 2) {
 			for (int t = 0; t < ring.Length; t++) {
-				ringRenderer[t].material = FPResources.material[0];
+				ringRenderer[t].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			}
 		}
 	}

@@ -220,11 +220,11 @@ public class MenuShop : MonoBehaviour
         //Show BUY as locked or regular
         if (!canBuy)
 		{
-			menuButtons[0].sprite = lockSprite;
+			menuButtons[BUTTON_BUY].sprite = lockSprite;
 		}
         else
         {
-			menuButtons[0].sprite = menuSpritesRegular[0];
+			menuButtons[BUTTON_BUY].sprite = menuSpritesRegular[BUTTON_BUY];
         }
 
 		Vector3 cursorTargetPos = detailSlots[currentDetail].transform.position;
@@ -279,7 +279,7 @@ public class MenuShop : MonoBehaviour
 		{
 			itemCursor.SetActive(false);
 			// Cancel jumps straight to DONE rather than BUY.
-			menuSelection = 1;
+			menuSelection = BUTTON_DONE;
 			state = State_Options;
 			FPAudio.PlaySfx(FPAudio.SFX_MOVE);
 		}
@@ -305,7 +305,7 @@ public class MenuShop : MonoBehaviour
 
         if (!canBuy)
 		{
-			menuButtons[0].sprite = lockSprite;
+			menuButtons[BUTTON_BUY].sprite = lockSprite;
 		}
 
         // After a purchase, input is ignored for 90 frames or until the banner expires; badge
@@ -328,7 +328,7 @@ public class MenuShop : MonoBehaviour
             if (FPStage.menuInput.up)
             {
                 // Up from BUY returns to item selection and parks the cursor off screen.
-                if (menuSelection == 0)
+                if (menuSelection == BUTTON_BUY)
                 {
                     //Hide menu buttons
                     for (int i = 0; i < buttonCount; i++)
@@ -337,12 +337,12 @@ public class MenuShop : MonoBehaviour
                     }
                     if (!canBuy)
                     {
-                        menuButtons[0].sprite = lockSprite;
+                        menuButtons[BUTTON_BUY].sprite = lockSprite;
                     }
                     cursor.transform.position = new Vector3(-999, 0, 0);
                     itemCursor.SetActive(true);
 
-                    menuSelection = 0;
+                    menuSelection = BUTTON_BUY;
                     state = State_ItemSelect;
                     FPAudio.PlaySfx(FPAudio.SFX_MOVE);
                 }
@@ -352,7 +352,7 @@ public class MenuShop : MonoBehaviour
                     FPAudio.PlaySfx(FPAudio.SFX_MOVE);
                 }
             }
-            else if (FPStage.menuInput.down && menuSelection == 0)
+            else if (FPStage.menuInput.down && menuSelection == BUTTON_BUY)
             {
                 menuSelection++;
                 FPAudio.PlaySfx(FPAudio.SFX_MOVE);
@@ -364,7 +364,7 @@ public class MenuShop : MonoBehaviour
                 int theItem = (int)itemsForSale[currentDetail + detailListOffset];
                 int theTrack = (int)musicID[currentDetail + detailListOffset];
                 int theCost = itemCosts[currentDetail + detailListOffset];
-                if (menuSelection == 0)
+                if (menuSelection == BUTTON_BUY)
                 {
                     //"BUY"
                     if (canBuy)
@@ -440,7 +440,7 @@ public class MenuShop : MonoBehaviour
                         }
                     }
                 }
-                else if (menuSelection == 1)
+                else if (menuSelection == BUTTON_DONE)
                 {
                     //"DONE"
                     state = State_Close;

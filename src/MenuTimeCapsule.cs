@@ -179,7 +179,7 @@ public class MenuTimeCapsule : MonoBehaviour
 					targetCapsule.position-= new Vector2(FPCamera.stageCamera.left, FPCamera.stageCamera.top);
 				}
 				UpdateCapsulePosition (currentSlot);
-				FPSaveManager.BadgeCheck(40, 0);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CORDELIA, 0);
 			}
 		}
 		else

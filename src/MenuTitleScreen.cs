@@ -47,8 +47,7 @@ public class MenuTitleScreen : MonoBehaviour
 	Vector3 bgStart;
 
 	/// <summary>
-	/// Indices into the logo array; the code below indexes it with literals, so the array order in
-	/// the inspector must match these.
+	/// Indices into the logo array; the array order in the inspector must match these.
 	/// </summary>
 	const int LOGO_WINGS = 0;
 	const int LOGO_WINGS_TOP = 1;
@@ -81,15 +80,15 @@ public class MenuTitleScreen : MonoBehaviour
 			FPAudio.PlayMusic(bgmTitle, 0);
 
 			// Default Logo state
-			logo[0].SetActive(false);
-			logo[1].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
+			logo[LOGO_WINGS].SetActive(false);
+			logo[LOGO_WINGS_TOP].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
 
-			logo[2].transform.localScale = new Vector3(0, 1, 1);
-			logo[3].transform.localScale = new Vector3(0, 1, 1);
+			logo[LOGO_WINGS_L].transform.localScale = new Vector3(0, 1, 1);
+			logo[LOGO_WINGS_R].transform.localScale = new Vector3(0, 1, 1);
 
-			logo[4].SetActive(false);
-			logo[5].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
-			logo[6].transform.localPosition = new Vector3(88, -136, 1);
+			logo[LOGO_TWO].SetActive(false);
+			logo[LOGO_TWO_TOP].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
+			logo[LOGO_TWO_STENCIL].transform.localPosition = new Vector3(88, -136, 1);
 
 			// Menu version
 			sampleText.SetActive(false);
@@ -192,28 +191,28 @@ public class MenuTitleScreen : MonoBehaviour
 		{
 			// The wings open over half a time unit: at genericTimer 3.5, time01 = 7 - 6.5 = 0.5.
 			float time01 = Mathf.Min(genericTimer * 2 - (scrTime * 2), 1.0f);
-			logo[2].transform.localScale = Vector3.Lerp(new Vector3(0, 1, 1), new Vector3(1, 1, 1), time01);
-			logo[3].transform.localScale = Vector3.Lerp(new Vector3(0, 1, 1), new Vector3(1, 1, 1), time01);
+			logo[LOGO_WINGS_L].transform.localScale = Vector3.Lerp(new Vector3(0, 1, 1), new Vector3(1, 1, 1), time01);
+			logo[LOGO_WINGS_R].transform.localScale = Vector3.Lerp(new Vector3(0, 1, 1), new Vector3(1, 1, 1), time01);
 
 			if (time01 >= 1.0f)
 			{
-				logo[0].SetActive(true);
+				logo[LOGO_WINGS].SetActive(true);
 			}
 
-			logo[1].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1-Mathf.Max(genericTimer - scrTime - 0.5f,0));
+			logo[LOGO_WINGS_TOP].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1-Mathf.Max(genericTimer - scrTime - 0.5f,0));
 		}
 
 		if (genericTimer >= logoTime)
 		{
 			float time01 = Mathf.Min(genericTimer * 2 - (logoTime * 2), 1.0f);
-			logo[6].transform.localPosition = Vector3.Lerp(new Vector3(88, -136, 1), new Vector3(0, -48, 1), time01);
+			logo[LOGO_TWO_STENCIL].transform.localPosition = Vector3.Lerp(new Vector3(88, -136, 1), new Vector3(0, -48, 1), time01);
 
 			if (time01 >= 1.0f)
 			{
-				logo[4].SetActive(true);
+				logo[LOGO_TWO].SetActive(true);
 			}
 
-			logo[5].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1-Mathf.Max(genericTimer - logoTime - 0.5f,0));
+			logo[LOGO_TWO_TOP].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1-Mathf.Max(genericTimer - logoTime - 0.5f,0));
 		}
 
 		// Intro ends at 6.0, after the second logo stage has finished its slide and fade.
@@ -359,7 +358,7 @@ public class MenuTitleScreen : MonoBehaviour
 			// Debug menu input
 			if (debugStep > 6)
 			{
-				FPSaveManager.ForceBadgeUnlock(63);
+				FPSaveManager.ForceBadgeUnlock(FPSaveManager.BADGE_CLASSICUNLOCK);
 			}
 
 			Instantiate(nextMenu);

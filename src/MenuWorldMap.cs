@@ -484,36 +484,36 @@ public class MenuWorldMap : MonoBehaviour {
 			
 			if (badgeCheckTimer >= 25)
 			{
-				FPSaveManager.BadgeCheck(63);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CLASSICUNLOCK);
 				
-				FPSaveManager.BadgeCheck(11);
-				FPSaveManager.BadgeCheck(16);
-				FPSaveManager.BadgeCheck(12);
-				FPSaveManager.BadgeCheck(39);
-				FPSaveManager.BadgeCheck(40);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLCHARMS);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLITEMS);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ALLSTONES);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MUSIC);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CORDELIA);
 				
 
 				switch(FPSaveManager.character)
 				{
 					case FPCharacterID.LILAC:
-						FPSaveManager.BadgeCheck(49);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_LILACMASTER);
 						break;
 					case FPCharacterID.CAROL:
 					case FPCharacterID.BIKECAROL:
-						FPSaveManager.BadgeCheck(52);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CAROLMASTER);
 						break;
 					case FPCharacterID.MILLA:
-						FPSaveManager.BadgeCheck(55);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLAMASTER);
 						break;
 					case FPCharacterID.NEERA:
-						FPSaveManager.BadgeCheck(58);
+						FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NEERAMASTER);
 						break;
 				}
 
-				FPSaveManager.BadgeCheck(4);
-				FPSaveManager.BadgeCheck(42);
-				FPSaveManager.BadgeCheck(43);
-				FPSaveManager.BadgeCheck(44);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_PERFECTION);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENABOSS);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENACHAMPION);
+				FPSaveManager.BadgeCheck(FPSaveManager.BADGE_ARENALEGEND);
 				if (FPSaveManager.storyFlag[46] > 0)
 				{
 					FPSaveManager.GameClearBadgeCheck();

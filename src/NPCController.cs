@@ -292,7 +292,7 @@ public class NPCController : MonoBehaviour
 		selectedOption = 0;
 		
 		if (!tutorialMode)
-			stage.stageHud.state = 2;
+			stage.stageHud.state = FPHudMaster.STATE_MOVE_OUT;
 	}
 	
 	public void SetTailPosition (float xpos)
@@ -321,7 +321,7 @@ public class NPCController : MonoBehaviour
 			FPStage.currentStage.ResetRequestDisablePausing(this);
 		
 		if (state != State_WaitForMenu)
-			stage.stageHud.state = 1;
+			stage.stageHud.state = FPHudMaster.STATE_MOVE_IN;
 		else
 		{
 			// When handing off to a menu, the box collapses instantly and the HUD state is left

@@ -105,7 +105,7 @@ public class NeeraIceWall : FPBase360
         stop = false;
         enemyCollision = false;
 		// Restores the normal material in case a pooled instance was recycled mid-blink.
-		render.material = FPResources.material[0];
+		render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
     }
 
     void Update()
@@ -177,12 +177,12 @@ public class NeeraIceWall : FPBase360
                 // with a 6-tick period as a warning.
                 if (explodeTimer % 6 < 3)
                 {
-					render.material = FPResources.material[4];
+					render.material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
 
                 }
                 else
                 {
-					render.material = FPResources.material[0];
+					render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 }
             }
 

@@ -341,7 +341,7 @@ public class FPMovingPlatform : FPBaseObject {
 					bool onTopCollision = targetPlayerScript.state != targetPlayerScript.State_Lilac_DragonBoostPt2;
 
 					switch(FPCollision.SolidAABB(this, hbSolid, targetPlayer, targetPlayerScript.hbTouch, true, onTopCollision, false)) {
-						case 1:
+						case FPCollision.SIDE_TOP:
 							if(onTopCollision && targetPlayerScript.velocity.y <= 0) {
 								targetPlayerScript.onGround = true;
 								targetPlayerScript.groundAngle = 0;
@@ -349,19 +349,19 @@ public class FPMovingPlatform : FPBaseObject {
 								targetPlayerScript.velocity.y = 0f;
 							}
 							break;
-						case 2:
+						case FPCollision.SIDE_LEFT:
 							if(onTopCollision && targetPlayerScript.velocity.x > 0) {
 								targetPlayerScript.velocity.x = 0f;
 								if(targetPlayerScript.onGround) targetPlayerScript.groundVel = 0f;
 							}
 							break;
-						case 3:
+						case FPCollision.SIDE_RIGHT:
 							if(onTopCollision && targetPlayerScript.velocity.x < 0) {
 								targetPlayerScript.velocity.x = 0f;
 								if(targetPlayerScript.onGround) targetPlayerScript.groundVel = 0f;
 							}
 							break;
-						case 4:
+						case FPCollision.SIDE_BOTTOM:
 							if(onTopCollision && targetPlayerScript.velocity.y > 0) {
 								targetPlayerScript.velocity.y = 0f;
 							}

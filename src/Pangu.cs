@@ -127,14 +127,14 @@ public class Pangu : FPBaseEnemy{
 
 	void InteractWithObjects(){
 		switch (DamageCheck ()) {
-		case 1:
+		case DAMAGED:
 			flashTime = 2;
 			break;
-		case 2:
+		case KILLED:
 			// Keeps the boss active while it is being hit, even off screen.
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			break;
-		case 4:
+		case FROZEN:
 			state = State_Frozen;
 			break;
 		}
@@ -153,13 +153,13 @@ public class Pangu : FPBaseEnemy{
 				flashTime -= FPStage.deltaTime;
 				if (!flashing) {
 					for (int i = 0; i < parts.Length; i++) {
-						parts [i].material = FPResources.material [4];
+						parts [i].material = FPResources.material [FPResources.MATERIAL_LOWFLASH];
 					}
 					flashing = true;
 				}
 			} else if (flashing && parts.Length > 0) {
 				for (int i = 0; i < parts.Length; i++) {
-					parts [i].material = FPResources.material [0];
+					parts [i].material = FPResources.material [FPResources.MATERIAL_DEFAULT];
 				}
 				flashing = false;
 			}
@@ -383,11 +383,11 @@ public class Pangu : FPBaseEnemy{
 	public void State_Frozen () {
 		// Builds the ice block once, front layer at sorting order 5 and back layer at 0.
 		if (!frozen && freezeTimer > 0) {
-			iceBlockBack = Instantiate (FPResources.childSprite [1]);
+			iceBlockBack = Instantiate (FPResources.childSprite [FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 32;
 			iceBlockBack.GetComponent<SpriteRenderer> ().sortingOrder = 0;
-			iceBlock = Instantiate (FPResources.childSprite [0]);
+			iceBlock = Instantiate (FPResources.childSprite [FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 32;
 			iceBlock.GetComponent<SpriteRenderer> ().sortingOrder = 5;
