@@ -59,7 +59,7 @@ public class MenuMission : MonoBehaviour {
 	private GameObject targetMenu;
 	
 	/// <summary>
-	/// Not read by the shown code.
+	/// Not read anywhere.
 	/// </summary>
 	public int cardSortingOrder = 9;
 	
@@ -321,7 +321,7 @@ public class MenuMission : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Never assigned in the shown code; flashes ring materials in 4-tick cycles for 30 ticks.
+	/// Never assigned; flashes ring materials in 4-tick cycles for 30 ticks.
 	/// </summary>
 	private void State_Flash () {
 		genericTimer += FPStage.deltaTime;
