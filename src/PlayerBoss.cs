@@ -426,25 +426,25 @@ public class PlayerBoss : FPBaseEnemy
 
                 if (flashing == false)
                 {
-                    render.material = FPResources.material[2];
+                    render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
                     flashing = true;
                 }
                 else if (flashTime % 7.5f < 2.5f)
                 {
-                    render.material = FPResources.material[2];
+                    render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
                 }
                 else if (flashTime % 7.5f > 5.0f)
                 {
-                    render.material = FPResources.material[3];
+                    render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
                 }
                 else
                 {
-                    render.material = FPResources.material[6];
+                    render.material = FPResources.material[FPResources.MATERIAL_OUTLINE];
                 }
             }
             else if (flashing == true)
             {
-                render.material = FPResources.material[6];
+                render.material = FPResources.material[FPResources.MATERIAL_OUTLINE];
                 flashing = false;
             }
         }
@@ -452,7 +452,7 @@ public class PlayerBoss : FPBaseEnemy
         {
             if (flashing == true)
             {
-                render.material = FPResources.material[6];
+                render.material = FPResources.material[FPResources.MATERIAL_OUTLINE];
                 flashing = false;
             }
         }
@@ -606,7 +606,7 @@ public class PlayerBoss : FPBaseEnemy
                         // A skid starts only on flat ground (quadrant 0) and only above
                         // skidThreshold. The sound plays once when the timer was not already
                         // running, and each frame of held reverse input renews the 16 frame timer.
-                        if (quadrant == 0 && groundVel > skidThreshold)
+                        if (quadrant == QUADRANT_FLOOR && groundVel > skidThreshold)
                         {
                             if (skidTimer < 1)
                             {
@@ -632,7 +632,7 @@ public class PlayerBoss : FPBaseEnemy
                         skidTimer = 0; // Cancel Skid
                         // Starting from a near standstill on flat ground (under 3) adds a ninefold
                         // acceleration burst to get moving quickly.
-                        if (quadrant == 0 && groundVel > -3)
+                        if (quadrant == QUADRANT_FLOOR && groundVel > -3)
                         {
                             groundVel -= (acceleration*8) * FPStage.deltaTime;
                         }
@@ -651,7 +651,7 @@ public class PlayerBoss : FPBaseEnemy
                 {
                     if (groundVel < 0)
                     {
-                        if (quadrant == 0 && groundVel < -skidThreshold)
+                        if (quadrant == QUADRANT_FLOOR && groundVel < -skidThreshold)
                         {
                             if (skidTimer < 1)
                             {
@@ -673,7 +673,7 @@ public class PlayerBoss : FPBaseEnemy
                     {
                         groundVel += acceleration * FPStage.deltaTime;
                         skidTimer = 0; // Cancel Skid
-                        if (quadrant == 0 && groundVel < 3)
+                        if (quadrant == QUADRANT_FLOOR && groundVel < 3)
                         {
                             groundVel += (acceleration * 8) * FPStage.deltaTime;
                         }
@@ -737,7 +737,7 @@ public class PlayerBoss : FPBaseEnemy
                         inputLock = 30;
                     }
                 }
-                if (quadrant == 0)
+                if (quadrant == QUADRANT_FLOOR)
                 {
                     if (groundVel > 0)
                     {
@@ -865,7 +865,7 @@ public class PlayerBoss : FPBaseEnemy
             velocity.y = -24;
         }
         // Airborne always means quadrant 0; the body angle is eased back upright separately.
-        quadrant = 0;
+        quadrant = QUADRANT_FLOOR;
 
         // Make sure angle is reset to 0 during air time
         RotatePlayerUpright();
@@ -965,13 +965,13 @@ public class PlayerBoss : FPBaseEnemy
 
                 if (flashing == false)
                 {
-                    render.material = FPResources.material[1];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing == true)
             {
-                render.material = FPResources.material[6];
+                render.material = FPResources.material[FPResources.MATERIAL_OUTLINE];
                 flashing = false;
             }
         }
@@ -1505,7 +1505,7 @@ public class PlayerBoss : FPBaseEnemy
         attackEnemyInvTime = 5;
         attackKnockback.x = 0;
         attackKnockback.y = 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_HairWhip()
@@ -1518,7 +1518,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_Cyclone()
@@ -1536,7 +1536,7 @@ public class PlayerBoss : FPBaseEnemy
         {
             attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
         }
-        attackSfx = 4;
+        attackSfx = FPAudio.SFX_HIT_LIGHT;
     }
 
     public void AttackStats_Dragonboost()
@@ -1547,7 +1547,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 6;
+        attackSfx = FPAudio.SFX_HIT_HEAVY;
     }
 
     public void AttackStats_Divekick()
@@ -1559,7 +1559,7 @@ public class PlayerBoss : FPBaseEnemy
         // minimum and no facing flip.
         attackKnockback.x = prevVelocity.x * 0.5f;
         attackKnockback.y = prevVelocity.y;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_Blink()
@@ -1570,7 +1570,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 0.375f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_CarolPunch()
@@ -1581,7 +1581,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_CarolAttackUp()
@@ -1592,7 +1592,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 2;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_CarolAttackDown()
@@ -1603,7 +1603,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f) + 3, 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 7;
+        attackSfx = FPAudio.SFX_HIT_DEEP;
     }
 
     public void AttackStats_CarolRoll()
@@ -1614,7 +1614,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 6);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 7;
+        attackSfx = FPAudio.SFX_HIT_DEEP;
     }
 
     public void AttackStats_MillaGroundAttack()
@@ -1625,7 +1625,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_MillaAirAttack()
@@ -1636,7 +1636,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 7;
+        attackSfx = FPAudio.SFX_HIT_DEEP;
     }
 
     public void AttackStats_NeeraNeutral()
@@ -1647,7 +1647,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_NeeraForward()
@@ -1658,7 +1658,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 7);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_HIT_MEDIUM;
     }
 
     public void AttackStats_NeeraUp()
@@ -1669,7 +1669,7 @@ public class PlayerBoss : FPBaseEnemy
         attackKnockback.x = Mathf.Max(Mathf.Abs(prevVelocity.x), 4.5f);
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (prevVelocity.y * 0.5f) + 7;
-        attackSfx = 4;
+        attackSfx = FPAudio.SFX_HIT_LIGHT;
     }
 
     public void AttackStats_NeeraDown()
@@ -1681,7 +1681,7 @@ public class PlayerBoss : FPBaseEnemy
         if (direction == FPDirection.FACING_LEFT) attackKnockback.x = -attackKnockback.x;
         // The down attack adds -10 vertical knockback, driving the target downward.
         attackKnockback.y = (prevVelocity.y * 0.5f) + -10;
-        attackSfx = 6;
+        attackSfx = FPAudio.SFX_HIT_HEAVY;
     }
     #endregion
     #region Player States
@@ -1890,7 +1890,7 @@ public class PlayerBoss : FPBaseEnemy
 
                 }
 
-                if (achievement) FPSaveManager.BadgeCheck(59);
+                if (achievement) FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MIRRORFIGHT);
 
                 FPStage.SetGameSpeed(1);
             }

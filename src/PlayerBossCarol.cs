@@ -283,10 +283,10 @@ public class PlayerBossCarol : PlayerBoss
 		// positive.
 		if (this.frozen == false && this.freezeTimer > 0)
 		{
-			this.iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			this.iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			this.iceBlockBack.parentObject = this;
 			this.iceBlockBack.yOffset = 6f;
-			this.iceBlock = Instantiate(FPResources.childSprite[0]);
+			this.iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			this.iceBlock.parentObject = this;
 			this.iceBlock.yOffset = 6f;
 			this.frozen = true;

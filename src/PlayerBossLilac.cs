@@ -306,10 +306,10 @@ public class PlayerBossLilac : PlayerBoss
         // not every frame.
         if (!frozen && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             frozen = true;
@@ -1191,7 +1191,7 @@ public class PlayerBossLilac : PlayerBoss
         {
             velocity.y = -24;
         }
-        quadrant = 0;
+        quadrant = QUADRANT_FLOOR;
 
         //Slowly Descend While Holding Up
         if (!onGround && input.up && velocity.y < -3)
@@ -1246,7 +1246,7 @@ public class PlayerBossLilac : PlayerBoss
         {
             velocity.y = -24;
         }
-        quadrant = 0;
+        quadrant = QUADRANT_FLOOR;
 
         if (onGround)
         {

@@ -263,10 +263,10 @@ public class PlayerBossMilla : PlayerBoss
 		// freezeTimer.
 		if (!this.frozen && this.freezeTimer > 0f)
 		{
-			this.iceBlockBack = UnityEngine.Object.Instantiate<FPChildSprite>(FPResources.childSprite[1]);
+			this.iceBlockBack = UnityEngine.Object.Instantiate<FPChildSprite>(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			this.iceBlockBack.parentObject = this;
 			this.iceBlockBack.yOffset = 6f;
-			this.iceBlock = UnityEngine.Object.Instantiate<FPChildSprite>(FPResources.childSprite[0]);
+			this.iceBlock = UnityEngine.Object.Instantiate<FPChildSprite>(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			this.iceBlock.parentObject = this;
 			this.iceBlock.yOffset = 6f;
 			this.frozen = true;

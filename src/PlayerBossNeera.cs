@@ -299,12 +299,12 @@ public class PlayerBossNeera : PlayerBoss
 		if (this.frozen == false && this.freezeTimer > 0f)
 		{
 			// init ice block
-			this.iceBlockBack = UnityEngine.Object.Instantiate(FPResources.childSprite[1]);
+			this.iceBlockBack = UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			this.iceBlockBack.parentObject = this;
 			this.iceBlockBack.yOffset = 6f;
 			
 			// init ice block
-			this.iceBlock = UnityEngine.Object.Instantiate(FPResources.childSprite[0]);
+			this.iceBlock = UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			this.iceBlock.parentObject = this;
 			this.iceBlock.yOffset = 6f;
 			

@@ -76,7 +76,7 @@ public class ProjectileBasic : FPBaseObject
 		this.longSpecials = false;
 		this.destroyWhenOffscreenFor = 0f;
 		this.offScreenTimer = 0f;
-		this.sfxEnemyHit = 5;
+		this.sfxEnemyHit = FPAudio.SFX_HIT_MEDIUM;
 		this.terrainDelay = 0f;
 		this.terrainDelayCollisionActivated = false;
 		this.targetWaterSurface = null;

@@ -229,7 +229,7 @@ public class ProtoPincer : FPBaseEnemy {
 				childRightEye.invincibility = 60;
 				childLeftEye.flashTime = 60;
 				childRightEye.flashTime = 60;
-				FPAudio.PlaySfx(23);
+				FPAudio.PlaySfx(FPAudio.SFX_HIT_BOSS);
 				// Only grounded attack and walk states are interrupted; flinching in ball mode or
 				// while entering or leaving it keeps the current state.
 				if (state == State_Walking || state == State_Claw || state == State_Slam || state == State_Kick) {
@@ -274,14 +274,14 @@ public class ProtoPincer : FPBaseEnemy {
 				if (!flashing) {
 					// Only index 0 gets the flash material, however many renderers are found.
 					for (int i = 0;i < GetComponentsInChildren<Renderer>().Length;i++) {
-						GetComponentsInChildren<Renderer>()[0].material = FPResources.material[4];
+						GetComponentsInChildren<Renderer>()[0].material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
 					}
 					flashing = true;
 				}
 			} else {
 				if (flashing) {
 					for (int i = 0;i < GetComponentsInChildren<Renderer>().Length;i++) {
-						GetComponentsInChildren<Renderer>()[0].material = FPResources.material[0];
+						GetComponentsInChildren<Renderer>()[0].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					}
 					flashing = false;
 				}

@@ -260,10 +260,9 @@ public class PulleyPlatform : FPBaseObject
 
 					int resolution = FPCollision.SolidAABB(this, hbSolid, player, player.hbTouch, true, alterVelocity);
 
-					// Results 1 to 4 are treated as landing on top, hitting the right wall,
-					// hitting the left wall and hitting the underside; each one only cancels
-					// velocity that points into the platform.
-					if (resolution == 1)
+					// The result names the side of the platform the player ended up on; each one only
+					// cancels velocity that points into the platform.
+					if (resolution == FPCollision.SIDE_TOP)
 					{
 						if (alterVelocity)
 						{
@@ -277,7 +276,7 @@ public class PulleyPlatform : FPBaseObject
 							}
 						}
 					}
-					else if (resolution == 2)
+					else if (resolution == FPCollision.SIDE_LEFT)
 					{
 						if (alterVelocity)
 						{
@@ -292,7 +291,7 @@ public class PulleyPlatform : FPBaseObject
 							}
 						}
 					}
-					else if (resolution == 3)
+					else if (resolution == FPCollision.SIDE_RIGHT)
 					{
 						if (alterVelocity)
 						{
@@ -307,7 +306,7 @@ public class PulleyPlatform : FPBaseObject
 							}
 						}
 					}
-					else if (resolution == 4)
+					else if (resolution == FPCollision.SIDE_BOTTOM)
 					{
 						if (alterVelocity)
 						{

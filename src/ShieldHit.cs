@@ -69,8 +69,8 @@ public class ShieldHit : FPBaseObject
 
 		if (spriteRenderer != null) {
 			spriteRenderer.color = new Color(1.0f,1.0f,1.0f,1.0f);
-			// Falls back to FPResources.material[5] if no material was captured at Start.
-			spriteRenderer.material = defaultMaterial ?? FPResources.material[5];
+			// Falls back to the additive material if no material was captured at Start.
+			spriteRenderer.material = defaultMaterial ?? FPResources.material[FPResources.MATERIAL_ADD];
 		}
 		animator.Play("ShieldHit", -1, 0.0f);
 		fadeTime = 0.0f;

@@ -112,7 +112,7 @@ public class SpeedGate : FPBaseObject{
 					}
 					FPAudio.PlaySfx (sfxGate);
 					FPAudio.PlayJingle (bgmSpeedGate);
-					FPAudio.currentJingle = 4;
+					FPAudio.currentJingle = FPAudio.JINGLE_SPEEDGATE;
 					state = State_Collected;
 					player.bonusBarTimer = 100;
 				}

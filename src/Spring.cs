@@ -160,7 +160,7 @@ public class Spring : FPBaseObject
 										if (direction == FPDirection.FACING_RIGHT && playerClassRef.position.x < position.x && playerClassRef.position.y < position.y) {
 											continue;
 										}
-										else if (direction == 0 && playerClassRef.position.x > position.x && playerClassRef.position.y < position.y) {
+										else if (direction == FPDirection.FACING_LEFT && playerClassRef.position.x > position.x && playerClassRef.position.y < position.y) {
 											continue;
 										}
 									}
@@ -399,7 +399,7 @@ public class Spring : FPBaseObject
 											// remaining enemies are skipped this frame.
 											return;
 										}
-										else if (direction == 0 && enemy.position.x > position.x && enemy.position.y < position.y) {
+										else if (direction == FPDirection.FACING_LEFT && enemy.position.x > position.x && enemy.position.y < position.y) {
 											return;
 										}
 									}

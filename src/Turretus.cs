@@ -71,11 +71,11 @@ public class Turretus : FPBaseEnemy {
 		// The ice sprites are created once, on the first frozen frame; the frozen flag prevents
 		// duplicates.
 		if (!this.frozen && this.freezeTimer > 0f) {
-			this.iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			this.iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			this.iceBlockBack.parentObject = this;
 			this.iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
 
-			this.iceBlock = Instantiate(FPResources.childSprite[0]);
+			this.iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			this.iceBlock.parentObject = this;
 
 			this.frozen = true;
