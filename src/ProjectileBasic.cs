@@ -192,7 +192,7 @@ public class ProjectileBasic : FPBaseObject
 	/// </summary>
 	private void CollisionCheck()
 	{
-		// Bounce mode applies only while currentRebound is below numberOfRebounds. Nothing shown
+		// Bounce mode applies only while currentRebound is below numberOfRebounds. Nothing
 		// increments currentRebound, and ObjectCreated sets numberOfRebounds to zero, so this path
 		// runs only if something sets a count after creation.
 		if (this.currentRebound < this.numberOfRebounds)
