@@ -66,10 +66,10 @@ public class Distortion : MonoBehaviour
         if (foreLayer.causticscam == null)
         {
             Camera c = FPCamera.stageCamera.CreateNewCamera(foreLayer, rt);
-            Camera causticsCamera = foreLayer.cam;
+            Camera layerCamera = foreLayer.cam;
             foreLayer.causticscam = c;
 
-            c.transform.parent = causticsCamera.transform;
+            c.transform.parent = layerCamera.transform;
             c.transform.localPosition = new Vector3(0, 0, 0);
             c.clearFlags = CameraClearFlags.Color;
         }
@@ -149,10 +149,10 @@ public class Distortion : MonoBehaviour
                 if (!stationary)
                 {
                     // Camera travel since setup, in screen widths and heights at the current zoom.
-                    Vector2 settings = (Vector2)foreCam.transform.position - startPos;
-                    settings.x /= (640 * FPCamera.stageCamera.GetZoom());
-                    settings.y /= (360 * FPCamera.stageCamera.GetZoom());
-                    meshRenderer.material.SetVector("_Offset", settings);
+                    Vector2 cameraOffset = (Vector2)foreCam.transform.position - startPos;
+                    cameraOffset.x /= (640 * FPCamera.stageCamera.GetZoom());
+                    cameraOffset.y /= (360 * FPCamera.stageCamera.GetZoom());
+                    meshRenderer.material.SetVector("_Offset", cameraOffset);
                     meshRenderer.material.SetFloat("_Scale", FPCamera.stageCamera.GetZoom());
                 }
 

@@ -269,14 +269,14 @@ public class DrakeFly : FPBaseEnemy {
                         xOffset = -20;
                     else
                         xOffset = 20;
-                    Dust warp = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + xOffset, position.y - 20);
-                    warp.velocity.x = shotVelocityX * 0.3f;
+                    Dust dust = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + xOffset, position.y - 20);
+                    dust.velocity.x = shotVelocityX * 0.3f;
                     if ((int)direction == 0)
-                        warp.velocity.x *= -1;
-                    warp.velocity.y = shotVelocityY * 0.3f;
-                    warp.xOffset = 0;
-                    warp.yOffset = 0;
-                    warp.scale = new Vector3(1, 1, 1);
+                        dust.velocity.x *= -1;
+                    dust.velocity.y = shotVelocityY * 0.3f;
+                    dust.xOffset = 0;
+                    dust.yOffset = 0;
+                    dust.scale = new Vector3(1, 1, 1);
                 }
             }
             else

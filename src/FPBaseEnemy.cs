@@ -261,75 +261,75 @@ public class FPBaseEnemy : FPBaseObject
 	/// </summary>
 	void OnDrawGizmosSelected( )
 	{
-		Vector3 vector1;
-		vector1.z = 0;
-		Vector3 vector2;
-		vector2.z = 0;
+		Vector3 lineStart;
+		lineStart.z = 0;
+		Vector3 lineEnd;
+		lineEnd.z = 0;
 		
 		if(hbWeakpoint.visible)
 		{
 			Gizmos.color = new Color(0.75f,0f,0f,1f);
 			
-			vector1.x = transform.position.x + hbWeakpoint.left;
-			vector2.x = transform.position.x + hbWeakpoint.right;			
-			vector1.y = transform.position.y + hbWeakpoint.top;
-			vector2.y = transform.position.y + hbWeakpoint.top;
+			lineStart.x = transform.position.x + hbWeakpoint.left;
+			lineEnd.x = transform.position.x + hbWeakpoint.right;			
+			lineStart.y = transform.position.y + hbWeakpoint.top;
+			lineEnd.y = transform.position.y + hbWeakpoint.top;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 			
-			vector1.x = transform.position.x + hbWeakpoint.left;
-			vector2.x = transform.position.x + hbWeakpoint.right;			
-			vector1.y = transform.position.y + hbWeakpoint.bottom;
-			vector2.y = transform.position.y + hbWeakpoint.bottom;
+			lineStart.x = transform.position.x + hbWeakpoint.left;
+			lineEnd.x = transform.position.x + hbWeakpoint.right;			
+			lineStart.y = transform.position.y + hbWeakpoint.bottom;
+			lineEnd.y = transform.position.y + hbWeakpoint.bottom;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 			
-			vector1.x = transform.position.x + hbWeakpoint.left;
-			vector2.x = transform.position.x + hbWeakpoint.left;			
-			vector1.y = transform.position.y + hbWeakpoint.top;
-			vector2.y = transform.position.y + hbWeakpoint.bottom;
+			lineStart.x = transform.position.x + hbWeakpoint.left;
+			lineEnd.x = transform.position.x + hbWeakpoint.left;			
+			lineStart.y = transform.position.y + hbWeakpoint.top;
+			lineEnd.y = transform.position.y + hbWeakpoint.bottom;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 			
-			vector1.x = transform.position.x + hbWeakpoint.right;
-			vector2.x = transform.position.x + hbWeakpoint.right;			
-			vector1.y = transform.position.y + hbWeakpoint.top;
-			vector2.y = transform.position.y + hbWeakpoint.bottom;
+			lineStart.x = transform.position.x + hbWeakpoint.right;
+			lineEnd.x = transform.position.x + hbWeakpoint.right;			
+			lineStart.y = transform.position.y + hbWeakpoint.top;
+			lineEnd.y = transform.position.y + hbWeakpoint.bottom;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 		}
 		
 		if(hbBlock.visible)
 		{
 			Gizmos.color = new Color(0f,0.75f,0f,1f);
 			
-			vector1.x = transform.position.x + hbBlock.left;
-			vector2.x = transform.position.x + hbBlock.right;			
-			vector1.y = transform.position.y + hbBlock.top;
-			vector2.y = transform.position.y + hbBlock.top;
+			lineStart.x = transform.position.x + hbBlock.left;
+			lineEnd.x = transform.position.x + hbBlock.right;			
+			lineStart.y = transform.position.y + hbBlock.top;
+			lineEnd.y = transform.position.y + hbBlock.top;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 			
-			vector1.x = transform.position.x + hbBlock.left;
-			vector2.x = transform.position.x + hbBlock.right;			
-			vector1.y = transform.position.y + hbBlock.bottom;
-			vector2.y = transform.position.y + hbBlock.bottom;
+			lineStart.x = transform.position.x + hbBlock.left;
+			lineEnd.x = transform.position.x + hbBlock.right;			
+			lineStart.y = transform.position.y + hbBlock.bottom;
+			lineEnd.y = transform.position.y + hbBlock.bottom;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 			
-			vector1.x = transform.position.x + hbBlock.left;
-			vector2.x = transform.position.x + hbBlock.left;			
-			vector1.y = transform.position.y + hbBlock.top;
-			vector2.y = transform.position.y + hbBlock.bottom;
+			lineStart.x = transform.position.x + hbBlock.left;
+			lineEnd.x = transform.position.x + hbBlock.left;			
+			lineStart.y = transform.position.y + hbBlock.top;
+			lineEnd.y = transform.position.y + hbBlock.bottom;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 			
-			vector1.x = transform.position.x + hbBlock.right;
-			vector2.x = transform.position.x + hbBlock.right;			
-			vector1.y = transform.position.y + hbBlock.top;
-			vector2.y = transform.position.y + hbBlock.bottom;
+			lineStart.x = transform.position.x + hbBlock.right;
+			lineEnd.x = transform.position.x + hbBlock.right;			
+			lineStart.y = transform.position.y + hbBlock.top;
+			lineEnd.y = transform.position.y + hbBlock.bottom;
 			
-			Gizmos.DrawLine(vector1, vector2);
+			Gizmos.DrawLine(lineStart, lineEnd);
 		}
 	}
 

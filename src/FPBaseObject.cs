@@ -394,7 +394,7 @@ public class FPBaseObject : MonoBehaviour
 		if ( FPStage.ConfirmClassWithPoolTypeID( typeof( FPConveyor ), FPConveyor.classID ) )
 		{
 			FPBaseObject conveyorObject = null;
-			FPConveyor enemy;
+			FPConveyor conveyor;
 
 			FPHitBox hitBox = new FPHitBox();
 
@@ -407,24 +407,24 @@ public class FPBaseObject : MonoBehaviour
 			// NOTICE: this will make all conveyors in a level that are colliding with player affect player
 			while ( FPStage.ForEach( FPConveyor.classID, ref conveyorObject ) )
 			{
-				enemy = (FPConveyor)conveyorObject;
+				conveyor = (FPConveyor)conveyorObject;
 
-				if ( FPCollision.CheckOOBB( this, hitBox, enemy, enemy.hbTouch ) && onGround )
+				if ( FPCollision.CheckOOBB( this, hitBox, conveyor, conveyor.hbTouch ) && onGround )
 				{
 					// The push is added straight to position, outside collision, after the terrain
 					// pass.
-					position.x += Mathf.Cos( enemy.angle * Mathf.Deg2Rad ) * enemy.pushSpeed * FPStage.deltaTime;
-					position.y += Mathf.Sin( enemy.angle * Mathf.Deg2Rad ) * enemy.pushSpeed * FPStage.deltaTime;
+					position.x += Mathf.Cos( conveyor.angle * Mathf.Deg2Rad ) * conveyor.pushSpeed * FPStage.deltaTime;
+					position.y += Mathf.Sin( conveyor.angle * Mathf.Deg2Rad ) * conveyor.pushSpeed * FPStage.deltaTime;
 
 					// high speed conveyor mode that attaches player to the current conveyor, but *ONLY* horizontally
 					// NOTICE: this will cause issues with vertical moving and diagonal conveyors if implemented in the future
-					if ( enemy.chaseMode && Mathf.Abs( enemy.pushSpeed ) > 6.0f )
+					if ( conveyor.chaseMode && Mathf.Abs( conveyor.pushSpeed ) > 6.0f )
 					{
 						FPPlayer player = GetComponent<FPPlayer>();
 
 						if ( player != null )
 						{
-							if ( enemy.pushSpeed > 0 ) {
+							if ( conveyor.pushSpeed > 0 ) {
 								player.direction = FPDirection.FACING_LEFT;
 							} else {
 								player.direction = FPDirection.FACING_RIGHT;
@@ -432,14 +432,14 @@ public class FPBaseObject : MonoBehaviour
 							
 							if ( player.input.left )
 							{
-								player.groundVel = Mathf.Max( -enemy.pushSpeed - 3, player.groundVel - FPStage.deltaTime );
+								player.groundVel = Mathf.Max( -conveyor.pushSpeed - 3, player.groundVel - FPStage.deltaTime );
 							} else if ( player.input.right ) {
-								player.groundVel = Mathf.Max( -enemy.pushSpeed + 3, player.groundVel );
+								player.groundVel = Mathf.Max( -conveyor.pushSpeed + 3, player.groundVel );
 							} else {
-								player.groundVel = -enemy.pushSpeed;
+								player.groundVel = -conveyor.pushSpeed;
 							}
 
-							player.platformVelocity.x = enemy.pushSpeed;
+							player.platformVelocity.x = conveyor.pushSpeed;
 							player.chaseMode = true;
 						}
 					}
@@ -1343,7 +1343,7 @@ public class FPBaseObject : MonoBehaviour
 			selNormal.x = 0.0f;
 			selNormal.y = 0.0f;
 			float selAngle;
-			int details = 0;
+			int floorHitCount = 0;
 
 			bool platformIntersection = false;
 			indent = GetIndent( indentSize += 2, ' ' );
@@ -1414,7 +1414,7 @@ public class FPBaseObject : MonoBehaviour
 							collisionSensors[ k ].collision = true;
 							collisionSensors[ k ].debugCollision = true;
 							selNormal += collisionSensors[ k ].result[ 0 ].normal;
-							details++;
+							floorHitCount++;
 
 							if ( isLogActive )
 							{
@@ -1500,14 +1500,14 @@ public class FPBaseObject : MonoBehaviour
 					}
 				}
 
-				// details is at least 1 here, because the chosen sensor has collision set and
+				// floorHitCount is at least 1 here, because the chosen sensor has collision set and
 				// every sensor with collision set added its normal.
-				selNormal.x /= details;
-				selNormal.y /= details;
+				selNormal.x /= floorHitCount;
+				selNormal.y /= floorHitCount;
 
 				if ( isLogActive )
 				{
-					sbLog.Append( $"{indent}Average normal for {details} sensor collisions is {selNormal:F3}, groundAngle altered from {groundAngle:F3} " );
+					sbLog.Append( $"{indent}Average normal for {floorHitCount} sensor collisions is {selNormal:F3}, groundAngle altered from {groundAngle:F3} " );
 				}
 				// Angle from a surface normal: an up normal (0,1) gives 0, and a normal of (-1,0),
 				// a wall facing left, gives 90. Repeat folds the result into [0,360).

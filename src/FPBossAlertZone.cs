@@ -98,7 +98,7 @@ public class FPBossAlertZone : MonoBehaviour
 			}
 		}
 		
-		bool isSafetyTriggered = false;
+		bool isTriggered = false;
 		
 		// check if the player is in range
 		if (reactToPlayers)
@@ -124,7 +124,7 @@ public class FPBossAlertZone : MonoBehaviour
 						if (edgeLeft < targetPlayer.position.x && targetPlayer.position.x < edgeRight
 							&& edgeBottom < targetPlayer.position.y && targetPlayer.position.y < edgeTop)
 						{
-							isSafetyTriggered = true;
+							isTriggered = true;
 						}
 					}
 				}
@@ -133,12 +133,12 @@ public class FPBossAlertZone : MonoBehaviour
 					if (edgeLeft < targetPlayer.position.x && targetPlayer.position.x < edgeRight
 						&& edgeBottom < targetPlayer.position.y && targetPlayer.position.y < edgeTop)
 					{
-						isSafetyTriggered = true;
+						isTriggered = true;
 					}
 				}
 			}
 
-		if (!isSafetyTriggered)
+		if (!isTriggered)
 		{
 			if (objectsToReactTo != null && objectsToReactTo.Length > 0)
 			{
@@ -154,7 +154,7 @@ public class FPBossAlertZone : MonoBehaviour
 						if (edgeLeft < objectsToReactTo[i].position.x && objectsToReactTo[i].position.x < edgeRight
 							&& edgeBottom < objectsToReactTo[i].position.y && objectsToReactTo[i].position.y < edgeTop)
 						{
-							isSafetyTriggered = true;
+							isTriggered = true;
 							break;
 						}
 					}
@@ -166,7 +166,7 @@ public class FPBossAlertZone : MonoBehaviour
 							{
 								if (objectsToReactTo[i].transform.position.y < edgeTop)
 								{
-									isSafetyTriggered = true;
+									isTriggered = true;
 									break;
 								}
 							}
@@ -176,7 +176,7 @@ public class FPBossAlertZone : MonoBehaviour
 			}
 		}
 		
-		if (isSafetyTriggered)
+		if (isTriggered)
 		{
 			// the boss alert has been set off!
 			isSetOff = true;

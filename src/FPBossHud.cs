@@ -185,14 +185,14 @@ public class FPBossHud : MonoBehaviour
 
                 System.Array.Copy(hudLifePetals, temp, hudLifePetals.Length);
 
-                float petalStartPos;
+                float petalSpacer;
                 GameObject pet;
-                petalStartPos = barWidth / 2 / Mathf.Max(maxPetals - 1, 1);
+                petalSpacer = barWidth / 2 / Mathf.Max(maxPetals - 1, 1);
 
                 for (int i = hudLifePetals.Length; i < maxPetals; i++)
                 {
                     // Add the new ones we need
-                    pet = Instantiate(pfHudLifePetal, new Vector3(hudPosition.x - (barWidth / 4) + (i * petalStartPos), hudPosition.y + 10, -i), new Quaternion());
+                    pet = Instantiate(pfHudLifePetal, new Vector3(hudPosition.x - (barWidth / 4) + (i * petalSpacer), hudPosition.y + 10, -i), new Quaternion());
                     temp[i] = pet.GetComponent<FPHudDigit>();
                 }
 

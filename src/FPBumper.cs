@@ -75,10 +75,10 @@ public class FPBumper : MonoBehaviour {
 		}
 		if(useableEnemies != null) {
 			for(int i = 0; i < useableEnemies.Count; i++) {
-				FPBaseEnemy obj2 = useableEnemies[i];
-				if(obj2 != null) {
-					if(obj2.colliderGround == colliderSpring || obj2.colliderWall == colliderSpring || obj2.colliderRoof == colliderSpring) {
-						PushObject(obj2);
+				FPBaseEnemy enemy = useableEnemies[i];
+				if(enemy != null) {
+					if(enemy.colliderGround == colliderSpring || enemy.colliderWall == colliderSpring || enemy.colliderRoof == colliderSpring) {
+						PushObject(enemy);
 					}
 				}
 			}

@@ -302,20 +302,19 @@ public static class FPCollision{
 		Vector2 p1_p3 = p1 - p3;
 
 		float p3_p4_cross_p1_p3 = p3_p4.y * p1_p3.x - p3_p4.x * p1_p3.y;
-		float p2_p1_cross_p1_p3 = p2_p1.y * p3_p4.x - p2_p1.x * p3_p4.y;
 		float p1_p3_cross_p2_p1 = p2_p1.x * p1_p3.y - p2_p1.y * p1_p3.x;
 		float p2_p1_cross_p3_p4 = p2_p1.y * p3_p4.x - p2_p1.x * p3_p4.y;
 
-		if (p2_p1_cross_p1_p3 == 0 || p2_p1_cross_p3_p4 == 0) {
+		if (p2_p1_cross_p3_p4 == 0) {
 			return false;
 		}
 
-		if (p2_p1_cross_p1_p3 > 0) {
-			if (p3_p4_cross_p1_p3 < 0 || p3_p4_cross_p1_p3 > p2_p1_cross_p1_p3) {
+		if (p2_p1_cross_p3_p4 > 0) {
+			if (p3_p4_cross_p1_p3 < 0 || p3_p4_cross_p1_p3 > p2_p1_cross_p3_p4) {
 				return false;
 			}
 		} else {
-			if (p3_p4_cross_p1_p3 > 0 || p3_p4_cross_p1_p3 < p2_p1_cross_p1_p3) {
+			if (p3_p4_cross_p1_p3 > 0 || p3_p4_cross_p1_p3 < p2_p1_cross_p3_p4) {
 				return false;
 			}
 		}

@@ -22,27 +22,27 @@ public class FPConveyor : FPBaseObject
             Gizmos.color = new Color(1f, 1f, 1f, 1f);
             // Degrees to radians; the gizmo rotates hbTouch by angle to draw the zone as it is
             // tilted.
-            float num = Mathf.Cos(0.0174532924f * angle);
-            float num2 = Mathf.Sin(0.0174532924f * angle);
-            from.x = base.transform.position.x + num * hbTouch.left + num2 * hbTouch.bottom;
-            to.x = base.transform.position.x + num * hbTouch.right + num2 * hbTouch.bottom;
-            from.y = base.transform.position.y + num * hbTouch.top + num2 * hbTouch.left;
-            to.y = base.transform.position.y + num * hbTouch.top + num2 * hbTouch.right;
+            float cosA = Mathf.Cos(0.0174532924f * angle);
+            float sinA = Mathf.Sin(0.0174532924f * angle);
+            from.x = base.transform.position.x + cosA * hbTouch.left + sinA * hbTouch.bottom;
+            to.x = base.transform.position.x + cosA * hbTouch.right + sinA * hbTouch.bottom;
+            from.y = base.transform.position.y + cosA * hbTouch.top + sinA * hbTouch.left;
+            to.y = base.transform.position.y + cosA * hbTouch.top + sinA * hbTouch.right;
             Gizmos.DrawLine(from, to);
-            from.x = base.transform.position.x + num * hbTouch.left + num2 * hbTouch.top;
-            to.x = base.transform.position.x + num * hbTouch.right + num2 * hbTouch.top;
-            from.y = base.transform.position.y + num * hbTouch.bottom + num2 * hbTouch.left;
-            to.y = base.transform.position.y + num * hbTouch.bottom + num2 * hbTouch.right;
+            from.x = base.transform.position.x + cosA * hbTouch.left + sinA * hbTouch.top;
+            to.x = base.transform.position.x + cosA * hbTouch.right + sinA * hbTouch.top;
+            from.y = base.transform.position.y + cosA * hbTouch.bottom + sinA * hbTouch.left;
+            to.y = base.transform.position.y + cosA * hbTouch.bottom + sinA * hbTouch.right;
             Gizmos.DrawLine(from, to);
-            from.x = base.transform.position.x + num * hbTouch.left + num2 * hbTouch.bottom;
-            to.x = base.transform.position.x + num * hbTouch.left + num2 * hbTouch.top;
-            from.y = base.transform.position.y + num * hbTouch.top + num2 * hbTouch.left;
-            to.y = base.transform.position.y + num * hbTouch.bottom + num2 * hbTouch.left;
+            from.x = base.transform.position.x + cosA * hbTouch.left + sinA * hbTouch.bottom;
+            to.x = base.transform.position.x + cosA * hbTouch.left + sinA * hbTouch.top;
+            from.y = base.transform.position.y + cosA * hbTouch.top + sinA * hbTouch.left;
+            to.y = base.transform.position.y + cosA * hbTouch.bottom + sinA * hbTouch.left;
             Gizmos.DrawLine(from, to);
-            from.x = base.transform.position.x + num * hbTouch.right + num2 * hbTouch.bottom;
-            to.x = base.transform.position.x + num * hbTouch.right + num2 * hbTouch.top;
-            from.y = base.transform.position.y + num * hbTouch.top + num2 * hbTouch.right;
-            to.y = base.transform.position.y + num * hbTouch.bottom + num2 * hbTouch.right;
+            from.x = base.transform.position.x + cosA * hbTouch.right + sinA * hbTouch.bottom;
+            to.x = base.transform.position.x + cosA * hbTouch.right + sinA * hbTouch.top;
+            from.y = base.transform.position.y + cosA * hbTouch.top + sinA * hbTouch.right;
+            to.y = base.transform.position.y + cosA * hbTouch.bottom + sinA * hbTouch.right;
             Gizmos.DrawLine(from, to);
         }
     }

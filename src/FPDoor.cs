@@ -115,7 +115,7 @@ public class FPDoor : FPBaseObject
 
     public void State_Default()
     {
-        bool flag = false;
+        bool playerAtDoor = false;
         // resetTimer counts down once the player has arrived through another door, so the arriving
         // player is not pulled straight back in.
         if (resetTimer > 0f)
@@ -133,7 +133,7 @@ public class FPDoor : FPBaseObject
                 {
                     continue;
                 }
-                flag = true;
+                playerAtDoor = true;
                 fPPlayer.buttonPromptAction = "Enter";
                 fPPlayer.buttonPromptLocation = base.transform.position + new Vector3(0f, 80f, 0f);
                 fPPlayer.buttonPromptTimer = 0f;
@@ -149,7 +149,7 @@ public class FPDoor : FPBaseObject
         }
         // animStep 0 to 180 is the door swinging open; the open sound plays only when starting
         // from fully closed.
-        if (flag || alwaysOpen)
+        if (playerAtDoor || alwaysOpen)
         {
             if (animStep <= 0f)
             {
@@ -211,11 +211,11 @@ public class FPDoor : FPBaseObject
                 // frame since the next frame takes the timer branch.
                 if (animStep >= 360f)
                 {
-                    FPScreenTransition component = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
-                    component.transitionType = FPTransitionTypes.LOCAL_WIPE;
-                    component.transitionSpeed = 32f;
-                    component.SetTransitionColor(0f, 0f, 0f);
-                    component.BeginTransition();
+                    FPScreenTransition screenTransition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
+                    screenTransition.transitionType = FPTransitionTypes.LOCAL_WIPE;
+                    screenTransition.transitionSpeed = 32f;
+                    screenTransition.SetTransitionColor(0f, 0f, 0f);
+                    screenTransition.BeginTransition();
                     FPAudio.PlayMenuSfx(3);
                 }
             }
@@ -269,9 +269,9 @@ public class FPDoor : FPBaseObject
             // 180 and shrink back over 180 to 360.
             depthBlocks[i].transform.localScale = new Vector3(Mathf.Sin(0.0174532924f * animStep * 0.5f) * (float)scaleDirection[i] * openScale + ((float)scaleDirection[i] * (1f - openScale)), 1f, 1f);
             float x = hinges[i].transform.position.x;
-            float num = x + Mathf.Cos(0.0174532924f * animStep) * (float)scaleDirection[i] * openScale * hinges[i].sprite.rect.width;
-            float num2 = num + (float)scaleDirection[i] * (1f - openScale) * hinges[i].sprite.rect.width;
-            depthBlocks[i].transform.position = new Vector3(num2, depthBlocks[i].transform.position.y, depthBlocks[i].transform.position.z);
+            float hingeEdgeX = x + Mathf.Cos(0.0174532924f * animStep) * (float)scaleDirection[i] * openScale * hinges[i].sprite.rect.width;
+            float depthBlockX = hingeEdgeX + (float)scaleDirection[i] * (1f - openScale) * hinges[i].sprite.rect.width;
+            depthBlocks[i].transform.position = new Vector3(depthBlockX, depthBlocks[i].transform.position.y, depthBlocks[i].transform.position.z);
             // Past 180 the door is closing over the player, so hinges and blocks are drawn in
             // front at order 4 until the teleport resets them.
             if (animStep > 180f)

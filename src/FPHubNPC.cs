@@ -367,12 +367,12 @@ public class FPHubNPC : FPBase360
         unreadDialog = false;
 
         if(checkUnreadDialog) {
-            int dialogIndex = FPSaveManager.GetNPCNumber(NPCName);
+            int npcIndex = FPSaveManager.GetNPCNumber(NPCName);
             for (int priorityOrder = 0; priorityOrder < sortedPriorityList.Length; priorityOrder++)
             {
                 bool identified = true;
 
-                identified = identified && !FPSaveManager.npcDialogHistory[dialogIndex].dialog[sortedPriorityList[priorityOrder]];
+                identified = identified && !FPSaveManager.npcDialogHistory[npcIndex].dialog[sortedPriorityList[priorityOrder]];
                 identified = identified && CheckDialogForValidity (sortedPriorityList[priorityOrder]);
 
                 if (identified)

@@ -971,15 +971,15 @@ public class FPHudMaster : MonoBehaviour
             }
             else
             {
-                FPScreenTransition tempTransitionNum = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
-                tempTransitionNum.transitionType = FPTransitionTypes.WIPE;
-                tempTransitionNum.transitionSpeed = 48f;
+                FPScreenTransition transition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
+                transition.transitionType = FPTransitionTypes.WIPE;
+                transition.transitionSpeed = 48f;
                 // A retry reloads the current scene. Without a checkpoint the stored respawn point
                 // is cleared so the player starts from the beginning. The final boss stage reloads
                 // even with no lives left.
                 if (targetPlayer.lives > 0 || (FPStage.currentStage.finalBossStage && FPStage.onFinalBoss))
                 {
-                    tempTransitionNum.sceneToLoad = SceneManager.GetActiveScene().name;
+                    transition.sceneToLoad = SceneManager.GetActiveScene().name;
                     if (!FPStage.checkpointEnabled)
                     {
                         FPStage.checkpointFaceLeft = false;
@@ -988,14 +988,14 @@ public class FPHudMaster : MonoBehaviour
                 }
                 else
                 {
-                    tempTransitionNum.sceneToLoad = "MainMenu";
+                    transition.sceneToLoad = "MainMenu";
                     if (FPSaveManager.demoMode)
                         FPSaveManager.menuToLoad = 4;
                     else
                         FPSaveManager.menuToLoad = 1;
                 }
-                tempTransitionNum.SetTransitionColor(0f, 0f, 0f);
-                tempTransitionNum.BeginTransition();
+                transition.SetTransitionColor(0f, 0f, 0f);
+                transition.BeginTransition();
                 FPAudio.PlayMenuSfx(3);
             }
 

@@ -368,8 +368,8 @@ public class FPLighting : MonoBehaviour {
 				case FPParticleEmitterType.DEBRIS_SOLID:
 				break;
 				case FPParticleEmitterType.EMBER:
-					FPLight lightObj3 = l.GetComponent<FPLight>();
-					lightObj3.SetUpLight(new Color(1, 0.5f, 0.2f, 1), 72, 128, 1f);
+					FPLight emberLight = l.GetComponent<FPLight>();
+					emberLight.SetUpLight(new Color(1, 0.5f, 0.2f, 1), 72, 128, 1f);
 				break;
 				case FPParticleEmitterType.EXPLOSION:
 				break;

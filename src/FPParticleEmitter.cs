@@ -174,9 +174,9 @@ public class FPParticleEmitter : FPBaseObject {
 		// The particle's relative x within the spawn range, from -0.5 to 0.5, scales the
 		// horizontal velocity so pieces spread outward from the centre. Example: x = 20 in a range
 		// of 80 gives 0.25.
-		float bgParallax = 1;
+		float spawnFractionX = 1;
 		if(spawnRange.x > 0){
-			bgParallax = toPos.x / spawnRange.x;
+			spawnFractionX = toPos.x / spawnRange.x;
 		}
 
 		BoostFlame boostFlame;
@@ -216,7 +216,7 @@ public class FPParticleEmitter : FPBaseObject {
 				break;
 			case FPParticleEmitterType.DEBRIS:
 				debris = (Debris)FPStage.CreateStageObject(Debris.classID, position.x + toPos.x, position.y + toPos.y);
-				debris.velocity.x = bgParallax * velocityRange.x + velocityOffset.x;
+				debris.velocity.x = spawnFractionX * velocityRange.x + velocityOffset.x;
 				debris.velocity.y = Random.Range(0, velocityRange.y) + velocityOffset.y;
 				// Zero gravity from the emitter falls back to -0.7 so the debris always falls.
 				if(gravityStrength != 0){
@@ -230,7 +230,7 @@ public class FPParticleEmitter : FPBaseObject {
 				break;
 			case FPParticleEmitterType.DEBRIS_SOLID:
 				debrisSolid = (DebrisSolid)FPStage.CreateStageObject(DebrisSolid.classID, position.x + toPos.x, position.y + toPos.y);
-				debrisSolid.velocity.x = bgParallax * velocityRange.x + velocityOffset.x;
+				debrisSolid.velocity.x = spawnFractionX * velocityRange.x + velocityOffset.x;
 				debrisSolid.velocity.y = Random.Range(0, velocityRange.y) + velocityOffset.y;
 				if(gravityStrength != 0){
 					debrisSolid.gravityStrength = gravityStrength;
@@ -251,7 +251,7 @@ public class FPParticleEmitter : FPBaseObject {
 				leaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, position.x + toPos.x, position.y + toPos.y);
 				leaf.leafSprite = sprites[currentSprite];
 				leaf.GetComponent<SpriteRenderer>().sprite = sprites[currentSprite];
-				leaf.floatingSpeed.x = bgParallax * velocityRange.x + velocityOffset.x;
+				leaf.floatingSpeed.x = spawnFractionX * velocityRange.x + velocityOffset.x;
 				leaf.floatingSpeed.y = Random.Range(0, velocityRange.y) + velocityOffset.y;
 				leaf.duration = Random.Range(50f, 100f);
 				// colors must hold at least one entry for leaf and charge types; alpha is forced
@@ -261,7 +261,7 @@ public class FPParticleEmitter : FPBaseObject {
 				break;
 			case FPParticleEmitterType.GLASS:
 				Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + toPos.x, position.y + toPos.y);
-				glass.velocity.x = bgParallax * velocityRange.x + velocityOffset.x;
+				glass.velocity.x = spawnFractionX * velocityRange.x + velocityOffset.x;
 				glass.velocity.y = Random.Range(0, velocityRange.y) + velocityOffset.y;
 				glass.gravityStrength = gravityStrength;
 				glass.debrisSprite = sprites[currentSprite];
@@ -300,7 +300,7 @@ public class FPParticleEmitter : FPBaseObject {
 				Bubble bubble = (Bubble)FPStage.CreateStageObject(Bubble.classID, position.x + toPos.x, position.y + toPos.y);
 				bubble.splashBubble = true;
 				bubble.xSpeed = Random.Range(2f, 4f);
-				bubble.width = bgParallax * velocityRange.x + velocityOffset.x;
+				bubble.width = spawnFractionX * velocityRange.x + velocityOffset.x;
 				bubble.ySpeed = Random.Range(0, velocityRange.y) + velocityOffset.y;
 				bubble.waterSurfaceY = position.y;
 				break;

@@ -175,7 +175,7 @@ public class FPPauseMenu : MonoBehaviour
 	/// </summary>
 	private void UpdateMenuPosition()
 	{
-		float frame = 5;
+		float ease = 5;
 		// Opacity by distance from the selection: 0 and 1 away are opaque, 2 away is half, 3 away
 		// is invisible, and anything further stays at 0.
 		float[] trueAlpha = {1, 1, 0.5f, 0};
@@ -219,8 +219,8 @@ public class FPPauseMenu : MonoBehaviour
 		
 		for(int i = 0; i < buttonCount; i++)
 		{
-			float xx = ((pfButtons[i].transform.position.x * (frame - 1)) + targetX[i]) / frame;
-			float yy = ((pfButtons[i].transform.position.y * (frame - 1)) + startY[i] + yOffset) / frame;
+			float xx = ((pfButtons[i].transform.position.x * (ease - 1)) + targetX[i]) / ease;
+			float yy = ((pfButtons[i].transform.position.y * (ease - 1)) + startY[i] + yOffset) / ease;
 			float zz = pfButtons[i].transform.position.z;
 			pfButtons[i].transform.position = new Vector3(xx, yy, zz);
 			
@@ -694,12 +694,12 @@ public class FPPauseMenu : MonoBehaviour
 				}
 				else
 				{
-					FPScreenTransition get = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
-					get.transitionType = FPTransitionTypes.WIPE;
-					get.transitionSpeed = 48;
-					get.sceneToLoad = sceneToLoad;
-					get.SetTransitionColor(0, 0, 0);
-					get.BeginTransition();
+					FPScreenTransition transition = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
+					transition.transitionType = FPTransitionTypes.WIPE;
+					transition.transitionSpeed = 48;
+					transition.sceneToLoad = sceneToLoad;
+					transition.SetTransitionColor(0, 0, 0);
+					transition.BeginTransition();
 					
 					FPAudio.PlayMenuSfx(3);
 					

@@ -143,18 +143,18 @@ public class FPPushBlockBase : FPBaseEnemy {
 		}
 	}
 	protected virtual void Kick() {
-		int direction = 1;
+		int kickSign = 1;
 		// While the rebound lock runs, the kick direction stays fixed and ignores where the hit
 		// came from.
 		if(wallReboundDirectionLockTimer <= 0) {
 			if(damageSource != null) {
-				if(damageSource.position.x > position.x) direction = -1;
+				if(damageSource.position.x > position.x) kickSign = -1;
 			}
-			else direction = 0;
+			else kickSign = 0;
 		}
-		else direction = wallReboundDirectionLock;
+		else kickSign = wallReboundDirectionLock;
 
-		velocity.x = velocity.x * kickPrevVelocityXMultiplier + direction * kickVelocityX;
+		velocity.x = velocity.x * kickPrevVelocityXMultiplier + kickSign * kickVelocityX;
 		velocity.y = velocity.y * kickPrevVelocityYMultiplier + kickVelocityY;
 		
 		if(velocity.x > kickTerminalVelocityX) velocity.x = kickTerminalVelocityX;
