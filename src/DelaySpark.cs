@@ -127,7 +127,7 @@ public class DelaySpark : FPBaseObject
             if (launchCount >= subprojectileTotalCount)
             {
                 CreateExplosion();
-                FPStage.DestroyStageObject(this as FPBaseObject);
+                FPStage.DestroyStageObject(this);
 
                 // Uses last frame's playSounds, since the on-screen check below has not yet run on
                 // this frame.

@@ -39,7 +39,7 @@ public class FPAmbientSound : MonoBehaviour {
 		} else if(FPStage.objectsRegistered) {
 			GameObject anch = new GameObject("AmbientAudioSource");
 			anch.transform.parent = gameObject.transform;
-			audioChannel = anch.AddComponent<AudioSource>() as AudioSource;
+			audioChannel = anch.AddComponent<AudioSource>();
 			audioChannel.clip = sfxAmbience;
 			audioChannel.playOnAwake = true;
 			audioChannel.loop = true;

@@ -152,79 +152,79 @@ public class FPHudMaster : MonoBehaviour
         globalTimePanel.transform.parent = transform;
 
         //Instantiate Hud Graphics
-        GameObject temp = (GameObject)(Instantiate(pfHudBase));
+        GameObject temp = Instantiate(pfHudBase);
         temp.transform.parent = transform;
         hudBaseSprite = temp.GetComponent<SpriteRenderer>();
 
         //Instantiate Hud Graphics
-        temp = (GameObject)(Instantiate(pfHudCrystal));
+        temp = Instantiate(pfHudCrystal);
         temp.transform.parent = itemPanel.transform;
 
-        hudCrystalIcon = (GameObject)(Instantiate(pfHudCrystalIcon));
+        hudCrystalIcon = Instantiate(pfHudCrystalIcon);
         hudCrystalIcon.transform.parent = itemPanel.transform;
 
-        hudCrystalBar = (GameObject)(Instantiate(pfHudCrystalBar));
+        hudCrystalBar = Instantiate(pfHudCrystalBar);
         hudCrystalBar.transform.parent = itemPanel.transform;
 
-        temp = (GameObject)(Instantiate(pfHudLifeIcon));
+        temp = Instantiate(pfHudLifeIcon);
         temp.transform.parent = itemPanel.transform;
         hudLifeIcon[0] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudBike));
+        temp = Instantiate(pfHudBike);
         temp.transform.parent = transform;
         hudBike[0] = temp.GetComponent<FPHudDigit>();
         hudBike[0].GetRenderer(false).enabled = false;
 
-        clockLittleHand = (GameObject)(Instantiate(pfLittleHand));
+        clockLittleHand = Instantiate(pfLittleHand);
         clockLittleHand.transform.parent = timerPanel.transform;
 
-        clockBigHand = (GameObject)(Instantiate(pfBigHand));
+        clockBigHand = Instantiate(pfBigHand);
         clockBigHand.transform.parent = timerPanel.transform;
 
-        temp = (GameObject)(Instantiate(pfHudTimer));
+        temp = Instantiate(pfHudTimer);
         temp.transform.parent = timerPanel.transform;
 
         //Instantiate Hud Graphics
-        gameOverText = ((GameObject)(Instantiate(pfHudGameOver))).GetComponent<FPHudDigit>();
+        gameOverText = Instantiate(pfHudGameOver).GetComponent<FPHudDigit>();
         gameOverText.transform.parent = transform;
 
-        checkpointText = (MenuText)(Instantiate(pfHudCheckpoint));
+        checkpointText = Instantiate(pfHudCheckpoint);
         checkpointText.transform.parent = transform;
 
-        temp = (GameObject)(Instantiate(pfHudEnergyIcon, new Vector3(24f + 0f, -31f + 15f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudEnergyIcon, new Vector3(24f + 0f, -31f + 15f, 0f), new Quaternion());
         temp.transform.parent = transform;
         hudEnergy[0] = temp.GetComponent<FPHudDigit>();
 
-        energyBarGraphic = (GameObject)(Instantiate(pfHudEnergyBar));
+        energyBarGraphic = Instantiate(pfHudEnergyBar);
         energyBarGraphic.transform.parent = transform;
 
-        bonusIconGraphic = (GameObject)(Instantiate(pfHudBonusIcon, new Vector3(320f + 0f, -31f - 305f, 0f), new Quaternion()));
+        bonusIconGraphic = Instantiate(pfHudBonusIcon, new Vector3(320f + 0f, -31f - 305f, 0f), new Quaternion());
         bonusIconGraphic.transform.parent = transform;
 
-        bonusBarGraphic = (GameObject)(Instantiate(pfHudBonusBar));
+        bonusBarGraphic = Instantiate(pfHudBonusBar);
         bonusBarGraphic.transform.parent = transform;
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(503f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(503f, -31f, 0f), new Quaternion());
         temp.transform.parent = timerPanel.transform;
         hudTime[0] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(517f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(517f, -31f, 0f), new Quaternion());
         temp.transform.parent = timerPanel.transform;
         hudTime[1] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(543f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(543f, -31f, 0f), new Quaternion());
         temp.transform.parent = timerPanel.transform;
         hudTime[2] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(557f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(557f, -31f, 0f), new Quaternion());
         temp.transform.parent = timerPanel.transform;
         hudTime[3] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(583f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(583f, -31f, 0f), new Quaternion());
         temp.transform.parent = timerPanel.transform;
         hudTime[4] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(597f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(597f, -31f, 0f), new Quaternion());
         temp.transform.parent = timerPanel.transform;
         hudTime[5] = temp.GetComponent<FPHudDigit>();
 
@@ -232,31 +232,31 @@ public class FPHudMaster : MonoBehaviour
 
         if (targetPlayer.IsPowerupActive(FPPowerup.TIME_LIMIT) && onlyShowHealth == false)
         {
-            temp = (GameObject)(Instantiate(pfHudTimeLimit));
+            temp = Instantiate(pfHudTimeLimit);
             temp.transform.parent = transform;
             hudTimeLimitBar = temp;
 
-            temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f, -31f - 31f, 0f), new Quaternion()));
+            temp = Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f, -31f - 31f, 0f), new Quaternion());
             temp.transform.parent = transform;
             hudTimeLimit[0] = temp.GetComponent<FPHudDigit>();
 
-            temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 10f, -31f - 31f, 0f), new Quaternion()));
+            temp = Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 10f, -31f - 31f, 0f), new Quaternion());
             temp.transform.parent = transform;
             hudTimeLimit[1] = temp.GetComponent<FPHudDigit>();
 
-            temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 26f, -31f - 31f, 0f), new Quaternion()));
+            temp = Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 26f, -31f - 31f, 0f), new Quaternion());
             temp.transform.parent = transform;
             hudTimeLimit[2] = temp.GetComponent<FPHudDigit>();
 
-            temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 36f, -31f - 31f, 0f), new Quaternion()));
+            temp = Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 36f, -31f - 31f, 0f), new Quaternion());
             temp.transform.parent = transform;
             hudTimeLimit[3] = temp.GetComponent<FPHudDigit>();
 
-            temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 52f, -31f - 31f, 0f), new Quaternion()));
+            temp = Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 52f, -31f - 31f, 0f), new Quaternion());
             temp.transform.parent = transform;
             hudTimeLimit[4] = temp.GetComponent<FPHudDigit>();
 
-            temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 62f, -31f - 31f, 0f), new Quaternion()));
+            temp = Instantiate(pfHudTimeLimitDigit, new Vector3(597f - 514f + 62f, -31f - 31f, 0f), new Quaternion());
             temp.transform.parent = transform;
             hudTimeLimit[5] = temp.GetComponent<FPHudDigit>();
 
@@ -264,63 +264,63 @@ public class FPHudMaster : MonoBehaviour
         }
 
         //Instantiate Hud Graphics
-        temp = (GameObject)(Instantiate(pfHudTimeGlobal));
+        temp = Instantiate(pfHudTimeGlobal);
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobalBar = temp;
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(501f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(501f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[0] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(511f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(511f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[1] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(521f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(521f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[2] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(537f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(537f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[3] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(547f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(547f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[4] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(563f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(563f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[5] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(573f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(573f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[6] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(589f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(589f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[7] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudTimeLimitDigit, new Vector3(599f, -32f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudTimeLimitDigit, new Vector3(599f, -32f, 0f), new Quaternion());
         temp.transform.parent = globalTimePanel.transform;
         hudTimeGlobal[8] = temp.GetComponent<FPHudDigit>();
 
-        hudCrystalLastDigit = (GameObject)(Instantiate(pfHudDigit, new Vector3(337f + 8 + 0f, 1000f + 31f, 0f), new Quaternion()));
+        hudCrystalLastDigit = Instantiate(pfHudDigit, new Vector3(337f + 8 + 0f, 1000f + 31f, 0f), new Quaternion());
         hudCrystalLastDigit.transform.parent = itemPanel.transform;
         hudCrystals[0] = hudCrystalLastDigit.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(337f + 22f + 0f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(337f + 22f + 0f, -31f, 0f), new Quaternion());
         temp.transform.parent = itemPanel.transform;
         hudCrystals[1] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(337f + 36f + 0f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(337f + 36f + 0f, -31f, 0f), new Quaternion());
         temp.transform.parent = itemPanel.transform;
         hudCrystals[2] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(337f + 50f + 0f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(337f + 50f + 0f, -31f, 0f), new Quaternion());
         temp.transform.parent = itemPanel.transform;
         hudCrystals[3] = temp.GetComponent<FPHudDigit>();
 
-        temp = (GameObject)(Instantiate(pfHudDigit, new Vector3(305f + 0f + 2f, -31f, 0f), new Quaternion()));
+        temp = Instantiate(pfHudDigit, new Vector3(305f + 0f + 2f, -31f, 0f), new Quaternion());
         temp.transform.parent = itemPanel.transform;
         hudLives[0] = temp.GetComponent<FPHudDigit>();
 
@@ -342,7 +342,7 @@ public class FPHudMaster : MonoBehaviour
         isHudPetalFlashing = new bool[maxPetals];
         for (int pet = 0; pet < hudLifePetals.Length; pet++)
         {
-            temp = (GameObject)(Instantiate(pfHudLifePetal, new Vector3(petalX + 0f, -31f, 0f), new Quaternion()));
+            temp = Instantiate(pfHudLifePetal, new Vector3(petalX + 0f, -31f, 0f), new Quaternion());
             temp.transform.parent = transform;
             hudLifePetals[pet] = temp.GetComponent<FPHudDigit>();
             petalX += 36f - (float)maxPetals * 2f;
@@ -354,31 +354,31 @@ public class FPHudMaster : MonoBehaviour
         hudShields = new FPHudDigit[maxShields];
         for (int shi = 0; shi < hudShields.Length; shi++)
         {
-            temp = (GameObject)(Instantiate(pfHudShield, new Vector3(shieldX + 0f, -31f, -1f - 0.1f * shi), new Quaternion()));
+            temp = Instantiate(pfHudShield, new Vector3(shieldX + 0f, -31f, -1f - 0.1f * shi), new Quaternion());
             temp.transform.parent = transform;
             hudShields[shi] = temp.GetComponent<FPHudDigit>();
             shieldX += 18f - (float)maxPetals * 1f;
         }
 
-        temp = (GameObject)(Instantiate(pfHudWaterMeter));
+        temp = Instantiate(pfHudWaterMeter);
         temp.transform.parent = transform;
         hudWaterMeter = temp.GetComponent<FPHudDigit>();
         waterMeterSprite = temp.GetComponentsInChildren<SpriteRenderer>()[1];
 
-        buttonPrompt = (GameObject)(Instantiate(pfButtonPrompt));
+        buttonPrompt = Instantiate(pfButtonPrompt);
         buttonPrompt.transform.parent = transform;
 
-        hudRevive = (FPHudDigit)(Instantiate(pfHudRevive));
+        hudRevive = Instantiate(pfHudRevive);
         hudRevive.transform.parent = transform;
 
-        hudGuide = (SuperTextMesh)(Instantiate(pfHudGuide));
+        hudGuide = Instantiate(pfHudGuide);
         hudGuide.transform.parent = transform;
 
         buttonGraphicGuide = new MenuButtonGraphic[4];
         for (int i = 0; i < buttonGraphicGuide.Length; i++)
         {
             float yOff = i * 14f;
-            buttonGraphicGuide[i] = (MenuButtonGraphic)(Instantiate(pfButton));
+            buttonGraphicGuide[i] = Instantiate(pfButton);
             buttonGraphicGuide[i].sortingOrder = 0;
             buttonGraphicGuide[i].transform.parent = hudGuide.transform;
             buttonGraphicGuide[i].transform.localPosition = new Vector3(-120f, -7f - yOff, -1f);
@@ -391,7 +391,7 @@ public class FPHudMaster : MonoBehaviour
         {
             float xOff = 0f;
             if (i == 2) { xOff -= 24; }
-            buttonGraphicPrompt[i] = (MenuButtonGraphic)(Instantiate(pfButton));
+            buttonGraphicPrompt[i] = Instantiate(pfButton);
             buttonGraphicPrompt[i].sortingOrder = 101;
             buttonGraphicPrompt[i].transform.parent = buttonPrompt.transform;
             buttonGraphicPrompt[i].transform.localPosition = new Vector3(buttonXOffset + xOff, 0f, 0f);
@@ -543,7 +543,7 @@ public class FPHudMaster : MonoBehaviour
                 // Rounding platformTimer*16/180 to a whole number and multiplying by 180 degrees
                 // gives a cosine of exactly +1 or -1. The sprite therefore toggles between white
                 // and red instead of fading.
-                float blink = Mathf.Cos(0.017453292f * Mathf.Round((float)FPStage.platformTimer * 16.0f / 180.0f) * 180);
+                float blink = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
                 hudBaseSprite.color = new Color(1f, 0.5f + blink * 0.5f, 0.5f + blink * 0.5f);
             }
         }
@@ -746,7 +746,7 @@ public class FPHudMaster : MonoBehaviour
         {
             if (i > hudShieldHealth - 1)
             {
-                hudShields[i].SetDigitValue((int)5);
+                hudShields[i].SetDigitValue(5);
             }
             else
             {
@@ -803,7 +803,7 @@ public class FPHudMaster : MonoBehaviour
             }
             else
             {
-                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round((float)FPStage.platformTimer * 16.0f / 180.0f) * 180);
+                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
                 waterMeterSprite.color = new Color(0, .45f + blink2 * .45f, 1f);
             }
         }
@@ -818,13 +818,13 @@ public class FPHudMaster : MonoBehaviour
             waterMeterSprite.transform.localScale = new Vector3(1, Mathf.Max(0f, Mathf.Min(targetPlayer.heatLevel, 1f)), 1);
             if (targetPlayer.heatLevel < 3f / 4f)
             {
-                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round((float)FPStage.platformTimer * 8.0f / 180.0f) * 180);
+                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 8.0f / 180.0f) * 180);
                 waterMeterSprite.color = new Color(1, 0.75f + blink2 * .25f, 0);
                 heatWarning = 0;
             }
             else
             {
-                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round((float)FPStage.platformTimer * 16.0f / 180.0f) * 180);
+                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
                 waterMeterSprite.color = new Color(1, .5f + blink2 * .5f, 0);
                 // The warning sound repeats every 40 time units while heat is at or above 3/4. It
                 // is held off during knockouts, and heatWarning only counts down between sounds.
@@ -966,7 +966,7 @@ public class FPHudMaster : MonoBehaviour
             {
                 FPStage.SetStageRunning(false, false);
                 FPAudio.PauseSfx();
-                GameObject temp2 = ((GameObject)(Instantiate(pfHudRetry.gameObject)));
+                Instantiate(pfHudRetry.gameObject);
                 gameOverText.transform.parent = null;
             }
             else

@@ -309,7 +309,7 @@ public class FPPushBlockBase : FPBaseEnemy {
 			playerRef.position.x += deltaPos.x;
 			playerRef.position.y += deltaPos.y;
 		}
-		if((string)tag == "Terrain Solid" && playerRef.state != playerRef.State_KO) {
+		if(tag == "Terrain Solid" && playerRef.state != playerRef.State_KO) {
 			bool onTopCollision = (playerRef.state != playerRef.State_Lilac_DragonBoostPt2);
 			// The block shoves the player only when it is moving and the player is airborne or
 			// standing still on other ground.
