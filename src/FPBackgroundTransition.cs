@@ -42,10 +42,10 @@ public class FPBackgroundTransition : MonoBehaviour
 
         Gizmos.color = new Color(1, 1, 0, 1);
 
-        // 0.017453293 converts degrees to radians. The four lines draw the trigger box rotated by
+        // Mathf.Deg2Rad converts degrees to radians. The four lines draw the trigger box rotated by
         // angle around the object.
-        float cosA = Mathf.Cos(0.017453293f * angle);
-        float sinA = Mathf.Sin(0.017453293f * angle);
+        float cosA = Mathf.Cos(Mathf.Deg2Rad * angle);
+        float sinA = Mathf.Sin(Mathf.Deg2Rad * angle);
         float xL = -range.x;
         float xR = range.x;
         float yT = -range.y;

@@ -532,8 +532,8 @@ public class FPCamera : MonoBehaviour {
                     {
                         if (targetPlayer.onGround)
                         {
-                            lookOffsetX = Mathf.Cos(0.0174532925f * targetPlayer.groundAngle) * -lookAheadSize;
-                            lookOffsetY = Mathf.Sin(0.0174532925f * targetPlayer.groundAngle) * lookAheadSize * -0.5f;
+                            lookOffsetX = Mathf.Cos(Mathf.Deg2Rad * targetPlayer.groundAngle) * -lookAheadSize;
+                            lookOffsetY = Mathf.Sin(Mathf.Deg2Rad * targetPlayer.groundAngle) * lookAheadSize * -0.5f;
                         }
                         else
                         {
@@ -545,8 +545,8 @@ public class FPCamera : MonoBehaviour {
                     {
                         if (targetPlayer.onGround)
                         {
-                            lookOffsetX = Mathf.Cos(0.0174532925f * targetPlayer.groundAngle) * lookAheadSize;
-                            lookOffsetY = Mathf.Sin(0.0174532925f * targetPlayer.groundAngle) * lookAheadSize * 0.5f;
+                            lookOffsetX = Mathf.Cos(Mathf.Deg2Rad * targetPlayer.groundAngle) * lookAheadSize;
+                            lookOffsetY = Mathf.Sin(Mathf.Deg2Rad * targetPlayer.groundAngle) * lookAheadSize * 0.5f;
                         }
                         else
                         {

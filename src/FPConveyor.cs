@@ -22,8 +22,8 @@ public class FPConveyor : FPBaseObject
             Gizmos.color = new Color(1f, 1f, 1f, 1f);
             // Degrees to radians; the gizmo rotates hbTouch by angle to draw the zone as it is
             // tilted.
-            float cosA = Mathf.Cos(0.0174532924f * angle);
-            float sinA = Mathf.Sin(0.0174532924f * angle);
+            float cosA = Mathf.Cos(Mathf.Deg2Rad * angle);
+            float sinA = Mathf.Sin(Mathf.Deg2Rad * angle);
             from.x = base.transform.position.x + cosA * hbTouch.left + sinA * hbTouch.bottom;
             to.x = base.transform.position.x + cosA * hbTouch.right + sinA * hbTouch.bottom;
             from.y = base.transform.position.y + cosA * hbTouch.top + sinA * hbTouch.left;

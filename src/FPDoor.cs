@@ -264,12 +264,12 @@ public class FPDoor : FPBaseObject
         {
             // Hinge width eases from full (animStep 0) to 1 - 2*openScale (180); with openScale
             // 0.5 it is 1 when closed and 0 when open.
-            hinges[i].transform.localScale = new Vector3(Mathf.Cos(0.0174532924f * animStep) * (float)scaleDirection[i] * openScale + ((float)scaleDirection[i] * (1f - openScale)), 1f, 1f);
+            hinges[i].transform.localScale = new Vector3(Mathf.Cos(Mathf.Deg2Rad * animStep) * (float)scaleDirection[i] * openScale + ((float)scaleDirection[i] * (1f - openScale)), 1f, 1f);
             // Depth blocks use half the angle, so they grow from 1 - openScale to full over 0 to
             // 180 and shrink back over 180 to 360.
-            depthBlocks[i].transform.localScale = new Vector3(Mathf.Sin(0.0174532924f * animStep * 0.5f) * (float)scaleDirection[i] * openScale + ((float)scaleDirection[i] * (1f - openScale)), 1f, 1f);
+            depthBlocks[i].transform.localScale = new Vector3(Mathf.Sin(Mathf.Deg2Rad * animStep * 0.5f) * (float)scaleDirection[i] * openScale + ((float)scaleDirection[i] * (1f - openScale)), 1f, 1f);
             float x = hinges[i].transform.position.x;
-            float hingeEdgeX = x + Mathf.Cos(0.0174532924f * animStep) * (float)scaleDirection[i] * openScale * hinges[i].sprite.rect.width;
+            float hingeEdgeX = x + Mathf.Cos(Mathf.Deg2Rad * animStep) * (float)scaleDirection[i] * openScale * hinges[i].sprite.rect.width;
             float depthBlockX = hingeEdgeX + (float)scaleDirection[i] * (1f - openScale) * hinges[i].sprite.rect.width;
             depthBlocks[i].transform.position = new Vector3(depthBlockX, depthBlocks[i].transform.position.y, depthBlocks[i].transform.position.z);
             // Past 180 the door is closing over the player, so hinges and blocks are drawn in

@@ -543,7 +543,7 @@ public class FPHudMaster : MonoBehaviour
                 // Rounding platformTimer*16/180 to a whole number and multiplying by 180 degrees
                 // gives a cosine of exactly +1 or -1. The sprite therefore toggles between white
                 // and red instead of fading.
-                float blink = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
+                float blink = Mathf.Cos(Mathf.Deg2Rad * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
                 hudBaseSprite.color = new Color(1f, 0.5f + blink * 0.5f, 0.5f + blink * 0.5f);
             }
         }
@@ -803,7 +803,7 @@ public class FPHudMaster : MonoBehaviour
             }
             else
             {
-                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
+                float blink2 = Mathf.Cos(Mathf.Deg2Rad * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
                 waterMeterSprite.color = new Color(0, .45f + blink2 * .45f, 1f);
             }
         }
@@ -818,13 +818,13 @@ public class FPHudMaster : MonoBehaviour
             waterMeterSprite.transform.localScale = new Vector3(1, Mathf.Max(0f, Mathf.Min(targetPlayer.heatLevel, 1f)), 1);
             if (targetPlayer.heatLevel < 3f / 4f)
             {
-                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 8.0f / 180.0f) * 180);
+                float blink2 = Mathf.Cos(Mathf.Deg2Rad * Mathf.Round(FPStage.platformTimer * 8.0f / 180.0f) * 180);
                 waterMeterSprite.color = new Color(1, 0.75f + blink2 * .25f, 0);
                 heatWarning = 0;
             }
             else
             {
-                float blink2 = Mathf.Cos(0.017453292f * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
+                float blink2 = Mathf.Cos(Mathf.Deg2Rad * Mathf.Round(FPStage.platformTimer * 16.0f / 180.0f) * 180);
                 waterMeterSprite.color = new Color(1, .5f + blink2 * .5f, 0);
                 // The warning sound repeats every 40 time units while heat is at or above 3/4. It
                 // is held off during knockouts, and heatWarning only counts down between sounds.
