@@ -142,8 +142,8 @@ public class DrakeFly : FPBaseEnemy {
             state();
         }
 
-        // Direction value 0 is taken as facing left here and mirrors the sprite.
-        if ((int)direction == 0) {
+        // Facing left mirrors the sprite.
+        if (direction == FPDirection.FACING_LEFT) {
             transform.localScale = new Vector3(-1, 1, 1);
         }
         else {
@@ -153,12 +153,12 @@ public class DrakeFly : FPBaseEnemy {
 
     void InteractWithObjects() {
         switch (DamageCheck()) {
-            case 1://blocked
-                // Both blocked and damaged hits start a 2-unit white flash handled in
+            case DAMAGED:
+                // Both damaging and killing hits start a 2-unit white flash handled in
                 // ShaderUpdate.
                 flashTime = 2;
                 break;
-            case 2://damaged
+            case KILLED:
                 flashTime = 2;
                 for (int i = 0; i < body.Length; i++) {
                     // On defeat the segments are cut loose and keep half the head's velocity plus
@@ -176,7 +176,7 @@ public class DrakeFly : FPBaseEnemy {
                 // 100.
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 break;
-            case 4://frozen
+            case FROZEN:
                 // Health 1 keeps a frozen enemy alive. Freezing also stops the animator; the ice
                 // block is built on the first frozen frame.
                 health = 1;
@@ -205,7 +205,7 @@ public class DrakeFly : FPBaseEnemy {
     }
 
     void State_Default() {
-        if ((int)direction == 0) {
+        if (direction == FPDirection.FACING_LEFT) {
             position.x -= flySpeed * FPStage.deltaTime;
             // Patrol turns at start.x ± flyRange. The turn is only checked in the current
             // direction of travel, so an overshoot does not cause repeated flips.
@@ -234,7 +234,7 @@ public class DrakeFly : FPBaseEnemy {
                 if (shootTimer > 0 && Mathf.Repeat(shootTimer, shootSpeed) < 1)
                 {
                     float xOffset;
-                    if ((int)direction == 0)
+                    if (direction == FPDirection.FACING_LEFT)
                         xOffset = -20;
                     else
                         xOffset = 20;
@@ -247,7 +247,7 @@ public class DrakeFly : FPBaseEnemy {
                     shot.direction = direction;
                     shot.angle = 0;
                     shot.velocity.x = shotVelocityX;
-                    if ((int)direction == 0)
+                    if (direction == FPDirection.FACING_LEFT)
                         shot.velocity.x *= -1;
                     shot.velocity.y = shotVelocityY;
                     shot.explodeType = FPExplodeType.NONE;
@@ -265,13 +265,13 @@ public class DrakeFly : FPBaseEnemy {
                 if (Mathf.Repeat(shootTimer, 8) < 1)
                 {
                     float xOffset;
-                    if ((int)direction == 0)
+                    if (direction == FPDirection.FACING_LEFT)
                         xOffset = -20;
                     else
                         xOffset = 20;
                     Dust dust = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + xOffset, position.y - 20);
                     dust.velocity.x = shotVelocityX * 0.3f;
-                    if ((int)direction == 0)
+                    if (direction == FPDirection.FACING_LEFT)
                         dust.velocity.x *= -1;
                     dust.velocity.y = shotVelocityY * 0.3f;
                     dust.xOffset = 0;

@@ -104,9 +104,9 @@ public class FPCollapsingPlatform : FPBaseObject
     {
         if (colliderPlatform != null)
         {
-            // collapseAtStart only fires when activationMode is not its zero value; the platform
+            // collapseAtStart only fires when activationMode is not NEVER_ACTIVE; the platform
             // is then kept always active so it finishes falling even off screen.
-            if (collapseAtStart && activationMode != 0)
+            if (collapseAtStart && activationMode != FPActivationMode.NEVER_ACTIVE)
             {
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 state = State_Collapse;

@@ -383,7 +383,7 @@ public class FPHudMaster : MonoBehaviour
             buttonGraphicGuide[i].transform.parent = hudGuide.transform;
             buttonGraphicGuide[i].transform.localPosition = new Vector3(-120f, -7f - yOff, -1f);
             buttonGraphicGuide[i].targetScale = 0.5f;
-            buttonGraphicGuide[i].input = (WhichInput)(i + 5);
+            buttonGraphicGuide[i].input = WhichInput.JUMP + i;
         }
 
         buttonGraphicPrompt = new MenuButtonGraphic[3];
@@ -679,7 +679,7 @@ public class FPHudMaster : MonoBehaviour
 				hudBike[0].GetRenderer(false).enabled = true;
 				hudBike[0].SetDigitValue(2);
 			}
-			else if (targetPlayer.characterID == 0 && targetPlayer.hasSpecialItem)
+			else if (targetPlayer.characterID == FPCharacterID.LILAC && targetPlayer.hasSpecialItem)
 			{
 				hudBike[0].GetRenderer(false).enabled = true;
 				hudBike[0].SetDigitValue(1);

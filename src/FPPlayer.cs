@@ -540,7 +540,7 @@ public class FPPlayer : FPBaseObject
 	{
 		float top = topSpeed * speedMultiplier;
 		// Each speed potion adds 5% on flat ground.
-		if (quadrant == 0)
+		if (quadrant == QUADRANT_FLOOR)
 		{
 			top *= 1 + potions[FPSaveManager.POTION_SPEED_UP] * 0.05f;
 		}
@@ -558,7 +558,7 @@ public class FPPlayer : FPBaseObject
 			if (groundVel > 0)
 			{
 				// Skid only on flat ground, and only above skidThreshold.
-				if (quadrant == 0 && groundVel > skidThreshold)
+				if (quadrant == QUADRANT_FLOOR && groundVel > skidThreshold)
 				{
 					if (skidTimer < 1) Action_PlaySfx(sfxSkid, CHANNEL_SFX);
 					skidTimer = 16;
@@ -578,14 +578,14 @@ public class FPPlayer : FPBaseObject
 				groundVel -= acceleration * FPStage.deltaTime;
 				skidTimer = 0;
 				// Starting from a near standstill adds a burst to get moving quickly.
-				if (quadrant == 0 && groundVel > -3) groundVel -= acceleration * 8 * FPStage.deltaTime;
+				if (quadrant == QUADRANT_FLOOR && groundVel > -3) groundVel -= acceleration * 8 * FPStage.deltaTime;
 			}
 		}
 		if (input.right && groundVel < top)
 		{
 			if (groundVel < 0)
 			{
-				if (quadrant == 0 && groundVel < -skidThreshold)
+				if (quadrant == QUADRANT_FLOOR && groundVel < -skidThreshold)
 				{
 					if (skidTimer < 1) Action_PlaySfx(sfxSkid, CHANNEL_SFX);
 					skidTimer = 16;
@@ -604,7 +604,7 @@ public class FPPlayer : FPBaseObject
 			{
 				groundVel += acceleration * FPStage.deltaTime;
 				skidTimer = 0;
-				if (quadrant == 0 && groundVel < 3) groundVel += acceleration * 8 * FPStage.deltaTime;
+				if (quadrant == QUADRANT_FLOOR && groundVel < 3) groundVel += acceleration * 8 * FPStage.deltaTime;
 			}
 		}
 		if (skidTimer > 0)
@@ -634,7 +634,7 @@ public class FPPlayer : FPBaseObject
 			}
 			// Flat-ground friction is 4x deceleration (6x under 3); elsewhere 1x.
 			float friction = deceleration;
-			if (quadrant == 0)
+			if (quadrant == QUADRANT_FLOOR)
 			{
 				friction *= (Mathf.Abs(groundVel) <= 3) ? 6 : 4;
 			}
@@ -695,7 +695,7 @@ public class FPPlayer : FPBaseObject
 		{
 			velocity.y = -24;
 		}
-		quadrant = 0;
+		quadrant = QUADRANT_FLOOR;
 		RotatePlayerUpright();
 	}
 
@@ -766,7 +766,7 @@ public class FPPlayer : FPBaseObject
 			SetPlayerAnimation("Jumping", 0.5f, 0.5f);
 			return;
 		}
-		if (quadrant == 0)
+		if (quadrant == QUADRANT_FLOOR)
 		{
 			lastGround = position;
 		}
@@ -1594,7 +1594,7 @@ public class FPPlayer : FPBaseObject
 		RotatePlayerUpright();
 		// Lighter gravity; holding up glides down at 3 at most.
 		velocity.y = Mathf.Max(-24, velocity.y + (gravityStrength + 0.225f) * FPStage.deltaTime);
-		quadrant = 0;
+		quadrant = QUADRANT_FLOOR;
 		if (input.up && velocity.y < -3)
 		{
 			velocity.y = -3;

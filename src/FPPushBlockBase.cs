@@ -135,7 +135,7 @@ public class FPPushBlockBase : FPBaseEnemy {
 	}
 	protected virtual void InteractWithObjects() {
 		int dmgCheck = DamageCheck();
-		if(dmgCheck == 1 || dmgCheck == 2) {
+		if(dmgCheck == DAMAGED || dmgCheck == KILLED) {
 			Kick();
 			onGround = false;
 			// Kicks go through the damage system; keeping health at 1 means the block never dies.
@@ -318,7 +318,7 @@ public class FPPushBlockBase : FPBaseEnemy {
 							   (playerRef.onGround && playerRef.colliderGround != colliderBlock && Mathf.Abs(playerRef.groundVel) < 0.001f));
 
 			switch(FPCollision.SolidAABB(this, hbSolid, playerRef, playerRef.hbTouch, alwaysPush, onTopCollision, false)) {
-				case 1:
+				case FPCollision.SIDE_TOP:
 					if(onTopCollision && playerRef.velocity.y <= 0) {
 						playerRef.onGround = true;
 						// A landing player takes the block's tilt only when the block uses
@@ -328,19 +328,19 @@ public class FPPushBlockBase : FPBaseEnemy {
 						playerRef.velocity.y = 0f;
 					}
 					break;
-				case 2:
+				case FPCollision.SIDE_LEFT:
 					if(onTopCollision && playerRef.velocity.x > 0) {
 						playerRef.velocity.x = 0f;
 						if(playerRef.onGround) playerRef.groundVel = 0f;
 					}
 					break;
-				case 3:
+				case FPCollision.SIDE_RIGHT:
 					if(onTopCollision && playerRef.velocity.x < 0) {
 						playerRef.velocity.x = 0f;
 						if(playerRef.onGround) playerRef.groundVel = 0f;
 					}
 					break;
-				case 4:
+				case FPCollision.SIDE_BOTTOM:
 					if(onTopCollision && playerRef.velocity.y > 0) {
 						playerRef.velocity.y = 0f;
 					}
