@@ -637,7 +637,7 @@ public class FPBaseEnemy : FPBaseObject
 							}
 							else
 							{
-								FPAudio.PlayHitSfx(7);
+								FPAudio.PlayHitSfx(FPAudio.SFX_HIT_DEEP);
 								FPStage.ForEachBreak();
 								return DAMAGED;
 							}
@@ -702,7 +702,7 @@ public class FPBaseEnemy : FPBaseObject
 					}
 					else
 					{
-						FPAudio.PlayHitSfx(5);
+						FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM);
 						FPStage.ForEachBreak();
 						return DAMAGED;
 					}
@@ -774,7 +774,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(6);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_HEAVY);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1035,7 +1035,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(5);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1094,7 +1094,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(5);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1194,7 +1194,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(5);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1264,7 +1264,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(5);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1341,8 +1341,8 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							if(m.superShield) { FPAudio.PlayHitSfx(6); }
-							else { FPAudio.PlayHitSfx(5); }
+							if(m.superShield) { FPAudio.PlayHitSfx(FPAudio.SFX_HIT_HEAVY); }
+							else { FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM); }
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1409,7 +1409,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(7);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_DEEP);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1594,7 +1594,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(5);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1643,7 +1643,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(7);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_DEEP);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1707,7 +1707,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(6);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_HEAVY);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1759,7 +1759,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(5);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_MEDIUM);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1816,7 +1816,7 @@ public class FPBaseEnemy : FPBaseObject
 						}
 						else
 						{
-							FPAudio.PlayHitSfx(7);
+							FPAudio.PlayHitSfx(FPAudio.SFX_HIT_DEEP);
 							FPStage.ForEachBreak();
 							return DAMAGED;
 						}
@@ -1911,7 +1911,7 @@ public class FPBaseEnemy : FPBaseObject
 			}
 			else
 			{
-				FPAudio.PlayHitSfx(4);
+				FPAudio.PlayHitSfx(FPAudio.SFX_HIT_LIGHT);
 				return DAMAGED;
 			}
 		}
@@ -1962,7 +1962,7 @@ public class FPBaseEnemy : FPBaseObject
 				g.gravityStrength = -0.7f;
 				g.debrisSprite = Resources.Load<Sprite>("IceBlockDebris");
 			}
-			FPAudio.PlaySfx(9);
+			FPAudio.PlaySfx(FPAudio.SFX_GLASSBREAK);
 			// Once its ice has shattered, the enemy can never be frozen again.
 			cannotBeFrozen = true;
 		}
@@ -2130,15 +2130,15 @@ public class FPBaseEnemy : FPBaseObject
 		switch (enumSfx)
 		{
 		case DamageHitSfx.Light:
-			return 4;
+			return FPAudio.SFX_HIT_LIGHT;
 		case DamageHitSfx.Medium:
-			return 5;
+			return FPAudio.SFX_HIT_MEDIUM;
 		case DamageHitSfx.Heavy:
-			return 6;
+			return FPAudio.SFX_HIT_HEAVY;
 		case DamageHitSfx.Deep:
-			return 7;
+			return FPAudio.SFX_HIT_DEEP;
 		case DamageHitSfx.Boss:
-			return 23;
+			return FPAudio.SFX_HIT_BOSS;
 		case DamageHitSfx.None:
 		default:
 			return null;

@@ -216,7 +216,7 @@ public class FPDoor : FPBaseObject
                     screenTransition.transitionSpeed = 32f;
                     screenTransition.SetTransitionColor(0f, 0f, 0f);
                     screenTransition.BeginTransition();
-                    FPAudio.PlayMenuSfx(3);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
                 }
             }
             else

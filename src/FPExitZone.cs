@@ -261,7 +261,7 @@ public class FPExitZone : MonoBehaviour {
 			transition.SetTransitionColor(0, 0, 0);
 			transition.BeginTransition();
 			
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			
 			localTransition = true;
 			FPStage.eventIsActive = true;
@@ -287,7 +287,7 @@ public class FPExitZone : MonoBehaviour {
 					
 					FPStage.checkpointEnabled = false;
 					FPStage.checkpointPos = new Vector2(0, 0);
-					FPAudio.PlayMenuSfx(3);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 					FPStage.currentStage.SetRequestDisablePausing(this);
 					
 					if (storyFlag > 0) {

@@ -1327,7 +1327,7 @@ public class FPHubNPC : FPBase360
                     {
                         if (NPCType != NPCType.TUTORIAL)
                         {
-                            FPAudio.PlaySfx(14);
+                            FPAudio.PlaySfx(FPAudio.SFX_DIALOG);
                             if (dialog[currentDialog].lines[currentLine].options.Length > 0 ||
                                 (dialog[currentDialog].lines[currentLine].showTopics == true && dialogTopics.Length > 0))
                             {

@@ -526,7 +526,7 @@ public class FPHudMaster : MonoBehaviour
                 if (countdownThreshold >= limitTime)
                 {
                     countdownThreshold -= 100;
-                    FPAudio.PlaySfx(8);
+                    FPAudio.PlaySfx(FPAudio.SFX_TIMELIMIT);
                 }
             }
         }
@@ -762,7 +762,7 @@ public class FPHudMaster : MonoBehaviour
             FPStage.checkpointHudUpdate = false;
             showCheckpointText = true;
             checkpointText.textMesh.text = checkpointText.paragraph[0]+"\n"+FPStage.TimeToString(FPStage.currentStage.milliSeconds + FPStage.currentStage.seconds * 100 + FPStage.currentStage.minutes * 6000);
-            FPAudio.PlaySfx(19);
+            FPAudio.PlaySfx(FPAudio.SFX_CHECKPOINT);
         }
 
         if (showCheckpointText)
@@ -830,7 +830,7 @@ public class FPHudMaster : MonoBehaviour
                 // is held off during knockouts, and heatWarning only counts down between sounds.
                 if (targetPlayer.state != targetPlayer.State_KO && targetPlayer.state != targetPlayer.State_CrushKO && heatWarning <= 0)
                 {
-                    FPAudio.PlaySfx(24);
+                    FPAudio.PlaySfx(FPAudio.SFX_HEAT);
                     heatWarning = 40;
                 }
                 else
@@ -996,7 +996,7 @@ public class FPHudMaster : MonoBehaviour
                 }
                 transition.SetTransitionColor(0f, 0f, 0f);
                 transition.BeginTransition();
-                FPAudio.PlayMenuSfx(3);
+                FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
             }
 
             if (FPSaveManager.assistRevive != 1)

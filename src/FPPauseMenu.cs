@@ -405,7 +405,7 @@ public class FPPauseMenu : MonoBehaviour
 							menuSelection += (buttonCount);
 							ResetY();
 						}
-						FPAudio.PlayMenuSfx(1);
+						FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 					}
 					// Move the cursor down...
 					else if(FPStage.menuInput.down)
@@ -416,7 +416,7 @@ public class FPPauseMenu : MonoBehaviour
 							menuSelection -= (buttonCount);
 							ResetY();
 						}
-						FPAudio.PlayMenuSfx(1);
+						FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 					}
 				}
 				
@@ -449,7 +449,7 @@ public class FPPauseMenu : MonoBehaviour
 					
 					HideQuestion();
 					
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 				// If we press confirm, open the menu that is currently highlighted...
 				else if(FPStage.menuInput.confirm)
@@ -474,7 +474,7 @@ public class FPPauseMenu : MonoBehaviour
 							
 							HideQuestion();
 							
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							
 							break;
 						
@@ -491,7 +491,7 @@ public class FPPauseMenu : MonoBehaviour
 								// Confirm mode starts on 2, the "no" row.
 								confirmSelection = 2;
 								
-								FPAudio.PlayMenuSfx(2);
+								FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							}
 							
 							break;
@@ -504,7 +504,7 @@ public class FPPauseMenu : MonoBehaviour
 							ShowQuestion();
 							confirmSelection = 2;
 							
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							
 							break;
 						
@@ -565,7 +565,7 @@ public class FPPauseMenu : MonoBehaviour
 							ShowQuestion();
 							confirmSelection = 2;
 							
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							
 							break;
 						
@@ -576,7 +576,7 @@ public class FPPauseMenu : MonoBehaviour
 							gameObject.SetActive(false);
 							Instantiate(settingsMenu);
 							
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 						
 						// Open the Instructions & Guide menu...
@@ -584,7 +584,7 @@ public class FPPauseMenu : MonoBehaviour
 							gameObject.SetActive(false);
 							Instantiate(guideMenu);
 							
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 						
 						// Open the Photo Menu...
@@ -592,7 +592,7 @@ public class FPPauseMenu : MonoBehaviour
 							gameObject.SetActive(false);
 							Instantiate(cameraMenu);
 							
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 					}
 				}
@@ -617,7 +617,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						confirmSelection = 2;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				// Move the cursor down...
 				else if(FPStage.menuInput.down)
@@ -627,7 +627,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						confirmSelection = 1;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				
 				for(int i = 0; i < buttonCount; i++)
@@ -644,7 +644,7 @@ public class FPPauseMenu : MonoBehaviour
 						cursor.optionSelected = true;
 						
 						// Don't reset the player after this, as the solidobjs need to be properly removed first.
-						FPAudio.PlayMenuSfx(2);
+						FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 						timer = 0;
 						state = STATE_TRANSITION_READY;
 						FPSaveManager.currentSave.Local_Restart();
@@ -701,7 +701,7 @@ public class FPPauseMenu : MonoBehaviour
 					transition.SetTransitionColor(0, 0, 0);
 					transition.BeginTransition();
 					
-					FPAudio.PlayMenuSfx(3);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 					
 					// Stops Update, so the transition is started only once.
 					enabled = false;

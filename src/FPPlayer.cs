@@ -1583,7 +1583,7 @@ public class FPPlayer : FPBaseObject
 				trail.angle = angle;
 			}
 		}
-		SetAttackStats(5, 4, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 6);
+		SetAttackStats(5, 4, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_HEAVY);
 		SetBodyAttackBox(true);
 		Process360Movement();
 	}
@@ -1605,7 +1605,7 @@ public class FPPlayer : FPBaseObject
 		}
 		genericTimer += FPStage.deltaTime;
 		SetPlayerAnimation("Cyclone");
-		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 1.5f), prevVelocity.y * 0.5f, 4);
+		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 1.5f), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_LIGHT);
 		SetBodyAttackBox(true);
 		Process360Movement();
 		if (onGround)
@@ -1631,7 +1631,7 @@ public class FPPlayer : FPBaseObject
 
 	public void State_Lilac_DivekickPt2()
 	{
-		SetAttackStats(2, 4, 6, 0, prevVelocity.y, 5);
+		SetAttackStats(2, 4, 6, 0, prevVelocity.y, FPAudio.SFX_HIT_MEDIUM);
 		attackKnockback.x = prevVelocity.x * 0.5f;
 		SetAttackBox(true);
 		hbAttack.bottom = -40;
@@ -1672,7 +1672,7 @@ public class FPPlayer : FPBaseObject
 			return;
 		}
 		velocity.y = 0;
-		SetAttackStats(8, 0, 10, Mathf.Max(Mathf.Abs(prevVelocity.x * 0.375f), 4.5f), prevVelocity.y * 0.5f, 5);
+		SetAttackStats(8, 0, 10, Mathf.Max(Mathf.Abs(prevVelocity.x * 0.375f), 4.5f), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_MEDIUM);
 		SetBodyAttackBox(true);
 		Process360Movement();
 	}
@@ -1739,7 +1739,7 @@ public class FPPlayer : FPBaseObject
 	{
 		onGround = false;
 		invincibilityTime = Mathf.Max(2, invincibilityTime);
-		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 6), prevVelocity.y * 0.5f, 7);
+		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 6), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_DEEP);
 		SetBodyAttackBox(true);
 		if (genericTimer > 0)
 		{
@@ -1840,7 +1840,7 @@ public class FPPlayer : FPBaseObject
 		}
 		SetPlayerAnimation("Rolling");
 		SetAnimatorSpeed(Mathf.Abs(groundVel) * 0.15f);
-		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 6), prevVelocity.y * 0.5f, 7);
+		SetAttackStats(2, 3, 6, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 6), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_DEEP);
 		SetBodyAttackBox(true);
 		if (input.jumpPress)
 		{
@@ -1986,12 +1986,12 @@ public class FPPlayer : FPBaseObject
 		genericTimer += FPStage.deltaTime;
 		if (onGround)
 		{
-			SetAttackStats(4, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 5);
+			SetAttackStats(4, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_MEDIUM);
 			SetAttackBox(genericTimer < 16);
 		}
 		else
 		{
-			SetAttackStats(2, 2, 2, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 7);
+			SetAttackStats(2, 2, 2, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_DEEP);
 			SetBodyAttackBox(genericTimer < 16);
 		}
 		if (genericTimer >= 20)
@@ -2011,7 +2011,7 @@ public class FPPlayer : FPBaseObject
 			return;
 		}
 		genericTimer += FPStage.deltaTime;
-		SetAttackStats(4, 4, 5, 4.5f, 0, 5);
+		SetAttackStats(4, 4, 5, 4.5f, 0, FPAudio.SFX_HIT_MEDIUM);
 		SetAttackBox(genericTimer < 16);
 		hbAttack.top = -8;
 		hbAttack.bottom = -40;
@@ -2045,7 +2045,7 @@ public class FPPlayer : FPBaseObject
 		bool right = input.right;
 		MoveDuringMove(state);
 		genericTimer += FPStage.deltaTime;
-		SetAttackStats(4, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, 5);
+		SetAttackStats(4, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 4.5f), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_MEDIUM);
 		SetAttackBox(genericTimer < 12);
 		// Attack again chains: with a direction the Spear Drive, without the Sniper Drive.
 		if (genericTimer >= 6 && input.attackPress)
@@ -2075,7 +2075,7 @@ public class FPPlayer : FPBaseObject
 	{
 		MoveDuringMove(state);
 		genericTimer += FPStage.deltaTime;
-		SetAttackStats(6, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 7), prevVelocity.y * 0.5f, 5);
+		SetAttackStats(6, 4, 5, Mathf.Max(Mathf.Abs(prevVelocity.x * 1.5f), 7), prevVelocity.y * 0.5f, FPAudio.SFX_HIT_MEDIUM);
 		SetAttackBox(genericTimer < 16);
 		if (genericTimer >= 24)
 		{
@@ -2279,7 +2279,7 @@ public class FPPlayer : FPBaseObject
 		attackEnemyInvTime = 5;
 		attackKnockback.x = (direction == FPDirection.FACING_LEFT) ? -4.5f : 4.5f;
 		attackKnockback.y = 0;
-		attackSfx = 5;
+		attackSfx = FPAudio.SFX_HIT_MEDIUM;
 		SetPlayerAnimation(onGround ? "AttackNeutral" : "AirAttack");
 		SetAttackBox(true);
 		state = State_Attack;
