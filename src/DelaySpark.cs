@@ -115,7 +115,7 @@ public class DelaySpark : FPBaseObject
                 proj.velocity.x = Mathf.Cos(projAng) * launchSpeed;
                 proj.velocity.y = Mathf.Sin(projAng) * launchSpeed;
                 proj.explodeType = FPExplodeType.METALBURST;
-                proj.damageElementType = 4;
+                proj.damageElementType = FPResources.ELEMENT_METAL;
                 proj.parentObject = this;
                 proj.faction = faction;
                 launchCount += 1;
@@ -186,7 +186,7 @@ public class DelaySpark : FPBaseObject
                 // Adds 0.5 each frame of overlap, so damage builds up while the player stays in
                 // contact.
                 plr.healthDamage += 0.5f;
-                plr.damageType = 4;
+                plr.damageType = FPResources.ELEMENT_METAL;
                 
                 // Knockback scales with the player's clamped horizontal offset across the hitbox
                 // width, so hits nearer an edge push harder.

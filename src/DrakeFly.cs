@@ -193,12 +193,12 @@ public class DrakeFly : FPBaseEnemy {
             if (flashTime > 0 && GetComponentInParent<Renderer>() != null) {
                 flashTime -= FPStage.deltaTime;
                 if (!flashing) {
-                    render.material = FPResources.material[1];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing && GetComponentInParent<Renderer>() != null) {
-                render.material = FPResources.material[0];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing =false;
             }
         }
@@ -298,10 +298,10 @@ public class DrakeFly : FPBaseEnemy {
     void State_Frozen() {
         if (!frozen && freezeTimer > 0) {
             // frozen guards this block, so the ice sprites are created only once per freeze.
-            iceBlockBack = Instantiate<FPChildSprite>(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate<FPChildSprite>(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
-            iceBlock = Instantiate<FPChildSprite>(FPResources.childSprite[0]);
+            iceBlock = Instantiate<FPChildSprite>(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             frozen = true;

@@ -1883,19 +1883,19 @@ public class FPBaseEnemy : FPBaseObject
 			// water, 3 fire, 4 metal.
 			switch(healthDrainType)
 			{
-			case 0:
+			case FPResources.ELEMENT_WOOD:
 				w.SetType(FPExplodeType.WOODBURST);
 				break;
-			case 1:
+			case FPResources.ELEMENT_EARTH:
 				w.SetType(FPExplodeType.EARTHBURST);
 				break;
-			case 2:
+			case FPResources.ELEMENT_WATER:
 				w.SetType(FPExplodeType.WATERBURST);
 				break;
-			case 3:
+			case FPResources.ELEMENT_FIRE:
 				w.SetType(FPExplodeType.FIREBURST);
 				break;
-			case 4:
+			case FPResources.ELEMENT_METAL:
 				w.SetType(FPExplodeType.METALBURST);
 				break;
 				
@@ -1997,22 +1997,22 @@ public class FPBaseEnemy : FPBaseObject
 	{
 		this.HealthDrainCalculate(incomingDamage);
 		
-		// Fire (3) is the default for any character not listed below.
-		this.healthDrainType = 3;
+		// Fire is the default for any character not listed below.
+		this.healthDrainType = FPResources.ELEMENT_FIRE;
 		switch(character)
 		{
 		case FPCharacterID.LILAC:
-			this.healthDrainType = 2;
+			this.healthDrainType = FPResources.ELEMENT_WATER;
 			break;
 		case FPCharacterID.CAROL:
 		case FPCharacterID.BIKECAROL:
-			this.healthDrainType = 4;
+			this.healthDrainType = FPResources.ELEMENT_METAL;
 			break;
 		case FPCharacterID.MILLA:
-			this.healthDrainType = 0;
+			this.healthDrainType = FPResources.ELEMENT_WOOD;
 			break;
 		case FPCharacterID.NEERA:
-			this.healthDrainType = 1;
+			this.healthDrainType = FPResources.ELEMENT_EARTH;
 			break;
 		default:
 			break;

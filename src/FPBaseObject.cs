@@ -180,7 +180,7 @@ public class FPBaseObject : MonoBehaviour
 				debugColliders[ i ].receiveShadows = false;
 				debugColliders[ i ].startWidth = 1f;
 				debugColliders[ i ].endWidth = 1f;
-				debugColliders[ i ].material = FPResources.material[ 0 ];
+				debugColliders[ i ].material = FPResources.material[ FPResources.MATERIAL_DEFAULT ];
 				debugColliders[ i ].startColor = new Color( 1.0f, 0.0f, 1.0f );
 				debugColliders[ i ].endColor = new Color( 1.0f, 0.0f, 1.0f );
 				debugColliders[ i ].positionCount = 5;

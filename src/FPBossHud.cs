@@ -123,7 +123,7 @@ public class FPBossHud : MonoBehaviour
 
 		if(isPacifist && FPSaveManager.character == FPCharacterID.MILLA)
 		{
-			FPSaveManager.BadgeCheck(29, 0);
+			FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLASKILL, 0);
 		}
 	}
 
@@ -373,9 +373,9 @@ public class FPBossHud : MonoBehaviour
                     isHudPetalFlashing = true;
                     for (int i = 0; i < maxPetals; i++)
                     {
-                        hudLifePetals[i].GetRenderer(false).material = FPResources.material[8];
+                        hudLifePetals[i].GetRenderer(false).material = FPResources.material[FPResources.MATERIAL_FLASH_UI];
                     }
-                    hudBaseParentMaterialRenderer.material = FPResources.material[8];
+                    hudBaseParentMaterialRenderer.material = FPResources.material[FPResources.MATERIAL_FLASH_UI];
                 }
                 for (int i = 0; i < maxPetals; i++)
                 {
@@ -387,10 +387,10 @@ public class FPBossHud : MonoBehaviour
                 isHudPetalFlashing = false;
                 for (int i = 0; i < maxPetals; i++)
                 {
-                    hudLifePetals[i].GetRenderer(false).material = FPResources.material[0];
+                    hudLifePetals[i].GetRenderer(false).material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                     hudLifePetals[i].transform.position = new Vector3(hudPosition.x - (barWidth/4) + (i * petalSpacer), hudPosition.y + 10, -i);
                 }
-                hudBaseParentMaterialRenderer.material = FPResources.material[0];
+                hudBaseParentMaterialRenderer.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             }
             else
             {
@@ -435,41 +435,41 @@ public class FPBossHud : MonoBehaviour
                     switch (FPStage.currentStage.GetPlayerInstance_FPPlayer().characterID)
                     {
                         case FPCharacterID.LILAC:
-                            FPSaveManager.BadgeCheck(24, targetBoss.badgeLilac ? 1 : 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_LILACFINISH, targetBoss.badgeLilac ? 1 : 0);
                             if(weakpointCheck.Length > 0)
                             {
                                 for (int i = 0; i < weakpointCheck.Length; i++)
                                 {
                                     if (weakpointCheck[i] != null)
                                     {
-                                        FPSaveManager.BadgeCheck(24, weakpointCheck[i].badgeLilac ? 1 : 0);
+                                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_LILACFINISH, weakpointCheck[i].badgeLilac ? 1 : 0);
                                     }
                                 }
                             }
                         break;
                         case FPCharacterID.CAROL:
                         case FPCharacterID.BIKECAROL:
-                            FPSaveManager.BadgeCheck(26, targetBoss.badgeCarol ? 1 : 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CAROLFINISH, targetBoss.badgeCarol ? 1 : 0);
                             if(weakpointCheck.Length > 0)
                             {
                                 for (int i = 0; i < weakpointCheck.Length; i++)
                                 {
                                     if (weakpointCheck[i] != null)
                                     {
-                                        FPSaveManager.BadgeCheck(26, weakpointCheck[i].badgeCarol ? 1 : 0);
+                                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_CAROLFINISH, weakpointCheck[i].badgeCarol ? 1 : 0);
                                     }
                                 }
                             }
                         break;
                         case FPCharacterID.MILLA:
-                            FPSaveManager.BadgeCheck(28, targetBoss.badgeMilla ? 1 : 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLAFINISH, targetBoss.badgeMilla ? 1 : 0);
                             if(weakpointCheck.Length > 0)
                             {
                                 for (int i = 0; i < weakpointCheck.Length; i++)
                                 {
                                     if (weakpointCheck[i] != null)
                                     {
-                                        FPSaveManager.BadgeCheck(28, weakpointCheck[i].badgeMilla ? 1 : 0);
+                                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_MILLAFINISH, weakpointCheck[i].badgeMilla ? 1 : 0);
                                     }
                                 }
                             }
@@ -478,14 +478,14 @@ public class FPBossHud : MonoBehaviour
                             PacifistCheck();
                         break;               
                         case FPCharacterID.NEERA:
-                            FPSaveManager.BadgeCheck(30, targetBoss.badgeNeera ? 1 : 0);
+                            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NEERAFINISH, targetBoss.badgeNeera ? 1 : 0);
                             if(weakpointCheck.Length > 0)
                             {
                                 for (int i = 0; i < weakpointCheck.Length; i++)
                                 {
                                     if (weakpointCheck[i] != null)
                                     {
-                                        FPSaveManager.BadgeCheck(30, weakpointCheck[i].badgeNeera ? 1 : 0);
+                                        FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NEERAFINISH, weakpointCheck[i].badgeNeera ? 1 : 0);
                                     }
                                 }
                             }

@@ -59,7 +59,7 @@ public class FPBumper : MonoBehaviour {
 			bounceVal = Mathf.Sin(Mathf.Deg2Rad * bounceTimer * 50) * bounceTimer * 0.035f;
 			if(bounceTimer <= 0) {
 				// The bumper's normal material returns once the wobble ends.
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			}
 		}
 
@@ -95,7 +95,7 @@ public class FPBumper : MonoBehaviour {
 			o.onGround = false;
 		}
 		bounceTimer = 8;
-		render.material = FPResources.material[4];
+		render.material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
 		for(int i = 0; i < 4; i++) {
 			Spark spark = (Spark)FPStage.CreateStageObject(Spark.classID, transform.position.x, transform.position.y);
 			spark.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (i * 90f + 45f)) * 20f;

@@ -202,7 +202,7 @@ public class FPHubNPC : FPBase360
             tutorialDelay = -10;
         }
 
-        talkBubble = Instantiate(FPResources.childSprite[3]);
+        talkBubble = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_TALKBUBBLE]);
         talkBubble.parentObject = this;
         talkBubble.xOffset = 24;
         talkBubble.yOffset = buttonPromptHeight - 24;
@@ -213,7 +213,7 @@ public class FPHubNPC : FPBase360
         BuildPriorityList();
         CheckForUnreadDialog();
 
-        talkNew = Instantiate(FPResources.childSprite[4]);
+        talkNew = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_TALKNEW]);
         talkNew.parentObject = this;
         talkNew.xOffset = 0;
         talkNew.yOffset = buttonPromptHeight - 24;
@@ -1770,9 +1770,9 @@ public class FPHubNPC : FPBase360
             isWalking = false;
             movementTimer = Random.Range(0, idleTime - 5);
             npcTalkCooldownTime = NPCTalkCooldown;
-            FPSaveManager.BadgeCheck(35);
-            FPSaveManager.BadgeCheck(36);
-            FPSaveManager.BadgeCheck(37);
+            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NPC);
+            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NPCMORE);
+            FPSaveManager.BadgeCheck(FPSaveManager.BADGE_NPCALL);
 
             FPBaseObject current = null;
             while (FPStage.ForEach(classID, ref current))

@@ -722,7 +722,7 @@ public class FPHudMaster : MonoBehaviour
                 if(isHudPetalFlashing[i] == false)
                 {
                     isHudPetalFlashing[i] = true;
-                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[8];
+                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH_UI];
                 }
                 // The petal Y is rebuilt from -31 plus hudPosition.y, so the shake still follows
                 // the HUD sliding in or out.
@@ -731,7 +731,7 @@ public class FPHudMaster : MonoBehaviour
             else if (isHudPetalFlashing[i])
             {
                 isHudPetalFlashing[i] = false;
-                hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[0];
+                hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             }
             else
             {
@@ -893,9 +893,9 @@ public class FPHudMaster : MonoBehaviour
                 // 4 with strong revivals or assist. It is always capped at healthMax. The last
                 // digit is that share of max health on a 1..11 scale.
                 float heartAmount = 1f / 2f;
-                if (targetPlayer.potions[1] > 0)
+                if (targetPlayer.potions[FPSaveManager.POTION_STRONG_REVIVALS] > 0)
                 {
-                    heartAmount = 2f / 4f + targetPlayer.potions[1] * 2f / 4f;
+                    heartAmount = 2f / 4f + targetPlayer.potions[FPSaveManager.POTION_STRONG_REVIVALS] * 2f / 4f;
                 }
                 else if (targetPlayer.IsPowerupActive(FPPowerup.STRONG_REVIVALS) || FPSaveManager.assistRevive == 1)
                 {

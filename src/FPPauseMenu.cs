@@ -117,7 +117,7 @@ public class FPPauseMenu : MonoBehaviour
 		targetX[0] = 320 + xOffsetSelected;
 		
 		// Default display is the 4th button highlighted (the "Resume" selection.)
-		menuSelection = 3;
+		menuSelection = MENU_RESUME;
 		for(int i = 0; i < buttonCount; i++)
 		{
 			menuButtons[i].sprite = menuSpritesRegular[i];
@@ -527,7 +527,7 @@ public class FPPauseMenu : MonoBehaviour
 							else if(FPStage.currentStage.showRetryMenu && FPSaveManager.challengeRecord[4] > 0)
 							{
 								sceneToLoad = "ArenaMenu";
-								FPSaveManager.menuToLoad = 0;
+								FPSaveManager.menuToLoad = FPSaveManager.MENU_ARENA;
 							}
 							else
 							{
@@ -602,7 +602,7 @@ public class FPPauseMenu : MonoBehaviour
 				// Shows retry as locked under the same conditions that block it above.
 				if(FPStage.checkpointEnabled == false || FPStage.currentStage.GetPlayerInstance_FPPlayer() == null || FPStage.currentStage.GetPlayerInstance_FPPlayer().state == FPStage.currentStage.GetPlayerInstance_FPPlayer().State_KO)
 				{
-					menuButtons[4].sprite = lockSprite;
+					menuButtons[MENU_RETURN].sprite = lockSprite;
 				}
 				
 				break;
