@@ -78,7 +78,7 @@ public class InvincibilityStar : FPBaseObject {
                 if (parentObject.invincibilityTime <= 0f) {
                     // Mute invincibility music
                     if (FPAudio.currentJingle == FPAudio.JINGLE_INVINCIBILITY) {
-                        FPAudio.currentJingle = FPAudio.JINGLE_INVINCIBILITY;
+                        FPAudio.currentJingle = 0;
                         FPAudio.StopJingle();
                     }
 
