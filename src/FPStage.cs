@@ -2108,8 +2108,8 @@ public class FPStage : MonoBehaviour {
     }
 
     /// <summary>
-    /// Moves every active listed object inside... every active listed object by amount, except
-    /// floating-position ones and those in exceptions; the zone bounds are not checked.
+    /// Moves every active listed object inside the zone bounds by amount, except floating-position
+    /// ones and those in exceptions.
     /// </summary>
     public static void PushAllObjectsInZone(Vector2 amount, float left, float right, float bottom, float top, 
         FPBaseObject[] exceptions = null)
@@ -2122,7 +2122,7 @@ public class FPStage : MonoBehaviour {
             of = null;
             while (FPStage.ForEach(objType, ref of))
             {
-                isValid = true;
+                isValid = IsStageObjectInZone(of, left, right, bottom, top);
 
                 if (of.allowFloatPositions) {
                     isValid = false;

@@ -558,6 +558,7 @@ public class LineCutter : FPBaseEnemy {
 		if (tailSpriteTimer <= 0 && currentTailSprite > 0) {
 			// On the way back, the head snaps to the position of the most recently placed segment
 			// and then clears that slot. This hides segments in reverse order of placement.
+			--currentTailSprite;
 			offset = new Vector2(tailSprites[currentTailSprite].transform.position.x - origin.x, tailSprites[currentTailSprite].transform.position.y - origin.y);
 			tailSpriteTimer += 26;
 			tailSpritePos[currentTailSprite] = new Vector2(0, 0);
@@ -565,7 +566,6 @@ public class LineCutter : FPBaseEnemy {
 			tailSprites[currentTailSprite].transform.rotation = Quaternion.Euler(0, 0, 0);
 			tailSprites[currentTailSprite].xOffset = 0;
 			tailSprites[currentTailSprite].yOffset = 0;
-			--currentTailSprite;
 		}
 
 

@@ -116,7 +116,6 @@ public class WindCollider : FPBaseObject {
 								player.SetPlayerAnimation ("Spring", 0, 0, false);
 							}
 
-							player.onGround = false;
 							player.jumpReleaseFlag = false;
 							player.jumpAbilityFlag = false;
 							player.boostCount = 0;
@@ -126,6 +125,7 @@ public class WindCollider : FPBaseObject {
 								player.velocity.x = player.groundVel;
 								player.onGround = false;
 							}
+							player.onGround = false;
 
 							// Cancels gravity and adds a small lift each frame, with vertical
 							// speed limited to pushSpeed.y.
