@@ -125,7 +125,6 @@ public class WindCollider : FPBaseObject {
 								player.velocity.x = player.groundVel;
 								player.onGround = false;
 							}
-							player.onGround = false;
 
 							// Cancels gravity and adds a small lift each frame, with vertical
 							// speed limited to pushSpeed.y.
